@@ -1,0 +1,19 @@
+using UnityEngine;
+using Netrunner.Engine;
+using Netrunner.Protocol;
+using UnityEngine.Networking;
+
+namespace Netrunner.Cards.BOMS
+{
+    public class CleanGetaway : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            Instruction_RunAnyServer( AddPlayAbility() );
+
+            TriggerCondition_RunIsFromThisCard( AddTriggeredAbility( EventTrigger.OnSuccessfulRun ) )            
+                .Instruction()
+                .Effects( dtData => new GainCreditsEffect( PlayerSide.Runner, 6 ) );
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Linq;
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.MidnightSun
+{
+    public class Wave : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            Instruction_RevealAndAddSearchedCardToHand(Instruction_SearchDeckForOneCard(
+                    AddTriggeredAbility(EventTrigger.OnRez)
+                        .TriggerCondition(data => data.GameState.CurrentServer == data.SourceCard.Server),
+                    (data, card) => card.Info.Type == CardType.ICE
+                    ));
+
+            AddSubroutineAbility("Gain 1credit for each rezzed piece of harmonic ice").Instruction().Effects(data =>
+                    new GainCreditsEffect(PlayerSide.Corporation, data.GameState.GetInstalledCorpCards().Where(c => c.GetFinalSubtypes().Contains(Subtype.Harmonic) && c.CardState == CardState.Rezzed).Count()));
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.MidnightSun
+{
+    public class AmpereCyberneticsforAnyone : CardRules
+    {
+    }
+}

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+
+namespace Netrunner.Engine
+{
+    // The condition here is "when the runner chooses to expose a card"
+    public class ExposeEffect : RulesEffect
+    {
+        public ExposeEffect( CardInstance target ) : this( new List<CardInstance> { target } )
+        {
+        }
+
+        public ExposeEffect( List<CardInstance> targets )
+        {
+            mTargets = targets;
+        }
+
+        public override void OnActivate()
+        {
+            foreach (var t in mTargets)
+            {
+                if ( t.CardState == CardState.Unrezzed )
+                {
+                    mGameSession.AiKnowledgeEventStreams?.CardSeen( t, t.Zone, t.Server, t.GetIndexInZone() );
+
+                    mGameSession.PlayerLog.CardExposed( Instigator, t, this );
+
+                    mGameSession.TimingEngine.FireTrigger( EventTrigger.OnExposed, t );
+                    mGameSession.TimingEngine.FireTrigger( new TriggerParameters { TriggerType = EventTrigger.OnCardsRevealed, SubjectCardList = new List<CardInstance>( mTargets ), EffectSource = this } );
+                    t.RunnerVisibilityOverride = true;
+                }
+            }
+
+            mGameSession.GameState.TurnHistory.AddExposeRecord( mTargets, this );
+            mGameSession.GameState.TurnHistory.AddCardsRevealedRecord( PlayerSide.Runner, mTargets, this );
+        }
+
+        public List<CardInstance> mTargets;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Netrunner.Engine
+{
+    public abstract class AbilityCondition
+    {
+        public AbilityConditionFlags Flags;
+        public string Description;
+
+        public abstract bool IsSatisfied(AbilityInvocationData invocationData);
+    }
+}

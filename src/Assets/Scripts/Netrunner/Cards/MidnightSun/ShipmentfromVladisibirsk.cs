@@ -1,0 +1,29 @@
+using Netrunner.Engine;
+using System.Linq;
+
+
+namespace Netrunner.Cards.MidnightSun;
+
+public class ShipmentfromVladisibirsk : CardRules
+{
+    public override void OnInstantiate()
+    {
+        AddPlayCondition(data => data.GameState.Tags >= 2);
+        AddPlayAbility()
+            .Instruction().Targets(data => new TargetDefinition()
+            {
+                ChoosingPlayer = PlayerSide.Corporation,
+                Min = 4,
+                Max = 4,
+                ValidTargets = data.GameState.GetAdvanceableCards(),
+                AllowDuplicates = true
+            }).Effects(data => 
+                {
+                    var moveCounters = data.GetTargetList()
+                        .Select(t => new MoveCounterEffect(1, CounterType.Advancement, null, t))
+                        .ToArray();
+                        
+                    return moveCounters;
+                });
+    }
+}

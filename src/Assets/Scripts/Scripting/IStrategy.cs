@@ -1,0 +1,6 @@
+using Netrunner.Protocol;
+
+public interface IStrategy
+{
+    DecisionResponse GetResponse(DecisionRequest req);
+}

@@ -1,0 +1,28 @@
+namespace Netrunner.Protocol
+{
+    public enum ChooseCardsRequestReason
+    {
+        None,
+        InstallTrash,
+        EffectCost,
+        Search,
+        ChooseTargets,
+        EotDiscard,
+    }
+
+    public enum CreditSourceType
+    {
+        Pool,
+        BadPublicity,
+        Temp,
+        Card,
+    }
+
+    public enum ServerType
+    {
+        HQ,
+        RnD,
+        Archives,
+        Remote,
+    }
+}

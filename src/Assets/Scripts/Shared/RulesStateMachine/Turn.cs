@@ -1,0 +1,23 @@
+namespace Netrunner.Engine
+{
+	public class Turn : RulesStateMachine
+	{
+		public TurnState State;
+
+		public readonly PlayerSide ActivePlayer;
+
+		public bool AwaitingDiscard = false;
+
+		public Turn(PlayerSide playerSide)
+		{
+			ActivePlayer = playerSide;
+			State = (ActivePlayer == PlayerSide.Corporation ? TurnState.Start_DetermineClock_Corp : TurnState.Start_DetermineClock_Runner);
+		}
+
+		public override string ToString()
+		{
+			return string.Format("Turn ({0})", ActivePlayer);
+		}
+
+	}
+}

@@ -1,0 +1,32 @@
+using Netrunner.Engine;
+using static Netrunner.Engine.CardDefinitionUtilities;
+
+namespace Netrunner.Cards.Liberation
+{
+    public class Amanuensis : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddStaticAbility(card => new MemoryModifierState(1));
+            
+            // At the end of your turn, if you are tagged, place 1 power counter on this card.
+            Instruction_PlaceCountersOnThis(
+                AddTriggeredAbility(new [] { EventTrigger.OnRunnerTurnEnd })
+                    .AbilityCondition(data => data.GameState.IsRunnerTagged()),
+                CounterType.Power,
+                1
+            );
+            
+            // When your tags are removed: You may pay 1 Power Counter to draw 2 cards.
+            Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnTagsRemoved})
+                                    .Optional(),
+                                    costFunc: data => new Costs()
+                                    {
+                                        PowerCounters = 1
+                                    })
+                                .IfPaid()
+                                .Instruction() // %RESULT%
+                                .Effects(dtData => new DrawCardsEffect(PlayerSide.Runner, 2));
+        }
+    }
+}

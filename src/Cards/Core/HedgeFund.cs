@@ -1,0 +1,12 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Core
+{
+    public class HedgeFund : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddPlayAbility().Instruction().Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 9));
+        }
+    }
+}

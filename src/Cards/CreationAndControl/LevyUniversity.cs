@@ -1,0 +1,26 @@
+using static Netrunner.Engine.CardDefinitionUtilities;
+using Netrunner.Engine;
+using Netrunner.Protocol;
+using System;
+
+namespace Netrunner
+{
+    namespace Cards.CreationAndControl
+    {
+        public class LevyUniversity : CardRules
+        {
+            public override void OnInstantiate()
+            {
+                var ability = AddPaidAbility(new Costs()
+                {
+                    Clicks = 1,
+                    Credits = 1
+                })
+                .Description("Search R&D for a piece of ice, reveal it, and add it to HQ. Shuffle R&D.");
+                Instruction_RevealAndAddSearchedCardToHand(
+                    Instruction_SearchDeckForOneCard(ability,
+                                                     (_, card) => card.Info.Type == CardType.ICE));
+            }
+        }
+    }
+}

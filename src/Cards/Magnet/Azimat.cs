@@ -1,0 +1,17 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Magnet;
+
+public class Azimat : CardRules
+{
+    public override int MaxRecurringCredits(CardInstance cardInstance)
+    {
+        return 2;
+    }
+
+    public override void OnInstantiate()
+    {
+        AddStaticAbility(card => new HostedCreditsCanPayForExpenditureState_TypeOnly(pData =>
+            pData.SpendingType == SpendingType.TrashCorp));
+    }
+}

@@ -1,0 +1,9 @@
+using Netrunner.Actions;
+using Netrunner.Engine;
+using Netrunner.Engine.Interceptors.Data;
+using Netrunner.Protocol;
+
+namespace Netrunner.Cards {
+  public class ChronosProtocolSelectiveMindmappingHB : CardRules {
+  }
+}

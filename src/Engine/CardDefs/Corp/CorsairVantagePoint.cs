@@ -1,0 +1,19 @@
+using System;
+using Netrunner.Actions;
+using Netrunner.Engine;
+using Netrunner.Engine.Interceptors.Data;
+
+namespace Netrunner.Cards.VantagePoint {
+  public class Corsair : CardRules {
+    public override void OnInstantiate() {
+      StandardIcebreakingAbility(1, 1, new Subtype[] { Subtype.Barrier });
+      AddPaidAbility(Costs.FromCredits(1))
+          .Description(
+              "The barrier you are encountering gets −3 strength for the remainder of this encounter. Spend credits only from stealth cards to use this ability")
+          .AbilityCondition(data => data.GameState.EncounteredIce != null)
+          .Instruction()
+          .Effects(data => StateCreationEffect.CreateStrengthMod(RulesScope.Encounter, -3, data.GameState.EncounteredIce))
+          .CreditSourceRestriction(c => c.GetFinalSubtypes().Contains(Subtype.Stealth));
+    }
+  }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class TextLogTile : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}

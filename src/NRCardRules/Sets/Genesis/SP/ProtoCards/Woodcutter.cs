@@ -1,0 +1,30 @@
+using System;
+using System.Linq;
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Genesis
+{
+    public class Woodcutter : Netrunner.Engine.CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddStaticAbility_AlwaysActive(card => new CanBeAdvancedState(pData => pData.CardToAdvance.CardState == CardState.Rezzed && object.ReferenceEquals(pData.CardToAdvance, pData.CardSource)));
+        }
+
+        public override void DoHackySubroutineModification(CardInstance card)
+        {
+            int needed = card.AdvancementTokens;
+
+            while (card.VariableSubroutines.Count < needed)
+            {
+                Ability newSubroutine = CreateIndependentSubroutineAbility().Description("Do 1 net damage.").Instruction_Damage(1, DamageType.Net, true);
+                card.VariableSubroutines.Add(newSubroutine);
+            }
+
+            while (card.VariableSubroutines.Count > needed)
+            {
+                card.VariableSubroutines.RemoveAt(0);
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Core
+{
+    public class Heimdall10 : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            PaidAbility_BioroidBreak(1);
+            Subroutine_Damage(1, DamageType.Core, true);
+            Subroutine_EndTheRun();
+            Subroutine_EndTheRun();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Core
+{
+    public class Rototurret : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            Subroutine_TrashOneProgram();
+            Subroutine_EndTheRun();
+        }
+    }
+}

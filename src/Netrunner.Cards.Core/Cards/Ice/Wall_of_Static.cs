@@ -1,0 +1,12 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Core
+{
+    public class WallofStatic : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            Subroutine_EndTheRun();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Genesis
+{
+    public class PrivateContracts : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddTriggeredAbility(EventTrigger.OnRez)
+                .Instruction()
+                .Effects((data => new PlaceCreditsOnCardEffect(14, data.SourceCard)));
+
+            AddPaidAbility(Costs.ONE_CLICK)
+                .Description("Take 2{credit} from Private Contracts.")
+                .Instruction()
+                .Effects((data => new TakeCreditsFromCardEffect(PlayerSide.Corporation, 2, data.SourceCard)));
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Spin
+{
+    public class CapriceNisei : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            TriggerCondition_RunOnThisServer(AddTriggeredAbility(EventTrigger.OnAllIcePassed)).Instruction().Effects(data => new PsiEffect());
+            Instruction_EndTheRun(TriggeredAbility_ThisCard_PsiDifferent());
+        }
+    }
+}

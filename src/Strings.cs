@@ -1,0 +1,5 @@
+public class Strings
+{
+	public static string CreditSymbol = " [cr]";
+	public static string ClickSymbol = "[C] ";
+}

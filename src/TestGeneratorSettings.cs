@@ -1,0 +1,160 @@
+using System.Collections.Generic;
+using System.Linq;
+
+[System.Serializable]
+public class TestGeneratorSettings
+{
+	public string CorpDeck = "";
+	public string RunnerDeck = "";
+	public bool EnableTestMode = false;
+
+	private string[] mRunnerFillerCards = {
+		"The Maker's Eye",
+		"Sure Gamble",
+		"Datasucker",
+		"Akamatsu Mem Chip",
+		"Datasucker",
+		"Aesop's Pawnshop",
+		"Inside Job",
+		"Sure Gamble",
+		"Inside Job",
+		"Gordian Blade",
+		"Magnum Opus",
+		"Infiltration",
+		"The Toolbox",
+		"Sure Gamble",
+		"Armitage Codebusting",
+		"Infiltration",
+		"Diesel",
+		"Femme Fatale",
+		"The Personal Touch",
+		"Diesel",
+		"Sacrificial Construct",
+		"Aesop's Pawnshop",
+		"The Toolbox",
+		"Corroder",
+		"Diesel",
+		"Modded",
+		"Akamatsu Mem Chip",
+		"Modded",
+		"The Personal Touch",
+		"Modded",
+		"Akamatsu Mem Chip",
+		"The Maker's Eye",
+		"Corroder",
+		"Armitage Codebusting",
+		"Sacrificial Construct",
+		"The Toolbox",
+		"The Maker's Eye",
+		"Magnum Opus",
+		"Tinkering",
+		"Rabbit Hole",
+		"Gordian Blade",
+		"Armitage Codebusting",
+		"Femme Fatale",
+		"Aesop's Pawnshop",
+		"Tinkering"
+	};
+
+	private string[] mFillerCorpCards = {
+		"Hedge Fund",
+		"Ice Wall",
+		"Shipment from Kaguya",
+		"Beanstalk Royalties",
+		"Hostile Takeover",
+		"Melange Mining Corp.",
+		"Heimdall 1.0",
+		"PAD Campaign",
+		"Priority Requisition",
+		"Beanstalk Royalties",
+		"Scorched Earth",
+		"Data Raven",
+		"Enigma",
+		"Archer",
+		"Hostile Takeover",
+		"Shadow",
+		"Hedge Fund",
+		"Wall of Static",
+		"Viktor 1.0",
+		"Private Security Force",
+		"Hadrian's Wall",
+		"SEA Source",
+		"Scorched Earth",
+		"Enigma",
+		"Aggressive Negotiation",
+		"Ice Wall",
+		"Posted Bounty",
+		"Private Security Force",
+		"Melange Mining Corp.",
+		"Shadow",
+		"Viktor 1.0",
+		"Hadrian's Wall",
+		"Priority Requisition",
+		"Archer",
+		"Wall of Static",
+		"Hedge Fund",
+		"Private Security Force",
+		"PAD Campaign",
+		"Shadow",
+		"Ice Wall",
+		"Hostile Takeover",
+		"Scorched Earth",
+		"Data Raven",
+		"Wall of Static",
+		"Enigma",
+		"Beanstalk Royalties",
+		"Priority Requisition",
+		"Aggressive Negotiation",
+		"Posted Bounty",
+	};
+
+	public List<string> GetInvalidExtraRunnerCards(CardDatabase db)
+	{
+		return Utilities.SplitTextIntoLines_NoBlanks(RunnerDeck).Where(n => db.GetCardInfoFromName(n) == null).ToList();
+	}
+
+	public List<string> GetInvalidExtraCorpCards(CardDatabase db)
+	{
+		return Utilities.SplitTextIntoLines_NoBlanks(CorpDeck).Where(n => db.GetCardInfoFromName(n) == null).ToList();
+	}
+
+	public List<CardInfo> GetRunnerDeckCards(CardDatabase db)
+	{
+		return AssembleDeck(db, RunnerDeck, "The Catalyst: Convention Breaker", mRunnerFillerCards);
+	}
+
+	public List<CardInfo> GetCorpDeckCards(CardDatabase db)
+	{
+		return AssembleDeck(db, CorpDeck, "The Syndicate: Profit over Principle", mFillerCorpCards);
+	}
+
+	private static List<CardInfo> AssembleDeck(CardDatabase db, string deckText, string fallbackIdName, string[] fillerCards)
+	{
+		List<CardInfo> cards = new List<CardInfo>();
+		CardInfo id = db.GetCardInfoFromName(fallbackIdName);
+		foreach (var line in Utilities.SplitTextIntoLines_NoBlanks(deckText))
+		{
+			var card = db.GetCardInfoFromName(line);
+			if (card == null)
+			{
+				UnityEngine.Debug.LogError("Ignoring invalid card " + line);
+			}
+			else if (card.Type == CardType.Identity)
+			{
+				id = card;
+			}
+			else
+			{
+				cards.Add(card);
+			}
+		}
+		cards.Insert(0, id);
+		int fillerCardIndex = 0;
+		while(cards.Count < id.MinimumDeckSize)
+		{
+			cards.Add(db.GetCardInfoFromName(fillerCards[fillerCardIndex]));
+			fillerCardIndex++;
+		}
+		return cards;
+	}
+}

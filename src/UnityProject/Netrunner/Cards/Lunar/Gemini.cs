@@ -1,0 +1,25 @@
+using Netrunner.Engine;
+using Netrunner.Protocol;
+
+namespace Netrunner.Cards.Lunar
+{
+    [IncompleteCardImplementation("Needs 5+ trace strength trigger broken out to separate trigger (which also requires support for multiple trace-associated trigger)")]
+	public class Gemini : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddSubroutineAbility("Trace(2) – If successful, do 1 net damage. If your trace strength is 5 or greater, do 1 net damage.")
+                .Instruction()
+                .Effects(data => new TraceEffect(2, data, () => 
+                    new Ability() {
+                        AbilityType = AbilityType.Triggered,
+                        Triggers = new EventTrigger[] { EventTrigger.OnTraceResult },
+                        AbilityId = IdGenerator.GetNextId()
+                    }.TriggerCondition(traceData => traceData.TriggerParameters.CorpTraceStrength > traceData.TriggerParameters.RunnerTraceStrength)
+                    .Instruction_Damage(1, DamageType.Net)
+                    .Instruction_Damage(1, DamageType.Net)
+                    .InstructionCondition(c => c.TriggerParameters.CorpTraceStrength >= 5))
+                );
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Elevation
+{
+    //ELEVATION-25
+    public class Flyswatter : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddTriggeredAbility(EventTrigger.OnRez)
+                .Instruction().Effects((_) => new PurgeVirusCountersEffect());
+
+            Subroutine_EndTheRun();
+        }
+    }
+}

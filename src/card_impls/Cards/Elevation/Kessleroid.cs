@@ -1,0 +1,16 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Elevation
+{
+    //ELEVATION-24
+    public class Kessleroid : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddStaticAbility(card => new CannotTrashState(pData => pData.CardToTrash == pData.CardSource && pData.CardSource.IsRezzed)
+            );
+            Subroutine_EndTheRun();
+            Subroutine_EndTheRun();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Netrunner.Engine;
+
+namespace Netrunner.Cards.Core
+{
+    public class SureGamble : CardRules
+    {
+        public override void OnInstantiate()
+        {
+            AddPlayAbility().Instruction()
+                            .Effects(data => new GainCreditsEffect(PlayerSide.Runner, 9));
+        }
+    }
+}
