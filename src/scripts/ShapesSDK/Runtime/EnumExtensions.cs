@@ -1,4 +1,3 @@
-using Netrunner.Cards;
 using Netrunner.Engine;
 using TMPro;
 using UnityEngine;
