@@ -53,5 +53,4 @@ namespace QuickJSON { public class JSONParser {} public class JSONValue {} }
 namespace Netrunner.Cards.Ashes { public class HoshikoShiroUntoldProtagonist : Netrunner.Engine.CardRules {} }
 namespace Netrunner.Cards.Elevation { public class DewiSubrotoputriPedagogicalDhalang : Netrunner.Engine.CardRules {} }
 namespace Netrunner.Cards.SystemGateway { public class TheCatalystConventionBreaker : Netrunner.Engine.CardRules {} public class TheSyndicateProfitoverPrinciple : Netrunner.Engine.CardRules {} }
-namespace Netrunner.Match { class X {} }
 public class GameLogEvent { public enum EventCategory {} public enum EventVerbosity {Standard} }

@@ -20,7 +20,7 @@ namespace Netrunner.Ai {
 
         public DecisionLogic TerminateWhenRunResolutionInterruptsPersonal(PlayerSide playerSide) {
             return (session, decision) => {
-                if (session.TimingEngine.GetRunState() != RunState.NotRunning) {
+                if (session.TimingEngine.GetRunState() != RunState.None) {
                     return true;
                 }
 

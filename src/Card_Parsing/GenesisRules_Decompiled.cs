@@ -155,7 +155,7 @@ namespace Netrunner.Cards.Genesis
         public override void OnInstantiate()
         {
             AddStaticAbility(card => new MemoryModifierState(1));
-            AddTriggeredAbility(EventTrigger.OnTraceSuccessful).TriggerCondition(data => data.GameState.RunState != RunState.NotRunning)
+            AddTriggeredAbility(EventTrigger.OnTraceSuccessful).TriggerCondition(data => data.GameState.RunState != RunState.None)
                 .Instruction_Damage(1, DamageType.Core);
             AddStaticAbility(card => new HostedCreditsCanPayForExpenditureState_Card(pData => pData.SpendingType == SpendingType.Use && pData.CardToPayFor.GetFinalSubtypes().Contains(Subtype.Icebreaker)));
         }

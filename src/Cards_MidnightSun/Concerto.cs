@@ -16,7 +16,7 @@ namespace Netrunner.Cards.MidnightSun
 				int cost = topCard.Info.Cost;
 				return new RulesEffect[] { new RevealEffect(PlayerSide.Runner, data.GameState.StackTop(1)), new PlaceCreditsOnCardEffect(cost, data.SourceCard) };
 			}).Instruction().Effects(data => new MoveCardsEffect(data.GameState.StackTop(1), CardInstanceZoneType.Grip, false)));
-			AddStaticAbility(card => new HostedCreditsCanPayForExpenditureState_TypeOnly(pData => pData.GameState.RunState != RunState.InactiveNoRun));
+			AddStaticAbility(card => new HostedCreditsCanPayForExpenditureState_TypeOnly(pData => pData.GameState.RunState != RunState.None));
 		}
 	}
 }

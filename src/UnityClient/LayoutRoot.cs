@@ -1890,7 +1890,7 @@ public class LayoutRoot : MonoBehaviour
         var corpCard = mCardObjectCache.GetCardObjectOrNull(mDisplayedGameState.CorpId.InstanceId);
         var lastRndCard = mRnDCardBacks.Last();
 
-        if (mDisplayedGameState.RunState == RunState.NotRunning || mDisplayedGameState.RunServer == null)
+        if (mDisplayedGameState.RunState == RunState.None || mDisplayedGameState.RunServer == null)
         {
             mRunLocationObj.SetActive(false);
             mBreachFrame.SetActive(false);

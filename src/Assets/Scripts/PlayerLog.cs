@@ -129,7 +129,7 @@ namespace Netrunner.Engine
             {
                 RunnerAction("Runner accesses " + cardToAccess.Info.Title);
             }
-            else if (choiceType == NextAccessChoiceType.MysteryCard)  //select the next random card
+            else if (choiceType == NextAccessChoiceType.NextHQ)  //select the next random card
             {
                 RunnerAction("Runner accesses random card from HQ: " + cardToAccess.Info.Title);
             }

@@ -119,7 +119,7 @@ namespace Netrunner.Engine
 
         public override void OnActivate()
         {
-            if (mGameSession.GameState.RunState == RunState.NotRunning)
+            if (mGameSession.GameState.RunState == RunState.None)
             {
                 return;
             }

@@ -86,7 +86,7 @@ namespace Netrunner.Cards.Liberation
 
 			AddStaticAbility(card =>
 			{
-				return new HostedCreditsCanPayForExpenditureState_TypeOnly(pData => pData.GameState.RunState != RunState.NotRunning && pData.TimingEngine.GetTopRunStructureOrNull()?.AbilitySource?.Data?.SourceCard == pData.CardSource);
+				return new HostedCreditsCanPayForExpenditureState_TypeOnly(pData => pData.GameState.RunState != RunState.None && pData.TimingEngine.GetTopRunStructureOrNull()?.AbilitySource?.Data?.SourceCard == pData.CardSource);
 			});
 		}
 	}
@@ -366,7 +366,7 @@ namespace Netrunner.Cards.Liberation
 				return data.TriggerParameters.SubjectCard.Info.Type == CardType.ICE;
 			}).TriggerCondition(data =>
 			{
-				return data.GameState.RunState != RunState.NotRunning && data.GameState.CurrentServer == data.SourceCard.Server;
+				return data.GameState.RunState != RunState.None && data.GameState.CurrentServer == data.SourceCard.Server;
 			}).Instruction_NestedEffectCost(treatIceAsDerezzed).IfPaid().Instruction().Effects(data =>
 			{
 				return StateCreationEffect.CreateStrengthMod(RulesScope.Run, 3, data.TriggerParameters.SubjectCard);

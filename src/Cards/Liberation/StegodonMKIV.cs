@@ -26,7 +26,7 @@ namespace Netrunner.Cards.Liberation
 
         private bool IceHasBeenDerezzedThisRun(ModifyCardStrengthState.PredicateData pData)
         {
-            if (pData.GameState.RunState == RunState.NotRunning)
+            if (pData.GameState.RunState == RunState.None)
                 return false;
 
             var rsr = pData.GameState.TurnHistory.GetMostRecentRunStart();

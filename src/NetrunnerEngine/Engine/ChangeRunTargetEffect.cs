@@ -16,7 +16,7 @@ namespace Netrunner.Engine
 
         public override bool WillChangeGameState()
         {
-            return mGameSession.GameState.RunState != RunState.NoRun;
+            return mGameSession.GameState.RunState != RunState.None;
         }
     }
 }

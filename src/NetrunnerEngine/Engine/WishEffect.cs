@@ -18,7 +18,7 @@ namespace Netrunner.Engine
             {
                 throw new Exception("Don't wish for identities");
             }
-            var zone = (card.Info.Side == PlayerSide.Runner) ? CardInstanceZoneType.RunnerGrip : CardInstanceZoneType.CorpHand;
+            var zone = (card.Info.Side == PlayerSide.Runner) ? CardInstanceZoneType.Grip : CardInstanceZoneType.HQ;
             mGameSession.RulesInterface.MOVE_CARD_INTERNAL(card, zone);
             mGameSession.AiKnowledgeEventStreams?.CardCreated(card, zone, card.GetIndexInZone(), card.Server);
         }

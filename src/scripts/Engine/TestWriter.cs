@@ -311,7 +311,7 @@ public class TestWriter {
           if( mGameSession.TimingEngine.InReactionWindow() ) {
             Emit("test." + whoDecidedString + ".DeclineTrigger();");
           }
-          else if( mGameSession.GameState.RunState != RunState.NONE ) {
+          else if( mGameSession.GameState.RunState != RunState.None ) {
             mComment = string.Format( "Run - {0}", mGameSession.GameState.RunState );
             Emit( "test." + whoDecidedString + ".Pass();" );
           }

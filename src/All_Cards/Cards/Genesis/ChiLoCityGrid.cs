@@ -7,7 +7,7 @@ namespace Netrunner.Cards.Genesis
         public override void OnInstantiate()
         {
             AddTriggeredAbility(EventTrigger.OnTraceSuccessful)
-                .TriggerCondition(data => { return data.GameState.RunState != RunState.NotRunning && data.GameState.CurrentServer == data.SourceCard.Server; }).Instruction()
+                .TriggerCondition(data => { return data.GameState.RunState != RunState.None && data.GameState.CurrentServer == data.SourceCard.Server; }).Instruction()
                 .Effects(_ => { return new TagsEffect(1); });
         }
     }

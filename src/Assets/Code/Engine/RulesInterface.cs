@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Netrunner.Match;
 using System.Collections.Generic;
 
 namespace Netrunner.Engine
@@ -241,9 +240,9 @@ namespace Netrunner.Engine
                     trashedCard.HostParent = null;
                 }
 
-                List<CardInstance> cardsToTrash =
+                List<CardInstance> hostedCardsToTrash =
                     hostedClones.Where(hc => !filteredCardsToTrash.Contains(hc)).ToList();
-                TrashCardsDirect(cardsToTrash, null, TrashReason.IllegalHost);
+                TrashCardsDirect(hostedCardsToTrash, null, TrashReason.IllegalHost);
             }
         }
 
@@ -278,7 +277,7 @@ namespace Netrunner.Engine
             // because Cascade and possibly other cards can run reentrantly (card can be uninstalled in middle of uninstalling it).
             // Our code is aware of how to deal with that in timing. We'll just assert that the same assumptions are true in this
             // funcs
-            if (mGameSession.TimingEngine.GetRunState() != eRunState.NotRunning)
+            if (mGameSession.TimingEngine.GetRunState() != RunState.None)
             {
                 Server server1 = mGameSession.TimingEngine.GetRunServer();
 
@@ -509,7 +508,7 @@ namespace Netrunner.Engine
                 //You end up in some weird card states in a mid-access.  Even though theres no actual rules
                 // change this fixes "no point left/ remaining ice length increased" asserts in encouner selection
                 if (newCard.IsIce &&
-                    mGameSession.TimingEngine.GetRunState() != eRunState.NotRunning &&
+                    mGameSession.TimingEngine.GetRunState() != RunState.None &&
                     mGameSession.GameState.CurrentServer == server)
                 {
                     //if we're installing immediately before the current IndexUtils,

@@ -611,8 +611,8 @@ namespace Netrunner.Ai
 					}
 
 					var targetZone = cardInstance.Info.Side == PlayerSide.Runner
-						? CardInstanceZoneType.RunnerHeap
-						: CardInstanceZoneType.CorpArchives;
+						? CardInstanceZoneType.Heap
+						: CardInstanceZoneType.Archives;
 
 					if (!possibleZones.Contains(targetZone))
 					{

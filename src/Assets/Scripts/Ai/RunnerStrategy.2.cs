@@ -51,7 +51,7 @@ namespace Netrunner.Ai
 
                 if (runCalculatorFlags.AllowJackOut)
                 {
-                    if (accessed || session.TimingEngine.GetRunState() == RunState.NotRunning)
+                    if (accessed || session.TimingEngine.GetRunState() == RunState.None)
                     {
                         //The run is over but damage, etc still might come later, etc.
                         retv -= creditsTriggeredPenalty * (session.GameState.CorpCredits - modificationToCorpSimulationCredits);

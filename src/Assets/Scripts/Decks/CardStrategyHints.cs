@@ -168,7 +168,7 @@ namespace Netrunner.Ai
 
 				double remoteProtection = GetServerCurrentProtectionValue(gameState, server);
 				double archivesProtection = GetServerCurrentProtectionValue(gameState, gameState.HQ);
-				if (gameState.HACK_GetTimingEngine().GetRunState() != RunState.NotRunning && gameState.CurrentServer == gameState.HQ)
+				if (gameState.HACK_GetTimingEngine().GetRunState() != RunState.None && gameState.CurrentServer == gameState.HQ)
 				{
 					archivesProtection -= GetServerContentsValue(gameState, gameState.HQ);
 				}
@@ -682,6 +682,6 @@ namespace Netrunner.Ai
 		}
 
 		public bool IsMidRun(CGameState gameState) => gameState.HACK_GetTimingEngine()
-			.GetRunState() != RunState.NotRunning;
+			.GetRunState() != RunState.None;
 	}
 }

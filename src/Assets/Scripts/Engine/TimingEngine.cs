@@ -517,7 +517,7 @@ namespace Netrunner.Engine
             bool allAreOptionalButOneBatchableType = allAreOfTheSameEffect && instances[0].Ability.BatchMultipleTriggers;
             
             
-            bool iceApproachMulti = instances[0].Ability.AutoTriggerStep != RunState.None && instances.All(instance =>
+            bool iceApproachMulti = instances[0].Ability.AutoTriggerStep != AutoTriggerStep.None && instances.All(instance =>
                 instance.Ability.AutoTriggerStep == instances[0].Ability.AutoTriggerStep);
             
             //If one of the batching options is available, we can still pick automatically
@@ -675,8 +675,8 @@ namespace Netrunner.Engine
                         case TraceState.CorpDeclare:
                         case TraceState.CorpPay:
                             return new WaitState( WaitReason.Trace, PlayerSide.Corporation );
-                        case TraceState.RunnerDeclare1:
-                        case TraceState.RunnerPay1:
+                        case TraceState.RunnerDeclare:
+                        case TraceState.RunnerPay:
                             return new WaitState( WaitReason.Trace, PlayerSide.Runner );
                         default:
                         {
@@ -2461,7 +2461,7 @@ namespace Netrunner.Engine
                 searchedCards.Add(searchedCard);
                 mRulesInterface.MOVE_CARD_INTERNAL(searchedCard, CardInstanceZoneType.SetAside);
                 
-                mGameSession.AiKnowledgeEventStreams?.CardMoved(searchedCard, searchedCard, preSearchZoneType, CardInstanceZoneType.SetAside, preSearchIndex, preSearchServer, searchedCard.GetIndexInZone());
+                mGameSession.AiKnowledgeEventStreams?.CardMoved(searchedCard, searchedCard, preSearchZoneType, CardInstanceZoneType.SetAside, preSearchIndex, preSearchServer, searchedCard.GetIndexInZone(), null);
             }
             
             bool isCompleted = (searchedCard == null) || ((searchedCards.Count - mGameState.SearchParams.SearchBaseline) == mGameState.SearchParams.MaxCardsToFind);
@@ -2736,7 +2736,7 @@ namespace Netrunner.Engine
                             int prevIndex = iic.InstructionIndex;
                             NestedCost cost = ((NestedCostContext) ec.ContextStack.Last()).CalculatedNestedCost;
                         
-                            if( prevIndex == 0 && ec.AbilityActivation.Ability.AbilityType == AbilityType.Activate && 
+                            if( prevIndex == 0 && ec.AbilityActivation.Ability.AbilityType == AbilityType.Triggered && 
                                 ec.AbilityActivation.Ability.IsOptionalTrigger && cost.Side == ec.AbilityActivation.Controller)
                             {
                                 //Jackpot Card-or-Credit Shortcuts
@@ -3246,7 +3246,7 @@ namespace Netrunner.Engine
             for( int i = mGameState.DelayedTriggers.Count - 1; i >= 0; i-- )
             {
                 Ability dta = mGameState.DelayedTriggers[i];
-                if( FireAbilityTrigger(dta, triggerParams) && dta.DelayedTriggerPersistence == DurativeType.OneShot )
+                if( FireAbilityTrigger(dta, triggerParams) && dta.DelayedTriggerPersistence == TriggerPersistence.FireOnce )
                 {
                     mGameState.DelayedTriggers.RemoveAt(i);
                 }

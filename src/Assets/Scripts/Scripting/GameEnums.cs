@@ -645,4 +645,5 @@ public enum WaitReason
     RTA_OLD,
     RTA_NEW,
     Search,
+    NoWait,
 }

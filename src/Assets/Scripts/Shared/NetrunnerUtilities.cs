@@ -6,7 +6,7 @@ namespace Netrunner.Engine
 {
 	public static class NetrunnerUtilities
 	{
-		public static List<int> GetIdListFromCardInstanceList(List<CardInstance> cards)
+		public static List<int> GetIdListFromCardInstanceList(this List<CardInstance> cards)
 		{
 			if (cards==null)
 			{

@@ -73,7 +73,7 @@ namespace Netrunner.Ai
 				}
 
 				// See if there is anything mid-run to do
-				if (mGameState.HACK_GetTimingEngine().GetRunState() != RunState.NotRunning)
+				if (mGameState.HACK_GetTimingEngine().GetRunState() != RunState.None)
 				{
 					var bestMidRunResponse = GetBestMidRunResponse();
 					if (bestMidRunResponse != null)

@@ -15,7 +15,7 @@ namespace Netrunner.Cards.VantagePoint
                 "Use this ability only during a run.");
 
             CardDefinitionUtilities.Targets_CorpPicksOneOf(
-                activatedAbility.AbilityCondition(data => data.GameState.RunState != RunState.NoRun)
+                activatedAbility.AbilityCondition(data => data.GameState.RunState != RunState.None)
                 .Instruction(), data => data.GameState.HQ.Hand)
             .Effects(data =>
             {

@@ -10,7 +10,7 @@ namespace Netrunner.Cards.VantagePoint
         {
             CardDefinitionUtilities.OncePerTurn(AddTriggeredAbility(new[] { EventTrigger.OnCreditsSpent }).Optional())
                 .TriggerCondition(data => data.TriggerParameters.Player == PlayerSide.Runner)
-                .TriggerCondition(data => data.GameState.RunState != RunState.NoRun)
+                .TriggerCondition(data => data.GameState.RunState != RunState.None)
                 .TriggerCondition(data => data.GameState.CurrentServer == data.SourceCard.Server)
                 .TriggerCondition(data => data.TriggerParameters.CreditSourcesSpent.Any(source => source.Type != SpentCreditsFrom.None))
                 .Instruction().Effects(data => new DamageEffect(4, DamageType.Meat));

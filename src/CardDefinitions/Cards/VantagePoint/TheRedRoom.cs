@@ -16,7 +16,7 @@ namespace Netrunner.Cards.VantagePoint
 
             Ability activatedAbility = AddPaidAbility(new Costs { PowerCounters = 1}).Description("End the run. Use this ability only during a run against another server.");
 
-            CardDefinitionUtilities.Instruction_EndTheRun(activatedAbility.AbilityCondition(data => data.GameState.RunState != RunState.NoRun && data.GameState.CurrentServer != data.SourceCard.Server));
+            CardDefinitionUtilities.Instruction_EndTheRun(activatedAbility.AbilityCondition(data => data.GameState.RunState != RunState.None && data.GameState.CurrentServer != data.SourceCard.Server));
         }
     }
 }

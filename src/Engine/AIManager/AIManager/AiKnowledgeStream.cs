@@ -439,7 +439,7 @@ namespace Netrunner.Ai
         {
             lock (mLock)
             {
-                if (shuffledDeck.Count > 0 && shuffledDeck[0].GameState.HACK_GetTimingEngine().GetTurnState() == TurnState.Initialization)
+                if (shuffledDeck.Count > 0 && shuffledDeck[0].GameState.HACK_GetTimingEngine().GetTurnState() == TurnState.None)
                     return;
 
                 Zone zoneData = GetZone(shuffledZone, null, ZoneRestriction.Unrestricted);

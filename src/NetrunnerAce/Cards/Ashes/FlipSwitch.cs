@@ -10,7 +10,7 @@ namespace Netrunner.Cards.Ashes
             AddPaidAbility(Costs.TRASH)
                 .Description("Jack out.")
                 .AbilityCondition(data => data.GameState.GetActivePlayer() != PlayerSide.Corporation)
-                .AbilityCondition(data => data.GameState.RunState != RunState.Inactive)
+                .AbilityCondition(data => data.GameState.RunState != RunState.None)
                 .Instruction()
                 .Effects(data => new JackoutEffect());
 

@@ -246,7 +246,7 @@ namespace Netrunner.Protocol
                 return false;
             }
 
-            if (info.Type != CardTypeRestriction && CardTypeRestriction != CardType.Unknown)
+            if (info.Type != CardTypeRestriction && CardTypeRestriction != CardType.None)
             {
                 return false;
             }

@@ -14,7 +14,7 @@ namespace Netrunner.Engine
 		public Server InitialTarget;
 		public Server CurrentTarget;
 		public RunState CurrentStep = RunState.Initiation_Announce;
-		public RunSuccessState SuccessState = RunSuccessState.Undecided;
+		public RunSuccessState SuccessState = RunSuccessState.Undetermined;
 		public bool ReachedServer = false;
 
 		public bool AwaitingJackOutDecision = false;

@@ -11,7 +11,7 @@ namespace Netrunner.Engine
 		public Turn(PlayerSide playerSide)
 		{
 			ActivePlayer = playerSide;
-			State = (ActivePlayer == PlayerSide.Corporation ? TurnState.Start_DetermineClock_Corp : TurnState.Start_DetermineClock_Runner);
+			State = (ActivePlayer == PlayerSide.Corporation ? TurnState.CorpTurnInitialize : TurnState.RunnerTurnInitialize);
 		}
 
 		public override string ToString()

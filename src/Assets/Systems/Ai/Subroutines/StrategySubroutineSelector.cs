@@ -273,7 +273,7 @@ namespace Netrunner.Ai
             // End the run
             public static int EndTheRun(CGameState gameState)
             {
-                if (gameState.RunState != RunState.NotRunning) return 10;
+                if (gameState.RunState != RunState.None) return 10;
                 return 0;
             }
             // Core damage to runner or home brain Damage
@@ -285,7 +285,7 @@ namespace Netrunner.Ai
             // Run can not steal or trash
             public static int NoStealOrTrash(CGameState gameState)
             {
-                if (gameState.RunState != RunState.NotRunning) return 8;
+                if (gameState.RunState != RunState.None) return 8;
                 return 0;
             }
             // Trash n cards  (Pupperteer)

@@ -229,7 +229,7 @@ namespace Netrunner.Engine
         {
             return WhenCountersEmpty(type).Instruction()
                 .Effects(data => new MoveCardsEffect(data.SourceCard,
-                    data.SourceCard.Info.Side == PlayerSide.Runner ? Engine.CardInstanceZoneType.RemovedFromGameRunnerSide : Engine.CardInstanceZoneType.RemovedFromGameCorpSide, false));
+                    data.SourceCard.Info.Side == PlayerSide.Runner ? CardInstanceZoneType.RunnerExile : CardInstanceZoneType.CorpExile, CardMoveType.None));
         }
 
         protected Ability WhenCreditsEmpty_Trash()

@@ -288,7 +288,7 @@ namespace Netrunner.Engine
 
         public static Ability OnlyDuringRun(this Ability ability)
         {
-            return ability.AbilityCondition(data => data.GameState.RunState != RunState.Inactive);
+            return ability.AbilityCondition(data => data.GameState.RunState != RunState.None);
         }
 
         public static Ability OnlyDuringRunOn(this Ability ability, Server server)
@@ -621,8 +621,8 @@ namespace Netrunner.Engine
             return ability.Instruction().Effects(data =>
                 new SearchEffect(ability.Controller, maxCardsToFind,
                     ability.Controller == PlayerSide.Corporation
-                        ? CardInstanceZoneType.CorpDeck
-                        : CardInstanceZoneType.RunnerDeck, filterFunc));
+                        ? CardInstanceZoneType.RnD
+                        : CardInstanceZoneType.Stack, filterFunc));
         }
 
         public static Ability Instruction_AddSearchedCardsToHand(this Ability ability)
@@ -632,8 +632,8 @@ namespace Netrunner.Engine
                 if (data.SearchedCards.Any())
                 {
                     CardInstanceZoneType zoneType = ability.Controller == PlayerSide.Corporation
-                        ? CardInstanceZoneType.CorpHand
-                        : CardInstanceZoneType.RunnerHand;
+                        ? CardInstanceZoneType.HQ
+                        : CardInstanceZoneType.Grip;
                     return new[] { new MoveCardsEffect(data.SearchedCards, zoneType) };
                 }
                 else
@@ -650,8 +650,8 @@ namespace Netrunner.Engine
                 if (data.SearchedCards.Any())
                 {
                     CardInstanceZoneType zoneType = ability.Controller == PlayerSide.Corporation
-                        ? CardInstanceZoneType.CorpHand
-                        : CardInstanceZoneType.RunnerHand;
+                        ? CardInstanceZoneType.HQ
+                        : CardInstanceZoneType.Grip;
                     return new RulesEffect[]
                     {
                         new RevealEffect(ability.Controller, data.SearchedCards.Single()),

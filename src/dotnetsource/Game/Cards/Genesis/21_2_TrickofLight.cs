@@ -215,7 +215,7 @@ namespace Netrunner.Cards.Genesis
                     new HostedCreditsCanPayForExpenditureState_TypeOnly(
                         pData =>
                             pData.CardSource.GameState.RunState !=
-                            RunState.NotRunning &&
+                            RunState.None &&
                             pData.CardSource.GameState.CurrentServer ==
                             pData.CardSource.GameState.HQ
                     )

@@ -387,7 +387,7 @@ namespace Netrunner.Engine
                 {
                     next = mGameSession.GameState.GetInstanceFromId(chooseAccessResp.KnownCardId);
                 }
-                else if (chooseAccessResp.ChoiceType == NextAccessChoiceType.RandomHQ)
+                else if (chooseAccessResp.ChoiceType == NextAccessChoiceType.NextHQ)
                 {
                     var unseen = mGameSession.GameState.HQ.Hand.Where(card => !mGameSession.GameState.AccessedCards.Contains(card)).ToList();
                     next = unseen[mGameSession.GameState.RNG.Next(unseen.Count)];

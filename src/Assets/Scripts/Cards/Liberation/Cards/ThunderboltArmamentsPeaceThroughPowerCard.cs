@@ -10,7 +10,7 @@ namespace Netrunner.Cards.Liberation
             AddTriggeredAbility(
                 EventTrigger.OnOtherRezzed
                 )
-                .TriggerCondition(data => data.GameState.RunState != RunState.NotRunning)
+                .TriggerCondition(data => data.GameState.RunState != RunState.None)
                 .TriggerCondition(data => data.TriggerParameters.SubjectCard.Info.Type == CardType.ICE)
                 .TriggerCondition(data => data.TriggerParameters.SubjectCard.GetFinalSubtypes().Any(st => st == Subtype.AP || st == Subtype.Destroyer))
                 .Instruction()

@@ -13,7 +13,7 @@ namespace Netrunner.Cards.Liberation
                 .Optional()
                 .OncePerTurn()
                 .TriggerCondition(data => data.TriggerParameters.SubjectServer is HQ or RnD)
-                .TriggerCondition(data => data.GameState.RunState != RunState.NotRunning)
+                .TriggerCondition(data => data.GameState.RunState != RunState.None)
                 .TriggerCondition(BrokeNoSubsThisRun)
                 .Instruction()
                 .Effects(dtData => new StateCreationEffect(

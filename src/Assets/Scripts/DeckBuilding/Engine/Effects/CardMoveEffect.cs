@@ -24,8 +24,8 @@ namespace Netrunner.Engine
         public static MoveCardsEffect CreateRemoveFromGame( CardInstance card )
         {
             var zone = ( card.Info.Side == PlayerSide.Corporation ) ?
-                        CardInstanceZoneType.CorpRemovedFromGame :
-                        CardInstanceZoneType.RunnerRemovedFromGame;
+                        CardInstanceZoneType.CorpExile :
+                        CardInstanceZoneType.RunnerExile;
             return new MoveCardsEffect( card, zone, CardMoveType.None );
         }
 

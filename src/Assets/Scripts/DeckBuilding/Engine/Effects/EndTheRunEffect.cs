@@ -12,7 +12,7 @@ namespace Netrunner.Engine
         public override void OnActivate()
         {
             // The ETR was activated where we didn't have a run.
-            if ( mGameSession.GameState.RunState == RunState.NoRun )
+            if ( mGameSession.GameState.RunState == RunState.None )
             {
                 return;
             }
@@ -27,7 +27,7 @@ namespace Netrunner.Engine
 
         public override bool WillChangeGameState()
         {
-            return mGameSession.GameState.RunState != RunState.NoRun;
+            return mGameSession.GameState.RunState != RunState.None;
         }
     }
 }

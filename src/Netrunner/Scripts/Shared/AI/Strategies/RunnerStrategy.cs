@@ -152,7 +152,7 @@ namespace Netrunner.Ai
                     || (gameSessionCopy.GetCurrentRequest() is AvailableActionsRequest aarr
                         && (aarr.Actions.Any(action => action.Type == PlayerActionType.PassPriority)
                            || !aarr.Actions.Any(action => action.Type != PlayerActionType.SelectTrigger))
-                        && gameSessionCopy.TimingEngine.GetRunState() == RunState.NoRun))
+                        && gameSessionCopy.TimingEngine.GetRunState() == RunState.None))
                 {
                     if (gameSessionCopy.GetCurrentRequest() is AvailableActionsRequest aar)
                     {
@@ -253,7 +253,7 @@ namespace Netrunner.Ai
                     }
                     else
                     {
-                        if (!aar2passchecker.Actions.Any(a => a.Type == PlayerActionType.PassPriority) || gameSessionCopy.TimingEngine.GetRunState() != RunState.NoRun)
+                        if (!aar2passchecker.Actions.Any(a => a.Type == PlayerActionType.PassPriority) || gameSessionCopy.TimingEngine.GetRunState() != RunState.None)
                         {
                             break;
                         }
@@ -281,7 +281,7 @@ namespace Netrunner.Ai
                 }
             }
 
-            if (gameSessionCopy.TimingEngine.GetRunState() == RunState.NoRun && gameSessionCopy.GameState.GetRemainingClicks(PlayerSide.Runner) > 0)
+            if (gameSessionCopy.TimingEngine.GetRunState() == RunState.None && gameSessionCopy.GameState.GetRemainingClicks(PlayerSide.Runner) > 0)
             {
                 var oh = "";
                 if (gameSessionCopy.GetCurrentRequest() is AvailableActionsRequest aar4)
@@ -300,7 +300,7 @@ namespace Netrunner.Ai
                     " | Response log: " + string.Join(", ", responses));
             }
 
-            if (gameSessionCopy.TimingEngine.GetRunState() != RunState.NoRun)
+            if (gameSessionCopy.TimingEngine.GetRunState() != RunState.None)
             {
                 Log("Checking run predicted after: " + string.Join(", ", responses));
                 result = CalculateRun(gameSessionCopy, mCardDatabase, mCardStrategyHints, mRunnerAiKnowledgeStream, ProgressFunc, runCalculatorFlags, requiredFinalActionType, Log);

@@ -324,7 +324,6 @@ namespace Netrunner.Engine
                 case PlayerActionType.Rez:
                 case PlayerActionType.SelectTrigger:
                 case PlayerActionType.Advance:
-                case PlayerActionType.TargetCurrent:
                     return a.Card1 == b.Card1;
                 case PlayerActionType.Activate:
                     if(a.AbilityActivationSource == null)

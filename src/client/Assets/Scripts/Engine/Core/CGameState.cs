@@ -480,7 +480,7 @@ namespace Netrunner.Engine
 
                     if (ci.Info.Type == CardType.Agenda)
                     {
-                        if (ci.Info.Faction != CorpId.Info.Faction && ci.Info.Faction != Faction.Neutral)
+                        if (ci.Info.Faction != CorpId.Info.Faction && ci.Info.Faction != Faction.NeutralCorp)
                         {
                             return DeckLegalityResult.OutOfFactionAgenda;
                         }
@@ -830,7 +830,7 @@ namespace Netrunner.Engine
             };
         }
 
-        public int GetTotalCreditsForExpenditure(PlayerSide side, SpendingType type, CardInstance target, Ability ability = null)
+        public int GetTotalCreditsForExpenditure(PlayerSide side, SpendingType type, CardInstance target = null, Ability ability = null)
         {
             var sources = GetLegalCreditSources(side, type, target, ability);
 
@@ -842,7 +842,7 @@ namespace Netrunner.Engine
             return total;
         }
 
-        public List<Protocol.CreditSource> GetLegalCreditSources(PlayerSide side, SpendingType type, CardInstance target, Ability ability = null)
+        public List<Protocol.CreditSource> GetLegalCreditSources(PlayerSide side, SpendingType type, CardInstance target = null, Ability ability = null)
         {
             var sources = new List<Protocol.CreditSource>();
 
@@ -1100,7 +1100,7 @@ namespace Netrunner.Engine
             switch (scope)
             {
                 case RulesScope.Encounter: return TimingEngine.GetEncounteredIce() != null;
-                case RulesScope.Run: return TimingEngine.GetRunState() != RunState.NotRunning;
+                case RulesScope.Run: return TimingEngine.GetRunState() != RunState.None;
                 case RulesScope.Breach: return TimingEngine.DEBUG_GetStateStack().Any(s => s is Breach);
                 case RulesScope.Turn: return TimingEngine.GetCurrentTurn() != null;
                 case RulesScope.None: return true;

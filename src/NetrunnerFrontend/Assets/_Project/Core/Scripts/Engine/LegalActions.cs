@@ -385,9 +385,9 @@ namespace Netrunner.Engine
             if (ws.Reason == WaitReason.TimingWindow)
             {
                 string additionalStateText = mGameSession.GameState.TurnState.GetPlayerFacingName();
-                if (mGameSession.GameState.RunState != RunState.Inactive)
+                if (mGameSession.GameState.RunState != RunState.None)
                     additionalStateText = mGameSession.GameState.RunState.GetPlayerFacingName();
-                if (mGameSession.GameState.EncounterState != EncounterState.Inactive)
+                if (mGameSession.GameState.EncounterState != EncounterState.None)
                     additionalStateText = mGameSession.GameState.EncounterState.GetPlayerFacingName();
                 mGameSession.GameState.Prompt = $"Activate paid abilities\n({additionalStateText})";
                 mGameSession.GameState.OpponentPrompt = $"Waiting for opponent... \n({additionalStateText})";
@@ -1411,7 +1411,7 @@ namespace Netrunner.Engine
                             }
                         }
                         break;
-                    case AccessAction.BasicSteal:
+                    case AccessAction.Steal:
                         {
                             var amountToPay = costs.Credits;
                             if (amountToPay > 0)
