@@ -1,0 +1,13 @@
+namespace Netrunner.Engine
+{
+    /// <summary>
+    /// The owner is revealed while it is being accessed (e.g. Snare!)
+    /// </summary>
+    public class RevealedWhileAccessedState : StateEffect
+    {
+        public override bool IsRevealed(CardInstance card)
+        {
+            return card == this.Owner && this.GameState.AccessedCard == card;
+        }
+    }
+}
