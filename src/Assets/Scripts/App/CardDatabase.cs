@@ -145,7 +145,7 @@ public class CardDatabase {
             }
             if (cardType != null) {
                 cardInfo.RulesClass = cardType;
-                cardInfo.IsDualFaced = cardType == typeof(Netrunner.Cards.Ashes.HoshikoShiroUntoldProtagonist) ||
+                cardInfo.IsDualFaced = cardType == typeof(Netrunner.Cards.Markone.HoshikoShiroUntoldProtagonist) ||
                                        cardType == typeof(Netrunner.Cards.Elevation.DewiSubrotoputriPedagogicalDhalang);
             }
             var isSupported = cardInfo.RulesClass != null;
