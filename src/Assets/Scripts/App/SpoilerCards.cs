@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+public static class SpoilerCards
+{
+    public static List<CardInfo> GetCards()
+    {
+        return new List<CardInfo>();
+    }
+}
