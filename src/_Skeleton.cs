@@ -1,4 +1,3 @@
 namespace Netrunner.Engine {
 public partial class CardInstance { }
 }
-namespace QuickJSON { public class JSONParser {} public class JSONValue {} }
