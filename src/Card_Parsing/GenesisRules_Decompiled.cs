@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using SerializableRulesData;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;

@@ -8,7 +8,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.TextCore;
-using NetworkMessages;
 using TMPro;
 
 public class DeckManager : MonoBehaviour

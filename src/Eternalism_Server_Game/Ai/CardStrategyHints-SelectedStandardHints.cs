@@ -2,7 +2,6 @@ using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Netrunner.Costs;
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using UnityEngine;

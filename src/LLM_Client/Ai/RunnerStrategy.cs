@@ -1,6 +1,5 @@
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using Netrunner.StateMachines;
 using System;
 using System.Collections.Generic;
 using System.Linq;

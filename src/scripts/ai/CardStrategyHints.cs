@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Engine;
-using Netrunner.Linq;
 using Netrunner.Protocol;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ namespace Netrunner.Ai {
     using Netrunner.Cards;
     using Netrunner.Engine;
     using Netrunner.Protocol;
-    using Netrunner.Runner;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Cards;
-using Netrunner.Core;
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using UnityEngine.Profiling;

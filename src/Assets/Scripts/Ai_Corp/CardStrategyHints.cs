@@ -1,6 +1,4 @@
-using Netrunner.CardId;
 using Netrunner.Engine;
-using Netrunner.Engine.Abilities;
 using Netrunner.Protocol;
 using System;
 using System.Collections.Concurrent;

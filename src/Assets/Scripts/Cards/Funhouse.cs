@@ -1,14 +1,8 @@
 using System.Collections.Generic;
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Serialization;
 using Newtonsoft.Json;
 using UnityEngine;
-using Netrunner.Cards.CardScripts;
-using Netrunner.Costs;
-using Netrunner.Stateful;
-using Netrunner.Stateful.Abilities;
-using Netrunner.Stateful.Triggers;
+using static Costs;
 
 namespace Netrunner.Cards.SystemGateway
 {

@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Serialization;
 using Newtonsoft.Json;
 using UnityEngine;
-using Netrunner.Cards.CardScripts;
-using Netrunner.Costs;
-using Netrunner.Stateful;
-using Netrunner.Stateful.Abilities;
-using Netrunner.Stateful.Triggers;
 
 namespace Netrunner.Cards.SystemGateway
 {

@@ -1,9 +1,5 @@
-using Netrunner.Cards.CardScripts;
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using Netrunner.Serialization;
-using Netrunner.Stateful;
-using Netrunner.Stateful.Abilities;
 
 namespace Netrunner.Cards.SystemGateway
 {

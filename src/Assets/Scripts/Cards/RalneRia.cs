@@ -1,11 +1,6 @@
 using System.Linq;
-using Netrunner.Cards.CardScripts;
-using Netrunner.Costs;
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using Netrunner.Serialization;
-using Netrunner.Stateful;
-using Netrunner.Stateful.Abilities;
 
 namespace Netrunner.Cards.SystemGateway
 {

@@ -1,17 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Netrunner.Actions;
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using Netrunner.Serialization;
 using Newtonsoft.Json;
 using UnityEngine;
-using Netrunner.Costs;
-using Netrunner.Tutorial;
-using Netrunner.Stateful;
-using Netrunner.Stateful.Abilities;
-using Netrunner.Stateful.Triggers;
+using static Costs;
 
 namespace Netrunner.Cards.SystemGateway {
 	public class MutualFavor : CardRules

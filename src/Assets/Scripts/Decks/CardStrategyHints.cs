@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using Netrunner.Card;
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using UnityEngine;

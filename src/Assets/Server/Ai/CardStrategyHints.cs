@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Cards;
 using Netrunner.Engine;
-using Netrunner.Engine.DataTypes;
 using Netrunner.Protocol;
 using UnityEngine;
 

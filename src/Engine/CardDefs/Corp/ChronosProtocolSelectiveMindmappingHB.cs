@@ -1,6 +1,4 @@
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Engine.Interceptors.Data;
 using Netrunner.Protocol;
 
 namespace Netrunner.Cards {

@@ -1,7 +1,5 @@
 using System;
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Engine.Interceptors.Data;
 
 namespace Netrunner.Cards.VantagePoint {
   public class Corsair : CardRules {

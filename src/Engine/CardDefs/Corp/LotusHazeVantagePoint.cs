@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Engine.Interceptors.Data;
 using Netrunner.Protocol;
 
 namespace Netrunner.Cards.VantagePoint {

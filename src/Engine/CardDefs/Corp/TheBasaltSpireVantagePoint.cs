@@ -1,7 +1,5 @@
 using System.Linq;
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Engine.Interceptors.Data;
 
 namespace Netrunner.Cards.VantagePoint {
   public class TheBasaltSpire : CardRules

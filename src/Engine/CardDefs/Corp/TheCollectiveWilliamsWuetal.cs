@@ -1,7 +1,4 @@
-using Netrunner.Actions;
-using Netrunner.App;
 using Netrunner.Engine;
-using Netrunner.Engine.Interceptors.Data;
 using Netrunner.Protocol;
 
 namespace Netrunner.Cards {

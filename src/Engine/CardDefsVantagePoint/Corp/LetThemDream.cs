@@ -1,7 +1,5 @@
 using System.Linq;
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Engine.Interceptors.Data;
 using Netrunner.Protocol;
 
 namespace Netrunner.Cards.VantagePoint {

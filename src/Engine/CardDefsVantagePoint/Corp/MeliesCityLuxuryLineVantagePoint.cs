@@ -1,6 +1,4 @@
-using Netrunner.Actions;
 using Netrunner.Engine;
-using Netrunner.Engine.Interceptors.Data;
 
 namespace Netrunner.Cards.VantagePoint {
   public class MeliesCityLuxuryLine : CardRules

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Netrunner.Actions;
 using Netrunner.Cards;
-using Netrunner.DevUtils;
-using Netrunner.DevUtils.Extensions;
 using Netrunner.Engine;
-using Netrunner.UnityRuntime;
 using UnityEngine;
 
 

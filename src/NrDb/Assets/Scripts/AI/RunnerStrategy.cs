@@ -4,7 +4,6 @@ using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using static Utilities.Utilities;
-using Zennoza;
 
 namespace Netrunner.Ai
 {

@@ -3,7 +3,6 @@ using Netrunner.Engine;
 using Netrunner.Protocol;
 using UnityEngine;
 using System.Linq;
-using Netrunner.Protocol.Messages.Single;
 
 namespace  Netrunner.Cards.Elevation
 {

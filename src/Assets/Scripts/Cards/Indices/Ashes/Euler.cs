@@ -1,4 +1,3 @@
-using Costs;
 using Netrunner.Engine;
 
 namespace Netrunner.Cards.Ashes

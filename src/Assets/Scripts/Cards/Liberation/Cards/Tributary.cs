@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Netrunner.Cards.Genesis.Bullfrog;
+using static Netrunner.Cards.Genesis.Bullfrog;
 using Netrunner.Engine;
 
 namespace Netrunner.Cards.Liberation

@@ -1,6 +1,4 @@
-using Netrunner.Card;
 using Netrunner.Engine;
-using Netrunner.Engine.Primitive;
 using Netrunner.Protocol;
 using Newtonsoft.Json.Utilities;
 using System.Collections.Generic;
