@@ -304,7 +304,7 @@ namespace Netrunner.Cards.Elevation {
 			var installAbility = AddPaidAbility( Costs.ONE_CLICK )
 				.OncePerTurn()
 				.Instruction()
-				.ResolutionTimeActions( TopanRTA, instructionPrefixOnChoose: "Install 1 card from your grip, paying 2{credit} less.");
+				.ResolutionTimeActions( TopanRTA, rtaPrompt: "Install 1 card from your grip, paying 2{credit} less.");
 
 			AddTriggeredAbility( EventTrigger.OnOtherInstalled )
 				.TriggerCondition( data => data.TriggerParameters.ResolutionTimeActionSourceActivation?.Ability == installAbility )
