@@ -1,5 +1,4 @@
 namespace Netrunner.Engine {
-public partial class CardInstance { }
 public partial class Server { }
 public partial class CentralServer : Server { }
 public partial class HQ : CentralServer { }
