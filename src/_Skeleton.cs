@@ -1,3 +1,0 @@
-namespace Netrunner.Engine {
-public partial class CardInstance { }
-}
