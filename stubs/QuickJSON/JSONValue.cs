@@ -66,9 +66,9 @@ namespace QuickJSON
             var value = this[key];
             if (value == null)
             {
-                return defaultValue;
+                return null;
             }
-            return value.IsNull ? (int?)null : value.mToken.Value<int>();
+            return value.IsNull ? defaultValue : value.mToken.Value<int>();
         }
 
         public string TryGetStringProperty(string key, string defaultValue)

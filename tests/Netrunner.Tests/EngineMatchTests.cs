@@ -27,6 +27,11 @@ namespace Netrunner.Tests
                 mOutput.WriteLine(line);
             }
             Assert.True(driver.State.TurnNumber > 6 || driver.Ended);
+            Assert.Contains(driver.Log, line => line.StartsWith("Start of Runner Turn"));
+            Assert.Contains(driver.Log, line => line.Contains("installs"));
+            Assert.Contains(driver.Log, line => line.StartsWith("Runner starts run"));
+            Assert.Contains(driver.Log, line => line.StartsWith("Runner accesses"));
+            Assert.NotEmpty(driver.Messages.SelectMany(m => m.GameStates));
         }
     }
 }

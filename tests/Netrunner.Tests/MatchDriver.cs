@@ -57,7 +57,7 @@ namespace Netrunner.Tests
         public readonly List<string> Log = new List<string>();
         public readonly List<ServerToClientMessage> Messages = new List<ServerToClientMessage>();
         public readonly List<string> Responses = new List<string>();
-        public Func<AvailableActionModel, int> Preference = a => 0;
+        public Func<AvailableActionModel, int> Preference = a => a.Type == PlayerActionType.Wish ? -1 : 0;
         readonly Random mRandom;
 
         public MatchDriver(int seed, List<string> runnerDeck = null, List<string> corpDeck = null)
@@ -88,6 +88,51 @@ namespace Netrunner.Tests
             var response = Choose(request);
             Responses.Add(request.GetType().Name + " -> " + response);
             Session.SubmitResponse(response);
+        }
+
+        public CardInstance Card(int id)
+        {
+            return State.GetInstanceFromId(id);
+        }
+
+        public AvailableActionModel Offered(PlayerActionType type, string title = null)
+        {
+            var request = Session.GetCurrentRequest() as AvailableActionsRequest;
+            return request?.Actions.FirstOrDefault(a => a.Type == type && (title == null || Card(a.Card1Id)?.Info.Title == title));
+        }
+
+        // Answers every request by default (passing priority when asked for actions) until `type` is offered, then takes it.
+        public void Act(PlayerActionType type, string title = null, Func<AvailableActionModel, bool> which = null, int maxSteps = 50)
+        {
+            for (int i = 0; i < maxSteps && !Ended; i++)
+            {
+                var request = Session.GetCurrentRequest();
+                if (request is AvailableActionsRequest actions)
+                {
+                    var chosen = actions.Actions.FirstOrDefault(a => a.Type == type && (title == null || Card(a.Card1Id)?.Info.Title == title) && (which == null || which(a)));
+                    if (chosen != null)
+                    {
+                        Responses.Add(request.GetType().Name + " -> " + chosen.Type);
+                        Session.SubmitResponse(new AvailableActionsResponse() { ChosenAction = chosen });
+                        while (!Ended && !(Session.GetCurrentRequest() is AvailableActionsRequest))
+                        {
+                            Step();
+                        }
+                        return;
+                    }
+                    var pass = actions.Actions.FirstOrDefault(a => a.Type == PlayerActionType.PassPriority);
+                    if (pass == null)
+                    {
+                        throw new InvalidOperationException($"{type} {title} is not offered: {request}");
+                    }
+                    Session.SubmitResponse(new AvailableActionsResponse() { ChosenAction = pass });
+                }
+                else
+                {
+                    Step();
+                }
+            }
+            throw new InvalidOperationException($"{type} {title} was never offered");
         }
 
         public void PlayUntil(Func<bool> done, int maxSteps = 3000)
