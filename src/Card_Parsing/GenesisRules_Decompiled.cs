@@ -215,8 +215,8 @@ public class Caduceus : CardRules
 {
     public override void OnInstantiate()
     {
-        Instruction_Trace(AddSubroutineAbility("Trace(3) - If successful, the Corp gains 3{credit}."), 3, data => new GainCreditsEffect(PlayerSide.Corporation, 3));
-        Instruction_Trace(AddSubroutineAbility("Trace(2) - If successful, end the run."), 2, data => new EndTheRunEffect());
+        CardDefinitionUtilities.Instruction_Trace(AddSubroutineAbility("Trace(3) - If successful, the Corp gains 3{credit}."), 3, data => new GainCreditsEffect(PlayerSide.Corporation, 3));
+        CardDefinitionUtilities.Instruction_Trace(AddSubroutineAbility("Trace(2) - If successful, end the run."), 2, data => new EndTheRunEffect());
 
     }
 }
@@ -282,11 +282,11 @@ public class Draco : CardRules
 
     public override void OnInstantiate()
     {
-        Instructions_NestedCost_Effect(AddTriggeredAbility(EventTrigger.OnRez).Optional(), data => new Costs() { XCredits = XCostContext => true }, data => new PlacePowerCounterEffect(data.X));
+        CardDefinitionUtilities.Instructions_NestedCost_Effect(AddTriggeredAbility(EventTrigger.OnRez).Optional(), data => new Costs() { XCredits = XCostContext => true }, data => new PlacePowerCounterEffect(data.X));
         StaticAbility_ModifyOwnStrength(pData => pData.CardSource.PowerCounters);
 
         var traceString = string.Format("Trace({0}) - If successful, give the Runner 1 tag and end the run.", DracoTrace);
-        Instruction_Trace(AddSubroutineAbility(traceString), DracoTrace, (data) => new RulesEffect[] { new TagsEffect(1), new EndTheRunEffect() });
+        CardDefinitionUtilities.Instruction_Trace(AddSubroutineAbility(traceString), DracoTrace, (data) => new RulesEffect[] { new TagsEffect(1), new EndTheRunEffect() });
     }
 }
 public class Eli10 : CardRules
@@ -350,7 +350,7 @@ public class PopupWindow : CardRules
     public override void OnInstantiate()
     {
         AddTriggeredAbility(EventTrigger.OnEncounter).Instruction().Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 1));
-        Instructions_NestedNegateCreditCost_Effect(AddSubroutineAbility("End the run unless the Runner pays 1{credit}."), PlayerSide.Runner, 1, (data) => new EndTheRunEffect());
+        CardDefinitionUtilities.Instructions_NestedNegateCreditCost_Effect(AddSubroutineAbility("End the run unless the Runner pays 1{credit}."), PlayerSide.Runner, 1, (data) => new EndTheRunEffect());
     }
 }
 public class Salvage : CardRules
@@ -365,7 +365,7 @@ public class Salvage : CardRules
         //Add any gained traces
         while (card.VariableSubroutines.Count < gainedTraces)
         {
-            var traceSubBreaking = Instruction_Trace(CreateIndependentSubroutineAbility().Description("Trace(2) - If successful, give the Runner 1 tag."), 2, (data) => new TagsEffect(1));
+            var traceSubBreaking = CardDefinitionUtilities.Instruction_Trace(CreateIndependentSubroutineAbility().Description("Trace(2) - If successful, give the Runner 1 tag."), 2, (data) => new TagsEffect(1));
             card.VariableSubroutines.Add(traceSubBreaking);
         }
         //Just in case remove any missing traces

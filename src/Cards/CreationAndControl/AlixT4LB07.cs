@@ -18,7 +18,7 @@ namespace Netrunner
                     .Description("Gain 2{credit} for each power counter on Alix T4LB07.")
                     .Instruction();
                 ability.Effects((data) => new GainCreditsEffect(PlayerSide.Corporation, 2 * data.SourceCard.PowerCounters));
-                Instruction_PlaceCountersOnThis(
+                CardDefinitionUtilities.Instruction_PlaceCountersOnThis(
                     AddTriggeredAbility(new EventTrigger[] { EventTrigger.OnOtherCorpCardInstalled }),
                     CounterType.Power,
                     1);

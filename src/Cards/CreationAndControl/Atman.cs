@@ -10,7 +10,7 @@ namespace Netrunner
         {
             public override void OnInstantiate()
             {
-                Instructions_NestedCost_Effect(
+                CardDefinitionUtilities.Instructions_NestedCost_Effect(
                     AddTriggeredAbility(new EventTrigger[] { EventTrigger.OnInstall })
                         .Optional(),
                     (data) => new Costs()
@@ -19,7 +19,7 @@ namespace Netrunner
                     },
                     (data) => new MoveCounterEffect(data.X, CounterType.Power, null, data.SourceCard));
                 StaticAbility_ModifyOwnStrength((pData) => pData.CardSource.PowerCounters);
-                IcebreakingInstruction(Interface(IcebreakingConditions(AddPaidAbility(Costs.FromCredits(1))
+                CardDefinitionUtilities.IcebreakingInstruction(CardDefinitionUtilities.Interface(CardDefinitionUtilities.IcebreakingConditions(AddPaidAbility(Costs.FromCredits(1))
                     .Description("Break ice subroutine on a piece of ice that has strength equal to Atman's strength.")
                     .Tag(AbilityTag.Icebreaking))), 1)
                     .AutoBreak(1)

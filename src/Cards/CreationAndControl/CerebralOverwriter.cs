@@ -11,7 +11,7 @@ namespace Netrunner
             public override void OnInstantiate()
             {
                 StaticAbility_CanBeAdvanced();
-                Instruction_NestedCreditCost(AddTriggeredAbility(new EventTrigger[]{EventTrigger.OnAccessed})
+                CardDefinitionUtilities.Instruction_NestedCreditCost(AddTriggeredAbility(new EventTrigger[]{EventTrigger.OnAccessed})
                     .Optional()
                     .AbilityCondition((data) => data.SourceCard.AdvancementTokens > 0)
                     , 3)

@@ -11,15 +11,15 @@ namespace Netrunner
         {
             public override void OnInstantiate()
             {
-                Instruction_RunAnyServer(AddPlayAbility());
+                CardDefinitionUtilities.Instruction_RunAnyServer(AddPlayAbility());
                 AddTriggeredAbility(new[]{EventTrigger.OnSuccessfulRun})
                     .Instruction_RegisterBreachReplacement(BreachReplacementGenerator);
             }
 
             private Ability BreachReplacementGenerator()
             {
-                return Targets_RunnerPicksOneOf(CreateBreachReplacementTrigger().Instruction(), (dtData) => { return dtData.GameState.CurrentServer.GetCardsInRootOrProtecting().Where(ci => ci.AdvancementTokens > 0); })
-                            .Effects((dtData) => new MoveCounterEffect(3, CounterType.Advancement, target: dtData.GetTarget()));
+                return CardDefinitionUtilities.Targets_RunnerPicksOneOf(CreateBreachReplacementTrigger().Instruction(), (dtData) => { return dtData.GameState.CurrentServer.GetCardsInRootOrProtecting().Where(ci => ci.AdvancementTokens > 0); })
+                            .Effects((dtData) => new MoveCounterEffect(3, CounterType.Advancement, null, dtData.GetTarget()));
             }
         }
     }

@@ -20,7 +20,7 @@ namespace Netrunner
                 })
                     .Description("Gain 2 clicks.")
                     .Instruction();
-                OncePerTurn(ability.Effects((data) => new GainClicksEffect(PlayerSide.Corporation, 2)));
+                CardDefinitionUtilities.OncePerTurn(ability.Effects((data) => new GainClicksEffect(PlayerSide.Corporation, 2)));
             }
         }
     }

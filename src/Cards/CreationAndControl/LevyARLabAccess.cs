@@ -13,7 +13,7 @@ namespace Netrunner
         {
             public override void OnInstantiate()
             {
-                Instruction_DrawCards(AddPlayAbility()
+                CardDefinitionUtilities.Instruction_DrawCards(AddPlayAbility()
                     .Instruction()
                     .Effects((data) => new RulesEffect[]
                     {

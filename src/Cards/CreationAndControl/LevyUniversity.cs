@@ -17,8 +17,8 @@ namespace Netrunner
                     Credits = 1
                 })
                 .Description("Search R&D for a piece of ice, reveal it, and add it to HQ. Shuffle R&D.");
-                Instruction_RevealAndAddSearchedCardToHand(
-                    Instruction_SearchDeckForOneCard(ability,
+                CardDefinitionUtilities.Instruction_RevealAndAddSearchedCardToHand(
+                    CardDefinitionUtilities.Instruction_SearchDeckForOneCard(ability,
                                                      (_, card) => card.Info.Type == CardType.ICE));
             }
         }

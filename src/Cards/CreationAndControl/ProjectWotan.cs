@@ -22,7 +22,7 @@ namespace Netrunner
                     .Instruction()
                     .Effects((data) =>
                     {
-                        var ability = Instruction_EndTheRun(new Ability
+                        var ability = CardDefinitionUtilities.Instruction_EndTheRun(new Ability
                             {
                                 AbilityType = AbilityType.Subroutine,
                                 AbilityId = data.GameState.GetNextId(),

@@ -22,7 +22,7 @@ namespace Netrunner.Cards.Flashpoint
                 )
                 .Instruction_NestedCost(_ => new Costs{XCredits = ctx => ctx.CandidateX <= 2})
                 .IfPaid().Instruction()
-                .Effects(data => new MoveCounterEffect(data.X, CounterType.Power, target: data.SourceCard));
+                .Effects(data => new MoveCounterEffect(data.X, CounterType.Power, null, data.SourceCard));
 
             AddPaidAbility(new Costs{Clicks = 1, TrashThis = true})
                 .Description("Gain 2{credit} for each power counter on NASX.")

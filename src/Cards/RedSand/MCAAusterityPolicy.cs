@@ -113,7 +113,7 @@ namespace Netrunner.Cards.RedSand
                     };
 
                     return targets
-                        .Select(t => new MoveCounterEffect(counters, CounterType.Advancement, target: t))
+                        .Select(t => new MoveCounterEffect(counters, CounterType.Advancement, null, t))
                         .ToArray();
                 });
         }

@@ -7,7 +7,7 @@ namespace Netrunner.Cards.CreationAndControl
     {
         public override void OnInstantiate()
         {
-	        Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnSuccessfulRun).TriggerCondition(data => data.GameState.CurrentServer is RnD), CounterType.Virus, 1);
+	        CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnSuccessfulRun).TriggerCondition(data => data.GameState.CurrentServer is RnD), CounterType.Virus, 1);
 	        AddStaticAbility(card => new ModifyAdvanceCostState(data => data.CardSource.VirusCounters >= 3 ? 1 : 0));
         }
     }

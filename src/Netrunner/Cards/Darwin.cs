@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Genesis
 	    {
             StandardIcebreakingAbility(2, 1);
             AddStaticAbility(card => new ModifyCardStrengthState(data => (data.CardSource == data.CardToModify) ? data.CardSource.VirusCounters : 0));
-            Instructions_NestedCostCredits_Effect(AddTriggeredAbility(EventTrigger.OnRunnerTurnBegin).Optional(), 1, data => new MoveCounterEffect(1, CounterType.Virus, null, data.SourceCard));
+            CardDefinitionUtilities.Instructions_NestedCostCredits_Effect(AddTriggeredAbility(EventTrigger.OnRunnerTurnBegin).Optional(), 1, data => new MoveCounterEffect(1, CounterType.Virus, null, data.SourceCard));
 	    }
 	}
 }

@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Genesis
 	    {
             StandardIcebreakingAbility(0, 1, Subtype.Sentry);
             StandardPumpAbility(1, 1, RulesScope.Encounter);
-            TriggerCondition_BrokeSubThisEncounter(AddTriggeredAbility(EventTrigger.OnOtherEncounterEnded))
+            CardDefinitionUtilities.TriggerCondition_BrokeSubThisEncounter(AddTriggeredAbility(EventTrigger.OnOtherEncounterEnded))
                 .Instruction()
                 .Effects(data => new TrashEffect(data.SourceCard));
 	    }

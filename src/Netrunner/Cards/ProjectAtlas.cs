@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Genesis
 			AddTriggeredAbility(EventTrigger.OnScore).Instruction().Effects(data => new PlaceAgendaCounterEffect( Math.Max(0, data.TriggerParameters.OriginalCard.AdvancementTokens - 3)));
 			var searchAbility = AddPaidAbility(new Costs { AgendaCounters = 1 })
 				.Description("Search R&D for 1 card, reveal it, and add it to HQ. Shuffle R&D.");
-			Instruction_RevealAndAddSearchedCardToHand(Instruction_SearchDeckForOneCard(searchAbility,
+			CardDefinitionUtilities.Instruction_RevealAndAddSearchedCardToHand(CardDefinitionUtilities.Instruction_SearchDeckForOneCard(searchAbility,
 				(data, card) => true));
 		}
 	}

@@ -10,7 +10,7 @@ namespace Netrunner.Cards.CreationAndControl
     {
 	    public override void OnInstantiate()
 	    {
-		    Instruction_SearchDeckForOneCard(
+		    CardDefinitionUtilities.Instruction_SearchDeckForOneCard(
 				    AddPaidAbility(new Costs { Credits = 2, TrashThis=true }).Description("Search your stack for a program and install it (paying the install cost). Shuffle your stack."),
 				    GetLegalSmcInstalls)
 			    .Instruction()

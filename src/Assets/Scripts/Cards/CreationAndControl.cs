@@ -88,7 +88,7 @@ namespace Netrunner.Cards.CreationAndControl
         public override void OnInstantiate()
         {
             AddStaticAbility(card => new MemoryModifierState(3));
-            PaidInterruptAbility_PreventTypedDamage(Costs.EffectCost.Trash(1, gs => gs.GetGripForRevealOrTrash().FindAll(c => c.IsProgram), message: "Trash 1 program from your grip").AsCosts(), amount: 1, DamageType.Core, DamageType.Net);
+            PaidInterruptAbility_PreventTypedDamage(Costs.EffectCost.Trash(1, gs => gs.GetGripForRevealOrTrash().FindAll(c => c.IsProgram), description: "Trash 1 program from your grip").AsCosts(), amount: 1, DamageType.Core, DamageType.Net);
             AddTriggeredAbility(EventTrigger.OnInstall)
               .Instruction()
               .OnBegin(data => { data.Store("charges_left", 3); })

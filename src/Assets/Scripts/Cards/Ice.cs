@@ -151,7 +151,7 @@ namespace Netrunner.Cards.CreationAndControl
                 data =>
                 {
                     //last run's timestamp
-                    int timestamp = data.GameState.TurnHistory
+                    ulong timestamp = data.GameState.TurnHistory
                                                     .OfType<RunStartRecord>()
                                                     .Last()
                                                     .Timestamp;
@@ -175,7 +175,7 @@ namespace Netrunner.Cards.CreationAndControl
                 data =>
                 {
                     //last run's timestamp
-                    int timestamp = data.GameState.TurnHistory
+                    ulong timestamp = data.GameState.TurnHistory
                                                     .OfType<RunStartRecord>()
                                                     .Last()
                                                     .Timestamp;

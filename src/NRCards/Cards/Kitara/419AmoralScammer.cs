@@ -1,3 +1,5 @@
+using Netrunner.Engine;
+
 namespace Netrunner.Cards.Kitara
 {
     public class _419AmoralScammer : CardRules

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Netrunner.Engine;
+using Netrunner.Protocol;
 
 namespace Netrunner.Cards.Kitara
 {

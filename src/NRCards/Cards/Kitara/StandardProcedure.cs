@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Netrunner.Engine;
+using Netrunner.Protocol;
 
 namespace Netrunner.Cards.Kitara
 {

@@ -1,3 +1,5 @@
+using Netrunner.Engine;
+
 namespace Netrunner.Cards.TerminalDirective
 {
     public class MarilynCampaign : CardRules

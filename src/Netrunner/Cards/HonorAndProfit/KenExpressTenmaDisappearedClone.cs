@@ -8,7 +8,7 @@ namespace Netrunner.Cards.HonorAndProfit
     {
         public override void OnInstantiate()
         {
-            AddTriggeredAbility(EventTrigger.OnOtherPlayed).TriggerCondition((data) => data.TriggerParameters.SubjectCard.IsRunEvent == true && data.GameState.TurnHistory.None((eor) => eor.EventOpCardInfo.SubTypes.Contains(Subtype.Run))).Instruction().Effects((data) => new GainCreditsEffect(PlayerSide.Runner, 1));
+            AddTriggeredAbility(EventTrigger.OnOtherPlayed).TriggerCondition((data) => data.TriggerParameters.SubjectCard.IsRunEvent == true && data.GameState.TurnHistory.None<EventOpRecord>((eor) => eor.EventOpCardInfo.SubTypes.Contains(Subtype.Run))).Instruction().Effects((data) => new GainCreditsEffect(PlayerSide.Runner, 1));
         }
     }
 }

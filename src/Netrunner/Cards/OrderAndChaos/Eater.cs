@@ -10,7 +10,7 @@ namespace Netrunner.Cards.OrderAndChaos
                 .Description("Break 1 subroutine. You cannot access cards for the remainder of this run.")
                 .Tag(AbilityTag.Icebreaking)
                 .IcebreakingConditions()
-                .Interface(1)
+                .Interface()
                 .IcebreakingInstruction()
                 .AutoBreak(1)
                 .Instruction()

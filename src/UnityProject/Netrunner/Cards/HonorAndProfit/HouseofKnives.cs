@@ -13,7 +13,7 @@ namespace Netrunner.Cards.HonorAndProfit
                 .Effects(data => new MoveCounterEffect(3, CounterType.Agenda, null, data.SourceCard));
 
             // Remove 1 agenda counter: do 1 net damage. Only during a run, and only once per run.
-            OncePerRun(OnlyDuringRun(AddPaidAbility(new Costs() { AgendaCounters = 1 }).Description(
+            CardDefinitionUtilities.OncePerRun(CardDefinitionUtilities.OnlyDuringRun(AddPaidAbility(new Costs() { AgendaCounters = 1 }).Description(
                 "Do 1 net damage. Use this ability only during a run and only once per run."
             ).Instruction_Damage(1, DamageType.Net)));
         }

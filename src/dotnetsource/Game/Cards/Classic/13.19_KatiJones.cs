@@ -10,7 +10,7 @@ namespace Netrunner.Cards.Genesis
             AddPaidAbility(Costs.ONE_CLICK)
                 .Description("Place 3{credit} from the bank on Kati Jones.")
                 .AbilityCondition(
-                    data => !data.GameState.TurnHistory.Any(
+                    data => !data.GameState.TurnHistory.Any<AbilityUsedRecord>(
                         aur =>
                             aur.Card == data.SourceCard
                     )
@@ -26,7 +26,7 @@ namespace Netrunner.Cards.Genesis
             AddPaidAbility(Costs.ONE_CLICK)
                 .Description("Take all credits from Kati Jones.")
                 .AbilityCondition(
-                    data => !data.GameState.TurnHistory.Any(
+                    data => !data.GameState.TurnHistory.Any<AbilityUsedRecord>(
                         aur =>
                             aur.Card == data.SourceCard
                     )

@@ -26,9 +26,9 @@ namespace Netrunner.Cards.Genesis
                             ),
                             new MoveCounterEffect(
                                 amount: data.GetTarget().Info.Cost,
-                                counterType: CounterType.Power,
-                                fromCard: null,
-                                toCard: data.GetTarget()
+                                type: CounterType.Power,
+                                source: null,
+                                destinationCard: data.GetTarget()
                             ),
                         }
                 );
@@ -39,9 +39,9 @@ namespace Netrunner.Cards.Genesis
                 )
                 .Effects(data=>new MoveCounterEffect(
                     amount: 1,
-                    counterType: CounterType.Power,
-                    fromCard: data.GetTarget(),
-                    toCard: null
+                    type: CounterType.Power,
+                    source: data.GetTarget(),
+                    destinationCard: null
                     ));
             CardDefinitionUtilities.Targets_RunnerPicksOneOf(AddTriggeredAbility(EventTrigger.OnRunnerTurnBegin)
                 .Instruction(),
@@ -49,9 +49,9 @@ namespace Netrunner.Cards.Genesis
             )
                 .Effects(data=>new MoveCounterEffect(
                     amount: 1,
-                    counterType: CounterType.Power,
-                    fromCard: data.GetTarget(),
-                    toCard: null
+                    type: CounterType.Power,
+                    source: data.GetTarget(),
+                    destinationCard: null
                 ));
             
             AddStaticTrigger()

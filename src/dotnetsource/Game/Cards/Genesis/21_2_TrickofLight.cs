@@ -40,9 +40,9 @@ namespace Netrunner.Cards.Genesis
                     }
                 )
                 .Effects(data => new MoveCounterEffect(amount: 2,
-                    counterType: CounterType.Advancement,
-                    fromCard: data.GetTarget(1),
-                    toCard: data.GetTarget(0))
+                    type: CounterType.Advancement,
+                    source: data.GetTarget(1),
+                    destinationCard: data.GetTarget(0))
                 );
         }
     }

@@ -1,6 +1,6 @@
 using Netrunner.Cards;
 using Netrunner.Engine;
-using static Netrunner.Engine.SpendingType;
+using static SpendingType;
 
 namespace Netrunner.Cards.Genesis
 {
