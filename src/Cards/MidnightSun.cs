@@ -30,7 +30,7 @@ namespace Netrunner.Cards.MidnightSun {
 
     public class ArtificialCryptocrash : CardRules {
         public override void OnInstantiate() {
-            AddTriggeredAbility(Netrunner.Engine.EventTrigger.OnScore).Instruction().Effects(
+            AddTriggeredAbility(EventTrigger.OnScore).Instruction().Effects(
                 data => new LoseCreditsEffect(PlayerSide.Runner, 7)
             );
         }
@@ -46,7 +46,7 @@ namespace Netrunner.Cards.MidnightSun {
                 ), "Trash 1 of your other installed cards").AsCosts()
             );
 
-            AddTriggeredAbility(Netrunner.Engine.EventTrigger.OnScore)
+            AddTriggeredAbility(EventTrigger.OnScore)
                 .Instruction_Damage(2, DamageType.Meat, true);
         }
     }
@@ -54,7 +54,7 @@ namespace Netrunner.Cards.MidnightSun {
     public class BloodintheWater : CardRules {
         public override void OnInstantiate() {
             AddStaticAbility_AlwaysActive(card => new ModifyAdvanceCostState(
-                predicate: data => data.CardSource == data.CardToModify
+                data => data.CardSource == data.CardToModify
                     ? data.GameState.GripCountForRevealOrTrash
                     : 0
             ));
@@ -76,7 +76,7 @@ namespace Netrunner.Cards.MidnightSun {
     public class FreedomofInformation : CardRules {
         public override void OnInstantiate() {
             AddStaticAbility_AlwaysActive(card => new ModifyAdvanceCostState(
-                predicate: pData => pData.CardToModify == pData.CardSource
+                pData => pData.CardToModify == pData.CardSource
                     ? -pData.GameState.Tags
                     : 0
             ));
@@ -130,7 +130,7 @@ namespace Netrunner.Cards.MidnightSun {
     public class OntologicalDependence : CardRules {
         public override void OnInstantiate() {
             AddStaticAbility_AlwaysActive(card => new ModifyAdvanceCostState(
-                predicate: pData => pData.CardToModify == pData.CardSource
+                pData => pData.CardToModify == pData.CardSource
                     ? -pData.GameState.CoreDamage
                     : 0
             ));
@@ -170,7 +170,7 @@ namespace Netrunner.Cards.MidnightSun {
     public class RegulatoryCapture : CardRules {
         public override void OnInstantiate() {
             AddStaticAbility_AlwaysActive(card => new ModifyAdvanceCostState(
-                predicate: pData => pData.CardToModify == pData.CardSource
+                pData => pData.CardToModify == pData.CardSource
                     ? -Math.Min(4, pData.GameState.BadPublicity)
                     : 0
             ));
@@ -213,7 +213,7 @@ namespace Netrunner.Cards.MidnightSun {
                 .Instruction_PlaceCountersOnThis(CounterType.Power, 1);
 
             AddStaticAbility(card => new MaxHandSizeModifierStateEffect(
-                predicate: pd => pd.SideToModify == PlayerSide.Runner
+                pd => pd.SideToModify == PlayerSide.Runner
                     ? -pd.CardSource.PowerCounters
                     : 0
             ));

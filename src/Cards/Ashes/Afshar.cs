@@ -40,7 +40,7 @@ namespace Netrunner.Cards.Ashes
             AddSubroutineAbility("The Runner loses 2{credit}.")
                 .Instruction().Effects((data) =>
             {
-                return new LoseCreditsEffect(Netrunner.Engine.PlayerSide.Runner, 2);
+                return new LoseCreditsEffect(PlayerSide.Runner, 2);
             });
             Subroutine_EndTheRun();
         }

@@ -51,10 +51,10 @@ namespace Netrunner.Cards.Ashes
             }
             );
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("The Corp gains 1{credit}. The Corp places 1 advancement token on an installed card.")
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("The Corp gains 1{credit}. The Corp places 1 advancement token on an installed card.")
                 .Instruction().Effects((data) =>
                 {
-                    return new GainCreditsEffect(Netrunner.Engine.PlayerSide.Corporation, 1);
+                    return new GainCreditsEffect(PlayerSide.Corporation, 1);
                 })
                 .Instruction(), data => data.GameState.GetInstalledCards())
                                 .Effects((data) =>

@@ -26,15 +26,15 @@ namespace Netrunner.Cards.Ashes
                    }
                 );
 
-            Subroutine_Damage(1, DamageType.Net, takesEffect: true);
-            Subroutine_Damage(1, DamageType.Net, takesEffect: true);
-            Subroutine_Damage(1, DamageType.Net, takesEffect: true);
+            Subroutine_Damage(1, DamageType.Net, preventable: true);
+            Subroutine_Damage(1, DamageType.Net, preventable: true);
+            Subroutine_Damage(1, DamageType.Net, preventable: true);
 
             CardDefinitionUtilities.Instruction_Damage(AddTriggeredAbility(EventTrigger.OnOtherTrashed)
                 .TriggerCondition(data => (data.TriggerParameters.EffectSource != null && data.TriggerParameters.EffectSource.Source == data.SourceCard &&
                                           data.TriggerParameters.EffectSource.AbilitySource.Ability.AbilityType == AbilityType.Subroutine) &&
                                           data.SourceCard.HasLocalData("chosen_card_type") && data.TriggerParameters.SubjectCard.Info.Type == data.SourceCard.RetrieveLocalData<CardType>("chosen_card_type")), 1,
-                        DamageType.Net, takesEffect: true);
+                        DamageType.Net, preventable: true);
         }
 
     }

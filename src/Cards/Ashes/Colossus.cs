@@ -21,7 +21,7 @@ namespace Netrunner.Cards.Ashes
         {
             return data.SourceCard.AdvancementTokens >= 3 ? new TagsEffect(2) : new TagsEffect(1);
         });
-            Instruction_TargetAndTrashOneProgram(
+            CardDefinitionUtilities.Instruction_TargetAndTrashOneProgram(
             AddSubroutineAbility("Trash 1 installed program. If there are 3 or more hosted advancement tokens, instead trash 1 installed program and 1 installed resource.")
            .Instruction().Goto((data) => data.SourceCard.AdvancementTokens >= 3 ? "trash_program_and_resource" : "trash_program").Instruction()
            .Label("trash_program_and_resource").Targets((data, previousTargets) => new TargetDefinition()

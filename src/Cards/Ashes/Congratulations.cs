@@ -12,11 +12,11 @@ namespace Netrunner.Cards.Ashes
         public override void OnInstantiate()
         {
             
-                TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnIcePassed)).Instruction().Effects((data) =>
+                CardDefinitionUtilities.TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnIcePassed)).Instruction().Effects((data) =>
 {
 return 
     new GainCreditsEffect(
-        Netrunner.Engine.PlayerSide.Corporation,
+        PlayerSide.Corporation,
         1);
 });
 
@@ -24,12 +24,12 @@ return
                 .Instruction().Effects((data) =>
 {
 return new GainCreditsEffect(
-        Netrunner.Engine.PlayerSide.Corporation,
+        PlayerSide.Corporation,
         2);
 }).Instruction().Effects((data) =>
 {
 return new GainCreditsEffect(
-        Netrunner.Engine.PlayerSide.Runner,
+        PlayerSide.Runner,
         1);
 });
 

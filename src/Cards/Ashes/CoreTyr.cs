@@ -26,7 +26,7 @@ namespace Netrunner.Cards.Ashes
                 new ModifyClicksAllottedNextTurnEffect(PlayerSide.Corporation, 1)
             );
 
-            Subroutine_Damage(2, DamageType.Core, takesEffect: true);
+            Subroutine_Damage(2, DamageType.Core, preventable: true);
 
             CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed Runner card. The Corp gains 3{credit}.").Instruction(),
                                                            data => data.GameState.Rig)

@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Ashes
         // [Subroutine] You may install 1 card from Archives or HQ, ignoring all costs.     
         public override void OnInstantiate()
     {
-        Targets_CorpPicksUpToOneOf(AddSubroutineAbility("You may add 1 card from Archives to HQ.")
+        CardDefinitionUtilities.Targets_CorpPicksUpToOneOf(AddSubroutineAbility("You may add 1 card from Archives to HQ.")
         .Instruction(), (data) => data.GameState.Archives.Discard)
             .Effects((data) =>
             {

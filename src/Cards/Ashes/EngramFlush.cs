@@ -18,7 +18,7 @@ namespace Netrunner.Cards.Ashes
             {
                 return new SelectSimpleOptionRequest()
                 {
-                    DecidingPlayer = Netrunner.Engine.PlayerSide.Corporation,
+                    DecidingPlayer = PlayerSide.Corporation,
                     Minimum = 1,
                     Maximum = 1,
                     Options = new List<string>(){ "Event", "Hardware", "Program", "Resource" },
@@ -31,7 +31,7 @@ namespace Netrunner.Cards.Ashes
                 "chosen_card_type", new CardType[]{ CardType.Event, CardType.Hardware, CardType.Program, CardType.Resource }[data.GetTypedDecision<SelectSimpleOptionResponse>("EngramFlushChoice").ChosenIndices.Single()],
                 RulesScope.Encounter);
             });
-            Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnCardsRevealed).Optional().TriggerCondition(
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnCardsRevealed).Optional().TriggerCondition(
                 data => data.TriggerParameters.EffectSource.Source == data.SourceCard && data.TriggerParameters.EffectSource.AbilitySource.Ability.AbilityType == AbilityType.Subroutine)
                 .AbilityCondition((data) => data.TriggerParameters.SubjectCardList.Any(c => IsChosenCardType(data, c)))
                 .Instruction(), (data) => data.TriggerParameters.SubjectCardList.Where(c => IsChosenCardType(data, c)).ToList())
@@ -43,11 +43,11 @@ namespace Netrunner.Cards.Ashes
 
             AddSubroutineAbility("Reveal the grip.").Instruction().Effects((data) =>
             {
-                return new RevealEffect(Netrunner.Engine.PlayerSide.Corporation, data.GameState.GetGripForRevealOrTrash());
+                return new RevealEffect(PlayerSide.Corporation, data.GameState.GetGripForRevealOrTrash());
             });
             AddSubroutineAbility("Reveal the grip.").Instruction().Effects((data) =>
             {
-                return new RevealEffect(Netrunner.Engine.PlayerSide.Corporation, data.GameState.GetGripForRevealOrTrash());
+                return new RevealEffect(PlayerSide.Corporation, data.GameState.GetGripForRevealOrTrash());
             });
         }
 

@@ -11,13 +11,13 @@ namespace Netrunner.Cards.Ashes
         public override void OnInstantiate()
         {
 
-            IcebreakingConditions(IcebreakingInstruction(AddPaidAbility(Costs.FromCredits(2)).ActivationPlayer(PlayerSide.Runner)
+            CardDefinitionUtilities.IcebreakingConditions(CardDefinitionUtilities.IcebreakingInstruction(AddPaidAbility(Costs.FromCredits(2)).ActivationPlayer(PlayerSide.Runner)
             .Description("Break 1 subroutine on this ice."), 1).Tag(AbilityTag.Icebreaking)
             ).AbilityCondition(data => ReferenceEquals(data.SourceCard, data.GameState.EncounteredIce)).AbilityCondition((data) => !data.GameState.IsRunnerTagged());
 
 
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("Add 1 installed Runner card to the grip.")
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Add 1 installed Runner card to the grip.")
             .Instruction(), (data) => data.GameState.Rig)
             .Effects((data) =>
             {

@@ -15,8 +15,8 @@ namespace Netrunner.Cards.Ashes
             AddTriggeredAbility(EventTrigger.OnSubroutineBroken)                
                 .TriggerCondition(data => ReferenceEquals(data.SourceCard, data.TriggerParameters.SubjectCard) && data.SourceCard.CardRules.GetPrintedSubroutines().Contains(data.TriggerParameters.SubjectAbility))
                 .Instruction().Effects(_ => new LoseCreditsEffect(PlayerSide.Runner, 1));
-        Instruction_EndTheRun(Instruction_NestedCreditCost(AddSubroutineAbility("End the run unless the Runner pays 3{credit}."), PlayerSide.Runner, 3).IfNotPaid());
-        Instruction_EndTheRun(Instruction_NestedCreditCost(AddSubroutineAbility("End the run unless the Runner pays 3{credit}."), PlayerSide.Runner, 3).IfNotPaid());
+        CardDefinitionUtilities.Instruction_EndTheRun(CardDefinitionUtilities.Instruction_NestedCreditCost(AddSubroutineAbility("End the run unless the Runner pays 3{credit}."), PlayerSide.Runner, 3).IfNotPaid());
+        CardDefinitionUtilities.Instruction_EndTheRun(CardDefinitionUtilities.Instruction_NestedCreditCost(AddSubroutineAbility("End the run unless the Runner pays 3{credit}."), PlayerSide.Runner, 3).IfNotPaid());
 
     }
 }

@@ -14,7 +14,7 @@ namespace Netrunner.Cards.Ashes
         {
             StaticAbility_ModifyOwnStrength((pData) => -pData.GameState.InstalledIcebreakers().Count);
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 program that is not a decoder, fracter, or killer.")
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 program that is not a decoder, fracter, or killer.")
             .Instruction(), (data) => Enumerable.ToList(data.GameState.Rig.Where((ci) => ci.IsProgram && IsNotDecoderFracterOrKiller(ci))))
                 .Effects((data) =>
                 {

@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Ashes
         // [Subroutine] The Corp gains 100 [Credits].            
         public override void OnInstantiate()
         {
-            Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnEncounter).AbilityCondition(data => data.GameState.GetRezzedIce().Count > 1).Instruction().Optional(), (data) => Enumerable.ToList(data.GameState.GetRezzedIce().FindAll((ci) => !ReferenceEquals(ci, data.SourceCard))))
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnEncounter).AbilityCondition(data => data.GameState.GetRezzedIce().Count > 1).Instruction().Optional(), (data) => Enumerable.ToList(data.GameState.GetRezzedIce().FindAll((ci) => !ReferenceEquals(ci, data.SourceCard))))
            .Effects((data) =>
 {
 return new ForceEncounterEffect(data.GetTarget());
@@ -21,7 +21,7 @@ return new ForceEncounterEffect(data.GetTarget());
             AddSubroutineAbility("The Corp gains 100{credit}.")
                 .Instruction().Effects((data) =>
             {
-                return new GainCreditsEffect(Netrunner.Engine.PlayerSide.Corporation, 100);
+                return new GainCreditsEffect(PlayerSide.Corporation, 100);
             });
         }
     }

@@ -11,12 +11,12 @@ namespace Netrunner.Cards.Ashes
         // [Subroutine] Reveal the top 3 cards of the stack. Add 1 of those cards to the grip and gain credits equal to its install or play cost. The Runner shuffles the stack. Trash this ice. 
         public override void OnInstantiate()
         {
-            Instruction_EndTheRun(Instruction_NestedCreditCost(AddSubroutineAbility("End the run unless the Runner pays 2{credit}."), PlayerSide.Runner, 2).IfNotPaid());
+            CardDefinitionUtilities.Instruction_EndTheRun(CardDefinitionUtilities.Instruction_NestedCreditCost(AddSubroutineAbility("End the run unless the Runner pays 2{credit}."), PlayerSide.Runner, 2).IfNotPaid());
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("Reveal the top 3 cards of the stack. Add 1 of those cards to the grip and gain credits equal to its install or play cost. The Runner shuffles the stack. Trash this ice.")
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Reveal the top 3 cards of the stack. Add 1 of those cards to the grip and gain credits equal to its install or play cost. The Runner shuffles the stack. Trash this ice.")
                     .Instruction().Effects((data) =>
                     {
-                        return new RevealEffect(Netrunner.Engine.PlayerSide.Corporation, data.GameState.StackTop(3));
+                        return new RevealEffect(PlayerSide.Corporation, data.GameState.StackTop(3));
                     }).Instruction(), (data) => Enumerable.ToList(data.GameState.StackTop(3))).Effects(
                         (data) =>
                         {

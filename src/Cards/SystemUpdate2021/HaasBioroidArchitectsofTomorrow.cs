@@ -12,7 +12,7 @@ namespace Netrunner.Cards.SystemUpdate2021
             AddTriggeredAbility( EventTrigger.OnIcePassed )
                 .TriggerCondition( data => data.TriggerParameters.SubjectCard.IsBioroid &&
                                                     data.TriggerParameters.SubjectCard.IsRezzed &&
-                                                    data.GameState.TurnHistory.Where( ipr => ipr.Ice.IsBioroid && ipr.WasRezzed ).Count == 0 )
+                                                    data.GameState.TurnHistory.Where<IcePassedRecord>( ipr => ipr.Ice.IsBioroid && ipr.WasRezzed ).Count == 0 )
                 .Instruction()
                 .ResolutionTimeActions( HBArchitectsofTomorrowRTA );
         }

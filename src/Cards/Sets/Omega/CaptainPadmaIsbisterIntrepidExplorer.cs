@@ -7,7 +7,7 @@ namespace Netrunner.Cards.MidnightSun
     {
         public override void OnInstantiate()
         {
-            Instruction_ChargeUp(AddTriggeredAbility(EventTrigger.OnRunBegin)
+            CardDefinitionUtilities.Instruction_ChargeUp(AddTriggeredAbility(EventTrigger.OnRunBegin)
                                  .Optional()
                                  .TriggerCondition(data => data.TriggerParameters.SubjectRun.CurrentTarget is RnD)
                                  .TriggerCondition(data => !data.GameState.TurnHistory.Any<RunStartRecord>(rsr => rsr.InitialTarget is RnD)));

@@ -2,6 +2,6 @@ using Netrunner.Engine;
 using Netrunner.Protocol;
 
 namespace Netrunner.Cards {
-  public class ChronosProtocolSelectiveMindmappingHB : CardRules {
+  public class ChronosProtocolSelectiveMindmapping : CardRules {
   }
 }

@@ -12,7 +12,7 @@ namespace Netrunner.Cards.MidnightSun
             AddTriggeredAbility(EventTrigger.OnCorpTurnBegin)
                 .AutoTrigger(AutoTriggerStep.RemoveCounters)
                 .Instruction()
-                .Effects(data=>new MoveCounterEffect(1, CounterType.Power, data.SourceCard));
+                .Effects(data=>new MoveCounterEffect(1, CounterType.Power, data.SourceCard, null));
         }
 
         public override void DoHackySubroutineModification(CardInstance card)

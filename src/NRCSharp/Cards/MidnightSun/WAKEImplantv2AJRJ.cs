@@ -21,7 +21,7 @@ namespace Netrunner.Cards.MidnightSun
                         data=> new RulesEffect[] 
                         {
                             new StateCreationEffect(ModifyAccessAmountState.AgainstRnD(data.GetTypedDecision<NumericDecisionResponse>("AdditionalAccesses").Value), RulesScope.Run), 
-                            new MoveCounterEffect(data.GetTypedDecision<NumericDecisionResponse>("AdditionalAccesses").Value, CounterType.Power, data.SourceCard)
+                            new MoveCounterEffect(data.GetTypedDecision<NumericDecisionResponse>("AdditionalAccesses").Value, CounterType.Power, data.SourceCard, null)
                         });
         }
     }

@@ -9,8 +9,8 @@ namespace Netrunner.Cards.Ashes
     {
         public override void OnInstantiate()
         {
-            Instruction_DrawCards(
-                Targets_RunnerPicksUpToOneOf(
+            CardDefinitionUtilities.Instruction_DrawCards(
+                CardDefinitionUtilities.Targets_RunnerPicksUpToOneOf(
                     AddPlayAbility().Instruction()
                         .Effects(data => new LookAtCardEffect(data.GameState.StackTop(2), PlayerSide.Runner, false))
                         .Instruction(),

@@ -15,8 +15,8 @@ namespace Netrunner.Cards.Ashes
             AddStaticAbility(
                 card => new LoseAllAbilitiesState(pData => pData.Candidate.Info.Type == CardType.Identity)
             );
-            Instruction_RunAnyServer(AddPlayAbility());
-            TriggerCondition_RunIsFromThisCard(AddTriggeredAbility(new[] {EventTrigger.OnRunEnded})).Optional().Instruction().Effects(
+            CardDefinitionUtilities.Instruction_RunAnyServer(AddPlayAbility());
+            CardDefinitionUtilities.TriggerCondition_RunIsFromThisCard(AddTriggeredAbility(new[] {EventTrigger.OnRunEnded})).Optional().Instruction().Effects(
                 data => new RulesEffect[]{new MoveCardsEffect(data.SourceCard, CardInstanceZoneType.Stack, false), new ShuffleEffect( CardInstanceZoneType.Stack )}
             );
         }

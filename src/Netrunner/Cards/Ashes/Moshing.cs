@@ -2,7 +2,6 @@ using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using static Netrunner.Engine.CardDefinitionUtilities;
-using TriggeredAbility = Netrunner.Engine.TriggeredAbility;
 
 namespace Netrunner.Cards.Ashes
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using static Netrunner.Engine.CardDefinitionUtilities;
-using TriggeredAbility = Netrunner.Engine.TriggeredAbility;
 
 namespace Netrunner.Cards.Ashes
 {
@@ -11,7 +10,7 @@ namespace Netrunner.Cards.Ashes
     {
         public override void OnInstantiate()
         {
-            Targets_RunnerPicksOneOf(AddPlayAbility().Instruction(), data => data.GameState.Rig.Where(c => c.IsProgramOrHardware)).Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.Grip, false)).Instruction().ResolutionTimeActions(RejigRta);
+            CardDefinitionUtilities.Targets_RunnerPicksOneOf(AddPlayAbility().Instruction(), data => data.GameState.Rig.Where(c => c.IsProgramOrHardware)).Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.Grip, false)).Instruction().ResolutionTimeActions(RejigRta);
         }
 
         private AvailableAction[] RejigRta(AbilityInvocationData data)

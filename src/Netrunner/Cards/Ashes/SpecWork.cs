@@ -1,7 +1,6 @@
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using static Netrunner.Engine.CardDefinitionUtilities;
-using TriggeredAbility = Netrunner.Engine.TriggeredAbility;
 
 namespace Netrunner.Cards.Ashes
 {

@@ -18,7 +18,7 @@ namespace Netrunner.Cards.Ashes
             AddPaidAbility(Costs.REMOVE_THIS_FROM_GAME)
                 .Instruction()
                 .Targets_RunnerPicksOneOf(data => data.GameState.Heap)
-                .Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.Stack, toBottom: true));
+                .Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.Stack, moveToFront: false));
         }
         
         private IEnumerable<CardInstance> GetTrashedCardsThatCameFromStackOrGrip(AbilityInvocationData data)

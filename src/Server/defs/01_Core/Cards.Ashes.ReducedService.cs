@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Ashes
 			// When you rez this card - Spend credits during the rez step to place that many POWER counters on this card (max 4).
 			CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnRez).Optional(), data => new Costs() { XCredits = ctx => ctx.CandidateX <= 4 }).IfPaid().Instruction().Effects(data => new PlacePowerCounterEffect(data.X));
 			//When the Runner completes a run on a central server - Remove 1 POWER counter from this card.
-			AddTriggeredAbility(EventTrigger.OnSuccessfulRun).TriggerCondition(data => data.GameState.CurrentServer is CentralServer).Instruction().Effects(data => new MoveCounterEffect(1, CounterType.Power, data.SourceCard));
+			AddTriggeredAbility(EventTrigger.OnSuccessfulRun).TriggerCondition(data => data.GameState.CurrentServer is CentralServer).Instruction().Effects(data => new MoveCounterEffect(1, CounterType.Power, data.SourceCard, null));
 			//As an additional cost to run this server, the Runner must pay 2{credit} for each hosted power counter
 			AddStaticAbility((CardInstance card) => new AddAdditionalCostState(ExtraCostToRun));
 		}

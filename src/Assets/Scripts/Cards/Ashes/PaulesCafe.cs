@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Ashes
 				.Description("Host 1 program or piece of hardware from your grip on this resource."	)
 				.Instruction()
 				.Targets_RunnerPicksOneOf(data => data.GameState.GetGripForRevealOrTrash().FindAll(ci => ci.IsProgramOrHardware))
-				.Effects(data => new HostCardEffect(data.GetTarget(), data.SourceCard));
+				.Effects(data => new HostCardEffect(data.GetTarget(), data.SourceCard, false, CardState.FaceUp));
 
 			AvailableAction[] PaulesCafeRTA(AbilityInvocationData data)
 			{

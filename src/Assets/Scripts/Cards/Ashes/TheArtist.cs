@@ -7,7 +7,7 @@ namespace Netrunner.Cards.Ashes
 	{
 		public override void OnInstantiate()
 		{
-			OncePerTurn(SimpleEffectPaidAbility(Costs.ONE_CLICK, () => new GainCreditsEffect(PlayerSide.Runner, 2)));
+			CardDefinitionUtilities.OncePerTurn(SimpleEffectPaidAbility(Costs.ONE_CLICK, () => new GainCreditsEffect(PlayerSide.Runner, 2)));
 			
 			AvailableAction[] TheArtistRTA(AbilityInvocationData data)
 			{
@@ -23,7 +23,7 @@ namespace Netrunner.Cards.Ashes
 				                                   }).ToArray();
 			}
 			
-			OncePerTurn(AddPaidAbility(Costs.ONE_CLICK)
+			CardDefinitionUtilities.OncePerTurn(AddPaidAbility(Costs.ONE_CLICK)
 			                 .Description("Install a program or piece of hardware, paying 1{credit} less.")
 			                 .Instruction()
 			                 .ResolutionTimeActions(TheArtistRTA));

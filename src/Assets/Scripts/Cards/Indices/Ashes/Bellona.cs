@@ -14,7 +14,7 @@ namespace Netrunner.Cards.Ashes
     {
         public override void OnInstantiate()
         {
-            AddAdditionalCost("As an additional cost to steal this agenda, the Runner must pay 5{credit}.", SpendingType.Steal, Costs.Costs.FromCredits(5));
+            AddAdditionalCost("As an additional cost to steal this agenda, the Runner must pay 5{credit}.", SpendingType.Steal, Costs.FromCredits(5));
             AddTriggeredAbility(EventTrigger.OnScore)
                 .Instruction()
                 .Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 5));

@@ -16,7 +16,7 @@ namespace Netrunner.Cards.Ashes
         {
             CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnOtherStolen)
                 .Optional(),
-                new Costs.Costs.EffectCost()
+                new Costs.EffectCost()
                 {
                     EffectsFunc = (effectCostData, cards) => new System.Collections.Generic.List<RulesEffect>()
                     {

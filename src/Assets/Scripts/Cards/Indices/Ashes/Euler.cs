@@ -25,7 +25,7 @@ namespace Netrunner.Cards.Ashes
                             CardDefinitionUtilities.IcebreakingInstruction(
                                 CardDefinitionUtilities.Interface(
                                     CardDefinitionUtilities.IcebreakingConditions(
-                                        CreateIndependentPaidAbility(Costs.Costs.NONE)
+                                        CreateIndependentPaidAbility(Costs.NONE)
                                             .Description("Break Code Gate subroutine")
                                             .Tag(AbilityTag.Icebreaking),
                                         new[] { Subtype.CodeGate })),

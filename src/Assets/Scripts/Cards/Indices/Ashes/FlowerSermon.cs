@@ -18,7 +18,7 @@ namespace Netrunner.Cards.Ashes
             AddTriggeredAbility(EventTrigger.OnScore)
                 .Instruction()
                 .Effects(data => new PlaceAgendaCounterEffect(5));
-            Ability activeAbility = AddPaidAbility(new Costs.Costs() { AgendaCounters = 1 })
+            Ability activeAbility = AddPaidAbility(new Costs() { AgendaCounters = 1 })
                 .Description("Reveal the top card of R&D. Draw 2 cards. Add 1 card from HQ to the top of R&D. Use this ability only once per turn.")
                 .Instruction();
             CardDefinitionUtilities
@@ -30,7 +30,7 @@ namespace Netrunner.Cards.Ashes
                         .Effects(data => new DrawCardsEffect(PlayerSide.Corporation, 2))
                         .Instruction(),
                         data => data.GameState.HQ.Hand))
-                .Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.RnD, requireToChooseOrder: true));
+                .Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.RnD, moveToFront: true));
         }
     }
 }

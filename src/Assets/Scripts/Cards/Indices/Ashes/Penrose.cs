@@ -22,7 +22,7 @@ namespace Netrunner.Cards.Ashes
                             CardDefinitionUtilities.IcebreakingInstruction(
                                 CardDefinitionUtilities.Interface(
                                     CardDefinitionUtilities.IcebreakingConditions(
-                                        CreateIndependentPaidAbility(Costs.Costs.FromCredits(1))
+                                        CreateIndependentPaidAbility(Costs.FromCredits(1))
                                             .Description("Break Barrier subroutine")
                                             .Tag(AbilityTag.Icebreaking),
                                         new[] { Subtype.Barrier })),

@@ -13,7 +13,7 @@ namespace Netrunner.Cards.Ashes
         {
             Ability abil = CardDefinitionUtilities.Interface(
                                 CardDefinitionUtilities.IcebreakingConditions(
-                                        AddPaidAbility(new Costs.Costs() { XCredits = ctx => true })
+                                        AddPaidAbility(new Costs() { XCredits = ctx => true })
                                             .Description("Break X code gate subroutines. Use this ability only once per run.")
                                             .Tag(AbilityTag.Icebreaking), new[] { Subtype.CodeGate }))
                 .Instruction();

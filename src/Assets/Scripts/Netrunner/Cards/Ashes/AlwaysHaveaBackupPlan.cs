@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Ashes
     {
         public override void OnInstantiate()
         {
-            Instruction_RunAnyServer(AddPlayAbility())
+            CardDefinitionUtilities.Instruction_RunAnyServer(AddPlayAbility())
                 .LinkedTriggeredAbility(new[] { EventTrigger.OnRunEnded })
                 .TriggerCondition(dtData => dtData.TriggerParameters.SubjectRun.SuccessState == RunSuccessState.Unsuccessful)
                 .Optional().Instruction().ResolutionTimeActions(data => new[]{new AvailableAction

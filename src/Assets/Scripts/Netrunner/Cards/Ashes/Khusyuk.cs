@@ -10,13 +10,13 @@ namespace Netrunner.Cards.Ashes
     {
         public override void OnInstantiate()
         {
-            Instruction_RunRnD(AddPlayAbility());
+            CardDefinitionUtilities.Instruction_RunRnD(AddPlayAbility());
             AddTriggeredAbility(new[]{EventTrigger.OnSuccessfulRun}).TriggerCondition(dtData => dtData.GameState.CurrentServer is RnD).Instruction_RegisterBreachReplacement(BreachReplacementGenerator);
 
         }
 
         private Ability BreachReplacementGenerator() {
-            var rnDChoice = Targets_RunnerPicksOneOf(CreateBreachReplacementTrigger().Instruction().Choice("CostTarget", data => new NumericDecisionRequest()
+            var rnDChoice = CardDefinitionUtilities.Targets_RunnerPicksOneOf(CreateBreachReplacementTrigger().Instruction().Choice("CostTarget", data => new NumericDecisionRequest()
             {
                 Minimum = 1,
                 Maximum = 50,

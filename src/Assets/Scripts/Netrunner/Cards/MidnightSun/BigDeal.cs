@@ -11,7 +11,7 @@ public class BigDeal : CardRules
             AddPlayAbility().Instruction(),
             data => data.GameState.GetInstalledCorpCards()
         ).Effects(
-            data => new MoveCounterEffect(4, CounterType.Advancement, targetedCard: data.GetTarget())
+            data => new MoveCounterEffect(4, CounterType.Advancement, null, data.GetTarget())
         ).Instruction().ResolutionTimeActions(
             data => new AvailableAction[]
             {

@@ -54,7 +54,7 @@ public class Mitosis : CardRules
             {
                 Type = PlayerActionType.InstallCorp,
                 Card1 = c,
-                Server = new RemoteServer()
+                Server = new RemoteServer(null, -1)
             })
             .ToList();
         list.Add(new AvailableAction { Type = PlayerActionType.PassPriority });

@@ -12,7 +12,7 @@ public class PravdivostConsultingPoliticalSolutions : CardRules
                     .Optional().Instruction(),
                 data => data.GameState.GetAdvanceableCards()
             ).Effects(
-                data => new MoveCounterEffect(1, CounterType.Advancement, targetedCard: data.GetTarget())
+                data => new MoveCounterEffect(1, CounterType.Advancement, null, data.GetTarget())
             );
         }
 }

@@ -7,7 +7,7 @@ namespace Netrunner.Cards.MidnightSun
     {
         public override void OnInstantiate()
         {
-            Targets_CorpPicksOneOf(Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
                 .TriggerCondition(data => data.GameState.CurrentServer == data.SourceCard.Server),
                 Costs.EffectCost.Trash(1, gs => gs.HQ.Hand, "Trash 1 card from HQ")
             ).IfPaid().Instruction(), data => data.GameState.Rig.ToList()

@@ -19,7 +19,7 @@ namespace Netrunner.Cards.MidnightSun
                 EffectsFunc = (effectCostData, cards) =>
                     new List<RulesEffect>() {new DerezEffect(cards[0])}
             };
-            Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
+            CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
                 .TriggerCondition((data => (data.GameState.CurrentServer == data.SourceCard.Server))), costs).IfPaid().Instruction()
                 .Effects(data => new StateCreationEffect(new CannotUseAbilityState(cdp), RulesScope.Turn));
         }

@@ -8,7 +8,7 @@ namespace Netrunner.Cards.MidnightSun
     {
         public override void OnInstantiate()
         {
-            var instr = Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
+            var instr = CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
                 .TriggerCondition(data => (data.GameState.CurrentServer == data.SourceCard.Server)),
                 new Costs.EffectCost()
                 {
@@ -18,7 +18,7 @@ namespace Netrunner.Cards.MidnightSun
                 }
             ).IfPaid().Instruction();
 
-            Targets_CorpPicksOneOf(instr, data => data.GameState.Rig.Where(c => c.Info.Type == CardType.Resource).ToList()).Effects(data => new StateCreationEffect(new LoseAllAbilitiesState(
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(instr, data => data.GameState.Rig.Where(c => c.Info.Type == CardType.Resource).ToList()).Effects(data => new StateCreationEffect(new LoseAllAbilitiesState(
                         pData => pData.Candidate == data.GetTarget()), RulesScope.NextCorpTurn));
             Subroutine_EndTheRun();
         }

@@ -7,7 +7,7 @@ namespace Netrunner.Cards.MidnightSun
         public override void OnInstantiate()
         {
             StaticAbility_CanBeAdvanced();
-            Instructions_NestedCost_Effect(
+            CardDefinitionUtilities.Instructions_NestedCost_Effect(
                 AddTriggeredAbility(EventTrigger.OnEncounter).Optional(),
                 (data) => new Costs() { AdvancementTokens = 1 },
                 (data) => new LoseCreditsEffect(PlayerSide.Runner, 3));

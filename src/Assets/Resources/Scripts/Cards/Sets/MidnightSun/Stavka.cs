@@ -7,7 +7,7 @@ namespace Netrunner.Cards.MidnightSun
     {
         public override void OnInstantiate()
         {
-            var instr = Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
+            var instr = CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
                 .AbilityCondition(data => data.GameState.GetInstalledCorpCards().Any(card => card != data.SourceCard)),
                 Costs.EffectCost.Trash(1, ecc => ecc.GameState.GetInstalledCorpCards().FindAll(ci => ci != ecc.SourceCard), "Trash 1 of your other installed cards")
             ).IfPaid().Instruction();

@@ -8,7 +8,7 @@ namespace Netrunner.Cards.MidnightSun
     {
         public override void OnInstantiate()
         {
-            var instr = Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
+            var instr = CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
                 .TriggerCondition((data => (data.GameState.CurrentServer == data.SourceCard.Server))),
                 new Costs.EffectCost()
                 {

@@ -8,7 +8,7 @@ namespace Netrunner.Cards.MidnightSun
     {
         public override void OnInstantiate()
         {
-            Instruction_RevealAndAddSearchedCardToHand(Instruction_SearchDeckForOneCard(
+            CardDefinitionUtilities.Instruction_RevealAndAddSearchedCardToHand(CardDefinitionUtilities.Instruction_SearchDeckForOneCard(
                     AddTriggeredAbility(EventTrigger.OnRez)
                         .TriggerCondition(data => data.GameState.CurrentServer == data.SourceCard.Server),
                     (data, card) => card.Info.Type == CardType.ICE

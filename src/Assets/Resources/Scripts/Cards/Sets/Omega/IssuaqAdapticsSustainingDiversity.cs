@@ -7,7 +7,7 @@ namespace Netrunner.Cards.MidnightSun
     {
         public override void OnInstantiate()
         {
-            Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnOtherScored).TriggerCondition(DidNotInstallOrAdvanceThisTurn), CounterType.Power, 1);
+            CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnOtherScored).TriggerCondition(DidNotInstallOrAdvanceThisTurn), CounterType.Power, 1);
             AddStaticAbility(card => new ModifyWinningAgendaPointAmountState(pData => pData.SideToModify == PlayerSide.Corporation ? -pData.CardSource.PowerCounters : 0));
         }
 
