@@ -361,6 +361,20 @@ public static class SpoilerCards
             },
             new CardInfo
             {
+                Title = "Chronos Protocol: Selective Mind-mapping",
+                StrippedTitle = "Chronos Protocol: Selective Mind-mapping",
+                Side = PlayerSide.Corporation,
+                Type = CardType.Identity,
+                Faction = Faction.Jinteki,
+                SubTypes = new List<Subtype> { Subtype.Division },
+                SubTypeStrings = new List<string> { "Division" },
+                MinimumDeckSize = 45,
+                InfluenceLimit = 15,
+                Set = "dad",
+                LimitPerDeck = 1,
+            },
+            new CardInfo
+            {
                 Title = "Editorial Division: Ad Nihilum",
                 StrippedTitle = "Editorial Division: Ad Nihilum",
                 Side = PlayerSide.Corporation,
