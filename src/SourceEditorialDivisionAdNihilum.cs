@@ -8,7 +8,7 @@ namespace Netrunner.Cards.VantagePoint
   public class EditorialDivisionAdNihilum : CardRules
   {
     public override void OnInstantiate() {
-      Instruction_RevealAndAddSearchedCardToHand(Instruction_SearchDeckForOneCard(AddTriggeredAbility(EventTrigger.OnBadPublicity).
+      CardDefinitionUtilities.Instruction_RevealAndAddSearchedCardToHand(CardDefinitionUtilities.Instruction_SearchDeckForOneCard(AddTriggeredAbility(EventTrigger.OnBadPublicity).
         TriggerCondition(data => data.GameState.TurnHistory.None<BadPublicityRecord>()), SearchFilter));
     }
 

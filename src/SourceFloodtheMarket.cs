@@ -9,7 +9,7 @@ namespace Netrunner.Cards.VantagePoint
   {
     public override void OnInstantiate() {
       AdditionalCost_Double();
-      Targets_CorpPicksOneOf(AddPlayAbility().Instruction(), data => data.GameState.GetAdvanceableCards()).Effects(data => new MoveCounterEffect(NumRemotesWithRootAndIce(data), CounterType.Advancement, null, data.GetTarget()));
+      CardDefinitionUtilities.Targets_CorpPicksOneOf(AddPlayAbility().Instruction(), data => data.GameState.GetAdvanceableCards()).Effects(data => new MoveCounterEffect(NumRemotesWithRootAndIce(data), CounterType.Advancement, null, data.GetTarget()));
     }
 
     private int NumRemotesWithRootAndIce(AbilityInvocationData data) {

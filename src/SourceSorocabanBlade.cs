@@ -8,13 +8,13 @@ namespace Netrunner.Cards.VantagePoint
   public class SorocabanBlade : CardRules
   {
     public override void OnInstantiate() {
-      Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed resource.").Instruction().
+      CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed resource.").Instruction().
         InstructionCondition(data => NoRunnerCardTrashedThisEncounterYet(data) && data.GameState.Rig.Any(c => c.IsResource)), 
         data => data.GameState.Rig.Where(c => c.IsResource).ToList()).Effects(data => new TrashEffect(data.GetTarget()));
-      Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed piece of hardware.").Instruction().
+      CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed piece of hardware.").Instruction().
         InstructionCondition(data => NoRunnerCardTrashedThisEncounterYet(data) && data.GameState.Rig.Any(c => c.Info.Type == CardType.Hardware)), 
         data => data.GameState.Rig.Where(c => c.Info.Type == CardType.Hardware).ToList()).Effects(data => new TrashEffect(data.GetTarget()));
-      Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed program.").Instruction().
+      CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed program.").Instruction().
         InstructionCondition(data => NoRunnerCardTrashedThisEncounterYet(data) && data.GameState.Rig.Any(c => c.IsProgram)), 
         data => data.GameState.Rig.Where(c => c.IsProgram).ToList()).Effects(data => new TrashEffect(data.GetTarget()));
     }

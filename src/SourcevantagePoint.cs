@@ -8,7 +8,7 @@ namespace Netrunner.Cards.VantagePoint
   public class ezaM : CardRules
   {
     public override void OnInstantiate() {
-      Targets_CorpPicksOneOf(AddPaidAbility(Costs.ONE_CLICK).Description("Swap this ice with another installed piece of ice.").AbilityCondition(data => data.GameState.GetAllIce().Any(ci => ci != data.SourceCard)).Instruction(),
+      CardDefinitionUtilities.Targets_CorpPicksOneOf(AddPaidAbility(Costs.ONE_CLICK).Description("Swap this ice with another installed piece of ice.").AbilityCondition(data => data.GameState.GetAllIce().Any(ci => ci != data.SourceCard)).Instruction(),
           data => data.GameState.GetAllIce().Where(ci => ci != data.SourceCard)).
         Effects(data => new SwapCardLocationsEffect(data.SourceCard, data.GetTarget()));
       AddSubroutineAbility("Look at the top card of R&D. You may add that card to the bottom of R&D.").
@@ -31,7 +31,7 @@ namespace Netrunner.Cards.VantagePoint
       Ability addPaidAbility = AddPaidAbility(new Costs {
         Clicks = 1, Credits = 1, TrashThis = true
       }).ActiveInZone(CardInstanceZoneType.HQ);
-      Instruction_SearchDeck(Instruction_SearchDeck(addPaidAbility, 1, (data, card) => card.Info.Type == CardType.ICE && card.GetFinalSubtypes().Contains(Subtype.Barrier)), 1, (data, card) 
+      CardDefinitionUtilities.Instruction_SearchDeck(CardDefinitionUtilities.Instruction_SearchDeck(addPaidAbility, 1, (data, card) => card.Info.Type == CardType.ICE && card.GetFinalSubtypes().Contains(Subtype.Barrier)), 1, (data, card) 
         => card.Info.Type == CardType.ICE && card.GetFinalSubtypes().Contains(Subtype.Sentry) && !data.SearchedCards.Contains(card)).Instruction()
         .Effects(data => 
         { 

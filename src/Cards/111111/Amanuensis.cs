@@ -10,7 +10,7 @@ namespace Netrunner.Cards.Liberation
             AddStaticAbility(card => new MemoryModifierState(1));
             
             // At the end of your turn, if you are tagged, place 1 power counter on this card.
-            Instruction_PlaceCountersOnThis(
+            CardDefinitionUtilities.Instruction_PlaceCountersOnThis(
                 AddTriggeredAbility(new [] { EventTrigger.OnRunnerTurnEnd })
                     .AbilityCondition(data => data.GameState.IsRunnerTagged()),
                 CounterType.Power,
@@ -18,9 +18,9 @@ namespace Netrunner.Cards.Liberation
             );
             
             // When your tags are removed: You may pay 1 Power Counter to draw 2 cards.
-            Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnTagsRemoved})
+            CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnTagsRemoved})
                                     .Optional(),
-                                    costFunc: data => new Costs()
+                                    costsFunc: data => new Costs()
                                     {
                                         PowerCounters = 1
                                     })

@@ -7,9 +7,9 @@ namespace Netrunner.Cards.Liberation
     {
         public override void OnInstantiate()
         {
-            Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnIceBypassed})
+            CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnIceBypassed})
                                     .Optional(),
-                                    costFunc: data => Costs.REMOVE_THIS_FROM_GAME)
+                                    costsFunc: data => Costs.REMOVE_THIS_FROM_GAME)
                                 .IfPaid()
                                 .Instruction()
                                 .Effects(data => new DerezEffect(data.TriggerParameters.SubjectCard));

@@ -15,10 +15,10 @@ namespace Netrunner.Cards.Liberation
             WhenCountersEmpty_Trash(CounterType.Power);
             
             // OPTIONAL 1 power counter, whenever you would breach R&D, do the following instead.
-            Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnSuccessfulRun})
+            CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnSuccessfulRun})
                                     .Optional()
                                     .TriggerCondition(data => data.GameState.CurrentServer is RnD ),
-                                    costFunc: data => new Costs()
+                                    costsFunc: data => new Costs()
                                     {
                                         PowerCounters = 1
                                     })

@@ -12,7 +12,7 @@ namespace Netrunner.Cards.Liberation
             AddStaticAbility(card => new MemoryModifierState(1));
 
             // Whenever the Corp scores or steals an agenda, move an installed unrezzed corp card to their HQ
-            Targets_RunnerPicksOneOf(
+            CardDefinitionUtilities.Targets_RunnerPicksOneOf(
                     AddTriggeredAbility(new []{EventTrigger.OnOtherStolen, EventTrigger.OnOtherScored})
                         .Instruction(),
                     data => data.GameState.GetInstalledCorpCards().Where( c => c.CardState == CardState.Unrezzed))

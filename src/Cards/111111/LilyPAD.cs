@@ -12,7 +12,7 @@ namespace Netrunner.Cards.Liberation
             AddStaticAbility(card => new MemoryModifierState(2));
             
             // OPTIONAL When you install a program (if there are no other programs installed this turn): Draw 1 card.
-            Instruction_DrawCards(AddTriggeredAbility(new []{EventTrigger.OnOtherInstalled})
+            CardDefinitionUtilities.Instruction_DrawCards(AddTriggeredAbility(new []{EventTrigger.OnOtherInstalled})
                                         .Optional()
                                         .TriggerCondition(data => data.TriggerParameters.SubjectCard.IsProgram)
                                         .TriggerCondition(data => !data.GameState.TurnHistory

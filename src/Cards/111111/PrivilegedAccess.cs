@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Liberation
         public override void OnInstantiate()
         {
             AddPlayCondition(data => !data.GameState.IsRunnerTagged());
-            Instruction_RunArchives(AddPlayAbility());
+            CardDefinitionUtilities.Instruction_RunArchives(AddPlayAbility());
             AddTriggeredAbility(new []{EventTrigger.OnSuccessfulRun})
                 .TriggerCondition(dtData => dtData.GameState.CurrentServer is Archives)
                 .Instruction_RegisterBreachReplacement(BreachReplacementGenerator);
@@ -23,7 +23,7 @@ namespace Netrunner.Cards.Liberation
 
             // Threat 3: When you take a tag from this card:
             // Install 1 program from the heap.
-            Threat(AddTriggeredAbility(new []{EventTrigger.OnTagsGained}), 3)
+            CardDefinitionUtilities.Threat(AddTriggeredAbility(new []{EventTrigger.OnTagsGained}), 3)
                 .TriggerCondition(data => data.TriggerParameters.EffectSource?.Source == data.SourceCard)
                 .Instruction()
                 .ResolutionTimeActions(InstallProgramRTA);

@@ -8,21 +8,21 @@ namespace Netrunner.Cards.Liberation
     {
         public override void OnInstantiate()
         {
-            Instruction_RunACentral(AddPlayAbility());
+            CardDefinitionUtilities.Instruction_RunACentral(AddPlayAbility());
             
             // When the Runner encounters the first piece of ice during a run on a central server: bypass it.
 
-            TriggerCondition_FirstEncounterThisRun(AddTriggeredAbility(new EventTrigger[]{ EventTrigger.OnOtherEncountered })
+            CardDefinitionUtilities.TriggerCondition_FirstEncounterThisRun(AddTriggeredAbility(new EventTrigger[]{ EventTrigger.OnOtherEncountered })
                 .TriggerCondition(data => data.GameState.CurrentServer is CentralServer))
                 .Instruction().Effects(dtData => new BypassEffect());
             
             // Threat 4: When the Runner encounters the first piece of ice this run on a central server, they may pay 1 click to bypass it.
-            Instruction_NestedCost(Threat(AddTriggeredAbility(new []{EventTrigger.OnOtherEncountered}),4)
+            CardDefinitionUtilities.Instruction_NestedCost(CardDefinitionUtilities.Threat(AddTriggeredAbility(new []{EventTrigger.OnOtherEncountered}),4)
                                        .Optional()
                                        .TriggerCondition(data => data.GameState.CurrentServer is CentralServer)
                                        .TriggerCondition(data => 
                                            data.GameState.TurnHistory.Where<IceEncounteredRecord>(ier => ier.Timestamp > data.GameState.TurnHistory.OfType<RunStartRecord>().Last().Timestamp).Count() == 1),
-                costFunc: data => new Costs() { Clicks = 1 }).IfPaid()
+                costsFunc: data => new Costs() { Clicks = 1 }).IfPaid()
                 .Instruction().Effects(dtData => new BypassEffect());
         }
     }

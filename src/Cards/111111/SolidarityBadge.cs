@@ -8,7 +8,7 @@ namespace Netrunner.Cards.Liberation
         public override void OnInstantiate()
         {
             // Whenever the Runner trashes a corp card (if the runner trashed no other corp cards this turn): Place 1 power counter on this card.
-            Instruction_PlaceCountersOnThis(
+            CardDefinitionUtilities.Instruction_PlaceCountersOnThis(
                 AddTriggeredAbility(new []{EventTrigger.OnOtherTrashed})
                     .TriggerCondition(data => data.TriggerParameters.OriginalCard.Info.Side == PlayerSide.Corporation)
                     .TriggerCondition(data => data.TriggerParameters.IsTrashBySide(PlayerSide.Runner))
@@ -20,9 +20,9 @@ namespace Netrunner.Cards.Liberation
                             && record.IsAttributedToPlayer(PlayerSide.Runner);
             
             // OPTIONAL 1PC At the start of the Runner's turn, pay 1 power counter: Draw one card or remove 1 tag.
-            Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnRunnerTurnBegin})
+            CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(new []{EventTrigger.OnRunnerTurnBegin})
                                         .Optional(),
-                                        costFunc: data => Costs.ONE_POWER_COUNTER)
+                                        costsFunc: data => Costs.ONE_POWER_COUNTER)
                                     .IfPaid()
                                 .Instruction()
                                     .Choice(dtData =>

@@ -11,12 +11,12 @@ namespace Netrunner.Cards.Liberation
         public override void OnInstantiate()
         {
             // Install a program or a piece of hardware from your grip, then run any server.
-            Instruction_RunAnyServer(AddPlayAbility()
+            CardDefinitionUtilities.Instruction_RunAnyServer(AddPlayAbility()
                 .Instruction()
                 .ResolutionTimeActions(WindowOfOpportunityInstallRTA));
             
             // At the start of a run, the Runner chooses 1 rezzed Ice protecting the attacked server.
-            Targets_RunnerPicksOneOf(AddTriggeredAbility(new[] { EventTrigger.OnRunBegin }).Instruction(),
+            CardDefinitionUtilities.Targets_RunnerPicksOneOf(AddTriggeredAbility(new[] { EventTrigger.OnRunBegin }).Instruction(),
                 data => data.GameState.GetRezzedIce().Where(ice => ice.Server == data.TriggerParameters.SubjectRun.CurrentTarget))
                 .Effects(data => new RulesEffect[]
                 {

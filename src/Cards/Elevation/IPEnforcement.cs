@@ -43,7 +43,7 @@ public class IPEnforcement : CardRules
                 }})
             .Instruction()
                 .InstructionCondition(data => data.ResolutionHistory.Any<InstallRecord>())
-                .Effects(data => data.GameState.IsRunnerTagged() ? new MoveCounterEffect(1, CounterType.Advancement, target:
+                .Effects(data => data.GameState.IsRunnerTagged() ? new MoveCounterEffect(1, CounterType.Advancement, null,
                     data.ResolutionHistory.OfType<InstallRecord>().Single().InstalledCard) : null);
     }
 }

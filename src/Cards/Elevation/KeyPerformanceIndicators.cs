@@ -28,7 +28,7 @@ public class KeyPerformanceIndicators : CardRules
                     Max = 1,
                     ValidTargets = data.GameState.GetAdvanceableCards()
                 })
-                .Effects(data => new MoveCounterEffect(1, CounterType.Advancement, target: data.GetTarget(1)))
+                .Effects(data => new MoveCounterEffect(1, CounterType.Advancement, null, data.GetTarget(1)))
             .Mode("Gain 2{credit}.")
             .Instruction()
                 .Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 2));

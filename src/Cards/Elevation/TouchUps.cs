@@ -11,7 +11,7 @@ public class TouchUps : CardRules
     {
         AdditionalCost_Double();
         CardDefinitionUtilities.Targets_CorpPicksOneOf(AddPlayAbility().Instruction(), data => data.GameState.GetAdvanceableCards())
-            .Effects(data => new MoveCounterEffect(2, CounterType.Advancement, target: data.GetTarget()))
+            .Effects(data => new MoveCounterEffect(2, CounterType.Advancement, null, data.GetTarget()))
             .Instruction()
                 .InstructionCondition(data => data.ResolutionHistory.Any<TokenRecord>())
                 .Choice(data => new ChooseCardTypeRequest { DecidingPlayer = PlayerSide.Corporation })

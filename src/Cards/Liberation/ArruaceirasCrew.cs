@@ -124,7 +124,7 @@ namespace Netrunner.Cards.Liberation
 				return data.GameState.CurrentServer is Archives;
 			}).Instruction().Effects(dtData =>
 			{
-				return new StateCreationEffect(ModifyAccessAmountState.AgainstRnD(1), duration: RulesScope.Run);
+				return new StateCreationEffect(ModifyAccessAmountState.AgainstRnD(1), RulesScope.Run);
 			});
 		}
 
@@ -201,13 +201,13 @@ namespace Netrunner.Cards.Liberation
 	{
 		public override void OnInstantiate()
 		{
-			LoadCounters(EventTrigger.OnInstall, 4, Scripting.CounterType.Power);
-			WhenCountersEmpty_Trash(Scripting.CounterType.Power);
+			LoadCounters(EventTrigger.OnInstall, 4, CounterType.Power);
+			WhenCountersEmpty_Trash(CounterType.Power);
 			AddTriggeredAbility(EventTrigger.OnAbilityUsed).TriggerCondition(RunnerHasNotTakenActionOnInstalledResourceThisTurn)
 				.TriggerCondition(data => data.TriggerParameters.SubjectAbility.ActivationCost.Clicks > 0)
 				.TriggerCondition(data => data.TriggerParameters.SubjectCard?.Info?.Type == CardType.Resource)
 				.TriggerCondition(data => data.TriggerParameters.SubjectCardWasInstalledWhenActivated)
-				.Instruction().Effects(data => new RulesEffect[] { new MoveCounterEffect(1, Scripting.CounterType.Power, data.SourceCard), new GainClicksEffect(PlayerSide.Runner, 1) });
+				.Instruction().Effects(data => new RulesEffect[] { new MoveCounterEffect(1, CounterType.Power, data.SourceCard, null), new GainClicksEffect(PlayerSide.Runner, 1) });
 		}
 
 		private bool RunnerHasNotTakenActionOnInstalledResourceThisTurn(AbilityInvocationData data)
@@ -247,7 +247,7 @@ namespace Netrunner.Cards.Liberation
 				return data.GameState.IsRunnerTagged();
 			}).Instruction().Effects(dtData =>
 			{
-				return new StateCreationEffect(ModifyAccessAmountState.AgainstHQOrRnD(1), duration: RulesScope.Run);
+				return new StateCreationEffect(ModifyAccessAmountState.AgainstHQOrRnD(1), RulesScope.Run);
 			});
 
 			AddStaticAbility(card =>
@@ -276,7 +276,7 @@ namespace Netrunner.Cards.Liberation
 				return data.TriggerParameters.SubjectServer is RnD;
 			}).AbilityCondition(data => data.GameState.CalculateHQorRnDNonRootAccessLimit(data.TriggerParameters.SubjectServer) > 1).Instruction().Effects(dtData =>
 			{
-				return new StateCreationEffect(ModifyAccessAmountState.AgainstRnD(1), duration: RulesScope.Breach);
+				return new StateCreationEffect(ModifyAccessAmountState.AgainstRnD(1), RulesScope.Breach);
 			});
 		}
 	}

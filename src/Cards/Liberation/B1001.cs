@@ -15,7 +15,7 @@ namespace Netrunner.Cards.Liberation
                 }
             });
 
-            Instruction_EndTheRun(ab.AbilityCondition((data) => data.GameState.CurrentServer != data.SourceCard.Server));
+            CardDefinitionUtilities.Instruction_EndTheRun(ab.AbilityCondition((data) => data.GameState.CurrentServer != data.SourceCard.Server));
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Liberation
             ConfirmNoRezBeforeStartOfTurn = true;
 
             StaticAbility_CanBeAdvanced();
-            Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin),
+            CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin),
                 (data) => new Costs { AdvancementTokens = 1 }).IfPaid().Instruction()
                 .Effects( (data) => new RulesEffect[]
                 { new GainCreditsEffect(PlayerSide.Corporation, 4 ),

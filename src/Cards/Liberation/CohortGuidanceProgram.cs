@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Liberation
         {
             ConfirmNoRezBeforeStartOfTurn = true;
 
-            Instruction_DrawCards(Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin).Instruction().Modes().SelectionCount(1)
+            CardDefinitionUtilities.Instruction_DrawCards(CardDefinitionUtilities.Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin).Instruction().Modes().SelectionCount(1)
                 .Mode("Trash 1 card from HQ. If you do, gain 2[credit] and draw 1 card.").Instruction(),
                 (data) => data.GameState.HQ.Hand).Effects((data) => new TrashEffect(data.GetTarget())),
                 PlayerSide.Corporation, 1)

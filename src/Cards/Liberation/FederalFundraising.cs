@@ -10,7 +10,7 @@ namespace Netrunner.Cards.Liberation
         {
             ConfirmNoRezBeforeStartOfTurn = true;
 
-            Instruction_DrawCards(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin).Optional()
+            CardDefinitionUtilities.Instruction_DrawCards(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin).Optional()
                 .Instruction().Effects((data) => new LookAtCardEffect(data.GameState.RnDTop(3), PlayerSide.Corporation, false))
                 .Instruction().Choice("order", (dtData) => new OrderCardsRequest
                 {

@@ -8,9 +8,9 @@ namespace Netrunner.Cards.Liberation
     {
         public override void OnInstantiate()
         {
-            Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnScore), CounterType.Agenda, 1);
+            CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnScore), CounterType.Agenda, 1);
 
-            Targets_PlayerChoosesMinToMaxFromList(Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnRunBegin).Optional(),
+            CardDefinitionUtilities.Targets_PlayerChoosesMinToMaxFromList(CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnRunBegin).Optional(),
                 (data) => new Costs { AgendaCounters = 1 })
                 .IfPaid().Instruction().OnBegin((data) => data.Store("server", data.GameState.CurrentServer)),
                 PlayerSide.Corporation, 0, 2,
@@ -25,7 +25,7 @@ namespace Netrunner.Cards.Liberation
 
         Ability CreateAbility()
         {
-            return Targets_PlayerChoosesMinToMaxFromList(CreateDelayedTrigger(EventTrigger.OnRunnerTurnEnd, EventTrigger.OnCorpTurnEnd).Instruction(),
+            return CardDefinitionUtilities.Targets_PlayerChoosesMinToMaxFromList(CreateDelayedTrigger(EventTrigger.OnRunnerTurnEnd, EventTrigger.OnCorpTurnEnd).Instruction(),
                 PlayerSide.Corporation, 2, 2, (data) => data.GameState.GetRezzedIce().Where((ice) => ice.Server == data.SourceAbility.DelayedTriggerCreationData.Retrieve<Server>("server")))
                 .Effects((data) => data.GetTargetList().Select(t => new DerezEffect(t)).Cast<RulesEffect>().ToArray());
         }

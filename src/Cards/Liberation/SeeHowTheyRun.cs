@@ -10,8 +10,8 @@ namespace Netrunner.Cards.Liberation
                 .Instruction().Effects((data) => new TagsEffect(1))
                 .Instruction().Effects((data) => new PsiEffect());
 
-            Instruction_Damage(TriggeredAbility_ThisCard_PsiDifferent(), 1, DamageType.Core, true);
-            Instruction_Damage(TriggeredAbility_ThisCard_PsiSame(), 1, DamageType.Net, true);
+            CardDefinitionUtilities.Instruction_Damage(TriggeredAbility_ThisCard_PsiDifferent(), 1, DamageType.Core, true);
+            CardDefinitionUtilities.Instruction_Damage(TriggeredAbility_ThisCard_PsiSame(), 1, DamageType.Net, true);
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Liberation
             Ability ab = AddPaidAbility(new Costs { Clicks = 1, Credits = 1, TrashThis = true}).ActiveInZone(CardInstanceZoneType.HQ)
                 .Instruction();
 
-            Targets_CorpPicksOneOf(ab, (data) => data.GameState.GetAdvanceableCards())
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(ab, (data) => data.GameState.GetAdvanceableCards())
                 .Effects((data) => new MoveCounterEffect(2, CounterType.Advancement, null, data.GetTarget()));
         }
     }

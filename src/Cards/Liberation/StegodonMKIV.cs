@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Liberation
             AddStaticAbility((card) => new ModifyCardStrengthState(
                 (pData) => IceHasBeenDerezzedThisRun(pData) && pData.CardToModify.GetFinalSubtypes().Contains(Subtype.Icebreaker) ? -2 : 0));
 
-            Ability attemptGain = Instruction_NestedEffectCost(OncePerTurn(AddTriggeredAbility(EventTrigger.OnRunBegin).Optional()).Instruction(),
+            Ability attemptGain = CardDefinitionUtilities.Instruction_NestedEffectCost(CardDefinitionUtilities.OncePerTurn(AddTriggeredAbility(EventTrigger.OnRunBegin).Optional()).Instruction(),
                 new Costs.EffectCost {
                     CanBePaidFunc = (effectCostConext) => effectCostConext.GameState.Servers.Any((s) => s != effectCostConext.GameState.CurrentServer && s.Ice.Any( (ice) => ice.IsRezzed)),
                     SelectionFunc = (effectCostConext) => effectCostConext.GameState.Servers.Where((s) => s != effectCostConext.GameState.CurrentServer).SelectMany( (s) => s.Ice.Where((ice) => ice.IsRezzed)).ToList(),

@@ -95,7 +95,7 @@ namespace Netrunner.Cards.Liberation
 
             CardDefinitionUtilities.OncePerTurn(AddPaidAbility(new Costs { Clicks = 1, Credits = 4 })).Instruction()
                 .Targets_CorpPicksOneOf(data => data.SourceCard.Server.Root.Concat(data.SourceCard.Server.Ice).ToList())
-                .Effects(data => new MoveCounterEffect(data.GameState.TurnHistory.Any(r => r.SourceZone == CardInstanceZoneType.HQ && r.DestinationZone == CardInstanceZoneType.CorpInstalled) ? 2 : 3, CounterType.Advancement, target: data.GetTarget()));
+                .Effects(data => new MoveCounterEffect(data.GameState.TurnHistory.Any<CardMovedRecord>(r => r.SourceZone == CardInstanceZoneType.HQ && r.DestinationZone == CardInstanceZoneType.CorpInstalled) ? 2 : 3, CounterType.Advancement, null, data.GetTarget()));
         }
     }
 
@@ -117,7 +117,7 @@ namespace Netrunner.Cards.Liberation
                 .TriggerCondition(data => data.TriggerParameters.SubjectCard == data.SourceCard)
                 .AbilityCondition(data => data.SourceCard.Server.Ice.Any(c => c.GetFinalCanBeAdvanced() && c.AdvancementTokens == 0)).Instruction(),
                 data => data.SourceCard.Server.Ice.Where(c => c.GetFinalCanBeAdvanced() && c.AdvancementTokens == 0).ToList()
-                ).Effects(data => { var target = data.GetTargetOrNull(); return target == null ? Array.Empty<RulesEffect>() : new RulesEffect[] { new MoveCounterEffect(1, CounterType.Advancement, target:target) }; });
+                ).Effects(data => { var target = data.GetTargetOrNull(); return target == null ? Array.Empty<RulesEffect>() : new RulesEffect[] { new MoveCounterEffect(1, CounterType.Advancement, null, target) }; });
         }
     }
 }

@@ -1,6 +1,7 @@
 using Netrunner.Engine;
 using System;
 using System.Linq;
+using Netrunner.Protocol;
 
 namespace Netrunner.Cards.VantagePoint
 {
@@ -12,7 +13,7 @@ namespace Netrunner.Cards.VantagePoint
                 .TriggerCondition(data => data.TriggerParameters.Player == PlayerSide.Runner)
                 .TriggerCondition(data => data.GameState.RunState != RunState.None)
                 .TriggerCondition(data => data.GameState.CurrentServer == data.SourceCard.Server)
-                .TriggerCondition(data => data.TriggerParameters.CreditSourcesSpent.Any(source => source.Type != SpentCreditsFrom.None))
+                .TriggerCondition(data => data.TriggerParameters.CreditSourcesSpent.Any(source => source.Type != CreditSourceType.None))
                 .Instruction().Effects(data => new DamageEffect(4, DamageType.Meat));
         }
     }

@@ -21,7 +21,7 @@ namespace Netrunner.Cards.VantagePoint
                             new DamageEffect(1, DamageType.Net),
                             new DrawCardsEffect(PlayerSide.Runner, 1) });
 
-                    return new GrantSubroutineEffect(data.TriggerParameters.SubjectCard, grantedRules, insert: true);
+                    return new GrantSubroutineEffect(data.TriggerParameters.SubjectCard, grantedRules, insertAtStart: true);
                 });
         }
     }

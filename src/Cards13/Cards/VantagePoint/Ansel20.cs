@@ -13,10 +13,10 @@ namespace Netrunner.Cards.VantagePoint
         {
             PaidAbility_BioroidBreak(2);
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed Runner card.").Instruction(), data => data.GameState.Rig)
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed Runner card.").Instruction(), data => data.GameState.Rig)
                 .Effects(data=> new TrashEffect(data.GetTarget()));
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("Remove 1 card in the heap from the game.").Instruction(), data => data.GameState.Heap)
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Remove 1 card in the heap from the game.").Instruction(), data => data.GameState.Heap)
                 .Effects(data => MoveCardsEffect.CreateRemoveFromGame(data.GetTarget()));
 
             AvailableAction[] Ansel20RTA(AbilityInvocationData data)

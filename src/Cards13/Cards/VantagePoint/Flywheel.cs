@@ -14,7 +14,7 @@ namespace Netrunner.Cards.VantagePoint
 
         void Whir()
         {
-            Instruction_OptionalEffect(
+            CardDefinitionUtilities.Instruction_OptionalEffect(
                 AddSubroutineAbility("Gain 1{credit}. You may draw 1 card.").Instruction().
                 Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 1))
                 , PlayerSide.Corporation,

@@ -19,8 +19,8 @@ namespace Netrunner.Cards.VantagePoint
 
         void GimmeGimmeGimme()
         {
-            Instruction_EndTheRun(
-                    Instruction_NestedCreditCost(
+            CardDefinitionUtilities.Instruction_EndTheRun(
+                    CardDefinitionUtilities.Instruction_NestedCreditCost(
                         AddSubroutineAbility("End the run unless the Runner pays 3 {credit}."), PlayerSide.Runner, 3
                         ).IfNotPaid());
         }

@@ -17,7 +17,7 @@ namespace Netrunner.Cards.VantagePoint
                      new DerezEffect(data.SourceCard)
                      });
 
-            Instruction_PlaceCountersOnThis(AddSubroutineAbility("Place 1 virus counter on this ice."), CounterType.Virus, 1);
+            CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddSubroutineAbility("Place 1 virus counter on this ice."), CounterType.Virus, 1);
 
             AddSubroutineAbility("Look at the top 4 cards of R&D and arrange them in any order.")
                 .Instruction()

@@ -9,16 +9,16 @@ namespace Netrunner.Cards.VantagePoint
     {
         public override void OnInstantiate()
         {
-            TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnIceBypassed))
+            CardDefinitionUtilities.TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnIceBypassed))
                 .Instruction()
                 .Effects(data => new TagsEffect(1));
 
-            TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnSubroutineBroken))
+            CardDefinitionUtilities.TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnSubroutineBroken))
                 .TriggerCondition(data => data.GameState.AllSubroutinesBroken())
                 .Instruction()
                 .Effects(data => new TagsEffect(1));
 
-            Choice_SimpleStrings( Targets_CorpPicksOneOf(AddSubroutineAbility("You may add 1 card from Archives to the top or bottom of R&D.").Instruction().Options().
+            CardDefinitionUtilities.Choice_SimpleStrings( CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("You may add 1 card from Archives to the top or bottom of R&D.").Instruction().Options().
                 Option("Add 1 card from Archives to the top or bottom of R&D.").Instruction(), data => data.GameState.Archives.Discard), new String[] { "Top", "Bottom" })
                 .Effects((data)=>
                 {
@@ -30,7 +30,7 @@ namespace Netrunner.Cards.VantagePoint
 
 
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("Add 1 installed Runner card to the grip.").Instruction(), data => data.GameState.Rig)
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Add 1 installed Runner card to the grip.").Instruction(), data => data.GameState.Rig)
                 .Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.Grip));
         }
 

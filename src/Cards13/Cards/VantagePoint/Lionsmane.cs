@@ -10,15 +10,15 @@ namespace Netrunner.Cards.VantagePoint
         {
             Subroutine_Damage(2, DamageType.Net);
 
-            Instruction_Damage(
-                Instruction_NestedCreditCost(
+            CardDefinitionUtilities.Instruction_Damage(
+                CardDefinitionUtilities.Instruction_NestedCreditCost(
                     AddSubroutineAbility("Do 2 net damage unless the Runner pays 3{credit}."), PlayerSide.Runner, 3).IfNotPaid(),
                     
                     2, DamageType.Net);
 
 
-            Instruction_Damage(
-                Instruction_NestedEffectCost(
+            CardDefinitionUtilities.Instruction_Damage(
+                CardDefinitionUtilities.Instruction_NestedEffectCost(
                     AddSubroutineAbility("Do 2 net damage unless the Runner jacks out."), PlayerSide.Runner, 
                     new Costs.EffectCost
                     {

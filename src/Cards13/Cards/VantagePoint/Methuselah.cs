@@ -12,7 +12,7 @@ namespace Netrunner.Cards.VantagePoint
         public override void OnInstantiate()
         {
             AddStaticAbility((CardInstance card) => new MemoryModifierState(1));
-            Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRunBegin), Costs.EffectCost.Trash(1, gs => gs.GetGripForRevealOrTrash().FindAll(c => c.Info.Type == CardType.Hardware), "Trash 1 piece of hardware from your grip")).IfPaid().Instruction().Effects(
+            CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRunBegin), Costs.EffectCost.Trash(1, gs => gs.GetGripForRevealOrTrash().FindAll(c => c.Info.Type == CardType.Hardware), "Trash 1 piece of hardware from your grip")).IfPaid().Instruction().Effects(
                                 data => new PlaceCreditsOnCardEffect(2, data.SourceCard)
                                 );
 
@@ -26,7 +26,7 @@ namespace Netrunner.Cards.VantagePoint
         {
             AddStaticAbility((CardInstance card) => new MemoryModifierState(1));
 
-            Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnBreach).TriggerCondition(
+            CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnBreach).TriggerCondition(
                                         data => (data.TriggerParameters.SubjectServer is HQ || data.TriggerParameters.SubjectServer is RnD)),
                                         PlayerSide.Runner,
                                         new EffectCost 

@@ -11,7 +11,7 @@ namespace Netrunner.Cards.VantagePoint
                 .Instruction()
                 .Effects(data => new LoseCreditsEffect(PlayerSide.Runner, 1));
 
-            Instructions_NestedNegateCreditCost_Effect( AddSubroutineAbility("End the run unless the Runner pays 1{credit}."),
+            CardDefinitionUtilities.Instructions_NestedNegateCreditCost_Effect( AddSubroutineAbility("End the run unless the Runner pays 1{credit}."),
                                                 PlayerSide.Runner, 1, data => new EndTheRunEffect());
 
         }

@@ -9,13 +9,13 @@ namespace Netrunner.Cards.VantagePoint
     {
         public override void OnInstantiate()
         {
-            Instruction_OptionalEffect(AddSubroutineAbility("You may draw 1 card."),
+            CardDefinitionUtilities.Instruction_OptionalEffect(AddSubroutineAbility("You may draw 1 card."),
                 PlayerSide.Corporation, "draw", "Draw 1 card",
                 data => new DrawCardsEffect(PlayerSide.Corporation, 1), data => data.GameState.RnD.Deck.Any());
 
 
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("You may shuffle 1 card from HQ or Archives into R&D.").Instruction().Options().Option("Shuffle 1 card from HQ or Archives into R&D.").Instruction(), gc3 => 
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("You may shuffle 1 card from HQ or Archives into R&D.").Instruction().Options().Option("Shuffle 1 card from HQ or Archives into R&D.").Instruction(), gc3 => 
                 gc3.GameState.HQ.Hand.Concat(gc3.GameState.Archives.Discard).ToList()).Effects(data => new ShuffleCardsIntoZoneEffect(data.GetTarget(), CardInstanceZoneType.RnD)).
                 Option("Decline").Instruction();
 

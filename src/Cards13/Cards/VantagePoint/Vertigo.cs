@@ -7,7 +7,7 @@ namespace Netrunner.Cards.VantagePoint
     {
         public override void OnInstantiate()
         {
-            TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnIcePassed))
+            CardDefinitionUtilities.TriggerCondition_ThisCard(AddTriggeredAbility(EventTrigger.OnIcePassed))
                 .AbilityCondition(data => data.GameState.GetRemainingClicks(PlayerSide.Runner) == 0)
                 .Instruction()
                 .Effects(data => new RulesEffect[] { new StateCreationEffect(new CannotStealState(pData => true), RulesScope.Run),

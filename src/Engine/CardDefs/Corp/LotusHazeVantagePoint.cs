@@ -8,7 +8,7 @@ namespace Netrunner.Cards.VantagePoint {
     public override void OnInstantiate() {
       AddTriggeredAbility(EventTrigger.OnScore)
           .Instruction()
-          .Effects(data => new MoveCounterEffect(3, CounterType.Agenda, Source: null, Target: data.TriggerParameters.SubjectCard));
+          .Effects(data => new MoveCounterEffect(3, CounterType.Agenda, source: null, destinationCard: data.TriggerParameters.SubjectCard));
 
       AddPaidAbility(new Costs() {AgendaCounters = 1})
           .Description("Move 1 rezzed upgrade to the root of another server.")

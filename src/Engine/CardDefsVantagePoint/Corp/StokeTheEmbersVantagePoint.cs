@@ -11,7 +11,7 @@ namespace Netrunner.Cards.VantagePoint {
           .Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 3))
           .Instruction()
           .Targets_CorpPicksOneOf(data => data.GameState.GetAdvanceableCards())
-          .Effects(data => new MoveCounterEffect(1, CounterType.Advancement, Source: null, Target: data.GetTarget()));
+          .Effects(data => new MoveCounterEffect(1, CounterType.Advancement, source: null, destinationCard: data.GetTarget()));
       AddTriggeredAbility(EventTrigger.OnOtherCorpCardInstalled)
           .TriggerCondition(data => {
                 if (data.TriggerParameters.SubjectCard != data.SourceCard)
@@ -28,7 +28,7 @@ namespace Netrunner.Cards.VantagePoint {
           .Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 2))
           .Instruction()
           .Targets_CorpPicksOneOf(data => data.GameState.GetAdvanceableCards())
-          .Effects(data => new MoveCounterEffect(1, CounterType.Advancement, Source: null, Target: data.GetTarget()));
+          .Effects(data => new MoveCounterEffect(1, CounterType.Advancement, source: null, destinationCard: data.GetTarget()));
     }
   }
 }

@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Elevation
     {
       AddAlternativeCost("Biawak Rez", SpendingType.Rez, new Costs { Credits = -10, EffectCosts = new List<Costs.EffectCost>{Costs.EffectCost.Forfeit()} });
 
-      Instruction_EndTheRun(Instruction_TargetAndTrashOneProgram(AddSubroutineAbility("Trash 1 installed program or end the run.").Instruction().Choice("BiawakChoice1", (data) =>
+      CardDefinitionUtilities.Instruction_EndTheRun(CardDefinitionUtilities.Instruction_TargetAndTrashOneProgram(AddSubroutineAbility("Trash 1 installed program or end the run.").Instruction().Choice("BiawakChoice1", (data) =>
       {
         return new SelectSimpleOptionRequest()
           { DecidingPlayer = PlayerSide.Corporation, Minimum = 1, Maximum = 1, Options = new List<string> { "Trash 1 installed program", "End the run" }, EnabledOptions = new List<bool> { data.GameState.Rig.Any(ci => ci.IsProgram), true } };
@@ -19,7 +19,7 @@ namespace Netrunner.Cards.Elevation
           .Label("TrashProgram").Goto((data) => "end"))
           .Label("ETR");
 
-      Instruction_EndTheRun(Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed resource or end the run.").Instruction().Choice("BiawakChoice2", (data) =>
+      CardDefinitionUtilities.Instruction_EndTheRun(CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("Trash 1 installed resource or end the run.").Instruction().Choice("BiawakChoice2", (data) =>
       {
         return new SelectSimpleOptionRequest()
           { DecidingPlayer = PlayerSide.Corporation, Minimum = 1, Maximum = 1, Options = new List<string> { "Trash 1 installed resource", "End the run" }, EnabledOptions = new List<bool> { data.GameState.Rig.Any(ci => ci.IsResource), true } };

@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Elevation
   {
     public override void OnInstantiate()
     {
-      Targets_CorpPicksOneOf(
+      CardDefinitionUtilities.Targets_CorpPicksOneOf(
         AddTriggeredAbility(EventTrigger.OnRez).TriggerCondition((data) =>
         {
           return data.GameState.CurrentServer == data.SourceCard.Server;

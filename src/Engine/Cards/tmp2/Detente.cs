@@ -28,7 +28,7 @@ namespace Netrunner.Cards.Elevation
             card = found;
         }
 
-        return new HostCardEffect(card, data.SourceCard);
+        return new HostCardEffect(card, data.SourceCard, false);
       });
 
       GiveItBack(PlayerSide.Corporation);
@@ -63,7 +63,7 @@ namespace Netrunner.Cards.Elevation
         }};
       }).Effects((data) =>
       {
-        int choice = data.GetSimpleOptionChoice() ?? -1;
+        int choice = data.GetSimpleOptionChoice();
         if(choice == 1)
           return null;
 

@@ -8,11 +8,11 @@ namespace Netrunner.Cards.Elevation
   {
     public override void OnInstantiate() 
     {
-      Targets_RunnerPicksUpToOneOf(
+      CardDefinitionUtilities.Targets_RunnerPicksUpToOneOf(
         AddTriggeredAbility(EventTrigger.OnInstall, EventTrigger.OnRunnerTurnBegin).Description("Host this hardware on an installed non-AI icebreaker.").Instruction(),
         (data) =>
         {
-          return data.GameState.GetInstalledRunnerCards().Where(card => card.IsIceBreaker && !card.IsAi);
+          return data.GameState.GetInstalledRunnerCards().Where(card => card.IsIceBreaker && !card.GetFinalSubtypes().Contains(Subtype.AI));
         })
         .Effects((data) =>
         {

@@ -16,10 +16,10 @@ namespace Netrunner.Cards.Elevation
         })
         .Effects((data) =>
         {
-          return new HostCardEffect(data.GetTargetList(), data.SourceCard);
+          return new HostCardEffect(data.GetTargetList(), data.SourceCard, false);
         });
 
-      OncePerTurn(AddPaidAbility(Costs.NONE).Description("Install 1 hosted program.").AbilityCondition((data) =>
+      CardDefinitionUtilities.OncePerTurn(AddPaidAbility(Costs.NONE).Description("Install 1 hosted program.").AbilityCondition((data) =>
       {
         return data.SourceCard.HostChildren.Count > 0;
       })).Instruction().ResolutionTimeActions(InstallHostedProgram);

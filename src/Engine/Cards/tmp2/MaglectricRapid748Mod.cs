@@ -8,8 +8,8 @@ namespace Netrunner.Cards.Elevation
   {
     public override void OnInstantiate()
     {
-      Targets_RunnerPicksOneOf(
-        Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnSuccessfulRun).TriggerCondition((data) =>
+      CardDefinitionUtilities.Targets_RunnerPicksOneOf(
+        CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnSuccessfulRun).TriggerCondition((data) =>
         {
           return data.TriggerParameters.SubjectRun.CurrentTarget is HQ;
         }).Optional(), (data) => Costs.TRASH).IfPaid().Instruction(), (data) =>

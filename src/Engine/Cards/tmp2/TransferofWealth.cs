@@ -8,7 +8,7 @@ namespace Netrunner.Cards.Elevation
   {
     public override void OnInstantiate()
     {
-      Instruction_RunHQ(AddPlayAbility())
+      CardDefinitionUtilities.Instruction_RunHQ(AddPlayAbility())
         .LinkedTriggeredAbility(EventTrigger.OnSuccessfulRun)
         .TriggerCondition((data) =>
         {

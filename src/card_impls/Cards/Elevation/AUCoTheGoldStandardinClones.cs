@@ -10,11 +10,11 @@ namespace Netrunner.Cards.Elevation
     {
         public override void OnInstantiate()
         {
-            Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnDamage), CounterType.Power, 1);
-            Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnGroupTrashed)
+            CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnDamage), CounterType.Power, 1);
+            CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnGroupTrashed)
                 .TriggerCondition(data => data.TriggerParameters.OriginalCardList.Any(c => c.Zone == CardInstanceZoneType.HQ))
                 .TriggerCondition(data => data.TriggerParameters.IsTrashBySide(PlayerSide.Corporation)), CounterType.Power, 1);
-            Targets_CorpPicksOneOf(Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin), data => new Costs() { PowerCounters = 2 })
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(CardDefinitionUtilities.Instruction_NestedCost(AddTriggeredAbility(EventTrigger.OnCorpTurnBegin), data => new Costs() { PowerCounters = 2 })
                 .IfPaid().Instruction().Effects(data => new LookAtCardEffect(data.GameState.RnDTop(3), PlayerSide.Corporation, false))
                 .Instruction().InstructionCondition(data => data.GameState.RnD.Deck.Any()), data => CardsLookedAt(data)).Effects(data => 
                 new RulesEffect[] { new TrashEffect(data.GetTarget()), 

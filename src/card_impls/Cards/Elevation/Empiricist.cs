@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Elevation
     {
         public override void OnInstantiate()
         {
-            Targets_CorpPicksOneOf(AddSubroutineAbility(" Draw 1 card. You may add 1 card from HQ to the top of R&D.")
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility(" Draw 1 card. You may add 1 card from HQ to the top of R&D.")
                 .Instruction().Effects((_) => new DrawCardsEffect(PlayerSide.Corporation, 1))
                 .Instruction().Choice(data => new SelectSimpleOptionRequest()
                 {
@@ -24,7 +24,7 @@ namespace Netrunner.Cards.Elevation
                 .Instruction(),
                 data => data.GameState.HQ.Hand).Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.RnD, true));
 
-            Instruction_Damage(AddSubroutineAbility("Do 1 net damage. Give the Runner 1 tag."), 1, DamageType.Net, forced: true)
+            CardDefinitionUtilities.Instruction_Damage(AddSubroutineAbility("Do 1 net damage. Give the Runner 1 tag."), 1, DamageType.Net)
                 .Instruction().Instruction().Effects((_) => new TagsEffect(1));
 
             Subroutine_Damage(2, DamageType.Net);

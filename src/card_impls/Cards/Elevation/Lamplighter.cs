@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Elevation
                 .TriggerCondition(AgendaCameFromThisServer)
                 .Instruction().Effects((data) => new TrashEffect(data.SourceCard));
 
-            Instruction_NestedCreditCost(AddSubroutineAbility("Give the Runner 1 tag unless they pay 3{credit}."), PlayerSide.Runner, 3)
+            CardDefinitionUtilities.Instruction_NestedCreditCost(AddSubroutineAbility("Give the Runner 1 tag unless they pay 3{credit}."), PlayerSide.Runner, 3)
                 .IfNotPaid().Instruction().Effects((data) => new TagsEffect(1));
 
             AddSubroutineAbility("End the run if the Runner is tagged.")

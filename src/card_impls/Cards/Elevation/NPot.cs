@@ -8,8 +8,8 @@ namespace Netrunner.Cards.Elevation
     {
         public override void OnInstantiate()
         {
-            IcebreakingConditions(
-                IcebreakingInstruction(
+            CardDefinitionUtilities.IcebreakingConditions(
+                CardDefinitionUtilities.IcebreakingInstruction(
                     AddPaidAbility(Costs.FromCredits(3))
                         .ActivationPlayer(PlayerSide.Runner)
                         .Description("Break 1 subroutine on this ice.")

@@ -14,7 +14,7 @@ namespace Netrunner.Cards.Elevation
                                                                     && !pData.CardWithBreakingAbility.GetFinalSubtypes().Contains(Subtype.Fracter)
                                                                     && pData.IceWithSubroutine.CardRules.GetPrintedSubroutines().Contains(pData.SubroutineToBreak)));
 
-            Instruction_EndTheRun(Instruction_NestedEffectCost(AddSubroutineAbility("End the run unless the Runner suffers 3 net damage."), PlayerSide.Runner,
+            CardDefinitionUtilities.Instruction_EndTheRun(CardDefinitionUtilities.Instruction_NestedEffectCost(AddSubroutineAbility("End the run unless the Runner suffers 3 net damage."), PlayerSide.Runner,
                 new Costs.EffectCost()
                 {
                     CanBePaidFunc = (effectCostData) => { return true; },

@@ -13,11 +13,11 @@ namespace Netrunner.Cards.Elevation
         {
             StaticAbility_CanBeAdvanced();
 
-            Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnEncounter)
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddTriggeredAbility(EventTrigger.OnEncounter)
                 .Optional().AbilityCondition(data => data.SourceCard.AdvancementTokens >= 3)
                 .Instruction(), data => data.GameState.GetAdvanceableCards()).Effects(data => new MoveCounterEffect(1, CounterType.Advancement, null, data.GetTarget()));
 
-            Targets_CorpPicksOneOf(AddSubroutineAbility("You may place 1 advancement counter on an installed card you can advance.")
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("You may place 1 advancement counter on an installed card you can advance.")
                 .Instruction().Choice(data => new SelectSimpleOptionRequest()
                 {
                     DecidingPlayer = PlayerSide.Corporation,

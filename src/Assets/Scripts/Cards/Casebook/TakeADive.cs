@@ -1,4 +1,5 @@
 using System.Linq;
+using Netrunner.Engine;
 
 namespace Netrunner.Cards.VantagePoint
 {

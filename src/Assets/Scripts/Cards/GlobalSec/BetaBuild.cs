@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Netrunner.Engine;
 
 namespace Netrunner.Cards.VantagePoint
 {

@@ -1,3 +1,4 @@
+using Netrunner.Engine;
 namespace Netrunner.Cards.VantagePoint
 {
     public class ChainReaction : CardRules

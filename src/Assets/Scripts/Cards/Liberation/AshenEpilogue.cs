@@ -2,7 +2,6 @@ using Netrunner.Cards.Liberation;
 using Netrunner.Engine;
 using System.Collections.Generic;
 using System.Linq;
-using static ChooseCostQuery;
 
 namespace Netrunner.Cards.Liberation
 {

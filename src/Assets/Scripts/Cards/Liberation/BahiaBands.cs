@@ -1,7 +1,6 @@
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using System.Linq;
-using static ChooseCostQuery;
 
 namespace Netrunner.Cards.Liberation
 {

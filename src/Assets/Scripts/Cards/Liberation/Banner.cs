@@ -17,7 +17,7 @@ namespace Netrunner.Cards.Liberation
                                     .Effects(data => new StateCreationEffect(
                                                  new CannotEndTheRunState(ice => ice.GetFinalSubtypes()
                                                                                     .Contains(Subtype.Barrier)),
-                                                 scope: RulesScope.Encounter));
+                                                 rulesScope: RulesScope.Encounter));
         }
     }
 }

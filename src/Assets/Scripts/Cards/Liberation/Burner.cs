@@ -42,8 +42,8 @@ namespace Netrunner.Cards.Liberation
             Asserts.True(groups.Count == 2);
             var topCards = groups[0];
             var bottomCards = groups[1];
-            MoveCardsEffect topEffect = new MoveCardsEffect(topCards, CardInstanceZoneType.RnD, moveToTop: true);
-            MoveCardsEffect bottomEffect = new MoveCardsEffect(bottomCards, CardInstanceZoneType.RnD, moveToTop: false);
+            MoveCardsEffect topEffect = new MoveCardsEffect(topCards, CardInstanceZoneType.RnD, moveToFront: true);
+            MoveCardsEffect bottomEffect = new MoveCardsEffect(bottomCards, CardInstanceZoneType.RnD, moveToFront: false);
             return new RulesEffect[] { topEffect, bottomEffect };
         }
 

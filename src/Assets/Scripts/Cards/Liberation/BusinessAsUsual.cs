@@ -22,7 +22,7 @@ namespace Netrunner.Cards.Liberation
                             })
                             .Effects(data => data.GetCombinedTargetLists()
                                                  .Select(c => new MoveCounterEffect(1, CounterType.Advancement,
-                                                     installTarget: c))
+                                                     null, c))
                                                  .ToArray())
                             .Mode("Remove all virus counters from 1 installed card.")
                             .Instruction()
@@ -41,7 +41,7 @@ namespace Netrunner.Cards.Liberation
                             .Effects(data =>
                             {
                                 var target = (data.GetTarget(1, 0));
-                                return new MoveCounterEffect(target.VirusCounters, CounterType.Virus, target);
+                                return new MoveCounterEffect(target.VirusCounters, CounterType.Virus, target, null);
                             });
         }
     }

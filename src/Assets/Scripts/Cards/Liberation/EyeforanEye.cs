@@ -25,7 +25,7 @@ namespace Netrunner.Cards.Liberation
                 "Trash 1 card from your grip").AsCosts());
             trash1.Description("Trash the card you are accessing.")
             .Access()
-                .Instruction().Effects(data => new TrashEffect(data.GameState.AccessedCard, UseInterrupt: false));
+                .Instruction().Effects(data => new TrashEffect(data.GameState.AccessedCard, isPreventable: false));
         }
     }
 }

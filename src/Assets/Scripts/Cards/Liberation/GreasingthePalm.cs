@@ -29,7 +29,7 @@ namespace Netrunner.Cards.Liberation
             ability.Effects(data =>
             {
                 var record = data.ResolutionHistory.OfType<InstallRecord>().Single();
-                return new MoveCounterEffect(1, CounterType.Advancement, installTarget:
+                return new MoveCounterEffect(1, CounterType.Advancement, null,
                                              record.InstalledCard);
             });
 

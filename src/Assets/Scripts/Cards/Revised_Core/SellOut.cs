@@ -1,4 +1,5 @@
 using System;
+using Netrunner.Engine;
 
 namespace Netrunner.Cards.VantagePoint
 {

@@ -1,3 +1,4 @@
+using Netrunner.Engine;
 namespace Netrunner.Cards.VantagePoint
 {
     class NihiloAgent : CardRules
@@ -19,7 +20,7 @@ namespace Netrunner.Cards.VantagePoint
                 {
                     new TagsEffect(1),
                     new BadPublicityEffect(1),                    
-                    new MoveCounterEffect(1, CounterType.Power, data.SourceCard),
+                    new MoveCounterEffect(1, CounterType.Power, data.SourceCard, null),
                 });
         }
     }

@@ -11,7 +11,7 @@ namespace Netrunner.Cards.SystemGateway
             AddTriggeredAbility(EventTrigger.OnOtherInstalled)
             .AbilityCondition(data => data.TriggerParameters.SubjectCard.IsVirus)
             .Instruction().Optional().Effects(
-                data => new MoveCounterEffect(1, CounterType.Virus, target: data.TriggerParameters.SubjectCard)
+                data => new MoveCounterEffect(1, CounterType.Virus, null, data.TriggerParameters.SubjectCard)
             );
         }
     }

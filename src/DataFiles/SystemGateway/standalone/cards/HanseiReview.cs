@@ -11,7 +11,7 @@ namespace Netrunner.Cards.SystemGateway
             var e = AddPlayAbility().Instruction().Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 10))
             .Instruction().InstructionCondition(data => data.GameState.HQ.Hand.Count > 0);
             CardDefinitionUtilities.Targets_CorpPicksOneOf(e, data => data.GameState.HQ.Hand).Effects(
-                data => new TrashEffect(data.GetTarget(), reveal: false)
+                data => new TrashEffect(data.GetTarget())
             );
         }
     }

@@ -10,7 +10,7 @@ namespace Netrunner.Cards.SystemGateway
         public override void OnInstantiate()
         {
             CardDefinitionUtilities.Targets_CorpPicksOneOf(AddPlayAbility().Instruction(), data => GetCorpCardsNotInstalledThisTurn(data.GameState)).Effects(
-                data => new MoveCounterEffect(2, CounterType.Advancement, target: data.GetTarget())
+                data => new MoveCounterEffect(2, CounterType.Advancement, null, data.GetTarget())
             );
         }
 

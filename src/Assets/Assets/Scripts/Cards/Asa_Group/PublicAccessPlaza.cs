@@ -16,7 +16,7 @@ namespace  Netrunner.Cards.Asa_Group
                 .Instruction()
                 .Effects( _ => new GainCreditsEffect(PlayerSide.Corporation, 1));
 
-            this.Threat( AddTriggeredAbility( EventTrigger.OnTrashed ), 2)
+            CardDefinitionUtilities.Threat( AddTriggeredAbility( EventTrigger.OnTrashed ), 2)
                 .TriggerCondition( data => 
                                     data.TriggerParameters.IsTrashBySide( PlayerSide.Runner ) )
                 .Instruction()

@@ -12,7 +12,7 @@ namespace  Netrunner.Cards.BOMS
     {
         public override void OnInstantiate()
         {
-            Instruction_RunArchives( AddPlayAbility() )
+            CardDefinitionUtilities.Instruction_RunArchives( AddPlayAbility() )
             .LinkedTriggeredAbility( EventTrigger.OnRunEnded )
                 .Optional()
                 .Instruction()

@@ -9,9 +9,9 @@ namespace Netrunner.Cards.BOMS
     {
         public override void OnInstantiate()
         {
-            Instruction_RunAnyServer( AddPlayAbility() );
+            CardDefinitionUtilities.Instruction_RunAnyServer( AddPlayAbility() );
 
-            TriggerCondition_RunIsFromThisCard( AddTriggeredAbility( EventTrigger.OnSuccessfulRun ) )            
+            CardDefinitionUtilities.TriggerCondition_RunIsFromThisCard( AddTriggeredAbility( EventTrigger.OnSuccessfulRun ) )            
                 .Instruction()
                 .Effects( dtData => new GainCreditsEffect( PlayerSide.Runner, 6 ) );
         }

@@ -11,7 +11,7 @@ namespace  Netrunner.Cards.BOMS
     {
         public override void OnInstantiate()
         {
-            Instruction_RunRnD( AddPlayAbility() );
+            CardDefinitionUtilities.Instruction_RunRnD( AddPlayAbility() );
 
             AddTriggeredAbility( EventTrigger.OnSuccessfulRun )
                 .AbilityCondition( dtData => dtData.GameState.CurrentServer is RnD )

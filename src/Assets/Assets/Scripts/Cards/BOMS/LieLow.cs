@@ -10,7 +10,7 @@ namespace  Netrunner.Cards.BOMS
         {
             AdditionalCost_Double();
 
-            Instruction_DrawCards( AddPlayAbility().Instruction().Modes().SelectionCount( 1 ).Mode( "Draw 4 cards." ), PlayerSide.Runner, 4 )
+            CardDefinitionUtilities.Instruction_DrawCards( AddPlayAbility().Instruction().Modes().SelectionCount( 1 ).Mode( "Draw 4 cards." ), PlayerSide.Runner, 4 )
                 .Mode( "Remove up to 2 tags." )
                 .Instruction()
                 .Choice( data => new NumericDecisionRequest() 

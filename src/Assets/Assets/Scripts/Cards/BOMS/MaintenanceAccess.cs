@@ -11,7 +11,7 @@ namespace  Netrunner.Cards.BOMS
         {
             AdditionalCost_Double();
 
-            Instruction_RunArchives( AddPlayAbility() )
+            CardDefinitionUtilities.Instruction_RunArchives( AddPlayAbility() )
                 .LinkedTriggeredAbility( EventTrigger.OnServerApproached )
                 .TriggerCondition( data => data.TriggerParameters.SubjectRun.CurrentTarget is Archives )
                 .Instruction()

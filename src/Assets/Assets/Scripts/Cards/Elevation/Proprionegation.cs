@@ -16,7 +16,7 @@ namespace  Netrunner.Cards.Elevation
                 .Description( "The Runner moves to the outermost position of Archives." );
 
             modeI
-                .AbilityCondition( data => data.GameState.RunState != RunStateType.NotRunning )
+                .AbilityCondition( data => data.GameState.RunState != RunState.None )
                 .Instruction()
                 .Effects( data => new MoveToOutermostPositionOfServerEffect( data.GameState.Archives ) );
         }

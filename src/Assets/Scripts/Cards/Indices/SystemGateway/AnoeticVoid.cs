@@ -16,7 +16,7 @@ namespace Netrunner.Cards.SystemGateway
     {
         public override void OnInstantiate()
         {
-            Costs.Costs.EffectCost trash2HandCost = Costs.Costs.EffectCost.Trash(
+            Costs.EffectCost trash2HandCost = Costs.EffectCost.Trash(
                 2,
                 effectCostData => effectCostData.GameState.HQ.Hand,
                 "Trash 2 cards from HQ");
@@ -26,10 +26,10 @@ namespace Netrunner.Cards.SystemGateway
                     AddTriggeredAbility(EventTrigger.OnServerApproached)
                         .Optional()
                         .TriggerCondition(data => data.TriggerParameters.SubjectRun.CurrentTarget == data.SourceCard.Server),
-                    data => new Costs.Costs()
+                    data => new Costs()
                     {
                         Credits = 2,
-                        EffectCosts = new List<Costs.Costs.EffectCost> { 
+                        EffectCosts = new List<Costs.EffectCost> { 
                             trash2HandCost
                         }
                     })

@@ -18,7 +18,7 @@ namespace Netrunner.Cards.SystemGateway
                 AddTriggeredAbility(EventTrigger.OnServerApproached)
                     .AbilityCondition(data => data.TriggerParameters.SubjectRun.CurrentTarget == data.SourceCard.Server)
                     .Instruction()
-                    .NestedCost(data => new NestedCost() { CostOptions = new Costs.Costs[] { Costs.Costs.FromCredits(5), new Costs.Costs() { Clicks = 2 } }, Side = PlayerSide.Runner, SpendingType = SpendingType.Use })
+                    .NestedCost(data => new NestedCost() { CostOptions = new Costs[] { Costs.FromCredits(5), new Costs() { Clicks = 2 } }, Side = PlayerSide.Runner, SpendingType = SpendingType.Use })
                     .IfNotPaid());
         }
     }

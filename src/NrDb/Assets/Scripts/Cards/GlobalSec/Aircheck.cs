@@ -1,3 +1,4 @@
+using Netrunner.Engine;
 namespace Netrunner.Cards.VantagePoint
 {
     public class Aircheck : CardRules

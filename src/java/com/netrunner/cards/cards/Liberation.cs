@@ -199,7 +199,7 @@ namespace Netrunner.Cards.Liberation
 			AddTriggeredAbility(EventTrigger.OnEncounterEnd)
 				.AbilityCondition((data) =>
 				{
-					return data.GameState.TurnHistory.Any((rr) => rr.RezzedCard == data.SourceCard);
+					return data.GameState.TurnHistory.Any<RezRecord>((rr) => rr.RezzedCard == data.SourceCard);
 				})
 				.Instruction()
 				.NestedCost((data) =>

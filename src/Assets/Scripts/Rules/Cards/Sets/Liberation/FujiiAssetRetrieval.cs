@@ -10,7 +10,7 @@ namespace Netrunner
             public override void OnInstantiate()
             {
                 AddTriggeredAbility(EventTrigger.OnScore, EventTrigger.OnStolen)
-                    .Instruction_Damage(2, DamageType.Net, isCardEffect: true);
+                    .Instruction_Damage(2, DamageType.Net);
             }
         }
     }
