@@ -14,7 +14,7 @@ namespace Netrunner.Cards.Elevation
         return data.GameState.Heap.Where(ci => ci.Info.Type == CardType.Program).Any();
       });
       AdditionalCost_Double();
-      Targets_RunnerPicksUpToOneOf(RTA_RunnerMustInstallOneOf(AddPlayAbility().Instruction(), (data) =>
+      CardDefinitionUtilities.Targets_RunnerPicksUpToOneOf(CardDefinitionUtilities.RTA_RunnerMustInstallOneOf(AddPlayAbility().Instruction(), (data) =>
       {
         return data.GameState.Heap.Where(ci => ci.Info.Type == CardType.Program);
       }).Instruction(), (data) =>

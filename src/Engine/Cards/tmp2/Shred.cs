@@ -20,8 +20,8 @@ namespace Netrunner.Cards.Elevation
         var selected = NetrunnerUtilities.RandomUniqueList(context.GameState.HQ.Hand, num, context.GameState.RNG);
         return new List<RulesEffect>() { new RevealEffect(PlayerSide.Corporation, selected), new TrashEffect(selected) };
       }, Description = "reveal and trash X cards from HQ at random (X is the number of cards in the root of this server)"};
-      Instruction_RunAnyServer(AddPlayAbility());
-      Instruction_NestedEffectCost(AddTriggeredInterruptAbility()
+      CardDefinitionUtilities.Instruction_RunAnyServer(AddPlayAbility());
+      CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredInterruptAbility()
         .Description("Prevent the run from ending unless the Corp reveals and trashes X cards from HQ at random, where X is the number of cards in the root of this server.")
         .RelevanceCondition(IsFirstCorpControlledEtr)
       , PlayerSide.Corporation, cost)
