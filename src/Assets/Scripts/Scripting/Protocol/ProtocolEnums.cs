@@ -16,6 +16,7 @@ namespace Netrunner.Protocol
         BadPublicity,
         Temp,
         Card,
+        None,
     }
 
     public enum ServerType
