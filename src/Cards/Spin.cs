@@ -176,7 +176,7 @@ namespace Netrunner.Cards.Spin
 
         private Ability GenerateHellionTraceTrigger()
         {
-            return Targets_CorpPicksOneOf(CreateDelayedTrigger(EventTrigger.OnTraceResult, TriggerPersistence.FireOnce).
+            return CardDefinitionUtilities.Targets_CorpPicksOneOf(CreateDelayedTrigger(EventTrigger.OnTraceResult, TriggerPersistence.FireOnce).
                 Instruction().
                 Goto(data => (data.TriggerParameters.CorpTraceStrength > data.TriggerParameters.RunnerTraceStrength) ? "resource_to_stack" : "bad_pub").
 
@@ -259,7 +259,7 @@ namespace Netrunner.Cards.Spin
             AddPlayCondition(data => data.GameState.LastTurnHistory.Run());
             AddPlayCondition(data => data.GameState.RnD.Deck.Any() || data.GameState.Rig.Any(c => c.IsProgramOrHardware && !(c.Info.Cost > 0)));
 
-            Targets_RunnerPicksOneOf(
+            CardDefinitionUtilities.Targets_RunnerPicksOneOf(
 
                 AddPlayAbility().
                 Instruction().
@@ -287,7 +287,7 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            Instruction_Trace(AddPlayAbility(), 5, 
+            CardDefinitionUtilities.Instruction_Trace(AddPlayAbility(), 5, 
                 data => new DamageEffect(data.GameState.LastTurnHistory.OfType<AgendaStolenRecord>().Sum(asr => asr.OriginalCard.Info.AgendaPoints), DamageType.Meat));
         }
     }
@@ -317,7 +317,7 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            Targets_CorpPicksOneOf(
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(
                 AddPlayAbility().
                     Instruction(),
                 data => data.GameState.GetInstalledCorpCards().FindAll(ci => ci.GetFinalSubtypes().Contains(Subtype.Sysop) ||
@@ -349,7 +349,7 @@ namespace Netrunner.Cards.Spin
         {
             AdditionalCost_Double();
 
-            Targets_CorpPicksOneOf(
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(
                 AddPlayAbility().
                     Instruction(),
                 data => data.GameState.GetAdvanceableCards()).
@@ -408,7 +408,7 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            Instruction_RunHQ(AddPaidAbility(Costs.ONE_CLICK).
+            CardDefinitionUtilities.Instruction_RunHQ(AddPaidAbility(Costs.ONE_CLICK).
                     Description("Run HQ. If successful, instead of accessing cards, you may reveal all cards in HQ.")).
                 LinkedTriggeredAbility(EventTrigger.OnSuccessfulRun).
                 TriggerCondition(data => data.GameState.CurrentServer is HQ).

@@ -13,7 +13,7 @@ namespace Netrunner.Cards.Spin
 
             while (card.VariableSubroutines.Count < targetSubCount)
             {
-                Ability repAbility = Instruction_EndTheRun(CreateIndependentSubroutineAbility().Description("End the run"));
+                Ability repAbility = CardDefinitionUtilities.Instruction_EndTheRun(CreateIndependentSubroutineAbility().Description("End the run"));
 
                 card.VariableSubroutines.Add(repAbility);
             }

@@ -10,7 +10,7 @@ namespace Netrunner.Cards.Spin
             AddSubroutineAbility("The next piece of ice the Runner encounters gains \"End the run.\" after all its other subroutines for the remainder of this run.").Instruction()
                 .Effects(data => new SpawnDelayedTriggerEffect(RulesScope.Run, data, () => CreateDelayedTrigger(EventTrigger.OnOtherEncountered, TriggerPersistence.FireOnce).TriggerCondition(dtData => dtData.TriggerParameters.SubjectCard != dtData.SourceCard).Instruction().Effects(dtData =>
                 {
-                    Ability newSubAbility = Instruction_EndTheRun(
+                    Ability newSubAbility = CardDefinitionUtilities.Instruction_EndTheRun(
                             new Ability
                             {
                                 AbilityType = AbilityType.Subroutine,
@@ -19,7 +19,7 @@ namespace Netrunner.Cards.Spin
                             }.Description("End the run (From Marker)")
                         );
 
-                    return new GrantSubroutineEffect(dtData.TriggerParameters.SubjectCard, newSubAbility, permanentlyAsBaseCardAbility: false);
+                    return new GrantSubroutineEffect(dtData.TriggerParameters.SubjectCard, newSubAbility);
                 })));
         }
 

@@ -16,7 +16,7 @@ namespace Netrunner.Cards.Spin
 
         private Ability BreachReplacementGenerator()
         {
-            return Targets_RunnerPicksOneOf(
+            return CardDefinitionUtilities.Targets_RunnerPicksOneOf(
                 CreateBreachReplacementTrigger().Optional().Instruction(),
                 data => data.GameState.Archives.Discard.Where(card => card.CardState == CardState.FaceUp)
                 ).Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.RnD, true));

@@ -20,7 +20,7 @@ namespace Netrunner.Cards.Spin
 
             while (card.VariableSubroutines.Count < targetSubCount)
             {
-                Ability repAbility = Instruction_TargetAndTrashOneProgram(Instruction_NestedCreditCost(CreateIndependentSubroutineAbility().Description("Trash 1 program unless the Runner pays 3{credit}."), PlayerSide.Runner, 3).IfNotPaid());
+                Ability repAbility = CardDefinitionUtilities.Instruction_TargetAndTrashOneProgram(CardDefinitionUtilities.Instruction_NestedCreditCost(CreateIndependentSubroutineAbility().Description("Trash 1 program unless the Runner pays 3{credit}."), PlayerSide.Runner, 3).IfNotPaid());
 
                 card.VariableSubroutines.Add(repAbility);
             }

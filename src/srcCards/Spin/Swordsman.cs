@@ -19,7 +19,7 @@ namespace Netrunner.Cards.Spin
         {
             AddStaticAbility(card => new SwordsmanState());
 
-            Targets_CorpPicksOneOf(
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(
                 AddSubroutineAbility().Description("Trash 1 AI program.").Instruction(),
                 data => data.GameState.InstalledPrograms().Where(ci => ci.GetFinalSubtypes().Contains(Subtype.AI)) 
 

@@ -7,7 +7,7 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            Instruction_EndTheRun(AddSubroutineAbility("End the run unless the Corp pays 1{credit}.").Instruction()
+            CardDefinitionUtilities.Instruction_EndTheRun(AddSubroutineAbility("End the run unless the Corp pays 1{credit}.").Instruction()
                 .NestedCost(data => new NestedCost { CostOptions = new Costs[] { Costs.FromCredits(1) }, Side = PlayerSide.Corporation }).IfNotPaid());
             Subroutine_Damage(1, DamageType.Net, true);
             Subroutine_Damage(1, DamageType.Net, true);

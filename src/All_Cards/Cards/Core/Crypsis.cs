@@ -7,7 +7,7 @@ namespace Netrunner.Cards.Core
     {
         public override void OnInstantiate()
         {
-            StandardIcebreakingAbility(1);
+            StandardIcebreakingAbility(1, 1);
             StandardPumpAbility(1, 1, RulesScope.Encounter);
             AddPaidAbility(Costs.ONE_CLICK).Description("Place 1 virus counter on Crypsis.").Instruction().Effects(data => { return new PlaceVirusCounterEffect(1); });
             CardDefinitionUtilities.TriggerCondition_BrokeSubThisEncounter(AddTriggeredAbility(EventTrigger.OnOtherEncounterEnded)).Instruction().Choice(data =>

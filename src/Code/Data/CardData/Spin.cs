@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using Strings = Netrunner.Engine.Strings;
-using StandardTriggerNames = Netrunner.Engine.StandardTriggerNames;
-using StateCategory = Netrunner.Engine.StateCategory;
 using SelectSimpleOptionRequest = Netrunner.Protocol.SelectSimpleOptionRequest;
-using NestedEffectCostHolder = Netrunner.Engine.NestedEffectCostHolder;
-using Costs = Netrunner.Engine.Costs;
 
 namespace Netrunner.Cards.Spin
 {
@@ -390,7 +385,7 @@ namespace Netrunner.Cards.Spin
 
         private AdditionalCost PlusXIfIsIceAndRunIsFromThisCard(AddAdditionalCostState.PredicateData pData)
         {
-            bool isIce = pData.CardToModify.Info.Type == Engine.CardType.ICE;
+            bool isIce = pData.CardToModify.Info.Type == CardType.ICE;
             bool isRunningFromThisCard = pData.TimingEngine.GetTopRunStructureOrNull()?.AbilitySource?.Data.SourceCard == pData.CardSource;
             int baseCost = pData.GameState.GetModifiedBaseCreditCostForCard(pData.CardToModify);
 

@@ -13,7 +13,7 @@ namespace Netrunner.Cards.Lunar
                 .Description("Break ice subroutine on a piece of ice that has a strength of 5 or greater.")
                 .Tag(AbilityTag.Icebreaking)
                 .IcebreakingConditions()
-                .Interface(1)
+                .Interface()
                 .IcebreakingInstruction()
                 .AbilityCondition(data => data.GameState.EncounteredIce.GetFinalStrength() >= 5);
         }

@@ -11,7 +11,7 @@ namespace Netrunner.Cards.Lunar
 
         public override void OnInstantiate()
         {
-            AddStaticAbility(card => new HostedCreditsCanPayForExpenditureState_TypeOnly(pData => pData.GameState.RunState != RunState.NotInRun));
+            AddStaticAbility(card => new HostedCreditsCanPayForExpenditureState_TypeOnly(pData => pData.GameState.RunState != RunState.None));
         }
     }
 }

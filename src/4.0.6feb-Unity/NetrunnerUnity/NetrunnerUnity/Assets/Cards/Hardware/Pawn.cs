@@ -8,7 +8,7 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            Targets_RunnerPicksOneOf(AddPaidAbility(Costs.ONE_CLICK).Instruction(), GetValidOutermostIceOnCentrals).Effects(data => new HostCardEffect(data.SourceCard, data.GetTarget(), true));
+            CardDefinitionUtilities.Targets_RunnerPicksOneOf(AddPaidAbility(Costs.ONE_CLICK).Instruction(), GetValidOutermostIceOnCentrals).Effects(data => new HostCardEffect(data.SourceCard, data.GetTarget(), true));
             AddTriggeredAbility(EventTrigger.OnSuccessfulRun).TriggerCondition(data => data.SourceCard.HostParent != null && data.SourceCard.HostParent.IsIce).Instruction().Goto(data => CanMoveInward(data) ? "move" : "promote")
                 .Instruction().Label("move").Instruction().Effects(data => { CardInstance source = data.SourceCard.HostParent; Server server = source.Server; int index = server.Ice.IndexOf(source); CardInstance replacement = server.Ice[index - 1]; return new HostCardEffect(data.SourceCard, replacement, true); })
                 .Goto(_ => "end").Instruction().Label("promote").Instruction().Effects(data => new TrashEffect(data.SourceCard, false));

@@ -8,10 +8,10 @@ namespace Netrunner.Cards.Spin
             LoadCounters(EventTrigger.OnInstall, 2, CounterType.Power);
             WhenCountersEmpty_RemoveFromGame(CounterType.Power);
             // First ability
-            Instructions_NestedCost_Effect(OncePerTurn(AddTriggeredAbility(EventTrigger.OnOtherEncountered))
+            CardDefinitionUtilities.Instructions_NestedCost_Effect(CardDefinitionUtilities.OncePerTurn(AddTriggeredAbility(EventTrigger.OnOtherEncountered))
                 .AbilityCondition(data => data.TriggerParameters.SubjectCard.GetFinalStrength() <= 3).Optional(), data => new Costs() { PowerCounters = 1 }, data => new BypassEffect());
             // Second ability
-            Instruction_NestedCost(Threat(AddTriggeredAbility(EventTrigger.OnOtherEncountered), 4), data => Costs.REMOVE_THIS_FROM_GAME).IfPaid().Instruction().Effects(data => new BypassEffect());
+            CardDefinitionUtilities.Instruction_NestedCost(CardDefinitionUtilities.Threat(AddTriggeredAbility(EventTrigger.OnOtherEncountered), 4), data => Costs.REMOVE_THIS_FROM_GAME).IfPaid().Instruction().Effects(data => new BypassEffect());
         }
     }
 }

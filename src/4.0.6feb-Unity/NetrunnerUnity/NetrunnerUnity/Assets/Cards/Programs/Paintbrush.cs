@@ -7,7 +7,7 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            Targets_RunnerPicksOneOf(AddPaidAbility(Costs.ONE_CLICK).Description("Choose a rezzed piece of ice. That ice gains sentry, code gate or barrier until the end of the next run this turn.").Instruction(),
+            CardDefinitionUtilities.Targets_RunnerPicksOneOf(AddPaidAbility(Costs.ONE_CLICK).Description("Choose a rezzed piece of ice. That ice gains sentry, code gate or barrier until the end of the next run this turn.").Instruction(),
                 data => data.GameState.GetRezzedIce())
                 .Choice("PaintbrushChoice", data => new SelectSimpleOptionRequest() { DecidingPlayer = PlayerSide.Runner, Minimum = 1, Maximum = 1, Options = new List<string>() { "Sentry", "Code Gate", "Barrier" }, EnabledOptions = new List<bool>() { true, true, true } })
                 

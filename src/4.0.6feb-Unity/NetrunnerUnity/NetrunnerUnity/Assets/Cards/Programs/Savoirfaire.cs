@@ -6,7 +6,7 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            OncePerTurn(AddPaidAbility(Costs.FromCredits(2)).Description("Install a program from your grip, paying the install cost.")).Instruction().ResolutionTimeActions(SavoirfaireRTA);
+            CardDefinitionUtilities.OncePerTurn(AddPaidAbility(Costs.FromCredits(2)).Description("Install a program from your grip, paying the install cost.")).Instruction().ResolutionTimeActions(SavoirfaireRTA);
 
             AvailableAction[] SavoirfaireRTA(AbilityInvocationData data)
             {

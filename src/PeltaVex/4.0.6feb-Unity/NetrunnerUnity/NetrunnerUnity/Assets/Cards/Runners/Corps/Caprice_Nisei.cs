@@ -6,8 +6,8 @@ namespace Netrunner.Cards.Spin
     {
         public override void OnInstantiate()
         {
-            TriggerCondition_RunOnThisServer(AddTriggeredAbility(EventTrigger.OnAllIcePassed)).Instruction().Effects(data => new PsiEffect());
-            Instruction_EndTheRun(TriggeredAbility_ThisCard_PsiDifferent());
+            CardDefinitionUtilities.TriggerCondition_RunOnThisServer(AddTriggeredAbility(EventTrigger.OnAllIcePassed)).Instruction().Effects(data => new PsiEffect());
+            CardDefinitionUtilities.Instruction_EndTheRun(TriggeredAbility_ThisCard_PsiDifferent());
         }
     }
 }

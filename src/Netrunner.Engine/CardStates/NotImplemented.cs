@@ -1,0 +1,9 @@
+using System;
+
+namespace Netrunner.Engine
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class NotImplementedAttribute : Attribute
+    {
+    }
+}
