@@ -9,7 +9,7 @@ namespace Netrunner.Cards.Genesis
         {
             AddSubroutineAbility("For the remainder of this run, each piece of ice encountered except Sensei gains \"End the run\" after all its other subroutines.").Instruction().Effects(data => new SpawnDelayedTriggerEffect(RulesScope.Run, data, () => CreateDelayedTrigger(EventTrigger.OnOtherEncountered, TriggerPersistence.FireMultipleTimes).TriggerCondition(dtData => !Object.ReferenceEquals(dtData.TriggerParameters.SubjectCard, dtData.SourceCard)).Instruction().Effects(dtData =>
             {
-                Ability granted = new Ability { AbilityType = AbilityType.Subroutine, AbilityId = data.GameState.GetNextId(), GrantedAbilityDuration = Netrunner.Engine.RulesScope.Encounter }.Description("End the run (From Sensei)").Instruction_EndTheRun();
+                Ability granted = new Ability { AbilityType = AbilityType.Subroutine, AbilityId = data.GameState.GetNextId(), GrantedAbilityDuration = RulesScope.Encounter }.Description("End the run (From Sensei)").Instruction_EndTheRun();
                 return new GrantSubroutineEffect(dtData.TriggerParameters.SubjectCard, granted, false);
             })));
         }
