@@ -170,7 +170,7 @@ namespace Netrunner.Tests
                     return new SelectSimpleOptionResponse() { ChosenIndices = enabled.Take(Math.Max(1, r.Minimum)).ToList() };
                 }
                 case SelectSubroutinesRequest r:
-                    return SelectSubroutinesResponse.FromRequestAndSubList(r, r.OptionsPerCard.First().Take(r.Minimum).ToList());
+                    return SelectSubroutinesResponse.FromRequestAndSubList(r, r.OptionsPerCard.First().Take(r.Maximum == 0 ? int.MaxValue : r.Maximum).ToList());
                 case ChooseNextAccessRequest r:
                     if (r.AvailableTypes.Contains(NextAccessChoiceType.KnownCard))
                     {
