@@ -70,5 +70,16 @@ namespace Netrunner.Tests
             driver.Act(PlayerActionType.ClickToDraw);
             Assert.Equal(grip + 3, driver.State.GetGripForRevealOrTrash().Count);
         }
+    
+        [Fact]
+        public void MaintenanceAccessTurnsAnArchivesRunIntoHQ()
+        {
+            var driver = Start(null, Deck("Zahya Sadeghi: Versatile Smuggler", "Maintenance Access"));
+            Clicks(driver, 3);
+            driver.Act(PlayerActionType.PlayEventOrOp, "Maintenance Access");
+            driver.Act(PlayerActionType.ReturnAccessedCard);
+            Assert.Contains(driver.Log, line => line.StartsWith("Runner accesses random card from HQ"));
+            Assert.Equal(4 - 2, driver.State.GetRemainingClicks(PlayerSide.Runner));
+        }
     }
 }
