@@ -11,21 +11,15 @@ namespace Netrunner.Ai
     /// </summary>
     public partial class CardStrategyHints
     {
-        private readonly StrategyStateCache mStrategyStateCache;
-        public CorpStrategyParameters CorpStrategyParameters;
-        private readonly System.Threading.ThreadLocal<HashSet<(ulong GameStateHash, string ServerKey)>> mComputingProtectionScore =
-            new System.Threading.ThreadLocal<HashSet<(ulong, string)>>(() => new HashSet<(ulong, string)>());
-
-        public List<CardInstance> RunnerCachedCardsInHandWorthKeeping = new List<CardInstance>();
-        public List<(AvailableActionModel, ActionPriorityLabel)> CorpLastRankedActionModels = null;
-        public List<AvailableActionModel> RunnerLastRankedActionModels = null;
-
         // Caches the raw protection score per state hash and server key.
         // Keyed by state hash so entries from previous states are implicitly invalid (new key → miss).
         // Never cleared between evaluations; ConcurrentDictionary provides thread safety.
         private static readonly System.Collections.Concurrent.ConcurrentDictionary<ulong,
             System.Collections.Concurrent.ConcurrentDictionary<string, double>> sCorpProtectionScoresByState =
             new System.Collections.Concurrent.ConcurrentDictionary<ulong, System.Collections.Concurrent.ConcurrentDictionary<string, double>>();
+
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<(ulong, bool), string> sCorpServerToProtectKeyByState =
+            new System.Collections.Concurrent.ConcurrentDictionary<(ulong, bool), string>();
 
         public double GetCardProtectionValue(CGameState gameState, CardInstance card, Server server, bool bonusForOtherIce = true, bool bonusForUnrezzed = true)
         {

@@ -5,7 +5,6 @@ using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
 using UnityEngine;
-using CostType = Netrunner.Engine.CostType;
 
 namespace Netrunner.Ai
 {

@@ -6,32 +6,14 @@ using Netrunner.Engine;
 using Netrunner.Protocol;
 using UnityEngine.Profiling;
 using Ability = Netrunner.Engine.Ability;
-using AdditionalCostToPlay = Netrunner.Engine.AdditionalCostToPlay;
 using CardInstance = Netrunner.Engine.CardInstance;
-using CardSubroutineCompletionInfo = Netrunner.Engine.CardSubroutineCompletionInfo;
 using CGameState = Netrunner.Engine.CGameState;
 using ExecutionContext = Netrunner.Engine.ExecutionContext;
-using ExecutionContextStage = Netrunner.Engine.ExecutionContextStage;
 using GameSession = Netrunner.Engine.GameSession;
-using HistoryTriggerAbility = Netrunner.Engine.HistoryTriggerAbility;
-using ICECountOption = Netrunner.Engine.ICECountOption;
 using LoseAllAbilitiesState = Netrunner.Engine.LoseAllAbilitiesState;
-using PaymentSetup = Netrunner.Engine.PaymentSetup;
-using PlayRestriction = Netrunner.Engine.PlayRestriction;
-using RemotesWithMaxCountOption = Netrunner.Engine.RemotesWithMaxCountOption;
-using RemotesWithMinCountOption = Netrunner.Engine.RemotesWithMinCountOption;
-using RequirementOption = Netrunner.Engine.RequirementOption;
-using Response = Netrunner.Engine.Responses.Response;
 using RulesStateMachine = Netrunner.Engine.RulesStateMachine;
-using RunResult = Netrunner.Engine.RunResult;
-using RunResultDetails = Netrunner.Engine.RunResultDetails;
 using RunStartRecord = Netrunner.Engine.RunStartRecord;
 using Server = Netrunner.Engine.Server;
-using Side = Netrunner.Cards.Side;
-using Subroutine = Netrunner.Engine.Subroutine;
-using TemporaryChange = Netrunner.Engine.TemporaryChange;
-using Trash = Netrunner.Engine.Trash;
-using TriggeringEvent = Netrunner.Engine.TriggeringEvent;
 
 namespace Netrunner.Ai
 {

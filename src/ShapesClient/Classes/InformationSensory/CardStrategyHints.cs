@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using Cache = Netrunner.Ai.StrategySubroutineSelector.EiaEstCache;
 using EtrCertainty = Netrunner.Ai.StrategySubroutineSelector.EtrCertainty;
 
 namespace Netrunner.Ai

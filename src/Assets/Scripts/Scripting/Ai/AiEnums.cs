@@ -107,6 +107,10 @@ namespace Netrunner.Ai
         MoveRezzedUpgrade,
         OrderCards,
         ModifyIceProtectionValue,
+        Both,
+        Runner,
+        Corporation,
+        Credits,
     }
 
     public enum Null
