@@ -67,9 +67,7 @@ public partial class CardStrategyHints
 		this.ProgressFunc = onAiProgress;
 
 		this.mHintFunctionLists = new Dictionary<For, List<Func<CardStrategyHintData, List<HintResult>>>>();
-		AddSystemGatewayHints();
-		AddElevationHints();
-		AddVantagePointHints();
+		AddAttributedHints();
 	}
 
 	private CardStrategyHint AddCardStrategyHint(string cardName) => new CardStrategyHint(this, cardName);

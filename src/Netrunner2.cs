@@ -57,7 +57,7 @@ namespace Netrunner.Ai
                     }
                     if (card.HostChildren.Count > 0)
                     {
-                        if (!card.CardRules.GetStaticAbilities().Any(s => s.StateEffect is LoseAllAbilitiesState))
+                        if (!card.CardRules.GetStaticAbilities().Any(s => s.StateEffectGenerator(card) is LoseAllAbilitiesState))
                         {
                             foreach (CardInstance hostedCard in card.HostChildren)
                             {
@@ -488,7 +488,7 @@ namespace Netrunner.Ai
             TimingEngine timingEngine = gameState.HACK_GetTimingEngine();
             if (GetPlayerTurn(gameState) == PlayerSide.Runner && timingEngine.GetTurnState() != TurnState.RunnerPreTurnBeginsWindow && timingEngine.GetTurnState() != TurnState.RunnerTurnInitialize && timingEngine.GetTurnState() != TurnState.RunnerTurnBegins)
             {
-                if (gameState.GetRemainingClicks(PlayerSide.Runner) < 1 && (timingEngine.GetRunState() == RunState.RunNone || gameState.CurrentServer != server))
+                if (gameState.GetRemainingClicks(PlayerSide.Runner) < 1 && (timingEngine.GetRunState() == RunState.None || gameState.CurrentServer != server))
                 {
                     cardDraw = 3; // Runner has no clicks left, but the Corp still needs a buffer for money/advancements.
                 }
@@ -552,7 +552,7 @@ namespace Netrunner.Ai
         {
             var result = new List<AvailableActionModel>();
 
-            bool mightTakeDamage = GetCachedRunDamageOrFallback(gameState.CurrentServer) > 0;
+            bool mightTakeDamage = GetCachedRunDamageOrFallback(gameState.CurrentServer, 0) > 0;
             int runningCredits = 0;
             int runningMem = 0;
             int availableMem = GetAvailableMemory(gameState);

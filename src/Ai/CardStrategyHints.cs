@@ -55,7 +55,7 @@ namespace Netrunner.Ai
             }
             else if (data.AbilityInvocationData != null)
             {
-                if (this.GetWhetherRndTopOrBottom(data.GameState, data.AbilityInvocationData.GetTarget()) != RndTopOrBottom.Top)
+                if (this.GetWhetherRndTopOrBottom(data.GameState, data.AbilityInvocationData.GetTarget()) != TopOrBottom.Top)
                 {
                     return 1;
                 }

@@ -13,7 +13,7 @@ namespace Netrunner.Ai
         /// <summary>
         /// Selects the best program that is not yet installed to boost a run on the server (default cards: non-virus programs in the stack).
         /// </summary>
-        private (CardInstance Card, double UtilityScoreAsSymmetricalToInstallOrNot) GetBestRunBoosterOrNullFromListNotInGripOrInstalled(CGameState gameState, [CanBeNull] HashSet<For> forPurposes,
+        private (CardInstance Card, double UtilityScoreAsSymmetricalToInstallOrNot) GetBestCardAndValueForPurposes(CGameState gameState, [CanBeNull] HashSet<For> forPurposes,
             [CanBeNull] Server serverToRun = null, [CanBeNull] List<CardInstance> cardInstances = null)
         {
             if (serverToRun == null)
@@ -239,7 +239,7 @@ namespace Netrunner.Ai
             }
 
             CardInstance toCheckIce = null;
-            if (gameState.RunState == RunState.PreEncounterIce)
+            if (gameState.RunState == RunState.ApproachIce_Window_RezIce)
             {
                 if (targetServer.Ice.Count < 1)
                 {
@@ -458,7 +458,7 @@ namespace Netrunner.Ai
         /// <summary> Finds the best card to move into R&amp;D, looking at Archives first, then HQ, then Archives again with relaxed criteria. </summary>
         private CardInstance GetBestCardToCrudelyMoveFromArchivesToRnD(CGameState gameState)
         {
-            var bestCard = GetBestCardToMoveFromArchivesToRnDOrNull(gameState, gameState.Archives.Discard, true, allowDiscardingUnseenCards: false);
+            var bestCard = GetBestCardToMoveFromArchivesToRnDOrNull(gameState, gameState.Archives.Discard, true);
             if (bestCard != null)
             {
                 return bestCard;
@@ -472,7 +472,7 @@ namespace Netrunner.Ai
                 return bestCardAcrossFacedownBothSidesOrThreatValue;
             }
 
-            var postSwapValueBestCard = GetBestCardToMoveFromArchivesToRnDOrNull(gameState, gameState.Archives.Discard, false, allowDiscardingUnseenCards: false);
+            var postSwapValueBestCard = GetBestCardToMoveFromArchivesToRnDOrNull(gameState, gameState.Archives.Discard, false);
             if (postSwapValueBestCard != null)
             {
                 return postSwapValueBestCard;
@@ -507,7 +507,7 @@ namespace Netrunner.Ai
         /// Get the rezzed ice whose additional rez costs do not increase the credit cost.
         /// </summary>
         /// <returns>Ordered by utility descending.</returns>
-        internal static List<CardInstance> GetStealthCreditCards(CGameState gameState)
+        internal List<CardInstance> GetStealthCreditCards(CGameState gameState)
         {
             var stealthPointCreditCardInstances = gameState.GetRezzedIce();
             if (stealthPointCreditCardInstances.Count == 0)
@@ -521,18 +521,12 @@ namespace Netrunner.Ai
                 var additionalCostPayCheckFailed = false;
                 if (stealthCreditCardAdditionalCosts != null)
                 {
-                    var dummyContext = new EffectCostContext(gameState.HACK_GetGameSession(), stealthCreditCard);
-                    var dummyCards = new List<CardInstance> {stealthCreditCard};
                     foreach (var stealthCreditCardAdditionalCost in stealthCreditCardAdditionalCosts)
                     {
-                        var costCostsEffects = stealthCreditCardAdditionalCost.Costs_New.EffectCosts?.SelectMany(effectCost => effectCost.Costs.Where(c => c.CostType == CostType.Effect).Select(c => (c as EffectCostEffect)?.Effect).Where(effect => effect != null)).ToList();
-                        if (costCostsEffects != null)
+                        if (stealthCreditCardAdditionalCost.Costs_New.Credits > 0)
                         {
-                            if (costCostsEffects.Any(effect => effect.EffectType == EffectType.IncreaseCost && effect.IncreaseCost_New.Currency == CostCurrency.Credits))
-                            {
-                                additionalCostPayCheckFailed = true;
-                                break;
-                            }
+                            additionalCostPayCheckFailed = true;
+                            break;
                         }
                     }
                 }
@@ -543,7 +537,7 @@ namespace Netrunner.Ai
                 }
             }
             return unpayableCardInstances
-                .Select(c => (Fact: c, FactRezCost: c.Info.Cost.GetValueOrDefault(), FactThreatScore: GetIceThreatScore(gameState, c)))
+                .Select(c => (Fact: c, FactRezCost: c.Info.Cost, FactThreatScore: GetIceThreatScore(gameState, c)))
                 .OrderByDescending(c => c.FactRezCost)
                 .ThenByDescending(c => c.FactThreatScore)
                 .Take(2) // It's difficult to predict the value of several of these cards, when in practice either the most expensive or the most valuable stealth provider will be used.

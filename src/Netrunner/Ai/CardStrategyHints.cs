@@ -148,8 +148,8 @@ namespace Netrunner.Ai
 
             ChooseCardsResponse? response = GetBestScoreTrashKillResponseOrNull(
                 realOrCopy, 2, new AvailableActionModel() { Card1Id = cacheID },
-                (session, decision) => session.GameState.TurnHistory.Any(
-                    eor => !originalCountsInHand.ContainsKey(eor.EventOpCardInfo.Title) || originalCountsInHand[eor.EventOpCardInfo.Title] < session.GameState.TurnHistory.CountWhere(ceor => ceor.EventOpCardInfo.Title == eor.EventOpCardInfo.Title)
+                (session, decision) => session.GameState.TurnHistory.Any<EventOpRecord>(
+                    eor => !originalCountsInHand.ContainsKey(eor.EventOpCardInfo.Title) || originalCountsInHand[eor.EventOpCardInfo.Title] < session.GameState.TurnHistory.CountWhere<EventOpRecord>(ceor => ceor.EventOpCardInfo.Title == eor.EventOpCardInfo.Title)
                 )
             ) as ChooseCardsResponse;
             if (response != null)
@@ -469,12 +469,12 @@ namespace Netrunner.Ai
 
         bool IsForActionReplacementOrUseful(AvailableActionsActionSpecificForPurposesHintData data)
         {
-            return data.ForPurposes.Contains(For.ActionReplacement) || cox(data.GameState, data.ThisCard, data.AvailableActions);
+            return data.ForPurposes.Contains(For.ActionReplacement) || MahkotaHangzhouIsRelevant(data.GameState, data.ThisCard, data.AvailableActions);
         }
 
         bool IsActionReplacementUseful(ActionReplacementHintData data)
         {
-            return cox(data.GameState, data.NewAction.Card1, new List<AvailableAction>() { data.OldAction });
+            return MahkotaHangzhouIsRelevant(data.GameState, data.NewAction.Card1, new List<AvailableAction>() { data.OldAction });
         }
     }
 }

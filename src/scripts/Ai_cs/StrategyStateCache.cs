@@ -7,6 +7,7 @@ namespace Netrunner.Ai {
         private int mTurns;
         private readonly List<RunRecord> mRuns;
         private readonly Dictionary<int, int> mIcePassed;
+        private readonly Dictionary<int, int> mInstallTurns;
 
         /// <summary>
         /// The the AI Player keeps track of things throughout the game.
@@ -15,6 +16,7 @@ namespace Netrunner.Ai {
             mTurns = 0;
             mRuns = new List<RunRecord>();
             mIcePassed = new Dictionary<int, int>();
+            mInstallTurns = new Dictionary<int, int>();
         }
 
         public int Turns => mTurns;
@@ -49,6 +51,9 @@ namespace Netrunner.Ai {
                         // Must check incase exists!
                         mIcePassed[icePassedRecord.Server.InstanceID] = mIcePassed.GetValueOrDefault(icePassedRecord.Server.InstanceID) + 1;
                         continue;
+                    case InstallRecord installRecord:
+                        mInstallTurns[installRecord.InstalledCard.InstanceID] = mTurns - 1;
+                        continue;
                 }
             }
             return mTurns;
@@ -57,6 +62,11 @@ namespace Netrunner.Ai {
         public int GetCountIcePassedProtectingServer(Server server)
         {
             return mIcePassed.GetValueOrDefault(server.InstanceID);
+        }
+
+        public int GetTurnCardWasInstalled(CardInstance card)
+        {
+            return mInstallTurns.GetValueOrDefault(card.InstanceID);
         }
 
         public int GetSuccessfulRunsWithInitialServer(Server initialServer)

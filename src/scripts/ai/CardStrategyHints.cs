@@ -112,7 +112,7 @@ namespace Netrunner.Ai
             List<AvailableActionModel> allowedToPlay = knownUncached.Select(c =>
                 new AvailableActionModel()
                 {
-                    Type = c.Info.Type == CardType.Event ? PlayerActionType.PlayEventOrOp : PlayerActionType.PlayAssetOrUpgrade,
+                    Type = c.Info.Type == CardType.Event ? PlayerActionType.PlayEventOrOp : PlayerActionType.InstallCorp,
                     Card1Id = c.InstanceID,
                 }).ToList();
 
@@ -251,7 +251,7 @@ namespace Netrunner.Ai
                     {
                         var sessionCopy = gameState.HACK_GetGameSession().CreateCopy();
 
-                        sessionCopy.SubmitResponse(response, fakeRandom: true);
+                        sessionCopy.SubmitResponse(response, true);
 
                         while (sessionCopy.GetCurrentRequest() != null)
                         {
@@ -259,7 +259,7 @@ namespace Netrunner.Ai
                             {
                                 if (aar.Actions.Exists(aam => aam.Type == PlayerActionType.PassPriority))
                                 {
-                                    sessionCopy.SubmitResponse(new AvailableActionsResponse() { ChosenAction = aar.Actions.First(aam => aam.Type == PlayerActionType.PassPriority) }, fakeRandom: true);
+                                    sessionCopy.SubmitResponse(new AvailableActionsResponse() { ChosenAction = aar.Actions.First(aam => aam.Type == PlayerActionType.PassPriority) }, true);
                                     continue;
                                 }
                             }
@@ -354,7 +354,7 @@ namespace Netrunner.Ai
             return chosen;
         }
 
-        public TopOrBottom GetWhetherRndTopOrBottom(CGameState gameState, CardInstance cardToPlace, bool willBeRevealed)
+        public TopOrBottom GetWhetherRndTopOrBottom(CGameState gameState, CardInstance cardToPlace, bool willBeRevealed = false)
         {
             if (gameState.CurrentServer is RnD)
             {

@@ -399,7 +399,7 @@ namespace Netrunner.Ai
 			}
 
 			var hintData = new CardSpecificHintData(gameState, gameState.AccessedCard);
-			return GetSingleBoolValue(hintData, For.ReasonNotToTrashOnAccess) == false;
+			return GetSingleBoolValue(hintData, For.ReasonNotToTrashOnAccess, false) == false;
 		}
 
 		public static Costs GetActionCosts(CGameState gameState, AvailableActionModel actionModel,

@@ -16,13 +16,13 @@ namespace Netrunner.Ai
       GameSession clone = data.GameState.HACK_GetGameSession().CreateCopy();
       AvailableActionsResponse response = new AvailableActionsResponse { ChosenAction = data.NewActionModel };
       if ( !clone.GetCurrentRequest().IsSatisfiedBy( response, clone ) ) return false;
-      clone.SubmitResponse( response, hasNotYetCheckedForSatisfaction: true );
+      clone.SubmitResponse( response, true );
       if ( clone.GetCurrentRequest() is AvailableActionsRequest aaReq )
       {
         List<LabelledAction> rankedActions = GetRankedCorpInstallOptions( clone.GameState, aaReq.Actions.Where( aam =>
           rpIds.Contains( aam.Card1Id ) && IsBasicWastefulInstallCheckPassed( clone.GameState, clone.GameState.GetInstanceFromId( aam.Card1Id ),
             aaReq.Actions.Where( raa => raa.Type == PlayerActionType.InstallCorp ).ToList(), aam ) ).ToList(),
-          new RankedInstallFlags( allowIceInstalls: true, allowNonIceInstalls: true ) );
+          new RankedInstallFlags() );
         if ( rankedActions.Count > 0 && (int)rankedActions.First().Label < (int)data.OldBestPriority ) return true;
       }
       return false;
@@ -33,7 +33,7 @@ namespace Netrunner.Ai
       List<int> rpIds = GetRPs( data.GameState ).Select( c => c.InstanceID ).ToList();
       List<AvailableActionModel> actionModels = data.AvailableActionModels.Where( aam =>
         rpIds.Contains( aam.Card1Id ) && IsBasicWastefulInstallCheckPassed( data.GameState, data.GameState.GetInstanceFromId( aam.Card1Id ), data.AvailableActionModels, aam ) ).ToList();
-      return GetRankedCorpInstallOptions( data.GameState, actionModels, new RankedInstallFlags( allowIceInstalls: true, allowNonIceInstalls: true ) ).FirstOrDefault()?.Action ?? data.AvailableActionModels.First();
+      return GetRankedCorpInstallOptions( data.GameState, actionModels, new RankedInstallFlags() ).FirstOrDefault()?.Action ?? data.AvailableActionModels.First();
     }
 
     private List<CardInstance> GetRPs( CGameState gameState, List<CardInstance> sourceList = null )
@@ -242,14 +242,14 @@ namespace Netrunner.Ai
       List<List<List<CardInstance>>> targetGroups = data.AbilityInvocationData?.TargetGroups;
       if ( targetGroups == null || targetGroups.Count == 0 || targetGroups[0].Count == 0 || targetGroups[0][0] == null || targetGroups[0][0].Count == 0 )
       {
-        return GetBestTrashChoice( data.GameState, data.CardInstances, PlayerSide.Corporation, returnAnyNonZeroRatedActionIfAvailable: false );
+        return GetBestTrashChoice( data.GameState, data.CardInstances, PlayerSide.Corporation );
       }
-      return GetBestCardToMoveFromRnDToHQ( data.GameState, data.CardInstances );
+      return GetBestCardToMoveFromRnDToHQ( data.GameState, data.CardInstances, false );
     }
 
     private List<CardInstance> PermaCard4( CardChoiceForAbilityHintData data )
     {
-      return GetBestRnDTopCardsOrder( data.GameState, data.CardInstances );
+      return GetBestRnDTopCardsOrder( data.GameState, data.CardInstances, false );
     }
 
     private bool TagPunishmentRezCondition( AvailableActionsActionSpecificForPurposesHintData data )

@@ -45,7 +45,7 @@ namespace Netrunner.Ai
                     var oldPotential = RunPlanning.Potential;
                     var oldServer = RunPlanning.Server;
                     var oldIsRunToTax = RunPlanning.IsRunToTax;
-                    RunPlanning.Potential = GetCachedServerPotentialOrFallback(server);
+                    RunPlanning.Potential = GetCachedServerPotentialOrFallback(server, RunnerStrategyParameters.ServerPotentialFallback);
                     RunPlanning.Server = server;
                     RunPlanning.IsRunToTax = false;
 
@@ -79,7 +79,7 @@ namespace Netrunner.Ai
 
         public static bool HasServerBeenSuccessfullyRunThisTurn(CGameState gameState, Server server)
         {
-            return gameState.TurnHistory.Any(rsr => rsr.InitialTarget == server);
+            return gameState.TurnHistory.Any<RunStartRecord>(rsr => rsr.InitialTarget == server);
         }
 
         public bool IsInstalledCardObsolete(CGameState gameState, CardInstance card)
@@ -448,6 +448,9 @@ namespace Netrunner.Ai
                     : gameState.GetGripForPlayOrInstall().Concat(gameState.Heap))
                 .Select(c => c.InstanceID).ToHashSet();
 
+            var IsLimitReachedForTarget = TerminateWhenPersonalDecisionBreaksReachMaximum(playerSide, targetCreditsInPool, targetCardsInHand, targetClicks);
+            var GetCurrentPlayerWefPlayTiming = GetPersonalBoardStateEvalFunction(playerSide);
+            var IsValidNonCheatingNonRunAction = OnlyPermitCardInstances(playerSide, cardInstancesPermittedToPlayOrInstall);
             var bfs = new BreadthFirstSearch(playerSide, mCardDatabase, this, 100, 50, IsLimitReachedForTarget, IsLimitReachedForTarget,
                 GetCurrentPlayerWefPlayTiming, BreadthFirstSearch.LogMode.Concise)
             {

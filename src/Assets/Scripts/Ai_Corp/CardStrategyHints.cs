@@ -122,9 +122,9 @@ namespace Netrunner.Ai
             return GetRecalculatedServerToProtect(gameState, true, logFunc);
         }
 
-        public CardInstance? GetBestCardToAdvance(CGameState gameState, List<CardInstance> optionCards, bool isFree, bool allowNull = false, Action<string> logFunc = null)
+        public CardInstance? GetBestCardToAdvance(CGameState gameState, List<CardInstance> optionCards, bool isFree = false, bool allowNull = false, Action<string> logFunc = null)
         {
-            foreach (CardInstance card in optionCards.OrderBy(x => (x.GetFinalSubtypes().Contains(Subtype.Public)) ? 0 - 1 : (x.IsUnrezzedIce() ? 1 : 100)).ThenBy(x => (x.AdvancementTokens == 0 && x.IsUnrezzedIce()) ? 1 : 0).ToList())
+            foreach (CardInstance card in optionCards.OrderBy(x => (x.GetFinalSubtypes().Contains(Subtype.Public)) ? 0 - 1 : ((x.IsIce && !x.IsRezzed) ? 1 : 100)).ThenBy(x => (x.AdvancementTokens == 0 && (x.IsIce && !x.IsRezzed)) ? 1 : 0).ToList())
             {
                 Server cardServer = card.Server!;
 
@@ -190,13 +190,13 @@ namespace Netrunner.Ai
                                 {
                                     if (choice is AvailableActionsRequest action)
                                     {
-                                        if (action.Actions.Any(x => x is AdvanceCorpCardAction))
+                                        if (action.Actions.Any(x => x.Type == PlayerActionType.Advance && x.Card1Id == card.InstanceID))
                                         {
-                                            tomock.SubmitResponse(new AvailableActionsResponse { ChosenAction = action.Actions.First(x => x is AdvanceCorpCardAction and not AdvanceThisActCorpCardAction) }, true);
+                                            tomock.SubmitResponse(new AvailableActionsResponse { ChosenAction = action.Actions.First(x => x.Type == PlayerActionType.Advance && x.Card1Id == card.InstanceID) }, true);
                                         }
-                                        else if (action.Actions.Any(x => x is PassAction))
+                                        else if (action.Actions.Any(x => x.Type == PlayerActionType.PassPriority))
                                         {
-                                            tomock.SubmitResponse(new AvailableActionsResponse { ChosenAction = action.Actions.First(x => x is PassAction) }, true);
+                                            tomock.SubmitResponse(new AvailableActionsResponse { ChosenAction = action.Actions.First(x => x.Type == PlayerActionType.PassPriority) }, true);
                                         }
                                         else
                                             break;
@@ -245,7 +245,7 @@ namespace Netrunner.Ai
                     }
                     else if (goodPref)
                     {
-                        if (isFree || GetPotentialAdvancement(gameState, card, numClicks: -1) >= advLimit)
+                        if (isFree || GetPotentialAdvancement(gameState, card, assumeClicks: -1) >= advLimit)
                         {
                             goodFigure = true;
                         }
@@ -270,7 +270,7 @@ namespace Netrunner.Ai
         }
 
         // Same as GetBestCardToAdvance, but returns null if there isn't any good card to advance
-        public CardInstance? GetBestCardToAdvanceOrNull(CGameState gameState, List<CardInstance> optionCards, bool isFree)
+        public CardInstance? GetBestCardToAdvanceOrNull(CGameState gameState, List<CardInstance> optionCards, bool isFree = false)
         {
             return GetBestCardToAdvance(gameState, optionCards, isFree, allowNull: true);
         }
@@ -343,7 +343,7 @@ namespace Netrunner.Ai
             {
                 // Runner knows the order already since they're accessing R&D
                 // In reverse order since we're going to putting them back
-                return originalOrder.OrderBy(x => -x.RunnerSeenOrder).ToList();
+                return originalOrder.OrderBy(x => -originalOrder.IndexOf(x)).ToList();
             }
 
             // Org total order to minimize the worst case of no HQ deck or something
@@ -364,7 +364,7 @@ namespace Netrunner.Ai
 
             while (inCardsSorted.Count(c => c.Info.Type != CardType.Agenda) > 0)
             {
-                var best = GetBestNonAgendaCardToMoveToHQOrNull(gameState, inCardsSorted.Where(c => c.Info.Type != CardType.Agenda).ToList(), nothingIsCertain: willBeRevealed, hqOverride: gameState.HQ.Hand.Concat(finalOrder).ToList(), onlyConsiderBestForCount: false);
+                var best = GetBestNonAgendaCardToMoveToHQOrNull(gameState, inCardsSorted.Where(c => c.Info.Type != CardType.Agenda).ToList(), willBeRevealed: willBeRevealed, overrideHQCards: gameState.HQ.Hand.Concat(finalOrder).ToList(), onlyTheBest: false);
                 if (best == null)
                     best = inCardsSorted.First(c => c.Info.Type != CardType.Agenda);
 
@@ -427,12 +427,12 @@ namespace Netrunner.Ai
 
             // Now move cards to ensure we are only installing cards where they matter
             var realHand = gameState.HQ.Hand.ToHashSet();
-            var goodOne = GetBestNonAgendaCardToMoveToHQOrNull(gameState, inCardsSorted, nothingIsCertain: !willShuffle, hqOverride: realHand.ToList(), onlyConsiderBestForCount: false);
+            var goodOne = GetBestNonAgendaCardToMoveToHQOrNull(gameState, inCardsSorted, willBeRevealed: !willShuffle, overrideHQCards: realHand.ToList(), onlyTheBest: false);
             while (goodOne != null && unsortedResult.Count + inCardsSorted.Count > minCardsToMove)
             {
                 realHand.Add(goodOne);
                 inCardsSorted.Remove(goodOne);
-                goodOne = GetBestNonAgendaCardToMoveToHQOrNull(gameState, inCardsSorted, nothingIsCertain: !willShuffle, hqOverride: realHand.ToList(), onlyConsiderBestForCount: false);
+                goodOne = GetBestNonAgendaCardToMoveToHQOrNull(gameState, inCardsSorted, willBeRevealed: !willShuffle, overrideHQCards: realHand.ToList(), onlyTheBest: false);
             }
 
             // Anything else

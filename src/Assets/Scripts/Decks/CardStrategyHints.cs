@@ -68,7 +68,7 @@ namespace Netrunner.Ai
                                                         gameSession.SubmitResponse(new AvailableActionsResponse
 							{
 								ChosenAction = aam
-							}, readOnly: true);
+							}, true);
 					}
 
                                         if (gameSession.GetCurrentRequest() != null && gameSession.GetCurrentRequest() is AvailableActionsRequest aaRequest0)
@@ -80,7 +80,7 @@ namespace Netrunner.Ai
                                                         gameSession.SubmitResponse(new AvailableActionsResponse
 							{
 								ChosenAction = aam
-							}, readOnly: true);
+							}, true);
                                                         if (gameSession.GetCurrentRequest() != null && gameSession.GetCurrentRequest() is ChooseCardsRequest ccRequest &&
                                                             ccRequest.MinToChoose == 1 && ccRequest.MaxToChoose == 1 && ccRequest.OptionIds.Contains(upgradeOnTarget.InstanceID))
 							{
@@ -90,7 +90,7 @@ namespace Netrunner.Ai
 									{
                                                                                 upgradeOnTarget.InstanceID
 									}
-								}, readOnly: true);
+								}, true);
                                                                 if (gameSession.GetCurrentRequest() != null && gameSession.GetCurrentRequest() is SelectServerRequest selRequest)
 								{
 									return selRequest.OptionIds.Contains(targetServer.InstanceID);

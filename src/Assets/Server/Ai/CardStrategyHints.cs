@@ -382,13 +382,13 @@ namespace Netrunner.Ai
         private bool CardAction_IntrusionDetection_CanInstall_CardHintHelper(AvailableActionsActionSpecificForPurposesHintData data)
         {
             return (data.ForPurposes.Contains(For.CardEconomy) || data.ForPurposes.Contains(For.ActionReplacement) ||
-                    GetBestCardsToMoveFromHQToRnD(data.GameState, data.GameState.HQ.Hand, true).Count > 0)
+                    GetBestCardsToMoveFromHQToRnD(data.GameState, data.GameState.HQ.Hand, true, 0).Count > 0)
                    && data.GameState.RnD.Deck.Count > 3;
         }
 
         private List<CardInstance> CardChoice_IntrusionDetection_SHUFFLEBACK_CardHintHelper(CardChoiceForAbilityHintData data)
         {
-            return GetBestCardsToMoveFromHQToRnD(data.GameState, data.CardInstances, true);
+            return GetBestCardsToMoveFromHQToRnD(data.GameState, data.CardInstances, true, data.MinToChoose, data.MaxToChoose);
         }
 
         /// <summary>

@@ -83,8 +83,8 @@ namespace Netrunner.Ai
         [CardStrategyHint(CardTitle = "Data Loop", PlayerAffected = For.Runner)]
         private List<CardInstance> DataLoopCardsToTrash(CardChoiceForAbilityHintData data)
         {
-            CardInstance firstCard = GetBestTrashChoice(data.GameState,data.CardInstances);
-            CardInstance secondCard = GetBestTrashChoice(data.GameState, data.CardInstances.Where(c => c != firstCard).ToList());
+            CardInstance firstCard = GetBestTrashChoice(data.GameState,data.CardInstances, PlayerSide.Runner);
+            CardInstance secondCard = GetBestTrashChoice(data.GameState, data.CardInstances.Where(c => c != firstCard).ToList(), PlayerSide.Runner);
             return new List<CardInstance>(){firstCard, secondCard};
         }
 
@@ -502,7 +502,7 @@ namespace Netrunner.Ai
         [CardStrategyHint(CardTitle = "Viktor 2.0", PlayerAffected = For.Both)]
         private double RemoteDefenceValue(CardSpecificServerHintData data)
         {
-            if (!IsScoringServer(data.GameState, data.ThisCard) && (data.Server == null || !(data.Server is RemoteServer) || data.Server.Ice.Count <= 0))
+            if (!IsScoringServer(data.GameState, data.ThisCard.Server) && (data.Server == null || !(data.Server is RemoteServer) || data.Server.Ice.Count <= 0))
                 return 0;
 
             return CorpStrategyParameters.AnoeticVoidDefenceValue;

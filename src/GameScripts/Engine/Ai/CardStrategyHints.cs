@@ -30,7 +30,7 @@ namespace Netrunner.Ai
 
             if (reason == ChooseCardsRequestReason.EotDiscard)
             {
-                bestChoice = cardInstancesCopy.FirstOrDefault(x => CardNamesWorthNotTrashingForEos.Contains(x.Info.Title));
+                bestChoice = cardInstancesCopy.FirstOrDefault(x => IsGivenReasonToDiscardEOT(gameState, x, trashingPlayer));
                 if (bestChoice != null)
                 {
                     return bestChoice;
@@ -46,25 +46,25 @@ namespace Netrunner.Ai
                         if (allowNull)
                         {
                             // cardInstancesCopy include faceup and face down
-                            cardInstancesCopy = cardInstancesCopy.Where(hoverCard => (gameState.GetRigZoneCardShouldBeSeenBy(hoverCard, PlayerSide.Runner) == CardInstanceZoneType.Rig)).ToList();
+                            cardInstancesCopy = cardInstancesCopy.Where(hoverCard => (hoverCard.CardState == CardState.FaceUp)).ToList();
                         }
-                        bestChoice = cardInstancesCopy.OrderByDescending(x => CardOverrides.GetMuUsagePaid(gameState, x)).ThenByDescending(x => x.Info.MemoryCost).ThenByDescending(x => x.Info.Cost).ThenByDescending(x => x.Info.DisplayMaximumDecklistQuantity).ThenByDescending(x => x.Info.DisplayMinimumDecklistQuantity).FirstOrDefault();
+                        bestChoice = cardInstancesCopy.OrderByDescending(x => x.GetFinalMemoryCost()).ThenByDescending(x => x.Info.MemoryCost).ThenByDescending(x => x.Info.Cost).ThenByDescending(x => x.Info.LimitPerDeck).ThenByDescending(x => x.Info.LimitPerDeck).FirstOrDefault();
                     }
                     else
                     {
-                        bestChoice = cardInstancesCopy.OrderByDescending(x => CardOverrides.GetInstalledRunnerCardClickCost(gameState, x)).ThenByDescending(x => x.Info.Cost).ThenByDescending(x => x.Info.MemoryCost).ThenByDescending(x => x.Info.GetInstallCost(gameState, x)).First();
+                        bestChoice = cardInstancesCopy.OrderByDescending(x => gameState.GetInstallRunnerCardCost(x).Clicks).ThenByDescending(x => x.Info.Cost).ThenByDescending(x => x.Info.MemoryCost).ThenByDescending(x => gameState.GetInstallRunnerCardCost(x).Credits).First();
                     }
                 }
                 else if (reason == ChooseCardsRequestReason.InstallTrash)
                 {
-                    bestChoice = cardInstancesCopy.FirstOrDefault(CardNameShouldBeTrashedIfPossible);
+                    bestChoice = cardInstancesCopy.FirstOrDefault(x => IsInstalledCardObsolete(gameState, x));
                     if (bestChoice == null && !allowNull)
                     {
                         bestChoice = cardInstancesCopy.Where(x => x.Info.Type != CardType.Agenda).OrderBy(x => x.Info.Cost).FirstOrDefault();
                     }
                     if (bestChoice == null && !allowNull)
                     {
-                        bestChoice = cardInstancesCopy.OrderBy(x => x.Info.DisplayMinimumDecklistQuantity).FirstOrDefault();
+                        bestChoice = cardInstancesCopy.OrderBy(x => x.Info.LimitPerDeck).FirstOrDefault();
                     }
                 }
                 else
@@ -78,9 +78,9 @@ namespace Netrunner.Ai
                     while (allAssetChoices.Count > 1)
                     {
                         var chosenCard = allAssetChoices.First();
-                        if (allAssetChoices.Any(x => x.Info.CanBeRezzed()))
+                        if (allAssetChoices.Any(x => x.IsRezzableType))
                         {
-                            chosenCard = allAssetChoices.OrderByDescending(x => x.Info.DisplayMaximumDecklistQuantity).First();
+                            chosenCard = allAssetChoices.OrderByDescending(x => x.Info.LimitPerDeck).First();
                         }
                         else
                         {
@@ -102,13 +102,13 @@ namespace Netrunner.Ai
                 }
                 else
                 {
-                    if (cardInstancesCopy.All(x => x.Info.CanBeRezzed()))
+                    if (cardInstancesCopy.All(x => x.IsRezzableType))
                     {
                         bestChoice = cardInstancesCopy.FirstOrDefault(IsTopPriorityCardForRunnerTrash);
 
                         if (bestChoice == null && !allowNull)
                         {
-                            bestChoice = cardInstancesCopy.OrderBy(x => x.Info.Cost).ThenByDescending(x => KeepPriority(gameState, x, mPlayerSide)).ThenBy(x => x.Info.DisplayMinimumDecklistQuantity).FirstOrDefault();
+                            bestChoice = cardInstancesCopy.OrderBy(x => x.Info.Cost).ThenByDescending(x => KeepPriority(gameState, x, mPlayerSide)).ThenBy(x => x.Info.LimitPerDeck).FirstOrDefault();
                         }
                     }
 

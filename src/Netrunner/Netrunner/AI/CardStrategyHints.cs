@@ -18,7 +18,7 @@ namespace Netrunner.Ai
             {
                 throw new Exception("Madani seems to have an ability missing or has its description changed?");
             }
-            return !data.GameState.TurnHistory.Any(aur => aur.AbilityUsed == installFromMadani && 
+            return !data.GameState.TurnHistory.Any<AbilityUsedRecord>(aur => aur.AbilityUsed == installFromMadani && 
                                                            data.IcebreakerCard.HostChildren.Any(hc => IsCompatibleBreakerForIce(data.GameState, hc, data.IceCard, PlayerSide.Runner)));
         }
 
@@ -286,7 +286,7 @@ namespace Netrunner.Ai
                 data.ThisCard.Server ==
                 GetRunServer(data.GameState) &&
                 IsApproachingAnyCriticalServer(data.GameState, false) &&
-                !data.GameState.TurnHistory.Any(aur => aur.Card == data.GameState.CorpId))
+                !data.GameState.TurnHistory.Any<AbilityUsedRecord>(aur => aur.Card == data.GameState.CorpId))
             {
                 return true;
             }

@@ -172,11 +172,11 @@ namespace Netrunner.Ai
             int initialCorpAgendaCounters = startingState.CorpScorePile.Sum((CardInstance c) => c.AgendaCounters);
             bool checkSuccess(GameSession session, DecisionResponse decision)
             {
-                return session.GameState.RunState == RunState.NoActiveRun || session.GetCurrentRequest() == null;
+                return session.GameState.RunState == RunState.None || session.GetCurrentRequest() == null;
             }
             bool checkTerminal(GameSession session, DecisionResponse decision)
             {
-                if (session.GameState.RunState == RunState.NoActiveRun)
+                if (session.GameState.RunState == RunState.None)
                 {
                     WaitState waitState = session.TimingEngine.GetWaitState();
                     if (((waitState == null || waitState.Reason != WaitReason.Click) ? (session.TimingEngine.GetWaitState()?.Reason != WaitReason.Discard) : false) && session.GameState.MatchState != MatchState.Ended)

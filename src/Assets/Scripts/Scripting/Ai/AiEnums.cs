@@ -127,6 +127,7 @@ namespace Netrunner.Ai
         Rez,
         Installed,
         InHand,
+        PreTurn,
     }
 
     public enum TopOrBottom
