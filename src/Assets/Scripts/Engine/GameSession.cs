@@ -12,6 +12,8 @@ namespace Netrunner.Engine
     {
         public event Action< ServerToClientMessage > MessageCreated;
 
+        public delegate double AiEvalFuncDelegate( GameSession session, DecisionResponse decision, bool succeeded );
+
         // == Components ==
 
         public PlayerInterface CorpInterface;
