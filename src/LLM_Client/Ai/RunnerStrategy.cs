@@ -443,8 +443,8 @@ namespace Netrunner.Ai
             }
 
             int initialVirusCounters = session.GameState.Rig.Sum(c => c.VirusCounters);
-            int initialCorpAgendaCounters = session.GameState.CorpScorePile.Sum(c => c.AgendaPointCounters);
-            int initialStealthCredits = session.GameState.Rig.Sum(c => c.StealthCredits);
+            int initialCorpAgendaCounters = session.GameState.CorpScorePile.Sum(c => c.AgendaCounters);
+            int initialStealthCredits = session.GameState.Rig.Sum(c => c.GetFinalSubtypes().Contains(Subtype.Stealth) ? c.Credits : 0);
             int initialCorpField = session.GameState.GetInstalledCorpCards().Count;
             
             int attackedServerID = session.GameState.TurnHistory.GetMostRecentRunStart().InitialTarget.InstanceID;
@@ -454,17 +454,45 @@ namespace Netrunner.Ai
             int initialCorpCredits = session.GameState.CorpCredits;
             int initialRunnerCredits = session.GameState.RunnerCredits - modificationToRunnerSimulationCredits;
             int initialRemainingClicks = session.GameState.GetRemainingClicks(PlayerSide.Runner);
-            int initialDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.DamageTotal);
-            int initialCoreDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.CoreDamage);
+            int initialDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.AmountSuccessful);
+            int initialCoreDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.Type == DamageType.Core ? c.AmountSuccessful : 0);
             int initialGripCards = session.GameState.GripCountForRevealOrTrash;
             int initialRigCards = session.GameState.Rig.Count;
-            int initialHostedRunnerCards = session.GameState.Rig.Sum(c => c.HostedCards.Count);
+            int initialHostedRunnerCards = session.GameState.Rig.Sum(c => c.HostChildren.Count(hc => hc.Info.Side == PlayerSide.Runner));
             int initialTags = session.GameState.Tags;
             int initialScoreDiff = session.GameState.RunnerScore - session.GameState.CorpScore;
-            int initialDerezzed = session.GameState.TurnHistory.OfType<DerezRecord>().Sum(c => c.IsIce ? 1 : 0);
+            double initialDerezzed = session.GameState.TurnHistory.OfType<DerezRecord>().Sum(c => cardStrategyHints.GetRoughEstimatedValueOfRunnerTrashingCorpCard(session.GameState, c.DerezzedCard));
+
+            var runValueCalculator = new RunValueCalculator()
+            {
+                cardStrategyHints = cardStrategyHints,
+                runCalculatorFlags = runCalculatorFlags,
+                requiredFinalActionType = requiredFinalActionType,
+                successfulAccessTypes = successfulAccessTypes,
+                modificationToCorpSimulationCredits = modificationToCorpSimulationCredits,
+                attackedServerID = attackedServerID,
+                initialVirusCounters = initialVirusCounters,
+                initialCorpAgendaCounters = initialCorpAgendaCounters,
+                initialStealthCredits = initialStealthCredits,
+                initialCorpField = initialCorpField,
+                initialCardsInAttackedServerOrRoot = initialCardsInAttackedServerOrRoot,
+                initialRnDCards = initialRnDCards,
+                initialHQCards = initialHQCards,
+                initialCorpCredits = initialCorpCredits,
+                initialRunnerCredits = initialRunnerCredits,
+                initialRemainingClicks = initialRemainingClicks,
+                initialDamage = initialDamage,
+                initialCoreDamage = initialCoreDamage,
+                initialGripCards = initialGripCards,
+                initialRigCards = initialRigCards,
+                initialHostedRunnerCards = initialHostedRunnerCards,
+                initialTags = initialTags,
+                initialScoreDiff = initialScoreDiff,
+                initialDerezzed = initialDerezzed,
+            };
 
             // Restrict to clicks required only to save breach if required
-            RunPath sequenceRunnerTaking = new BreadthFirstSearch(PlayerSide.Runner, cardDatabase, cardStrategyHints, 400, 100, RunnerRunFlow, CorpSimFlow, CorpEvalFunction, BreadthFirstSearch.LogMode.Concise)
+            RunPath sequenceRunnerTaking = new BreadthFirstSearch(PlayerSide.Runner, cardDatabase, cardStrategyHints, 400, 100, runValueCalculator.RunnerRunFlow, runValueCalculator.CorpSimFlow, runValueCalculator.RunValueFunction, BreadthFirstSearch.LogMode.Concise)
             {
                 ProgressFunc = progressFunc,
                 AllowJackOut = runCalculatorFlags.AllowJackOut,

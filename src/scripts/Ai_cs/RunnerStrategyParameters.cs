@@ -62,5 +62,7 @@ namespace Netrunner.Ai {
         public int SipaReservedMU = 2;
         public double SipaRunAssistance = 0.5;
         public double WordOnTheStreetAgendaProbabilityThreshold = 0.5;
+        public int LampadesStealthCreditsRequired = 2;
+        public int MinMemoryUnitsForHackerspace = 4;
     }
 }

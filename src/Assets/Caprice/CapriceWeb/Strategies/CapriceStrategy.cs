@@ -200,7 +200,7 @@ public class CapriceStrategy : IStrategy
             SelectCardNameRequest scnr = req as SelectCardNameRequest;
 
             List<string> cardNames = mCardDatabase.GetSupportedCards()
-                                                .Where(ci => scnr.CardTypeRestriction == CardType.NotSet || scnr.CardTypeRestriction == ci.Type)
+                                                .Where(ci => scnr.CardTypeRestriction == CardType.None || scnr.CardTypeRestriction == ci.Type)
                                                 .Where(ci => scnr.ProhibitedCardNames == null || !scnr.ProhibitedCardNames.Contains(ci.Title))
                                                 .Select(ci => ci.Title)
                                                 .Distinct()

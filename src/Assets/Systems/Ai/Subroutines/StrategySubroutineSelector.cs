@@ -5,7 +5,7 @@ using Netrunner.Engine;
 
 namespace Netrunner.Ai
 {
-    public static class StrategySubroutineSelector
+    public static partial class StrategySubroutineSelector
     {
         public enum EtrCertainty
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Engine;
 using Netrunner.Protocol;
-using static Utilities.Utilities;
 
 namespace Netrunner.Ai
 {
@@ -427,7 +426,7 @@ namespace Netrunner.Ai
                         {
                             if (mGameState.HACK_GetGameSession().LogAiThinking)
                             {
-                                Utilities.Utilities.Log($"Checking run assistance options");
+                                Utilities.Log($"Checking run assistance options");
                             }
                             bestAssistance = mCardStrategyHints
                                 .GetBestRunAssistance(mGameState, nonWastefulOptions, bestServerToRun);

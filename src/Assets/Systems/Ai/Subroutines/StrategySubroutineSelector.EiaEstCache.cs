@@ -1,0 +1,9 @@
+namespace Netrunner.Ai
+{
+    public static partial class StrategySubroutineSelector
+    {
+        public sealed class EiaEstCache
+        {
+        }
+    }
+}
