@@ -699,7 +699,7 @@ namespace Netrunner.Ai
                     }
 					return new ChooseNextAccessResponse { ChoiceType = accessChoiceType, KnownCardId = knownCardId };
 				case SelectCreditSourcesRequest selectCreditSourcesRequest:
-					return mCardStrategyHints.GetBestSelectCreditSourcesResponse(mGameState, selectCreditSourcesRequest, log: Log);
+					return mCardStrategyHints.GetBestSelectCreditSourcesResponse(mGameState, selectCreditSourcesRequest, logFunc: Log);
                 case SelectSubroutinesRequest selectSubroutinesRequest:
                     return mCardStrategyHints.GetBestSubroutineToResolve(mGameState, rulesStateMachine, selectSubroutinesRequest);
                 case SelectCardNameRequest selectCardNameRequest:

@@ -113,7 +113,7 @@ namespace Netrunner.Ai
                 if (!breachableCards.Any(c => session.GameState.IsIncapacitated(c, c.Zone, PlayerSide.Corporation)))
                 {
                     // Can't access any cards that are trashable by corp (e.g. hedge fund), no card draw needed!
-                    if (!breachableCards.Any(c => c.Zone == ZoneConstants.RnD || session.GameState.IsUnableToTrash(c, c.Zone, PlayerSide.Corporation)))
+                    if (!breachableCards.Any(c => c.Zone == CardInstanceZoneType.RnD || session.GameState.IsUnableToTrash(c, c.Zone, PlayerSide.Corporation)))
                     {
                         // Everything is trashable, what's the most expensive?
                         int maximumTrashCreditCostOfBreachableCards = cardStrategyHints.GetMaxTrashCreditCostThatCouldBeAccessed(session.GameState, attackedServer, PlayerSide.Runner);
@@ -188,13 +188,13 @@ namespace Netrunner.Ai
             if (!runCalculatorFlags.AllowJackOut)
             {
                 // Find ice we don't know metadata about
-                List<CardInstance> allUnknownIce = attackedServer.Ice.Where(c => c.FaceUp == false && !runnerKnowledgeStream.ContainsKey(c)).ToList();
+                List<CardInstance> allUnknownIce = attackedServer.Ice.Where(c => !c.CanBeSeenByPlayer(PlayerSide.Runner) && !runnerKnowledgeStream.IsCardKnown(c)).ToList();
                 if (allUnknownIce.Count > 0)
                 {
                     string failedToBreakIceReason = $"of the {attackedServer.Ice.Count} ice in server, there's {allUnknownIce.Count} unknown. ";
                     if (attackedServer.Ice.Count > allUnknownIce.Count)
                     {
-                        failedToBreakIceReason += $"(known are {string.Join(", ", attackedServer.Ice.Where(c => c.FaceUp == true || runnerKnowledgeStream.ContainsKey(c)).Select(c => c.Info.Title).ToList())}) ";
+                        failedToBreakIceReason += $"(known are {string.Join(", ", attackedServer.Ice.Where(c => c.CanBeSeenByPlayer(PlayerSide.Runner) || runnerKnowledgeStream.IsCardKnown(c)).Select(c => c.Info.Title).ToList())}) ";
                     }
 
                     CardInstance currentBarrier = session.GameState.Rig.FirstOrDefault(c => c.IsIcebreakerFor(Subtype.Barrier));
@@ -280,7 +280,7 @@ namespace Netrunner.Ai
                     int breakIceAmountOnServer = Math.Min(session.GameState.IceRemainingInRun, attackedServer.Ice.Count);
                     if (logFunc != null)
                     {
-                        logFunc("[DEBUG Ice in server: " + string.Join(", ", attackedServer.Ice.GetRange(0, breakIceAmountOnServer).Select(c => c.FaceUp ? c.Info.Title : (runnerKnowledgeStream.ContainsKey(c) ? runnerKnowledgeStream.GetMostLikelyCard(c, session.GameState).Info.Title : "UNKNOWN"))) + "]");
+                        logFunc("[DEBUG Ice in server: " + string.Join(", ", attackedServer.Ice.GetRange(0, breakIceAmountOnServer).Select(c => c.CanBeSeenByPlayer(PlayerSide.Runner) ? c.Info.Title : (runnerKnowledgeStream.IsCardKnown(c) ? runnerKnowledgeStream.GetPossibleCards(c, session.GameState).OrderByDescending(p => p.Value).First().Key.Info.Title : "UNKNOWN"))) + "]");
                     }
                     if (runnerHasRightIcebreakerInstalled || cardStrategyHints.RunPlanning.IsRunToTax) // If it's a tax run we calculate a budget the first unknown ice. We assume we can install a good enough breaker next turn and break the first ice and tax.
                     {
@@ -411,25 +411,25 @@ namespace Netrunner.Ai
                 logFunc($"Modification to simulation: Corp {modificationToCorpSimulationCredits} credits ({previousSession.GameState.CorpCredits} to {session.GameState.CorpCredits}){converageString}, Runner {modificationToRunnerSimulationCredits} credits ({previousSession.GameState.RunnerCredits} to {session.GameState.RunnerCredits})");
             }
 
-            List<int> knownCardIDs = session.GameState.AllCardInstances.Where(c => c.FaceUp).Select(c => c.InstanceID).ToList();
+            List<int> knownCardIDs = session.GameState.AllCardInstances.Where(c => c.CanBeSeenByPlayer(PlayerSide.Runner)).Select(c => c.InstanceID).ToList();
 
             // Figure out if we could risk running and not getting agenda
             bool willCertainlyAccessAgenda = false;
             if (attackedServer is Archives archives)
             {
-                willCertainlyAccessAgenda = archives.Discard.Any(c => c.Info.Types.Contains(CardType.Agenda));
+                willCertainlyAccessAgenda = archives.Discard.Any(c => c.Info.Type == CardType.Agenda);
             }
             else if (attackedServer is RnD rnd)
             {
-                willCertainlyAccessAgenda = session.GameState.RnDTop(session.GameState.CalculateHQorRnDNonRootAccessLimit(rnd)).Any(c => c.Info.Types.Contains(CardType.Agenda));
+                willCertainlyAccessAgenda = session.GameState.RnDTop(session.GameState.CalculateHQorRnDNonRootAccessLimit(rnd)).Any(c => c.Info.Type == CardType.Agenda);
             }
             else if (attackedServer is HQ hq)
             {
-                willCertainlyAccessAgenda = session.GameState.CalculateHQorRnDNonRootAccessLimit(hq) > session.GameState.HQ.Hand.Count - session.GameState.HQ.Hand.Count(c => c.FaceUp);
+                willCertainlyAccessAgenda = session.GameState.CalculateHQorRnDNonRootAccessLimit(hq) > session.GameState.HQ.Hand.Count - session.GameState.HQ.Hand.Count(c => c.CanBeSeenByPlayer(PlayerSide.Runner));
             }
             else
             {
-                willCertainlyAccessAgenda = attackedServer.Root.Any(c => c.FaceUp && c.Info.Types.Contains(CardType.Agenda));
+                willCertainlyAccessAgenda = attackedServer.Root.Any(c => c.CanBeSeenByPlayer(PlayerSide.Runner) && c.Info.Type == CardType.Agenda);
             }
 
             List<PlayerActionType> successfulAccessTypes;

@@ -25,6 +25,7 @@ namespace Netrunner.Ai
         public bool AllowJackOut = true;
         public Func<CGameState, AvailableActionModel, List<AvailableActionModel>, bool> ValidRootAction;
         public Func<CGameState, AvailableActionModel, List<AvailableActionModel>, bool> ValidNonRootAction;
+        public Func<CGameState, List<int>, ChooseCardsRequestReason, bool> ValidCards;
 
         private readonly PlayerSide mSearchingPlayer;
         private readonly CardDatabase mCardDatabase;
@@ -243,6 +244,10 @@ namespace Netrunner.Ai
                     }
                     if (cardsRequest.Constraints == null || cardsRequest.Constraints.Count == 0)
                     {
+                        if (cardsRequest.MinToChoose <= 1 && cardsRequest.MaxToChoose >= 1)
+                        {
+                            candidates.AddRange(cardsRequest.OptionIds.Distinct().Select(id => new ChooseCardsResponse() { ChosenCards = new List<int>() { id } }));
+                        }
                         candidates.Add(new ChooseCardsResponse() { ChosenCards = cardsRequest.OptionIds.Distinct().Take(Math.Max(1, cardsRequest.MinToChoose)).ToList() });
                     }
                     else
@@ -259,6 +264,10 @@ namespace Netrunner.Ai
                             }
                         }
                         candidates.Add(new ChooseCardsResponse() { ChosenCards = chosen });
+                    }
+                    if (ValidCards != null)
+                    {
+                        candidates.RemoveAll(c => c is ChooseCardsResponse cardsResponse && !ValidCards(gameState, cardsResponse.ChosenCards, cardsRequest.Reason));
                     }
                     break;
                 }

@@ -5,7 +5,7 @@ using Netrunner.Engine;
 
 namespace Netrunner.Ai
 {
-    public static partial class StrategySubroutineSelector
+    public static class StrategySubroutineSelector
     {
         public enum EtrCertainty
         {

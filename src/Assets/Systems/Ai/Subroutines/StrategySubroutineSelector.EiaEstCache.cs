@@ -1,9 +1,0 @@
-namespace Netrunner.Ai
-{
-    public static partial class StrategySubroutineSelector
-    {
-        public sealed class EiaEstCache
-        {
-        }
-    }
-}
