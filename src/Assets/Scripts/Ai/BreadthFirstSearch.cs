@@ -32,8 +32,8 @@ namespace Netrunner.Ai
         private readonly CardStrategyHints mCardStrategyHints;
         private readonly int mMaxNodes;
         private readonly int mMaxDepth;
-        private readonly Func<GameSession, DecisionResponse, bool> mCheckSuccess;
-        private readonly Func<GameSession, DecisionResponse, bool> mCheckTerminal;
+        private readonly DecisionLogic mCheckSuccess;
+        private readonly DecisionLogic mCheckTerminal;
         private readonly Func<GameSession, DecisionResponse, bool, double> mCalculateValue;
         private readonly LogMode mLogMode;
         private int mNextNodeId;
@@ -42,8 +42,8 @@ namespace Netrunner.Ai
 
         public BreadthFirstSearch(PlayerSide searchingPlayer, CardDatabase cardDatabase, CardStrategyHints cardStrategyHints,
             int maxNodes, int maxDepth,
-            Func<GameSession, DecisionResponse, bool> checkSuccess,
-            Func<GameSession, DecisionResponse, bool> checkTerminal,
+            DecisionLogic checkSuccess,
+            DecisionLogic checkTerminal,
             Func<GameSession, DecisionResponse, bool, double> calculateValue,
             LogMode logMode)
         {
