@@ -24,7 +24,7 @@ namespace Netrunner.Ai
 
         public int GetAdvancementLimit(CGameState gameState, CardInstance card)
         {
-            var fallback = card.Info.Type == CardType.Agenda ? card.GetFinalAdvancementCost() : card.AdvancementTokens;
+            var fallback = card.Info.Type == CardType.Agenda ? card.GetFinalAdvancementCost() : int.MaxValue;
             return GetSingleIntValue(new CardSpecificHintData(gameState, card), For.AdvancementLimit, fallback);
         }
 
