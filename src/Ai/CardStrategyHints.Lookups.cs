@@ -13,15 +13,6 @@ namespace Netrunner.Ai
             return cardStrategyHintDatas.Sum(data => GetHintResults(data, forPurpose).Sum(hr => hr.IntValue));
         }
 
-        private static List<CardInstance> GetCardsForSide(CGameState gameState, PlayerSide playerSide)
-        {
-            if (playerSide == PlayerSide.Corporation)
-            {
-                return gameState.GetInstalledCorpCards().Concat(gameState.HQ.Hand).Concat(gameState.RnD.Deck).Concat(gameState.Archives.Discard).ToList();
-            }
-            return gameState.GetInstalledRunnerCards().Concat(gameState.GetGripForRevealOrTrash()).Concat(gameState.Stack).Concat(gameState.Heap).ToList();
-        }
-
         public int GetAdvancementLimit(CGameState gameState, CardInstance card)
         {
             var fallback = card.Info.Type == CardType.Agenda ? card.GetFinalAdvancementCost() : int.MaxValue;
@@ -150,7 +141,8 @@ namespace Netrunner.Ai
         private double GetChanceArchivesIsBackdoorTo(CGameState gameState, Server server)
         {
             var chanceOfNoBackdoor = 1.0;
-            foreach (var card in GetCardsForSide(gameState, PlayerSide.Runner).GroupBy(c => c.Info.Title).Select(g => g.First()))
+            var runnerCards = gameState.GetInstalledRunnerCards().Concat(gameState.GetGripForRevealOrTrash()).Concat(gameState.Stack).Concat(gameState.Heap);
+            foreach (var card in runnerCards.GroupBy(c => c.Info.Title).Select(g => g.First()))
             {
                 foreach (var hintResult in GetHintResults(new CardSpecificServerHintData(gameState, card, server), For.BackdoorFromArchives))
                 {
