@@ -15,7 +15,7 @@ namespace Netrunner.Ai
 
         public int GetAdvancementLimit(CGameState gameState, CardInstance card)
         {
-            var fallback = card.Info.Type == CardType.Agenda ? card.GetFinalAdvancementCost() : int.MaxValue;
+            var fallback = card.Info.Type == CardType.Agenda ? card.GetFinalAdvancementCost() : card.AdvancementTokens + 1;
             return GetSingleIntValue(new CardSpecificHintData(gameState, card), For.AdvancementLimit, fallback);
         }
 

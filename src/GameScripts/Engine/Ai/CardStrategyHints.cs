@@ -85,7 +85,7 @@ namespace Netrunner.Ai
                         else
                         {
                             var noRezApplicableAssetsSorted = GetBestNonAgendaCardToMoveToHQOrNull(gameState, allAssetChoices, willBeRevealed, gameState.HQ.Hand.Union(cardInstances).Except(allAssetChoices).ToList());
-                            chosenCard = noRezApplicableAssetsSorted;
+                            chosenCard = noRezApplicableAssetsSorted ?? chosenCard;
                         }
 
                         allAssetChoices.Remove(chosenCard);
