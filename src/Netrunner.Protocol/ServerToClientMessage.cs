@@ -1,13 +1,40 @@
+using System;
 using System.Collections.Generic;
 
 namespace Netrunner.Protocol
 {
     public class ServerToClientMessage
     {
+        public ConnectionInfoMessage ConnectionInfoMsg;
+        public MatchCreatedMessage MatchCreatedMsg;
+        public FriendMatchWaitingMessage FriendMatchWaitingMessage;
+        public ErrorMessage ErrorMessage;
         public List<GameStateModel> GameStates;
         public ServerToClientRequest Request;
         public List<GameLogEvent> GameLogEvents;
         public MatchEndedMessage MatchEndedMessage;
+    }
+
+    public class ConnectionInfoMessage
+    {
+        public int ClientId;
+        public Version ServerVersion;
+    }
+
+    public class MatchCreatedMessage
+    {
+        public Guid MatchId;
+        public PlayerSide AssignedSide;
+    }
+
+    public class FriendMatchWaitingMessage
+    {
+        public string FriendMatchCode;
+    }
+
+    public class ErrorMessage
+    {
+        public string Text;
     }
 
     public class ServerToClientRequest

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Netrunner.Client;
+using Netrunner.Engine;
+using Netrunner.Protocol;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Netrunner.Tests
+{
+    public class ClientTests
+    {
+        static DeckRepository ShippedDecks()
+        {
+            var repository = new DeckRepository(MatchDriver.Database);
+            repository.ScanForDecksInPaths(new[]
+            {
+                MatchDriver.RepoPath("src", "Assets", "StreamingAssets", "Decks", "Runner"),
+                MatchDriver.RepoPath("src", "Assets", "StreamingAssets", "Decks", "Corp")
+            });
+            return repository;
+        }
+
+        [Fact]
+        public void DeckRepositoryReadsTheShippedDecks()
+        {
+            var repository = ShippedDecks();
+
+            var runner = repository.RunnerDecks.First();
+            var corp = repository.CorpDecks.First();
+            Assert.Equal("Versatile Smuggler", runner.Name);
+            Assert.Equal(PlayerSide.Runner, runner.Identity.Side);
+            Assert.Equal(PlayerSide.Corporation, corp.Identity.Side);
+            Assert.True(runner.IsSupported && corp.IsSupported);
+            Assert.Equal(MatchDriver.ReadDeck("Runner"), runner.GetTitleList());
+            Assert.Equal(MatchDriver.ReadDeck("Corp"), corp.GetTitleList());
+            Assert.Same(corp, repository.GetDeckOrNullByName("Built to Last"));
+
+            Assert.Null(Deck.Parse("Weyland Consortium: Built to Last\n3 No Such Card", MatchDriver.Database));
+            Assert.Null(Deck.Parse("Weyland Consortium: Built to Last\n3 Sure Gamble", MatchDriver.Database));
+        }
+
+        [Fact]
+        public void FakeHostCarriesAMatchAsJsonMessages()
+        {
+            var repository = ShippedDecks();
+            var host = new FakeHost(repository.RunnerDecks.First().GetTitleList(), repository.CorpDecks.First().GetTitleList(), MatchDriver.Database, false);
+            host.GetGameSession().GameState.RNG = new Random(3);
+            var chooser = new MatchDriver(3);
+            host.Start(false);
+
+            var gameStates = 0;
+            var responses = 0;
+            MatchEndedMessage ended = null;
+            while (ended == null)
+            {
+                var messages = host.RetrieveMessages();
+                Assert.Single(messages);
+                var message = JsonConvert.DeserializeObject<ServerToClientMessage>(messages[0]);
+                gameStates += message.GameStates?.Count ?? 0;
+                ended = message.MatchEndedMessage;
+                if (message.Request == null)
+                {
+                    continue;
+                }
+
+                var requestType = typeof(DecisionRequest).Assembly.GetType(message.Request.Type);
+                var request = (DecisionRequest)((JObject)message.Request.Request).ToObject(requestType);
+                Assert.Equal(message.Request.Side, request.DecidingPlayer);
+
+                var outgoing = responses++ < 400
+                    ? new ClientToServerMessage() { Response = Wrap(chooser.Choose(request)) }
+                    : new ClientToServerMessage() { ConcedeMsg = new ConcedeMessage() };
+                host.Send(JsonConvert.SerializeObject(outgoing, Formatting.Indented));
+            }
+
+            Assert.Null(ended.Error);
+            Assert.True(gameStates > 0);
+            Assert.True(responses > 100);
+            Assert.Equal(MatchState.Ended, host.GetGameSession().TimingEngine.GetMatchState());
+        }
+
+        static ClientToServerResponse Wrap(DecisionResponse response)
+        {
+            return new ClientToServerResponse() { Response = response, Type = response.GetType().ToString() };
+        }
+    }
+}
