@@ -202,14 +202,14 @@ namespace Netrunner.Client {
                         if (autoReq.Settings.AutoTriggerType == AutoTriggerType.Always) {
                             // AutoTrigger no matter what
                             if (nonPasses.Any()) {
-                                var ret = nonPasses.OrderBy(a => a.AutoTriggerStep != AutoTriggerStep.Unknown ? 0 : 1).ThenBy(a => a.AutoTriggerStep).ThenBy(a => a.Card1Id).First();
+                                var ret = nonPasses.OrderBy(a => a.AutoTriggerStep != AutoTriggerStep.None ? 0 : 1).ThenBy(a => a.AutoTriggerStep).ThenBy(a => a.Card1Id).First();
                                 return new AvailableActionsResponse { ChosenAction = ret };
                             }
                         } else if (autoReq.Settings.AutoTriggerType == AutoTriggerType.BestGuess) {
                             if (nonPasses.Count == actionsRequest.Actions.Count(a => a.Type == PlayerActionType.SelectTrigger)) {
                                 if (!(nonPasses.Any(aa => aa.AutoTriggerStep == AutoTriggerStep.NeedCredits) && nonPasses.Any(aa => aa.AutoTriggerStep == AutoTriggerStep.LoseCredits) && nonPasses.Any(aa => aa.AutoTriggerStep == AutoTriggerStep.GainCredits))) {
                                     // All available actions are known
-                                    if (nonPasses.All(aa => aa.AutoTriggerStep != AutoTriggerStep.Unknown)) {
+                                    if (nonPasses.All(aa => aa.AutoTriggerStep != AutoTriggerStep.None)) {
                                         var ret = nonPasses.OrderBy(a => a.AutoTriggerStep).ThenBy(a => a.Card1Id).First();
                                         return new AvailableActionsResponse { ChosenAction = ret };
                                     }

@@ -526,7 +526,7 @@ private bool FillDeckRecursive(List<CardInfoLimit> pool, int poolIndex, Deck dec
             }
 
             // Check if this card matches the given restrictions (faction and agenda points)
-            if (cardInfo.Faction == destinationDeck.Identity.Faction || cardInfo.Faction == Faction.NEUTRAL)
+            if (cardInfo.Faction == destinationDeck.Identity.Faction || cardInfo.Faction == Faction.NeutralCorp || cardInfo.Faction == Faction.NeutralRunner)
             {
                 if (addedAgendaPoints + cardInfo.AgendaPoints <= agendaPointSpread)
                 {
