@@ -51,7 +51,8 @@ namespace Netrunner.Tests
             var chooser = new MatchDriver(3);
             host.Start(false);
 
-            var gameStates = 0;
+            GameStateModel lastModel = null;
+            ClientGameState clientState = null;
             var responses = 0;
             MatchEndedMessage ended = null;
             while (ended == null)
@@ -59,7 +60,12 @@ namespace Netrunner.Tests
                 var messages = host.RetrieveMessages();
                 Assert.Single(messages);
                 var message = JsonConvert.DeserializeObject<ServerToClientMessage>(messages[0]);
-                gameStates += message.GameStates?.Count ?? 0;
+                foreach (var model in message.GameStates ?? new List<GameStateModel>())
+                {
+                    model.Cards.AddRange(lastModel?.Cards.Where(c => model.Cards.All(m => m.InstanceId != c.InstanceId)) ?? Enumerable.Empty<CardInstanceModel>());
+                    clientState = ClientGameStateConversion.ModelToClientState(model, MatchDriver.Database);
+                    lastModel = model;
+                }
                 ended = message.MatchEndedMessage;
                 if (message.Request == null)
                 {
@@ -77,7 +83,8 @@ namespace Netrunner.Tests
             }
 
             Assert.Null(ended.Error);
-            Assert.True(gameStates > 0);
+            Assert.Equal(MatchState.Ended, clientState.MatchState);
+            Assert.Equal(host.GetGameSession().GameState.HQ.Hand.Count, clientState.HQHand.Count);
             Assert.True(responses > 100);
             Assert.Equal(MatchState.Ended, host.GetGameSession().TimingEngine.GetMatchState());
         }
