@@ -1025,7 +1025,7 @@ namespace Netrunner.Client
                     var sub = encounteredCard.Subroutines[i];
                     subs.Add(new EncounterPanel.SubroutineDisplayState()
                     {
-                        State = broken ? EncounterPanel.SubroutineState.Broken : active ? EncounterPanel.SubroutineState.Active : EncounterPanel.SubroutineState.NoMark,
+                        State = broken ? EncounterPanel.SubroutineState.Broken : active ? EncounterPanel.SubroutineState.Current : EncounterPanel.SubroutineState.Normal,
                         Text = sub
                     });
                 }

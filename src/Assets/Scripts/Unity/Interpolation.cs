@@ -1,19 +1,25 @@
-using UnityEngine;
-
 public static class Interpolation
 {
     public static float EaseOutCubic(float t)
     {
-        return 1f - Mathf.Pow(1f - t, 3f);
+        float u = 1f - t;
+        return 1f - u * u * u;
     }
 
     public static float EaseInOutCubic(float t)
     {
-        return t < 0.5f ? 4f * t * t * t : 1f - Mathf.Pow(-2f * t + 2f, 3f) / 2f;
+        if (t < 0.5f)
+        {
+            return 4f * t * t * t;
+        }
+
+        float u = -2f * t + 2f;
+        return 1f - u * u * u / 2f;
     }
 
     public static float EaseOutQuintic(float t)
     {
-        return 1f - Mathf.Pow(1f - t, 5f);
+        float u = 1f - t;
+        return 1f - u * u * u * u * u;
     }
 }

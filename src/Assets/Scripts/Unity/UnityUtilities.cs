@@ -11,14 +11,19 @@ public static class UnityUtilities
 
     public static Vector3 RayPlaneIntersection(Ray ray, Vector3 planePoint, Vector3 planeNormal)
     {
-        var denominator = Vector3.Dot(ray.direction, planeNormal);
+        var denominator = Dot(ray.direction, planeNormal);
         if (Mathf.Abs(denominator) < 1e-6f)
         {
             return ray.origin;
         }
 
-        var distance = Vector3.Dot(planePoint - ray.origin, planeNormal) / denominator;
+        var distance = Dot(planePoint - ray.origin, planeNormal) / denominator;
         return ray.origin + ray.direction * distance;
+    }
+
+    private static float Dot(Vector3 a, Vector3 b)
+    {
+        return a.x * b.x + a.y * b.y + a.z * b.z;
     }
 
     public static Rect GetCombinedRect(params Rect[] rects)
@@ -29,7 +34,9 @@ public static class UnityUtilities
     public static Rect GetCombinedRect(IEnumerable<Rect> rects)
     {
         var list = rects.ToList();
-        return Rect.MinMaxRect(list.Min(r => r.xMin), list.Min(r => r.yMin), list.Max(r => r.xMax), list.Max(r => r.yMax));
+        var xMin = list.Min(r => r.xMin);
+        var yMin = list.Min(r => r.yMin);
+        return new Rect(xMin, yMin, list.Max(r => r.xMax) - xMin, list.Max(r => r.yMax) - yMin);
     }
 
     public static Rect MirrorRectVerticallyInSpace(Rect rect, Rect space)
