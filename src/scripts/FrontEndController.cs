@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using Netrunner.Engine;
+using Selleria.Common;
 using UnityEngine;
 using UnityEngine.Networking;
 

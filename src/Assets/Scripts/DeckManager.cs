@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Shapes;
+using Selleria.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -94,13 +94,10 @@ public class DeckRepository
 
     public void AddDeck(Deck deck)
     {
-        if (deck.Identity.Side == PlayerSide.Runner)
+        var decks = deck.Identity.Side == PlayerSide.Runner ? RunnerDecks : CorpDecks;
+        if (!decks.Contains(deck))
         {
-            RunnerDecks.Add(deck);
-        }
-        else
-        {
-            CorpDecks.Add(deck);
+            decks.Add(deck);
         }
     }
 
