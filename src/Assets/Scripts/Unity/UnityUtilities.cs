@@ -49,12 +49,12 @@ public static class UnityUtilities
         return new Rect(rect.x - offset, rect.y - offset, rect.width + offset * 2, rect.height + offset * 2);
     }
 
-    public static void SetWidth(RectTransform rectTransform, float width)
+    public static void SetWidth(this RectTransform rectTransform, float width)
     {
         rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
     }
 
-    public static void SetHeight(RectTransform rectTransform, float height)
+    public static void SetHeight(this RectTransform rectTransform, float height)
     {
         rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
     }
