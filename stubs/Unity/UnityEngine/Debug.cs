@@ -19,5 +19,10 @@ namespace UnityEngine
         {
             Console.Error.WriteLine("Error: " + message);
         }
+
+        internal static void LogException(Exception exception)
+        {
+            Console.Error.WriteLine("Exception: " + exception);
+        }
     }
 }

@@ -1,0 +1,183 @@
+// Stand-in only (no such class in Unity): records what each OnGUI call draws in a frame, in order, so the host can show
+// it as text, and carries one action the host asks for (click a button or toggle, type into a text field, pick in a
+// selection grid) to the control with the same index and text in the next frame's OnGUI pass.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum GUIControlType
+    {
+        Label,
+        Button,
+        Toggle,
+        TextField,
+        SelectionGrid
+    }
+
+    public sealed class GUIControl
+    {
+        public int Index;
+        public GUIControlType Type;
+        public string Text;
+        public string[] Choices;
+        public bool IsOn;
+        public int Selected;
+        public bool Enabled;
+        public Color Color;
+        public int Row;
+        public string Name;
+        public MonoBehaviour Owner;
+    }
+
+    public static class GUIRecorder
+    {
+        private static List<GUIControl> sRecording = new List<GUIControl>();
+        private static MonoBehaviour sOwner;
+        private static int sRow;
+        private static int sHorizontalDepth;
+        private static string sNextName;
+
+        private static GUIControlType sActionType;
+        private static int sActionIndex = -1;
+        private static string sActionKey;
+        private static string sActionText;
+        private static int sActionChoice;
+
+        public static IReadOnlyList<GUIControl> Controls { get; private set; } = new List<GUIControl>();
+
+        public static bool ActionApplied { get; private set; }
+
+        public static void Click(int index)
+        {
+            Request(index, null, 0);
+        }
+
+        public static void SetText(int index, string text)
+        {
+            Request(index, text, 0);
+        }
+
+        public static void Choose(int index, int choice)
+        {
+            Request(index, null, choice);
+        }
+
+        private static void Request(int index, string text, int choice)
+        {
+            ActionApplied = false;
+            if (index < 0 || index >= Controls.Count)
+            {
+                sActionIndex = -1;
+                return;
+            }
+            GUIControl control = Controls[index];
+            sActionIndex = index;
+            sActionType = control.Type;
+            sActionKey = Key(control);
+            sActionText = text;
+            sActionChoice = choice;
+        }
+
+        private static string Key(GUIControl control)
+        {
+            switch (control.Type)
+            {
+                case GUIControlType.TextField:
+                    return control.Name ?? "";
+                case GUIControlType.SelectionGrid:
+                    return string.Join("\n", control.Choices);
+                default:
+                    return control.Text;
+            }
+        }
+
+        internal static void BeginPass()
+        {
+            sRecording = new List<GUIControl>();
+            sRow = 0;
+            GUI.enabled = true;
+            GUI.color = Color.white;
+        }
+
+        internal static void BeginBehaviour(MonoBehaviour owner)
+        {
+            sOwner = owner;
+            sHorizontalDepth = 0;
+            sNextName = null;
+            GUI.enabled = true;
+            GUI.color = Color.white;
+        }
+
+        internal static void EndPass()
+        {
+            Controls = sRecording;
+            sActionIndex = -1;
+            sOwner = null;
+        }
+
+        internal static void SetNextName(string name)
+        {
+            sNextName = name;
+        }
+
+        internal static void BeginHorizontal()
+        {
+            if (sHorizontalDepth == 0)
+            {
+                sRow++;
+            }
+            sHorizontalDepth++;
+        }
+
+        internal static void EndHorizontal()
+        {
+            if (sHorizontalDepth > 0)
+            {
+                sHorizontalDepth--;
+            }
+        }
+
+        internal static GUIControl Record(GUIControlType type, string text)
+        {
+            if (sHorizontalDepth == 0)
+            {
+                sRow++;
+            }
+            GUIControl control = new GUIControl
+            {
+                Index = sRecording.Count,
+                Type = type,
+                Text = text ?? "",
+                Enabled = GUI.enabled,
+                Color = GUI.color,
+                Row = sRow,
+                Name = sNextName,
+                Owner = sOwner
+            };
+            sNextName = null;
+            sRecording.Add(control);
+            return control;
+        }
+
+        internal static bool TakeAction(GUIControl control)
+        {
+            if (control.Index != sActionIndex || control.Type != sActionType || Key(control) != sActionKey || !control.Enabled)
+            {
+                return false;
+            }
+            sActionIndex = -1;
+            ActionApplied = true;
+            return true;
+        }
+
+        internal static string ActionText
+        {
+            get { return sActionText; }
+        }
+
+        internal static int ActionChoice
+        {
+            get { return sActionChoice; }
+        }
+    }
+}
