@@ -23,6 +23,11 @@ namespace UnityEngine
             return (float)Math.Tan(f);
         }
 
+        public static float Abs(float f)
+        {
+            return Math.Abs(f);
+        }
+
         public static float Floor(float f)
         {
             return (float)Math.Floor(f);
