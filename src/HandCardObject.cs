@@ -1,14 +1,6 @@
 using UnityEngine;
 using TMPro;
 
-public enum HandCardState
-{
-	InHand,
-	TileToCard,
-	Returning,
-	Borrowed,
-}
-
 public class HandCardObject : MonoBehaviour
 {
 	[SerializeField] private GameObject mActionHighlight;
