@@ -89,6 +89,24 @@ namespace Netrunner.Tests
             Assert.Equal(MatchState.Ended, host.GetGameSession().TimingEngine.GetMatchState());
         }
 
+        [Fact]
+        public void NetworkClientReportsAFailedConnection()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+
+            var client = new NetworkClient();
+            var failed = new System.Threading.ManualResetEventSlim();
+            client.Connected += () => Assert.Fail("connected to a closed port");
+            client.ConnectFailed += failed.Set;
+            client.DirectConnectNonBlocking("127.0.0.1", port);
+
+            Assert.True(failed.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(client.IsConnected());
+        }
+
         static ClientToServerResponse Wrap(DecisionResponse response)
         {
             return new ClientToServerResponse() { Response = response, Type = response.GetType().ToString() };
