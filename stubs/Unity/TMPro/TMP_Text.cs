@@ -1,11 +1,13 @@
 // Stand-in for TextMesh Pro's TMPro.TMP_Text: holds the text it would show. With no font to measure, a line is a
-// line of the text and its height is 1.2 times the font size.
+// line of the text and its height is 1.2 times TMP's default font size (36).
 using UnityEngine.UI;
 
 namespace TMPro
 {
     public abstract class TMP_Text : MaskableGraphic
     {
+        private const float kFontSize = 36f;
+
         private readonly TMP_TextInfo mTextInfo = new TMP_TextInfo();
         private string mText = "";
 
@@ -14,8 +16,6 @@ namespace TMPro
             get { return mText; }
             set { mText = value ?? ""; }
         }
-
-        public float fontSize { get; set; } = 36f;
 
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
 
@@ -30,7 +30,7 @@ namespace TMPro
 
         public float preferredHeight
         {
-            get { return textInfo.lineCount * fontSize * 1.2f; }
+            get { return textInfo.lineCount * kFontSize * 1.2f; }
         }
 
         public void SetText(string sourceText)

@@ -31,11 +31,6 @@ namespace UnityEngine
             return mGameObject.GetComponent<T>();
         }
 
-        public T[] GetComponents<T>()
-        {
-            return mGameObject.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return mGameObject.GetComponentInChildren<T>();

@@ -1,6 +1,8 @@
 // Stand-in only (no such class in Unity): records what each OnGUI call draws in a frame, in order, so the host can show
 // it as text, and carries one action the host asks for (click a button or toggle, type into a text field, pick in a
-// selection grid) to the control with the same index and text in the next frame's OnGUI pass.
+// selection grid) to the control with the same index and text in the next frame's OnGUI pass. A request names a
+// control of the last pass (false if there is none of that kind there); ActionApplied tells whether it took effect.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -47,28 +49,28 @@ namespace UnityEngine
 
         public static bool ActionApplied { get; private set; }
 
-        public static void Click(int index)
+        public static bool Click(int index)
         {
-            Request(index, null, 0);
+            return Request(index, text: null, choice: 0, GUIControlType.Button, GUIControlType.Toggle);
         }
 
-        public static void SetText(int index, string text)
+        public static bool SetText(int index, string text)
         {
-            Request(index, text, 0);
+            return Request(index, text, 0, GUIControlType.TextField);
         }
 
-        public static void Choose(int index, int choice)
+        public static bool Choose(int index, int choice)
         {
-            Request(index, null, choice);
+            return Request(index, null, choice, GUIControlType.SelectionGrid);
         }
 
-        private static void Request(int index, string text, int choice)
+        private static bool Request(int index, string text, int choice, params GUIControlType[] types)
         {
             ActionApplied = false;
-            if (index < 0 || index >= Controls.Count)
+            sActionIndex = -1;
+            if (index < 0 || index >= Controls.Count || Array.IndexOf(types, Controls[index].Type) < 0)
             {
-                sActionIndex = -1;
-                return;
+                return false;
             }
             GUIControl control = Controls[index];
             sActionIndex = index;
@@ -76,6 +78,7 @@ namespace UnityEngine
             sActionKey = Key(control);
             sActionText = text;
             sActionChoice = choice;
+            return true;
         }
 
         private static string Key(GUIControl control)

@@ -153,7 +153,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
             foreach (Component component in mComponents)

@@ -12,8 +12,6 @@ namespace UnityEngine
 
         public static Action<int> SceneBuilder { get; set; }
 
-        public static int ActiveSceneIndex { get; private set; } = -1;
-
         public static GameObject CreatePrefab(string name, params Type[] components)
         {
             return new GameObject(name, true, components);
@@ -22,7 +20,6 @@ namespace UnityEngine
         public static void LoadScene(int buildIndex)
         {
             SceneObjects.DestroyAllSceneObjects();
-            ActiveSceneIndex = buildIndex;
             SceneObjects.Loading = true;
             try
             {
