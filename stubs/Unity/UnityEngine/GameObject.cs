@@ -1,7 +1,8 @@
-// Stand-in for Unity's UnityEngine.GameObject: holds its components; the scene is the list of live objects.
+// Stand-in for Unity's UnityEngine.GameObject: holds its components; the scene is the list of live objects. UI graphics,
+// scroll rects and canvases get a RectTransform when added, as Unity's RequireComponent gives them.
 using System;
 using System.Collections.Generic;
-using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -61,6 +62,11 @@ namespace UnityEngine
 
         public bool activeInHierarchy
         {
+            get { return ActiveInTree && !mTransform.Root.gameObject.IsAsset; }
+        }
+
+        private bool ActiveInTree
+        {
             get
             {
                 if (!mActiveSelf || IsDestroyed)
@@ -68,11 +74,7 @@ namespace UnityEngine
                     return false;
                 }
                 Transform parent = mTransform.parent;
-                if (ReferenceEquals(parent, null))
-                {
-                    return !IsAsset;
-                }
-                return parent.gameObject.activeInHierarchy;
+                return ReferenceEquals(parent, null) || parent.gameObject.ActiveInTree;
             }
         }
 
@@ -127,7 +129,8 @@ namespace UnityEngine
 
         private static bool NeedsRectTransform(Type componentType)
         {
-            return typeof(UIBehaviour).IsAssignableFrom(componentType) || typeof(Canvas).IsAssignableFrom(componentType);
+            return typeof(Graphic).IsAssignableFrom(componentType) || typeof(ScrollRect).IsAssignableFrom(componentType)
+                || typeof(Canvas).IsAssignableFrom(componentType);
         }
 
         internal void Attach(Component component)
@@ -173,7 +176,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!includeInactive && !ActiveInTree)
             {
                 return default(T);
             }
@@ -207,7 +210,7 @@ namespace UnityEngine
 
         private void CollectInChildren<T>(List<T> result, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!includeInactive && !ActiveInTree)
             {
                 return;
             }

@@ -21,6 +21,11 @@ namespace UnityEngine
             get { return mChildren; }
         }
 
+        internal Transform Root
+        {
+            get { return ReferenceEquals(mParent, null) ? this : mParent.Root; }
+        }
+
         public Transform parent
         {
             get { return mParent; }
