@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Linq;
 using Netrunner.Engine;
 
@@ -6,20 +7,28 @@ namespace Netrunner.Protocol
     public class AvailableActionModel
     {
         public PlayerActionType Type;
-        public int Card1Id;
-        public int Card2Id;
-        public int AbilityId;
-        public int ServerId;
-        public int AbilityActivationSourceId;
-        public int TriggerId;
+        [DefaultValue(-1)]
+        public int Card1Id = -1;
+        [DefaultValue(-1)]
+        public int Card2Id = -1;
+        [DefaultValue(-1)]
+        public int AbilityId = -1;
+        [DefaultValue(-1)]
+        public int ServerId = -1;
+        [DefaultValue(-1)]
+        public int AbilityActivationSourceId = -1;
+        [DefaultValue(-1)]
+        public int TriggerId = -1;
         public AutoTriggerStep AutoTriggerStep;
         public bool IsAssumedTrigger;
         public bool IsMandatoryTrigger;
         public bool ConfirmNoRezBeforeStartOfTurn;
         public int CreditCostModifier;
         public int InstallRezTotalDiscount;
-        public int InstallDiscountAmount;
-        public int DestinationIndex;
+        [DefaultValue(-1)]
+        public int InstallDiscountAmount = -1;
+        [DefaultValue(-1)]
+        public int DestinationIndex = -1;
         public bool IgnoreAdditionalCosts;
         public bool IgnoreAllCosts;
         public bool IgnoreCreditCosts;

@@ -101,7 +101,7 @@ namespace Netrunner.Protocol
         public bool CanJackOut;
         public override bool IsSatisfiedBy(DecisionResponse baseResponse, GameSession gameSession)
         {
-            return !(baseResponse is JackOutOrContinueDecisionResponse joc && joc.Choice == JackOutDecision.JackOut &&
+            return baseResponse is JackOutOrContinueDecisionResponse joc && !(joc.Choice == JackOutDecision.JackOut &&
                      !CanJackOut);
         }
     }
