@@ -34,7 +34,7 @@ namespace Netrunner.Ai
         private readonly int mMaxDepth;
         private readonly DecisionLogic mCheckSuccess;
         private readonly DecisionLogic mCheckTerminal;
-        private readonly Func<GameSession, DecisionResponse, bool, double> mCalculateValue;
+        private readonly GameSession.AiEvalFuncDelegate mCalculateValue;
         private readonly LogMode mLogMode;
         private int mNextNodeId;
 
@@ -44,7 +44,7 @@ namespace Netrunner.Ai
             int maxNodes, int maxDepth,
             DecisionLogic checkSuccess,
             DecisionLogic checkTerminal,
-            Func<GameSession, DecisionResponse, bool, double> calculateValue,
+            GameSession.AiEvalFuncDelegate calculateValue,
             LogMode logMode)
         {
             mSearchingPlayer = searchingPlayer;
