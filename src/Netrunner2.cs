@@ -11,21 +11,15 @@ namespace Netrunner.Ai
     /// </summary>
     public partial class CardStrategyHints
     {
-        private readonly StrategyStateCache mStrategyStateCache;
-        public CorpStrategyParameters CorpStrategyParameters;
-        private readonly System.Threading.ThreadLocal<HashSet<(ulong GameStateHash, string ServerKey)>> mComputingProtectionScore =
-            new System.Threading.ThreadLocal<HashSet<(ulong, string)>>(() => new HashSet<(ulong, string)>());
-
-        public List<CardInstance> RunnerCachedCardsInHandWorthKeeping = new List<CardInstance>();
-        public List<(AvailableActionModel, ActionPriorityLabel)> CorpLastRankedActionModels = null;
-        public List<AvailableActionModel> RunnerLastRankedActionModels = null;
-
         // Caches the raw protection score per state hash and server key.
         // Keyed by state hash so entries from previous states are implicitly invalid (new key → miss).
         // Never cleared between evaluations; ConcurrentDictionary provides thread safety.
         private static readonly System.Collections.Concurrent.ConcurrentDictionary<ulong,
             System.Collections.Concurrent.ConcurrentDictionary<string, double>> sCorpProtectionScoresByState =
             new System.Collections.Concurrent.ConcurrentDictionary<ulong, System.Collections.Concurrent.ConcurrentDictionary<string, double>>();
+
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<(ulong, bool), string> sCorpServerToProtectKeyByState =
+            new System.Collections.Concurrent.ConcurrentDictionary<(ulong, bool), string>();
 
         public double GetCardProtectionValue(CGameState gameState, CardInstance card, Server server, bool bonusForOtherIce = true, bool bonusForUnrezzed = true)
         {
@@ -63,7 +57,7 @@ namespace Netrunner.Ai
                     }
                     if (card.HostChildren.Count > 0)
                     {
-                        if (!card.CardRules.GetStaticAbilities().Any(s => s.StateEffect is LoseAllAbilitiesState))
+                        if (!card.CardRules.GetStaticAbilities().Any(s => s.StateEffectGenerator(card) is LoseAllAbilitiesState))
                         {
                             foreach (CardInstance hostedCard in card.HostChildren)
                             {
@@ -494,7 +488,7 @@ namespace Netrunner.Ai
             TimingEngine timingEngine = gameState.HACK_GetTimingEngine();
             if (GetPlayerTurn(gameState) == PlayerSide.Runner && timingEngine.GetTurnState() != TurnState.RunnerPreTurnBeginsWindow && timingEngine.GetTurnState() != TurnState.RunnerTurnInitialize && timingEngine.GetTurnState() != TurnState.RunnerTurnBegins)
             {
-                if (gameState.GetRemainingClicks(PlayerSide.Runner) < 1 && (timingEngine.GetRunState() == RunState.RunNone || gameState.CurrentServer != server))
+                if (gameState.GetRemainingClicks(PlayerSide.Runner) < 1 && (timingEngine.GetRunState() == RunState.None || gameState.CurrentServer != server))
                 {
                     cardDraw = 3; // Runner has no clicks left, but the Corp still needs a buffer for money/advancements.
                 }
@@ -558,7 +552,7 @@ namespace Netrunner.Ai
         {
             var result = new List<AvailableActionModel>();
 
-            bool mightTakeDamage = GetCachedRunDamageOrFallback(gameState.CurrentServer) > 0;
+            bool mightTakeDamage = GetCachedRunDamageOrFallback(gameState.CurrentServer, 0) > 0;
             int runningCredits = 0;
             int runningMem = 0;
             int availableMem = GetAvailableMemory(gameState);

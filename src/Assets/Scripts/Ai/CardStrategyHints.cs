@@ -6,32 +6,14 @@ using Netrunner.Engine;
 using Netrunner.Protocol;
 using UnityEngine.Profiling;
 using Ability = Netrunner.Engine.Ability;
-using AdditionalCostToPlay = Netrunner.Engine.AdditionalCostToPlay;
 using CardInstance = Netrunner.Engine.CardInstance;
-using CardSubroutineCompletionInfo = Netrunner.Engine.CardSubroutineCompletionInfo;
 using CGameState = Netrunner.Engine.CGameState;
 using ExecutionContext = Netrunner.Engine.ExecutionContext;
-using ExecutionContextStage = Netrunner.Engine.ExecutionContextStage;
 using GameSession = Netrunner.Engine.GameSession;
-using HistoryTriggerAbility = Netrunner.Engine.HistoryTriggerAbility;
-using ICECountOption = Netrunner.Engine.ICECountOption;
 using LoseAllAbilitiesState = Netrunner.Engine.LoseAllAbilitiesState;
-using PaymentSetup = Netrunner.Engine.PaymentSetup;
-using PlayRestriction = Netrunner.Engine.PlayRestriction;
-using RemotesWithMaxCountOption = Netrunner.Engine.RemotesWithMaxCountOption;
-using RemotesWithMinCountOption = Netrunner.Engine.RemotesWithMinCountOption;
-using RequirementOption = Netrunner.Engine.RequirementOption;
-using Response = Netrunner.Engine.Responses.Response;
 using RulesStateMachine = Netrunner.Engine.RulesStateMachine;
-using RunResult = Netrunner.Engine.RunResult;
-using RunResultDetails = Netrunner.Engine.RunResultDetails;
 using RunStartRecord = Netrunner.Engine.RunStartRecord;
 using Server = Netrunner.Engine.Server;
-using Side = Netrunner.Cards.Side;
-using Subroutine = Netrunner.Engine.Subroutine;
-using TemporaryChange = Netrunner.Engine.TemporaryChange;
-using Trash = Netrunner.Engine.Trash;
-using TriggeringEvent = Netrunner.Engine.TriggeringEvent;
 
 namespace Netrunner.Ai
 {
@@ -63,7 +45,7 @@ namespace Netrunner.Ai
                     var oldPotential = RunPlanning.Potential;
                     var oldServer = RunPlanning.Server;
                     var oldIsRunToTax = RunPlanning.IsRunToTax;
-                    RunPlanning.Potential = GetCachedServerPotentialOrFallback(server);
+                    RunPlanning.Potential = GetCachedServerPotentialOrFallback(server, RunnerStrategyParameters.ServerPotentialFallback);
                     RunPlanning.Server = server;
                     RunPlanning.IsRunToTax = false;
 
@@ -97,7 +79,7 @@ namespace Netrunner.Ai
 
         public static bool HasServerBeenSuccessfullyRunThisTurn(CGameState gameState, Server server)
         {
-            return gameState.TurnHistory.Any(rsr => rsr.InitialTarget == server);
+            return gameState.TurnHistory.Any<RunStartRecord>(rsr => rsr.InitialTarget == server);
         }
 
         public bool IsInstalledCardObsolete(CGameState gameState, CardInstance card)
@@ -466,6 +448,9 @@ namespace Netrunner.Ai
                     : gameState.GetGripForPlayOrInstall().Concat(gameState.Heap))
                 .Select(c => c.InstanceID).ToHashSet();
 
+            var IsLimitReachedForTarget = TerminateWhenPersonalDecisionBreaksReachMaximum(playerSide, targetCreditsInPool, targetCardsInHand, targetClicks);
+            var GetCurrentPlayerWefPlayTiming = GetPersonalBoardStateEvalFunction(playerSide);
+            var IsValidNonCheatingNonRunAction = OnlyPermitCardInstances(playerSide, cardInstancesPermittedToPlayOrInstall);
             var bfs = new BreadthFirstSearch(playerSide, mCardDatabase, this, 100, 50, IsLimitReachedForTarget, IsLimitReachedForTarget,
                 GetCurrentPlayerWefPlayTiming, BreadthFirstSearch.LogMode.Concise)
             {

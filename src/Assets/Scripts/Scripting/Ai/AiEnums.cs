@@ -107,6 +107,10 @@ namespace Netrunner.Ai
         MoveRezzedUpgrade,
         OrderCards,
         ModifyIceProtectionValue,
+        Both,
+        Runner,
+        Corporation,
+        Credits,
     }
 
     public enum Null
@@ -123,6 +127,7 @@ namespace Netrunner.Ai
         Rez,
         Installed,
         InHand,
+        PreTurn,
     }
 
     public enum TopOrBottom
