@@ -113,7 +113,7 @@ namespace Netrunner.Ai
                 if (!breachableCards.Any(c => session.GameState.IsIncapacitated(c, c.Zone, PlayerSide.Corporation)))
                 {
                     // Can't access any cards that are trashable by corp (e.g. hedge fund), no card draw needed!
-                    if (!breachableCards.Any(c => c.Zone == ZoneConstants.RnD || session.GameState.IsUnableToTrash(c, c.Zone, PlayerSide.Corporation)))
+                    if (!breachableCards.Any(c => c.Zone == CardInstanceZoneType.RnD || session.GameState.IsUnableToTrash(c, c.Zone, PlayerSide.Corporation)))
                     {
                         // Everything is trashable, what's the most expensive?
                         int maximumTrashCreditCostOfBreachableCards = cardStrategyHints.GetMaxTrashCreditCostThatCouldBeAccessed(session.GameState, attackedServer, PlayerSide.Runner);
@@ -188,13 +188,13 @@ namespace Netrunner.Ai
             if (!runCalculatorFlags.AllowJackOut)
             {
                 // Find ice we don't know metadata about
-                List<CardInstance> allUnknownIce = attackedServer.Ice.Where(c => c.FaceUp == false && !runnerKnowledgeStream.ContainsKey(c)).ToList();
+                List<CardInstance> allUnknownIce = attackedServer.Ice.Where(c => !c.CanBeSeenByPlayer(PlayerSide.Runner) && !runnerKnowledgeStream.IsCardKnown(c)).ToList();
                 if (allUnknownIce.Count > 0)
                 {
                     string failedToBreakIceReason = $"of the {attackedServer.Ice.Count} ice in server, there's {allUnknownIce.Count} unknown. ";
                     if (attackedServer.Ice.Count > allUnknownIce.Count)
                     {
-                        failedToBreakIceReason += $"(known are {string.Join(", ", attackedServer.Ice.Where(c => c.FaceUp == true || runnerKnowledgeStream.ContainsKey(c)).Select(c => c.Info.Title).ToList())}) ";
+                        failedToBreakIceReason += $"(known are {string.Join(", ", attackedServer.Ice.Where(c => c.CanBeSeenByPlayer(PlayerSide.Runner) || runnerKnowledgeStream.IsCardKnown(c)).Select(c => c.Info.Title).ToList())}) ";
                     }
 
                     CardInstance currentBarrier = session.GameState.Rig.FirstOrDefault(c => c.IsIcebreakerFor(Subtype.Barrier));
@@ -280,7 +280,7 @@ namespace Netrunner.Ai
                     int breakIceAmountOnServer = Math.Min(session.GameState.IceRemainingInRun, attackedServer.Ice.Count);
                     if (logFunc != null)
                     {
-                        logFunc("[DEBUG Ice in server: " + string.Join(", ", attackedServer.Ice.GetRange(0, breakIceAmountOnServer).Select(c => c.FaceUp ? c.Info.Title : (runnerKnowledgeStream.ContainsKey(c) ? runnerKnowledgeStream.GetMostLikelyCard(c, session.GameState).Info.Title : "UNKNOWN"))) + "]");
+                        logFunc("[DEBUG Ice in server: " + string.Join(", ", attackedServer.Ice.GetRange(0, breakIceAmountOnServer).Select(c => c.CanBeSeenByPlayer(PlayerSide.Runner) ? c.Info.Title : (runnerKnowledgeStream.IsCardKnown(c) ? runnerKnowledgeStream.GetPossibleCards(c, session.GameState).OrderByDescending(p => p.Value).First().Key.Info.Title : "UNKNOWN"))) + "]");
                     }
                     if (runnerHasRightIcebreakerInstalled || cardStrategyHints.RunPlanning.IsRunToTax) // If it's a tax run we calculate a budget the first unknown ice. We assume we can install a good enough breaker next turn and break the first ice and tax.
                     {
@@ -411,25 +411,25 @@ namespace Netrunner.Ai
                 logFunc($"Modification to simulation: Corp {modificationToCorpSimulationCredits} credits ({previousSession.GameState.CorpCredits} to {session.GameState.CorpCredits}){converageString}, Runner {modificationToRunnerSimulationCredits} credits ({previousSession.GameState.RunnerCredits} to {session.GameState.RunnerCredits})");
             }
 
-            List<int> knownCardIDs = session.GameState.AllCardInstances.Where(c => c.FaceUp).Select(c => c.InstanceID).ToList();
+            List<int> knownCardIDs = session.GameState.AllCardInstances.Where(c => c.CanBeSeenByPlayer(PlayerSide.Runner)).Select(c => c.InstanceID).ToList();
 
             // Figure out if we could risk running and not getting agenda
             bool willCertainlyAccessAgenda = false;
             if (attackedServer is Archives archives)
             {
-                willCertainlyAccessAgenda = archives.Discard.Any(c => c.Info.Types.Contains(CardType.Agenda));
+                willCertainlyAccessAgenda = archives.Discard.Any(c => c.Info.Type == CardType.Agenda);
             }
             else if (attackedServer is RnD rnd)
             {
-                willCertainlyAccessAgenda = session.GameState.RnDTop(session.GameState.CalculateHQorRnDNonRootAccessLimit(rnd)).Any(c => c.Info.Types.Contains(CardType.Agenda));
+                willCertainlyAccessAgenda = session.GameState.RnDTop(session.GameState.CalculateHQorRnDNonRootAccessLimit(rnd)).Any(c => c.Info.Type == CardType.Agenda);
             }
             else if (attackedServer is HQ hq)
             {
-                willCertainlyAccessAgenda = session.GameState.CalculateHQorRnDNonRootAccessLimit(hq) > session.GameState.HQ.Hand.Count - session.GameState.HQ.Hand.Count(c => c.FaceUp);
+                willCertainlyAccessAgenda = session.GameState.CalculateHQorRnDNonRootAccessLimit(hq) > session.GameState.HQ.Hand.Count - session.GameState.HQ.Hand.Count(c => c.CanBeSeenByPlayer(PlayerSide.Runner));
             }
             else
             {
-                willCertainlyAccessAgenda = attackedServer.Root.Any(c => c.FaceUp && c.Info.Types.Contains(CardType.Agenda));
+                willCertainlyAccessAgenda = attackedServer.Root.Any(c => c.CanBeSeenByPlayer(PlayerSide.Runner) && c.Info.Type == CardType.Agenda);
             }
 
             List<PlayerActionType> successfulAccessTypes;
@@ -443,8 +443,8 @@ namespace Netrunner.Ai
             }
 
             int initialVirusCounters = session.GameState.Rig.Sum(c => c.VirusCounters);
-            int initialCorpAgendaCounters = session.GameState.CorpScorePile.Sum(c => c.AgendaPointCounters);
-            int initialStealthCredits = session.GameState.Rig.Sum(c => c.StealthCredits);
+            int initialCorpAgendaCounters = session.GameState.CorpScorePile.Sum(c => c.AgendaCounters);
+            int initialStealthCredits = session.GameState.Rig.Sum(c => c.GetFinalSubtypes().Contains(Subtype.Stealth) ? c.Credits : 0);
             int initialCorpField = session.GameState.GetInstalledCorpCards().Count;
             
             int attackedServerID = session.GameState.TurnHistory.GetMostRecentRunStart().InitialTarget.InstanceID;
@@ -454,17 +454,45 @@ namespace Netrunner.Ai
             int initialCorpCredits = session.GameState.CorpCredits;
             int initialRunnerCredits = session.GameState.RunnerCredits - modificationToRunnerSimulationCredits;
             int initialRemainingClicks = session.GameState.GetRemainingClicks(PlayerSide.Runner);
-            int initialDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.DamageTotal);
-            int initialCoreDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.CoreDamage);
+            int initialDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.AmountSuccessful);
+            int initialCoreDamage = session.GameState.TurnHistory.OfType<DamageRecord>().Sum(c => c.Type == DamageType.Core ? c.AmountSuccessful : 0);
             int initialGripCards = session.GameState.GripCountForRevealOrTrash;
             int initialRigCards = session.GameState.Rig.Count;
-            int initialHostedRunnerCards = session.GameState.Rig.Sum(c => c.HostedCards.Count);
+            int initialHostedRunnerCards = session.GameState.Rig.Sum(c => c.HostChildren.Count(hc => hc.Info.Side == PlayerSide.Runner));
             int initialTags = session.GameState.Tags;
             int initialScoreDiff = session.GameState.RunnerScore - session.GameState.CorpScore;
-            int initialDerezzed = session.GameState.TurnHistory.OfType<DerezRecord>().Sum(c => c.IsIce ? 1 : 0);
+            double initialDerezzed = session.GameState.TurnHistory.OfType<DerezRecord>().Sum(c => cardStrategyHints.GetRoughEstimatedValueOfRunnerTrashingCorpCard(session.GameState, c.DerezzedCard));
+
+            var runValueCalculator = new RunValueCalculator()
+            {
+                cardStrategyHints = cardStrategyHints,
+                runCalculatorFlags = runCalculatorFlags,
+                requiredFinalActionType = requiredFinalActionType,
+                successfulAccessTypes = successfulAccessTypes,
+                modificationToCorpSimulationCredits = modificationToCorpSimulationCredits,
+                attackedServerID = attackedServerID,
+                initialVirusCounters = initialVirusCounters,
+                initialCorpAgendaCounters = initialCorpAgendaCounters,
+                initialStealthCredits = initialStealthCredits,
+                initialCorpField = initialCorpField,
+                initialCardsInAttackedServerOrRoot = initialCardsInAttackedServerOrRoot,
+                initialRnDCards = initialRnDCards,
+                initialHQCards = initialHQCards,
+                initialCorpCredits = initialCorpCredits,
+                initialRunnerCredits = initialRunnerCredits,
+                initialRemainingClicks = initialRemainingClicks,
+                initialDamage = initialDamage,
+                initialCoreDamage = initialCoreDamage,
+                initialGripCards = initialGripCards,
+                initialRigCards = initialRigCards,
+                initialHostedRunnerCards = initialHostedRunnerCards,
+                initialTags = initialTags,
+                initialScoreDiff = initialScoreDiff,
+                initialDerezzed = initialDerezzed,
+            };
 
             // Restrict to clicks required only to save breach if required
-            RunPath sequenceRunnerTaking = new BreadthFirstSearch(PlayerSide.Runner, cardDatabase, cardStrategyHints, 400, 100, RunnerRunFlow, CorpSimFlow, CorpEvalFunction, BreadthFirstSearch.LogMode.Concise)
+            RunPath sequenceRunnerTaking = new BreadthFirstSearch(PlayerSide.Runner, cardDatabase, cardStrategyHints, 400, 100, runValueCalculator.RunnerRunFlow, runValueCalculator.CorpSimFlow, runValueCalculator.RunValueFunction, BreadthFirstSearch.LogMode.Concise)
             {
                 ProgressFunc = progressFunc,
                 AllowJackOut = runCalculatorFlags.AllowJackOut,
