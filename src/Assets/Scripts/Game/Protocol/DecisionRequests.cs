@@ -278,6 +278,10 @@ namespace Netrunner.Protocol
     {
         public List<int> OptionIds;
         public List<bool> EnabledOptions;
+        public override bool IsSatisfiedBy(DecisionResponse baseResponse, GameSession gameSession)
+        {
+            return baseResponse is SelectServerResponse;
+        }
     }
 
     public class ChooseNextAccessRequest : DecisionRequest
