@@ -1,0 +1,112 @@
+// Stand-in for the Unity player's screen (no such class in Unity): what the UI shows, as numbered lines of text.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UnityPlayer
+{
+    public class TextScreen
+    {
+        private List<Button> mButtons = new List<Button>();
+
+        public static bool MatchHasEnded()
+        {
+            return UnityEngine.Object.FindObjectOfType<MatchEndPanel>() != null;
+        }
+
+        public void Print()
+        {
+            Console.WriteLine("-- IMGUI --");
+            foreach (var control in GUIRecorder.Controls)
+            {
+                var state = control.Type == GUIControlType.Toggle ? (control.IsOn ? " [x]" : " [ ]") : "";
+                var choices = control.Choices != null ? " {" + string.Join(" | ", control.Choices) + "} chosen " + control.Selected : "";
+                var enabled = control.Enabled ? "" : " (disabled)";
+                Console.WriteLine($"g{control.Index} {control.Type}{state} {Plain(control.Text)}{choices}{enabled}");
+            }
+
+            Console.WriteLine("-- UI --");
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => !OnCard(t.transform) && !InButton(t.transform)))
+            {
+                Line(text.name, text.text);
+            }
+            foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !OnCard(t.transform) && !InButton(t.transform)))
+            {
+                Line(text.name, text.text);
+            }
+            foreach (var field in UnityEngine.Object.FindObjectsOfType<TMP_InputField>())
+            {
+                Console.WriteLine($"{field.name}: [{field.text}]");
+            }
+
+            mButtons = UnityEngine.Object.FindObjectsOfType<Button>().ToList();
+            for (var i = 0; i < mButtons.Count; i++)
+            {
+                Console.WriteLine($"b{i} {Label(mButtons[i])}{(mButtons[i].interactable ? "" : " (disabled)")}");
+            }
+        }
+
+        public bool ClickButton(string numberOrLabel)
+        {
+            var button = int.TryParse(numberOrLabel, out var index) && index >= 0 && index < mButtons.Count
+                ? mButtons[index]
+                : UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => Label(b) == numberOrLabel);
+            if (!button || !button.gameObject.activeInHierarchy || !button.interactable)
+            {
+                return false;
+            }
+            button.onClick.Invoke();
+            return true;
+        }
+
+        private static string Label(Button button)
+        {
+            var label = button.GetComponentsInChildren<TMP_Text>().Select(t => t.text)
+                .Concat(button.GetComponentsInChildren<Text>().Select(t => t.text))
+                .FirstOrDefault(t => !string.IsNullOrWhiteSpace(t));
+            return Plain(string.IsNullOrEmpty(label) ? button.name : label);
+        }
+
+        private static void Line(string name, string text)
+        {
+            if (!string.IsNullOrWhiteSpace(text))
+            {
+                Console.WriteLine($"{name}: {Plain(text)}");
+            }
+        }
+
+        private static string Plain(string text)
+        {
+            text = Regex.Replace(text ?? "", "<sprite name=\"?([^\">]*)\"?>", "[$1]");
+            return Regex.Replace(text, "<[^>]*>", "").Replace("\n", " / ");
+        }
+
+        private static bool OnCard(Transform transform)
+        {
+            for (; transform != null; transform = transform.parent)
+            {
+                if (transform.GetComponent<CardObject>() != null || transform.GetComponent<HandCardObject>() != null)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private static bool InButton(Transform transform)
+        {
+            for (; transform != null; transform = transform.parent)
+            {
+                if (transform.GetComponent<Button>() != null)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
