@@ -17,6 +17,8 @@ namespace UnityPlayer
             "  gui N|LABEL      click IMGUI button or toggle g<N> (or the one showing LABEL)\n" +
             "  type N TEXT      type TEXT into IMGUI text field g<N>\n" +
             "  button N|LABEL   click uGUI button b<N> (or the one showing LABEL)\n" +
+            "  input NAME TEXT  type TEXT into the uGUI input field NAME (\\n for a new line)\n" +
+            "  choose NAME N    pick option N of the uGUI dropdown NAME\n" +
             "  key K [K ...]    hold keys for one frame (KeyCode names: key LeftControl LeftShift D)\n" +
             "  until-end [N]    run frames until the match ends (at most N, 20000 if left out)\n" +
             "  help, quit";
@@ -71,6 +73,14 @@ namespace UnityPlayer
                         break;
                     case "button":
                         Report(screen.ClickButton(string.Join(" ", words.Skip(1))), "no enabled uGUI button " + string.Join(" ", words.Skip(1)));
+                        RunFrames(1);
+                        break;
+                    case "input":
+                        Report(screen.SetInput(words[1], string.Join(" ", words.Skip(2)).Replace("\\n", "\n")), "no input field " + words[1]);
+                        RunFrames(1);
+                        break;
+                    case "choose":
+                        Report(screen.Choose(words[1], int.Parse(words[2])), "no dropdown " + words[1]);
                         RunFrames(1);
                         break;
                     case "key":

@@ -42,6 +42,10 @@ namespace UnityPlayer
             {
                 Console.WriteLine($"{field.name}: [{field.text}]");
             }
+            foreach (var dropdown in UnityEngine.Object.FindObjectsOfType<TMP_Dropdown>())
+            {
+                Console.WriteLine($"{dropdown.name}: {{{string.Join(" | ", dropdown.options.Select((o, i) => i + " " + o.text))}}} chosen {dropdown.value}");
+            }
 
             mButtons = UnityEngine.Object.FindObjectsOfType<Button>().ToList();
             for (var i = 0; i < mButtons.Count; i++)
@@ -60,6 +64,28 @@ namespace UnityPlayer
                 return false;
             }
             button.onClick.Invoke();
+            return true;
+        }
+
+        public bool SetInput(string name, string text)
+        {
+            var field = UnityEngine.Object.FindObjectsOfType<TMP_InputField>().FirstOrDefault(f => f.name == name);
+            if (!field)
+            {
+                return false;
+            }
+            field.text = text;
+            return true;
+        }
+
+        public bool Choose(string name, int index)
+        {
+            var dropdown = UnityEngine.Object.FindObjectsOfType<TMP_Dropdown>().FirstOrDefault(d => d.name == name);
+            if (!dropdown || index < 0 || index >= dropdown.options.Count)
+            {
+                return false;
+            }
+            dropdown.value = index;
             return true;
         }
 
