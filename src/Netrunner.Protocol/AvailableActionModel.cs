@@ -65,6 +65,16 @@ namespace Netrunner.Protocol
                    a.RemoveFromGameAfterResolvingEventOrOp == b.RemoveFromGameAfterResolvingEventOrOp;
         }
 
+        public override bool Equals(object obj)
+        {
+            return obj is AvailableActionModel other && AreEqual(this, other);
+        }
+
+        public override int GetHashCode()
+        {
+            return System.HashCode.Combine(Type, Card1Id, Card2Id, AbilityId, ServerId);
+        }
+
         public string GetAvailableActionString(CGameState gameState)
         {
             var card1 = gameState.GetInstanceFromId(Card1Id);
