@@ -107,6 +107,24 @@ namespace Netrunner.Tests
             Assert.False(client.IsConnected());
         }
 
+        [Fact]
+        public void OfferedActionsSurviveTheJsonTrip()
+        {
+            var driver = new MatchDriver(2);
+            driver.Start();
+            driver.Act(PlayerActionType.ClickForCredit);
+            var request = (AvailableActionsRequest)driver.Session.GetCurrentRequest();
+            request.Actions.Add(new AvailableActionModel() { Type = PlayerActionType.InstallCorp, Card1Id = 7, DestinationIndex = 0, InstallDiscountAmount = 0 });
+            var settings = new JsonSerializerSettings() { DefaultValueHandling = DefaultValueHandling.Ignore };
+
+            var received = JsonConvert.DeserializeObject<AvailableActionsRequest>(JsonConvert.SerializeObject(request, settings), settings);
+
+            Assert.Equal(request.Actions, received.Actions);
+            Assert.Equal(0, received.Actions.Last().DestinationIndex);
+            Assert.Equal(-1, received.Actions.First().Card1Id);
+            Assert.True(request.IsSatisfiedBy(new AvailableActionsResponse() { ChosenAction = received.Actions[0] }, driver.Session));
+        }
+
         static ClientToServerResponse Wrap(DecisionResponse response)
         {
             return new ClientToServerResponse() { Response = response, Type = response.GetType().ToString() };
