@@ -12,11 +12,12 @@ namespace UnityPlayer
 
         private const string Help =
             "Commands (one a line):\n" +
-            "  show             print the screen: IMGUI controls as g<N>, uGUI buttons as b<N>, visible texts\n" +
+            "  show             print the screen: IMGUI controls as g<N>, uGUI buttons as b<N>, things to press as p<N>, visible texts\n" +
             "  wait [N]         run N frames (1 if left out)\n" +
             "  gui N|LABEL      click IMGUI button or toggle g<N> (or the one showing LABEL)\n" +
             "  type N TEXT      type TEXT into IMGUI text field g<N>\n" +
             "  button N|LABEL   click uGUI button b<N> (or the one showing LABEL)\n" +
+            "  press N          press on p<N> (a deck on the deck list)\n" +
             "  input NAME TEXT  type TEXT into the uGUI input field NAME (\\n for a new line)\n" +
             "  choose NAME N    pick option N of the uGUI dropdown NAME\n" +
             "  key K [K ...]    hold keys for one frame (KeyCode names: key LeftControl LeftShift D)\n" +
@@ -73,6 +74,10 @@ namespace UnityPlayer
                         break;
                     case "button":
                         Report(screen.ClickButton(string.Join(" ", words.Skip(1))), "no enabled uGUI button " + string.Join(" ", words.Skip(1)));
+                        RunFrames(1);
+                        break;
+                    case "press":
+                        Report(screen.Press(int.Parse(words[1])), "nothing to press at p" + words[1]);
                         RunFrames(1);
                         break;
                     case "input":

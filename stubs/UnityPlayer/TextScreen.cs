@@ -12,6 +12,7 @@ namespace UnityPlayer
     public class TextScreen
     {
         private List<Button> mButtons = new List<Button>();
+        private List<MonoBehaviour> mPressables = new List<MonoBehaviour>();
 
         public static bool MatchHasEnded()
         {
@@ -47,6 +48,13 @@ namespace UnityPlayer
                 Console.WriteLine($"{dropdown.name}: {{{string.Join(" | ", dropdown.options.Select((o, i) => i + " " + o.text))}}} chosen {dropdown.value}");
             }
 
+            mPressables = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is UnityEngine.EventSystems.IPointerDownHandler).ToList();
+            for (var i = 0; i < mPressables.Count; i++)
+            {
+                var label = mPressables[i].GetComponentsInChildren<TMP_Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrWhiteSpace(t));
+                Console.WriteLine($"p{i} {mPressables[i].GetType().Name} {Plain(label ?? mPressables[i].name)}");
+            }
+
             mButtons = UnityEngine.Object.FindObjectsOfType<Button>().ToList();
             for (var i = 0; i < mButtons.Count; i++)
             {
@@ -64,6 +72,16 @@ namespace UnityPlayer
                 return false;
             }
             button.onClick.Invoke();
+            return true;
+        }
+
+        public bool Press(int index)
+        {
+            if (index < 0 || index >= mPressables.Count || !mPressables[index] || !mPressables[index].gameObject.activeInHierarchy)
+            {
+                return false;
+            }
+            ((UnityEngine.EventSystems.IPointerDownHandler)mPressables[index]).OnPointerDown(null);
             return true;
         }
 

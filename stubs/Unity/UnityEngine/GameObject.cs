@@ -176,10 +176,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            if (!includeInactive && !ActiveInTree)
-            {
-                return default(T);
-            }
             T own = GetComponent<T>();
             if (own != null)
             {
@@ -187,6 +183,10 @@ namespace UnityEngine
             }
             foreach (Transform child in mTransform.Children)
             {
+                if (!includeInactive && !child.gameObject.activeSelf)
+                {
+                    continue;
+                }
                 T found = child.gameObject.GetComponentInChildren<T>(includeInactive);
                 if (found != null)
                 {
@@ -208,16 +208,16 @@ namespace UnityEngine
             return result.ToArray();
         }
 
+        // As in Unity, the search starts at this object whatever its state and leaves out the inactive children below it
         private void CollectInChildren<T>(List<T> result, bool includeInactive)
         {
-            if (!includeInactive && !ActiveInTree)
-            {
-                return;
-            }
             result.AddRange(GetComponents<T>());
             foreach (Transform child in mTransform.Children)
             {
-                child.gameObject.CollectInChildren(result, includeInactive);
+                if (includeInactive || child.gameObject.activeSelf)
+                {
+                    child.gameObject.CollectInChildren(result, includeInactive);
+                }
             }
         }
 
