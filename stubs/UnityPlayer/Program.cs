@@ -32,6 +32,10 @@ namespace UnityPlayer
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "NetrunnerPlayer");
             Directory.CreateDirectory(Application.persistentDataPath);
 
+            if (args.Length == 2 && args[0] == "--replay")
+            {
+                SceneBuilder.ReplayToPlayBack = Newtonsoft.Json.JsonConvert.DeserializeObject<Replay>(File.ReadAllText(args[1]));
+            }
             Host.SceneBuilder = SceneBuilder.Build;
             Host.LoadScene(0);
             Host.RunFrame(FrameTime);
