@@ -722,12 +722,13 @@ namespace Netrunner.Engine
         public override bool ProhibitScore(CardInstance cardToScore)
         {
             if (mProhibitPredicate == null) {  return true; }
-            return mProhibitPredicate(new PredicateData() { CardToScore = cardToScore, AbilityActivationSource = this.AbilityActivationSource, GameState = this.GameState });
+            return mProhibitPredicate(new PredicateData() { CardToScore = cardToScore, CardSource = this.Owner, AbilityActivationSource = this.AbilityActivationSource, GameState = this.GameState });
         }
 
         public class PredicateData
         {
             public CardInstance CardToScore;
+            public CardInstance CardSource;
             public AbilityActivation AbilityActivationSource;
             public CGameState GameState;
         }

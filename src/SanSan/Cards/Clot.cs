@@ -9,7 +9,7 @@ namespace Netrunner.Cards.SanSan
     {
         public override void OnInstantiate()
         {
-            AddStaticAbility(card => new ProhibitScoreState(pData =>
+            AddStaticAbility(card => new CannotScoreAgendasState(pData =>
             {
                 return pData.GameState.TurnHistory
                         .Any<InstallRecord>(r => r.InstalledCard == pData.CardToScore);

@@ -72,7 +72,7 @@ namespace Netrunner.Cards.Liberation
                     { Type = PlayerActionType.PassPriority }).ToArray();
                 }, null)
                 .Instruction().InstructionCondition(data => data.ResolutionHistory.Any<InstallRecord>())
-                .Effects(data => new StateCreationEffect(new ProhibitScoreState(pData =>
+                .Effects(data => new StateCreationEffect(new CannotScoreAgendasState(pData =>
                     pData.CardToScore == pData.CardSource), RulesScope.Turn,
                 data.ResolutionHistory.OfType<InstallRecord>().Single().InstalledCard))
                 .Instruction().InstructionCondition(data => !data.SourceCard.Server.Ice.Any()).

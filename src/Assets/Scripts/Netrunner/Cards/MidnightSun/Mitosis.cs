@@ -37,7 +37,7 @@ public class Mitosis : CardRules
                     {
                         var cardToNotScoreOrRez = ir.InstalledCard;
                         re.Add(new StateCreationEffect(
-                            new ProhibitScoreState(
+                            new CannotScoreAgendasState(
                                 pData => pData.CardToScore == cardToNotScoreOrRez), RulesScope.Turn));
                         re.Add(new StateCreationEffect(
                             new ProhibitRezState(
