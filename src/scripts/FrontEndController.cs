@@ -40,6 +40,8 @@ public class FrontEndController : MonoBehaviour
     private DeckManager mDeckManager;
     [SerializeField]
     private Camera mMenuCamera;
+    [SerializeField]
+    private string mVersionServerUrl = "https://nr.server.example:5000";
 
     // ---------------------
     // Interface for Clients
@@ -145,8 +147,7 @@ public class FrontEndController : MonoBehaviour
         mMainMenu.Init(mDeckRepository, mImageCache);
         mDeckManager.Init(mDeckRepository, mImageCache, mCardDatabase);
 
-        string serverUrlString = "https://nr.server.example:5000";
-        mVersionCheckRequest = UnityWebRequest.Get($"{serverUrlString}/version/{NetrunnerGlobals.ClientVersion}");
+        mVersionCheckRequest = UnityWebRequest.Get($"{mVersionServerUrl}/version/{NetrunnerGlobals.ClientVersion}");
         mVersionCheckRequest.SendWebRequest();
 
         GoToMode(FrontEndMode.Main);

@@ -20,9 +20,16 @@ namespace UnityPlayer
             "  press N          press on p<N> (a deck on the deck list)\n" +
             "  input NAME TEXT  type TEXT into the uGUI input field NAME (\\n for a new line)\n" +
             "  choose NAME N    pick option N of the uGUI dropdown NAME\n" +
+            "  toggle NAME on|off  set the uGUI toggle NAME\n" +
             "  key K [K ...]    hold keys for one frame (KeyCode names: key LeftControl LeftShift D)\n" +
             "  until-end [N]    run frames until the match ends (at most N, 20000 if left out)\n" +
             "  help, quit";
+
+        private const string Options =
+            "Options: --replay FILE (a replay to play back), --version-server URL (default https://nr.server.example:5000),\n" +
+            "  --netrunnerdb URL (default https://netrunnerdb.com)";
+
+        private static bool sQuitting;
 
         public static int Main(string[] args)
         {
@@ -32,10 +39,26 @@ namespace UnityPlayer
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "NetrunnerPlayer");
             Directory.CreateDirectory(Application.persistentDataPath);
 
-            if (args.Length == 2 && args[0] == "--replay")
+            for (var i = 0; i < args.Length; i += 2)
             {
-                SceneBuilder.ReplayToPlayBack = Newtonsoft.Json.JsonConvert.DeserializeObject<Replay>(File.ReadAllText(args[1]));
+                var value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (value == null ? null : args[i])
+                {
+                    case "--replay":
+                        SceneBuilder.ReplayToPlayBack = Newtonsoft.Json.JsonConvert.DeserializeObject<Replay>(File.ReadAllText(value));
+                        break;
+                    case "--version-server":
+                        SceneBuilder.VersionServerUrl = value.TrimEnd('/');
+                        break;
+                    case "--netrunnerdb":
+                        SceneBuilder.NetrunnerDbUrl = value.TrimEnd('/');
+                        break;
+                    default:
+                        Console.WriteLine(Options);
+                        return 2;
+                }
             }
+            Application.quitting += () => sQuitting = true;
             Host.SceneBuilder = SceneBuilder.Build;
             Host.LoadScene(0);
             Host.RunFrame(FrameTime);
@@ -43,7 +66,7 @@ namespace UnityPlayer
             var screen = new TextScreen();
             Console.WriteLine(Help);
             string line;
-            while ((line = Console.ReadLine()) != null)
+            while (!sQuitting && (line = Console.ReadLine()) != null)
             {
                 var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0 || words[0].StartsWith("#"))
@@ -92,6 +115,10 @@ namespace UnityPlayer
                         Report(screen.Choose(words[1], int.Parse(words[2])), "no dropdown " + words[1]);
                         RunFrames(1);
                         break;
+                    case "toggle":
+                        Report(screen.SetToggle(words[1], words.Length > 2 && words[2] == "on"), "no enabled toggle " + words[1]);
+                        RunFrames(1);
+                        break;
                     case "key":
                         var keys = words.Skip(1).Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToList();
                         keys.ForEach(k => Input.SetKey(k, true));
@@ -107,12 +134,16 @@ namespace UnityPlayer
                         break;
                 }
             }
+            if (sQuitting)
+            {
+                Console.WriteLine("Application.Quit: the player ends");
+            }
             return 0;
         }
 
         private static void RunFrames(int count)
         {
-            for (var i = 0; i < count; i++)
+            for (var i = 0; i < count && !sQuitting; i++)
             {
                 Host.RunFrame(FrameTime);
             }

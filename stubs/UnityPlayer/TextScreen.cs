@@ -12,7 +12,6 @@ namespace UnityPlayer
     public class TextScreen
     {
         private List<Button> mButtons = new List<Button>();
-        private List<MonoBehaviour> mPressables = new List<MonoBehaviour>();
 
         public static bool MatchHasEnded()
         {
@@ -47,12 +46,16 @@ namespace UnityPlayer
             {
                 Console.WriteLine($"{dropdown.name}: {{{string.Join(" | ", dropdown.options.Select((o, i) => i + " " + o.text))}}} chosen {dropdown.value}");
             }
-
-            mPressables = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is UnityEngine.EventSystems.IPointerDownHandler).ToList();
-            for (var i = 0; i < mPressables.Count; i++)
+            foreach (var toggle in UnityEngine.Object.FindObjectsOfType<Toggle>())
             {
-                var label = mPressables[i].GetComponentsInChildren<TMP_Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrWhiteSpace(t));
-                Console.WriteLine($"p{i} {mPressables[i].GetType().Name} {Plain(label ?? mPressables[i].name)}");
+                Console.WriteLine($"{toggle.name}: {(toggle.isOn ? "[x]" : "[ ]")}{(toggle.interactable ? "" : " (disabled)")}");
+            }
+
+            var pressables = FindPressables();
+            for (var i = 0; i < pressables.Count; i++)
+            {
+                var label = pressables[i].GetComponentsInChildren<TMP_Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrWhiteSpace(t));
+                Console.WriteLine($"p{i} {pressables[i].GetType().Name} {Plain(label ?? pressables[i].name)}");
             }
 
             mButtons = UnityEngine.Object.FindObjectsOfType<Button>().ToList();
@@ -77,11 +80,12 @@ namespace UnityPlayer
 
         public bool Press(int index)
         {
-            if (index < 0 || index >= mPressables.Count || !mPressables[index] || !mPressables[index].gameObject.activeInHierarchy)
+            var pressables = FindPressables();
+            if (index < 0 || index >= pressables.Count)
             {
                 return false;
             }
-            ((UnityEngine.EventSystems.IPointerDownHandler)mPressables[index]).OnPointerDown(null);
+            ((UnityEngine.EventSystems.IPointerDownHandler)pressables[index]).OnPointerDown(null);
             return true;
         }
 
@@ -105,6 +109,22 @@ namespace UnityPlayer
             }
             dropdown.value = index;
             return true;
+        }
+
+        public bool SetToggle(string name, bool isOn)
+        {
+            var toggle = UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(t => t.name == name);
+            if (!toggle || !toggle.interactable)
+            {
+                return false;
+            }
+            toggle.isOn = isOn;
+            return true;
+        }
+
+        private static List<MonoBehaviour> FindPressables()
+        {
+            return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is UnityEngine.EventSystems.IPointerDownHandler).ToList();
         }
 
         private static string Label(Button button)

@@ -75,6 +75,7 @@ public class MainMenu : MonoBehaviour
         mChangeRunnerDeckButton.onClick.AddListener(() => { ChangeRunnerDeckClicked?.Invoke(); });
         mSettingsButton.onClick.AddListener(() => { ToggleSettingsPanel(); });
         mLocalTestButton.onClick.AddListener(() => { LocalTestClicked?.Invoke(); });
+        mMatchmakingButton.onClick.AddListener(() => { MatchmakingClicked?.Invoke(); });
         mManageDecksButton.onClick.AddListener(() => { ManageDecksClicked?.Invoke(); });
         mJoinButton.onClick.AddListener(() => { JoinWithFriendCodeClicked?.Invoke(mFriendCodeInputField.text); });
         mCopyToClipboardButton.onClick.AddListener(() => { GUIUtility.systemCopyBuffer = mFriendCodeReadOnlyField.text; });

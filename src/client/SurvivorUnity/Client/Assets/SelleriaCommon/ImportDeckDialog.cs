@@ -55,6 +55,9 @@ namespace Selleria.Common
         [SerializeField]
         private TMP_Dropdown mIdentityDropdown;
 
+        [SerializeField]
+        private string mNetrunnerDbUrl = "https://netrunnerdb.com";
+
         private UnityWebRequest mRequest;
 
         private Deck mImportedDeck;
@@ -193,7 +196,7 @@ namespace Selleria.Common
 
         private void StartImportUrl(Guid deckGuid)
         {
-            this.mRequest = UnityWebRequest.Get($"https://netrunnerdb.com/api/2.0/public/decklist/{deckGuid}");
+            this.mRequest = UnityWebRequest.Get($"{mNetrunnerDbUrl}/api/2.0/public/decklist/{deckGuid}");
             this.mRequest.SendWebRequest();
             this.mImportedDeck = null;
             this.HideError();
