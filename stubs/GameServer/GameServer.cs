@@ -1,11 +1,10 @@
-// Stand-in for the game's match server (not part of this project): matchmaking, friend matches and the version check.
+// Stand-in for the game's match server (not part of this project): matchmaking and friend matches.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using Netrunner.Engine;
 using Netrunner.Protocol;
@@ -17,21 +16,17 @@ namespace Netrunner.Server
     {
         private readonly CardDatabase mCardDatabase;
         private readonly Version mServerVersion;
-        private readonly Version mClientVersion;
         private readonly TcpListener mListener;
-        private readonly TcpListener mHttpListener;
         private readonly Dictionary<string, Connection> mFriendHosts = new Dictionary<string, Connection>();
         private readonly object mLock = new object();
         private Connection mWaitingClient;
         private int mNextClientId;
 
-        public GameServer(CardDatabase cardDatabase, int port, int httpPort, Version serverVersion, Version clientVersion)
+        public GameServer(CardDatabase cardDatabase, int port, Version serverVersion)
         {
             mCardDatabase = cardDatabase;
             mServerVersion = serverVersion;
-            mClientVersion = clientVersion;
             mListener = new TcpListener(IPAddress.Any, port);
-            mHttpListener = new TcpListener(IPAddress.Any, httpPort);
         }
 
         public int Port
@@ -39,23 +34,15 @@ namespace Netrunner.Server
             get { return ((IPEndPoint)mListener.LocalEndpoint).Port; }
         }
 
-        public int HttpPort
-        {
-            get { return ((IPEndPoint)mHttpListener.LocalEndpoint).Port; }
-        }
-
         public void Start()
         {
             mListener.Start();
-            mHttpListener.Start();
             StartThread(AcceptClients);
-            StartThread(AnswerVersionChecks);
         }
 
         public void Stop()
         {
             mListener.Stop();
-            mHttpListener.Stop();
         }
 
         private static void StartThread(ThreadStart start)
@@ -164,52 +151,6 @@ namespace Netrunner.Server
             else if (message.Response != null || message.ConcedeMsg != null)
             {
                 connection.Match?.Receive(connection, message);
-            }
-        }
-
-        private void AnswerVersionChecks()
-        {
-            try
-            {
-                while (true)
-                {
-                    using (var client = mHttpListener.AcceptTcpClient())
-                    {
-                        AnswerVersionCheck(client.GetStream());
-                    }
-                }
-            }
-            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
-            {
-            }
-        }
-
-        private void AnswerVersionCheck(NetworkStream stream)
-        {
-            try
-            {
-                var reader = new StreamReader(stream, Encoding.ASCII);
-                var requestLine = (reader.ReadLine() ?? "").Split(' ');
-                while (!string.IsNullOrEmpty(reader.ReadLine()))
-                {
-                }
-
-                var path = requestLine.Length > 1 ? requestLine[1] : "";
-                var status = "404 Not Found";
-                var body = "";
-                if (requestLine[0] == "GET" && path.StartsWith("/version/"))
-                {
-                    Console.WriteLine($"Version check from client {path.Substring("/version/".Length)}: server {mServerVersion}, client {mClientVersion}");
-                    status = "200 OK";
-                    body = JsonConvert.SerializeObject(new VersionInfo() { serverVersion = mServerVersion, clientVersion = mClientVersion });
-                }
-
-                var bytes = Encoding.UTF8.GetBytes(body);
-                stream.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {status}\r\nContent-Type: application/json\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n"));
-                stream.Write(bytes);
-            }
-            catch (IOException)
-            {
             }
         }
     }

@@ -1,8 +1,10 @@
-// Stand-in for the game's match server (not part of this project): reads the options and the card data, then serves until killed.
+// Stand-in for the game's match server (not part of this project): reads the options and the card data, then serves matches and the version check until killed.
 using System;
 using System.IO;
-using System.Threading;
+using System.Net;
+using System.Text;
 using Netrunner.Engine;
+using Newtonsoft.Json;
 
 namespace Netrunner.Server
 {
@@ -45,11 +47,25 @@ namespace Netrunner.Server
             }
 
             var cardDatabase = new CardDatabase(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "cards.json")));
-            var server = new GameServer(cardDatabase, port, httpPort, serverVersion, clientVersion);
+            var server = new GameServer(cardDatabase, port, serverVersion);
             server.Start();
-            Console.WriteLine($"Game server {serverVersion} on port {server.Port}; version check on http port {server.HttpPort} (client {clientVersion})");
-            Thread.Sleep(Timeout.Infinite);
-            return 0;
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{httpPort}/");
+            listener.Start();
+            Console.WriteLine($"Game server {serverVersion} on port {server.Port}; version check on http port {httpPort} (client {clientVersion})");
+
+            var body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new VersionInfo() { serverVersion = serverVersion, clientVersion = clientVersion }));
+            while (true)
+            {
+                var context = listener.GetContext();
+                var path = context.Request.Url.AbsolutePath;
+                var isVersionCheck = path.StartsWith("/version/");
+                Console.WriteLine($"GET {path}" + (isVersionCheck ? $": server {serverVersion}, client {clientVersion}" : " -> 404"));
+                context.Response.StatusCode = isVersionCheck ? 200 : 404;
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(isVersionCheck ? body : new byte[0]);
+                context.Response.Close();
+            }
         }
     }
 }

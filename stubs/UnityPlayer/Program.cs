@@ -39,10 +39,15 @@ namespace UnityPlayer
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "NetrunnerPlayer");
             Directory.CreateDirectory(Application.persistentDataPath);
 
+            if (args.Length % 2 != 0)
+            {
+                Console.WriteLine(Options);
+                return 2;
+            }
             for (var i = 0; i < args.Length; i += 2)
             {
-                var value = i + 1 < args.Length ? args[i + 1] : null;
-                switch (value == null ? null : args[i])
+                var value = args[i + 1];
+                switch (args[i])
                 {
                     case "--replay":
                         SceneBuilder.ReplayToPlayBack = Newtonsoft.Json.JsonConvert.DeserializeObject<Replay>(File.ReadAllText(value));

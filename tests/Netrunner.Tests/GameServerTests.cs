@@ -58,7 +58,7 @@ namespace Netrunner.Tests
         [Fact]
         public void FriendMatchSendsTheRequestOnlyToTheDecidingSide()
         {
-            var server = new GameServer(MatchDriver.Database, 0, 0, NetrunnerGlobals.ServerVersion, NetrunnerGlobals.ClientVersion);
+            var server = new GameServer(MatchDriver.Database, 0, NetrunnerGlobals.ServerVersion);
             server.Start();
             try
             {
