@@ -105,23 +105,23 @@ namespace UnityPlayer
                         RunFrames(1);
                         break;
                     case "button":
-                        Report(screen.ClickButton(string.Join(" ", words.Skip(1))), "no enabled uGUI button " + string.Join(" ", words.Skip(1)));
+                        Report(Deliver(() => screen.ClickButton(string.Join(" ", words.Skip(1)))), "no enabled uGUI button " + string.Join(" ", words.Skip(1)));
                         RunFrames(1);
                         break;
                     case "press":
-                        Report(screen.Press(int.Parse(words[1])), "nothing to press at p" + words[1]);
+                        Report(Deliver(() => screen.Press(int.Parse(words[1]))), "nothing to press at p" + words[1]);
                         RunFrames(1);
                         break;
                     case "input":
-                        Report(screen.SetInput(words[1], string.Join(" ", words.Skip(2)).Replace("\\n", "\n")), "no input field " + words[1]);
+                        Report(Deliver(() => screen.SetInput(words[1], string.Join(" ", words.Skip(2)).Replace("\\n", "\n"))), "no input field " + words[1]);
                         RunFrames(1);
                         break;
                     case "choose":
-                        Report(screen.Choose(words[1], int.Parse(words[2])), "no dropdown " + words[1]);
+                        Report(Deliver(() => screen.Choose(words[1], int.Parse(words[2]))), "no dropdown " + words[1]);
                         RunFrames(1);
                         break;
                     case "toggle":
-                        Report(screen.SetToggle(words[1], words.Length > 2 && words[2] == "on"), "no enabled toggle " + words[1]);
+                        Report(Deliver(() => screen.SetToggle(words[1], words.Length > 2 && words[2] == "on")), "no enabled toggle " + words[1]);
                         RunFrames(1);
                         break;
                     case "key":
@@ -163,6 +163,20 @@ namespace UnityPlayer
                 frames++;
             }
             return frames;
+        }
+
+        // As Unity's event system does, an exception thrown by a handler that the input reaches is logged and the player goes on.
+        private static bool Deliver(Func<bool> input)
+        {
+            try
+            {
+                return input();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                return true;
+            }
         }
 
         private static void Report(bool done, string failure)

@@ -90,6 +90,22 @@ namespace Netrunner.Tests
         }
 
         [Fact]
+        public void AConcedeAgainstTheAiIsForTheHumansSideWhileTheAiDecides()
+        {
+            var repository = ShippedDecks();
+            var host = new FakeHost(repository.RunnerDecks.First().GetTitleList(), repository.CorpDecks.First().GetTitleList(), MatchDriver.Database, false);
+            host.HumanSide = PlayerSide.Runner;
+            host.Start(false);
+            Assert.Equal(PlayerSide.Corporation, host.GetGameSession().GetCurrentRequest().DecidingPlayer);
+            host.RetrieveMessages();
+
+            host.Send(JsonConvert.SerializeObject(new ClientToServerMessage() { ConcedeMsg = new ConcedeMessage() }));
+
+            var ended = host.RetrieveMessages().Select(JsonConvert.DeserializeObject<ServerToClientMessage>).Last(m => m.MatchEndedMessage != null);
+            Assert.Equal(PlayerSide.Corporation, ended.MatchEndedMessage.Winner);
+        }
+
+        [Fact]
         public void NetworkClientReportsAFailedConnection()
         {
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);

@@ -1082,6 +1082,10 @@ namespace Netrunner.Client
             var corpTitles = mCorpDeck.GetTitleList();
 
             var fakeHost = new FakeHost(runnerTitles, corpTitles, mCardDatabase, noisy);
+            if (usingRunnerAi != usingCorpAi)
+            {
+                fakeHost.HumanSide = usingRunnerAi ? PlayerSide.Corporation : PlayerSide.Runner;
+            }
             if (ReplayToPlayBack != null)
             {
                 fakeHost.GetGameSession().RandomSeed = ReplayToPlayBack.RandomSeed;

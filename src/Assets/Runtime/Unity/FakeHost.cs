@@ -23,6 +23,9 @@ namespace Netrunner.Client
         private readonly object mLock = new object();
         private bool mIsConnected = true;
 
+        /// <summary>The side a human plays against the AI; None when both sides are human, or both are the AI.</summary>
+        public PlayerSide HumanSide { get; set; }
+
         public FakeHost(List<string> runnerDeck, List<string> corpDeck, CardDatabase cardDatabase, bool noisy)
         {
             mNoisy = noisy;
@@ -74,7 +77,7 @@ namespace Netrunner.Client
                     var request = mGameSession.GetCurrentRequest();
                     if (request != null && mGameSession.TimingEngine.GetMatchState() != MatchState.Ended)
                     {
-                        mGameSession.Concede(request.DecidingPlayer);
+                        mGameSession.Concede(HumanSide != PlayerSide.None ? HumanSide : request.DecidingPlayer);
                     }
                 }
             }
