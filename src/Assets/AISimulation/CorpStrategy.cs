@@ -604,7 +604,7 @@ namespace Netrunner.Ai
                     int targetMin = cardsRequest.Constraints[0].MinimumSum, targetMax = cardsRequest.Constraints[0].MaximumSum, currentSum = 0;
                     var optionIndices = Enumerable.Range(0, cardsRequest.Constraints[0].Weights.Count).ToList();
                     var ccr = new ChooseCardsResponse() { ChosenCards = new List<int>() };
-                    while (currentSum < targetMin)
+                    while (currentSum < targetMin && optionIndices.Count > 0)
                     {
                         int index = CapriceRandomExtensions.RandomEntry(optionIndices);
                         optionIndices.Remove(index);
