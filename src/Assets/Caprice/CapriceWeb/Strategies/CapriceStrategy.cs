@@ -75,7 +75,7 @@ public class CapriceStrategy : IStrategy
                     ChosenCards = new List<int>()
                 };
 
-                while (currentWeight < minWeight)
+                while (currentWeight < minWeight && remainingOptions.Count > 0)
                 {
                     int optionChoice = remainingOptions.RandomEntry();
                     remainingOptions.Remove(optionChoice);
@@ -157,7 +157,7 @@ public class CapriceStrategy : IStrategy
 
                 while(remaining > 0 && (uncappedIds.Any() || maxFromCapped > 0))
                 {
-                    int idSelected = remainingIds.RandomEntry();
+                    int idSelected = (maxFromCapped > 0 ? remainingIds : uncappedIds).RandomEntry();
                     remainingIds.Remove(idSelected);
                     if(cappedIds.Contains(idSelected))
                     {
