@@ -83,8 +83,9 @@ public static class CapriceGroupCardsHelper
 
 
             bool lastGroup = i == GroupCount - 1;
-            int maxThisGroup = System.Math.Min(cardIds.Count, maxForThisGroup);
-            int inThisGroup = lastGroup ? maxThisGroup : CapriceRandomExtensions.RandomInclusive(0, maxThisGroup);
+            int maxThisGroup = System.Math.Min(cardIds.Count, System.Math.Min(maxForThisGroup, groupReq.MaxCardsPerGroup[i]));
+            int minThisGroup = System.Math.Min(groupReq.MinCardsPerGroup[i], maxThisGroup);
+            int inThisGroup = lastGroup ? maxThisGroup : CapriceRandomExtensions.RandomInclusive(minThisGroup, maxThisGroup);
             List<int> ids = cardIds.RandomUniqueList(inThisGroup);
             returnVal.OrderedGroups.Add(ids);
 
