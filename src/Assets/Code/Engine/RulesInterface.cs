@@ -761,7 +761,7 @@ namespace Netrunner.Engine
                         false /* moveToFront */);
                     offBoard.SetCardState(CardState.Unrezzed);
 
-                    if (currentEncounter == board)
+                    if (currentEncounter == board || approachable == board)
                     {
                         mGameSession.TimingEngine.CleanUpEncounterOrApproachDueToUninstall(board);
                     }
