@@ -202,6 +202,7 @@ public struct Costs
     a.PowerCounters += b.PowerCounters;
     a.VirusCounters += b.VirusCounters;
     Asserts.True(!a.TrashThis || !b.TrashThis, "Weird that we are combining two costs with TrashThis");
+    a.TrashThis = a.TrashThis || b.TrashThis;
     if (b.XCredits != null)
     {
       Asserts.True(a.XCredits == null, "Weird that we are combining two costs with XCredits");
