@@ -171,7 +171,7 @@ public class NewTestUI : MonoBehaviour
                             ResponseSelected?.Invoke(new SelectSubroutinesResponse()
                             {
                                 ChosenCards = new List<int>() { thisCard.InstanceId },
-                                ChosenIndices = new List<int> { optIndex }
+                                ChosenIndices = new List<int> { subsReq.OptionsPerCard[cardIndex][optIndex] }
                             });
                         }
                     }
