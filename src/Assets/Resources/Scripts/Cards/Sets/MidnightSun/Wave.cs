@@ -11,7 +11,7 @@ namespace Netrunner.Cards.MidnightSun
             CardDefinitionUtilities.Instruction_RevealAndAddSearchedCardToHand(CardDefinitionUtilities.Instruction_SearchDeckForOneCard(
                     AddTriggeredAbility(EventTrigger.OnRez)
                         .TriggerCondition(data => data.GameState.CurrentServer == data.SourceCard.Server),
-                    (data, card) => card.Info.Type == CardType.ICE
+                    (data, card) => card.Info.Type == CardType.ICE && card.GetFinalSubtypes().Contains(Subtype.Harmonic)
                     ));
 
             AddSubroutineAbility("Gain 1credit for each rezzed piece of harmonic ice").Instruction().Effects(data =>
