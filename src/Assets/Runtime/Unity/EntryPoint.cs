@@ -489,7 +489,7 @@ namespace Netrunner.Client
                     {
                         SubmitResponse(mCorpAI.CalculatedResponse);
                     }
-                    else if (ReplayToPlayBack != null)
+                    else if (ReplayToPlayBack != null && ReplayToPlayBack.ResponseStrings.Any())
                     {
                         var nextResponse = PopCurrentReplayResponse();
                         SubmitResponse(nextResponse);
@@ -535,7 +535,7 @@ namespace Netrunner.Client
                     {
                         SubmitResponse(mRunnerAI.CalculatedResponse);
                     }
-                    else if (ReplayToPlayBack != null)
+                    else if (ReplayToPlayBack != null && ReplayToPlayBack.ResponseStrings.Any())
                     {
                         var nextResponse = PopCurrentReplayResponse();
                         SubmitResponse(nextResponse);
