@@ -53,7 +53,7 @@ namespace Netrunner.Ai
             Costs firstCosts = GetActionCosts(gameState, firstActionModel, false);
             Costs secondCosts = GetActionCosts(gameState, secondActionModel, false);
             bool clickCostRequirement = firstCosts.Clicks + secondCosts.Clicks
-                <= gameState.GetRemainingClicks(PlayerSide.Runner);
+                <= gameState.GetRemainingClicks(playerSide);
             bool creditCostRequirement = firstCosts.Credits + secondCosts.Credits
                 <= gameState.GetBaseCreditPoolForPlayer(playerSide);
             return !(!clickCostRequirement || !creditCostRequirement);
