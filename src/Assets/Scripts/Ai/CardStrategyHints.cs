@@ -412,6 +412,7 @@ namespace Netrunner.Ai
                 .SelectMany(cardId => gameState.GetInstanceFromId(cardId)?.GetFinalSubroutineTextList()
                                       ?? new List<string>()).ToList();
             var bestIdx = StrategySubroutineSelector.ChooseBestSubroutineIndex(gameState, breakOptions);
+            var chosenCard = subs.Cards[0];
             if (bestIdx < 0)
             {
                 if (subs.OptionsPerCard.Count > 0 && subs.OptionsPerCard[0].Count > 0)
@@ -419,10 +420,24 @@ namespace Netrunner.Ai
                     bestIdx = subs.OptionsPerCard[0][0];
                 }
             }
+            else
+            {
+                foreach (var cardId in subs.Cards)
+                {
+                    var count = gameState.GetInstanceFromId(cardId)?.GetFinalSubroutineTextList()?.Count ?? 0;
+                    if (bestIdx < count)
+                    {
+                        chosenCard = cardId;
+                        break;
+                    }
+
+                    bestIdx -= count;
+                }
+            }
             
             return new SelectSubroutinesResponse
             {
-                ChosenCards = new List<int> { subs.Cards[0] },
+                ChosenCards = new List<int> { chosenCard },
                 ChosenIndices = new List<int> { bestIdx }
             };
         }
