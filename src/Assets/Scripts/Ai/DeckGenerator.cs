@@ -12,6 +12,7 @@ public class DeckGenerator
 {
     private CardDatabase mCardDatabase;
     private Random mRnd = new Random();
+    private HashSet<Tuple<int, int, int>> mFailedStates = new HashSet<Tuple<int, int, int>>();
 
     private class CardInfoLimit
     {
@@ -405,6 +406,7 @@ private void DeckBuildRandomly(Dictionary<int, int> cardPoolWithLimits, Deck des
         : 0;
 
     // Start the Deep Depth-First Search
+    mFailedStates.Clear();
     bool success = FillDeckRecursive(
         cardInfoLimits.Select(p => new CardInfoLimit(p.Info, p.PoolLimit)).ToList(),
         0,                   // Start at pool index 0
@@ -433,6 +435,10 @@ private bool FillDeckRecursive(List<CardInfoLimit> pool, int poolIndex, Deck dec
 
     // BASE CASE: We have exhausted all pool options without fitting constraints
     if (poolIndex >= pool.Count) return false;
+
+    // Skip states already known to fail (outcome depends only on index, slots and influence)
+    var state = Tuple.Create(poolIndex, slotsRemaining, influenceRemaining);
+    if (mFailedStates.Contains(state)) return false;
 
     // PRUNING 1: Feasibility of remaining slots relative to remaining influence
     if (exactInfluence)
@@ -480,6 +486,7 @@ private bool FillDeckRecursive(List<CardInfoLimit> pool, int poolIndex, Deck dec
         for (int counter = 0; counter < n; counter++) deck.NonIdCards.RemoveAt(deck.NonIdCards.Count - 1);
     }
 
+    mFailedStates.Add(state);
     return false; // None of the copy amounts for this card worked
 }
 
