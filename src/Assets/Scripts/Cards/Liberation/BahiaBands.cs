@@ -27,7 +27,7 @@ namespace Netrunner.Cards.Liberation
         internal static AvailableAction[] grip(AbilityInvocationData data)
         {
             return data.GameState.GetGripForPlayOrInstall().Select(ci => new AvailableAction()
-            { Type = PlayerActionType.InstallRunner, Card1 = ci, CreditCostModifier = -3 })
+            { Type = PlayerActionType.InstallRunner, Card1 = ci, CreditCostModifier = -1 })
                 .Append(new AvailableAction() { Type = PlayerActionType.PassPriority }).ToArray();
         }
     }
