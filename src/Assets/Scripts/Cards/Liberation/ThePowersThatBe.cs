@@ -111,7 +111,7 @@ namespace Netrunner.Cards.Liberation
             }).Instruction();
             CardDefinitionUtilities.Targets_CorpPicksOneOf(trashResourceEffect.Effects(data => new GainCreditsEffect(PlayerSide.Corporation, 6)).Instruction(),
                 data => data.GameState.GetInstalledRunnerCards().Where(card => card.Info.Type == CardType.Resource))
-                    .Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.Stack, true));
+                    .Effects(data => new MoveCardsEffect(data.GetTarget(), CardInstanceZoneType.Heap, true));
         }
     }
 }
