@@ -16,6 +16,7 @@ namespace Netrunner.Engine
 
         public override void OnActivate()
         {
+            bool anyExposed = false;
             foreach (var t in mTargets)
             {
                 if ( t.CardState == CardState.Unrezzed )
@@ -25,9 +26,14 @@ namespace Netrunner.Engine
                     mGameSession.PlayerLog.CardExposed( Instigator, t, this );
 
                     mGameSession.TimingEngine.FireTrigger( EventTrigger.OnExposed, t );
-                    mGameSession.TimingEngine.FireTrigger( new TriggerParameters { TriggerType = EventTrigger.OnCardsRevealed, SubjectCardList = new List<CardInstance>( mTargets ), EffectSource = this } );
+                    anyExposed = true;
                     t.RunnerVisibilityOverride = true;
                 }
+            }
+
+            if ( anyExposed )
+            {
+                mGameSession.TimingEngine.FireTrigger( new TriggerParameters { TriggerType = EventTrigger.OnCardsRevealed, SubjectCardList = new List<CardInstance>( mTargets ), EffectSource = this } );
             }
 
             mGameSession.GameState.TurnHistory.AddExposeRecord( mTargets, this );
