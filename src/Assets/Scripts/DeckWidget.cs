@@ -126,12 +126,12 @@ public class DeckWidget : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
         if (side == PlayerSide.Runner)
         {
             factionCard = cards.OrderByDescending(c => c.Type == CardType.Hardware)
-                .OrderByDescending(c => c.SubTypes.Contains(Subtype.Console))
+                .ThenByDescending(c => c.SubTypes.Contains(Subtype.Console))
                 .ThenByDescending(c => cardCounts[c])
                 .ThenByDescending(c => c.Faction == faction)
                 .FirstOrDefault();
             otherCard = cards.OrderByDescending(c => c.Type == CardType.Program)
-                .OrderByDescending(c => c.SubTypes.Contains(Subtype.Icebreaker))
+                .ThenByDescending(c => c.SubTypes.Contains(Subtype.Icebreaker))
                 .ThenByDescending(c => cardCounts[c])
                 .ThenByDescending(c => c.Faction == faction)
                 .FirstOrDefault();
