@@ -258,7 +258,7 @@ public class DisplayState
         if (gameState.EncounteredCard != null
             && gameState.GetServerByCardInstance(gameState.EncounteredCard) == null)
         {
-            PlayArea.NestedEncounters.Add(new LayoutNodes.CardGroup() { Card = gameState.AccessedCard });
+            PlayArea.NestedEncounters.Add(new LayoutNodes.CardGroup() { Card = gameState.EncounteredCard });
         }
 
         foreach (ClientCardInstance cci in gameState.AllAccessedCards)
