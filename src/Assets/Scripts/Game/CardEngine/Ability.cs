@@ -118,7 +118,7 @@ namespace Netrunner.Engine
             AbilityConditionFlags ignoreFlags)
         {
             return AbilityConditions.All(ac =>
-                (ac.Flags & ignoreFlags) == ignoreFlags || ac.IsSatisfied(invocationData));
+                (ac.Flags & ignoreFlags) != 0 || ac.IsSatisfied(invocationData));
         }
 
         /// Returns false if this ability MUST affect game state (e.g. rez cards / trash card in hand),
