@@ -26,7 +26,7 @@ namespace Netrunner.Cards.Core
         private List<int> GetIdsForImminentTrashTargets(AbilityInvocationData data)
         {
             TrashEffect imminentTrash = data.SourceCard.TimingEngine.FindImminentEffect<TrashEffect>();
-            return imminentTrash.mTargets.Select(ci => ci.InstanceID).ToList();
+            return imminentTrash.mTargets.Where(ci => ci.IsProgramOrHardware).Select(ci => ci.InstanceID).ToList();
         }
 
         private bool IsRelevant(AbilityInvocationData data, List<RulesEffect> effects)
