@@ -18,7 +18,7 @@ namespace Netrunner.Cards.Ashes
         private Ability BreachReplacementGenerator() {
             var rnDChoice = CardDefinitionUtilities.Targets_RunnerPicksOneOf(CreateBreachReplacementTrigger().Instruction().Choice("CostTarget", data => new NumericDecisionRequest()
             {
-                Minimum = 1,
+                Minimum = 0,
                 Maximum = 50,
                 DecidingPlayer = PlayerSide.Runner
             }).Effects( data =>
