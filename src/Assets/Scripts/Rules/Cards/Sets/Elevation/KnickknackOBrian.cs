@@ -26,7 +26,7 @@ namespace Netrunner
 
             static int GetPrintedCostOfTrashedCard(AbilityInvocationData data)
             {
-                return data.GameState.TurnHistory.OfType<TrashRecord>().FirstOrDefault()?.TrashedCard?.Info?.Cost ?? 0;
+                return data.GameState.TurnHistory.OfType<TrashRecord>().LastOrDefault()?.TrashedCard?.Info?.Cost ?? 0;
             }
         }
     }
