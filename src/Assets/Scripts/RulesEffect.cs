@@ -140,6 +140,11 @@ namespace Netrunner.Engine
     {
         private CardInstance mCard;
 
+        protected override void PostConvert(RulesEffect converted, ConversionContext context)
+        {
+            (converted as RezEffect).mCard = context.GetCardInstance(mCard);
+        }
+
         public RezEffect(CardInstance card)
         {
             mCard = card;
@@ -154,6 +159,11 @@ namespace Netrunner.Engine
     public class DerezEffect : RulesEffect
     {
         private CardInstance mCard;
+
+        protected override void PostConvert(RulesEffect converted, ConversionContext context)
+        {
+            (converted as DerezEffect).mCard = context.GetCardInstance(mCard);
+        }
 
         public DerezEffect(CardInstance card)
         {
