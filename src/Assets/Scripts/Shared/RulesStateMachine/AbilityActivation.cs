@@ -18,6 +18,7 @@ namespace Netrunner.Engine
 			context.AddAbilityActivation(this, converted);
 			converted.AbilityActivationId = AbilityActivationId;
 			converted.Controller = Controller;
+			converted.SubroutineIndex = SubroutineIndex;
 			converted.Ability = context.GetAbility(Ability);
 			converted.Data = context.GetAbilityInvocationData(Data);
 			return converted;
