@@ -223,8 +223,8 @@ namespace Netrunner.Ai
 
             AddCardStrategyHint("Fransofia Ward")
                 .ProvidesRunAssistance(r => r.IsEffectiveMinorRetriggerSource(), Timing.Installed)
-                .IsWorthKeepingIf(h => h.AvailableActions.First(a => a.ActionType is PayToRezAbilityActionType)
-                    .ActionCost(new CostCalculationParameters(h.Game, h.Player))!.CreditCost <= 6)
+                .IsWorthKeepingIf(h => h.AvailableActions.FirstOrDefault(a => a.ActionType is PayToRezAbilityActionType)
+                    ?.ActionCost(new CostCalculationParameters(h.Game, h.Player))?.CreditCost <= 6)
                 .AvoidInstallLastClick()
                 .OnlySelectTriggerIf(h => h.Decliners == 0);
 
@@ -253,7 +253,7 @@ namespace Netrunner.Ai
                 .GivesReasonToDiscardTargetCardEOTIf(h => h.Target.IsAddaOf(CardPageId.TailsMugWithPiano));
 
             AddCardStrategyHint("Illumination")
-                .ProvidesAdditionalRunPotential(r => r.Index <= 2 ? 0 : (r.AdjacentRemainingLastParticipatingIce(0, r.Index!.Value)
+                .ProvidesAdditionalRunPotential(r => r.Index is null or <= 2 ? 0 : (r.AdjacentRemainingLastParticipatingIce(0, r.Index!.Value)
                     ? 0
                     : r.AdjacentRemainingLastParticipatingIce(-1, r.Index!.Value + 1) || r.AdjacentUnapproachedIce(1, r.Index!.Value + 1)
                     ? 4
