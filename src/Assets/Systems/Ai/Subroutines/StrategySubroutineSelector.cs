@@ -438,7 +438,7 @@ namespace Netrunner.Ai
             else if (text.Contains("resolve") && text.Contains("subroutine"))
             {
                 var r = EvalResolve(node, ctx);
-                r.CanApply = ConditionResult.True; // Resolve subroutines don't need real conditions.
+                if (r.CanApply != ConditionResult.False) r.CanApply = ConditionResult.True; // Resolve subroutines don't need real conditions.
                 return r;
             }
             else if (text.Contains("pays") && text.Contains("credit"))
@@ -581,7 +581,7 @@ namespace Netrunner.Ai
 
             // Eval for the best option that activates the desired ETR and can happen
             var candidatesMatchingDesiredEtrAndActivateable = candidateResults
-                .Where(t => t.Result.Etr == desired && t.Result.CanApply != ConditionResult.False)
+                .Where(t => t.Result.Etr == desired && t.Result.CanApply != ConditionResult.False && !t.Result.IsRecursionBlocked)
                 .OrderByDescending(t => t.Result.Score)
                 .ThenByDescending(t => ApplyRank(t.Result.CanApply))
                 .ThenByDescending(t => EtrRank(t.Result.Etr))
