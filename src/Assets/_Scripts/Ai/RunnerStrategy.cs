@@ -186,7 +186,7 @@ namespace Netrunner.Ai
 					{
 						ChosenCards = new List<int>(),
 					};
-					while (currentSum < min)
+					while (currentSum < min && weightsIndices.Count > 0)
 					{
 						int randomWeightIndex = weightsIndices.RandomEntry();
 						weightsIndices.Remove(randomWeightIndex);
@@ -336,9 +336,9 @@ namespace Netrunner.Ai
 				}
 
 				// Choose the best server for attack, based on current data
-				if (bestServer == null && mCardStrategyHints.ServerList.Count > 0)
+				if (bestServer == null && mCardStrategyHints.ServerList.Any(s => selectServerRequest.OptionIds.Contains(s.Key)))
 				{
-					bestServer = mGameState.GetServerByID(mCardStrategyHints.ServerList.OrderByDescending(s => s.Value.Potential).Select(s => s.Key).ToList()[0]);
+					bestServer = mGameState.GetServerByID(mCardStrategyHints.ServerList.Where(s => selectServerRequest.OptionIds.Contains(s.Key)).OrderByDescending(s => s.Value.Potential).Select(s => s.Key).ToList()[0]);
 				}
 
 				if (bestServer == null)
