@@ -67,6 +67,12 @@ public class IdiotStrategy : IStrategy
 
             while (totalWeight < minSum)
             {
+                if (candidateIndices.Count == 0)
+                {
+                    totalWeight = 0;
+                    chosen.ChosenCards.Clear();
+                    candidateIndices = Enumerable.Range(0, resp.Constraints[0].Weights.Count).ToList();
+                }
                 int index = candidateIndices.RandomEntry();
                 candidateIndices.Remove(index);
                 int indexWeight = resp.Constraints[0].Weights[index];
