@@ -253,7 +253,7 @@ public class DataHound : CardRules
 
     Ability FmlThisIsSoMuchCode()
     {
-        return CreateDelayedTrigger(EventTrigger.OnTraceResult, TriggerPersistence.FireOnce).Instruction().OnBegin(data =>
+        return CreateDelayedTrigger(EventTrigger.OnTraceResult, TriggerPersistence.FireOnce).TriggerCondition(data => data.TriggerParameters.CorpTraceStrength > data.TriggerParameters.RunnerTraceStrength).Instruction().OnBegin(data =>
         {
             int disparity = data.TriggerParameters.CorpTraceStrength - data.TriggerParameters.RunnerTraceStrength;
             data.Store("looked_at_cards", data.GameState.StackTop(disparity));
