@@ -139,6 +139,20 @@ namespace Netrunner.Tests
         }
 
         [Fact]
+        public void RunEventReplacesTheBreachByRemovingAdvancementTokens()
+        {
+            var driver = Start(Corp("Hostile Takeover"), Runner("Exploratory Romp"));
+            driver.Act(PlayerActionType.InstallCorp, "Hostile Takeover", a => a.ServerId == -1);
+            driver.Act(PlayerActionType.Advance);
+            driver.Act(PlayerActionType.ClickForCredit);
+            var remote = driver.State.RemoteServers.Single();
+            driver.Act(PlayerActionType.PlayEventOrOp, "Exploratory Romp");
+            driver.Act(PlayerActionType.Run, null, a => a.ServerId == remote.InstanceID);
+            driver.Act(PlayerActionType.ClickForCredit);
+            Assert.Equal(0, Installed(driver, "Hostile Takeover").AdvancementTokens);
+        }
+
+        [Fact]
         public void VirusProgramGainsCountersOnCentralRuns()
         {
             var driver = Start(null, Runner("Datasucker"));

@@ -19,7 +19,7 @@ namespace Netrunner
             private Ability BreachReplacementGenerator()
             {
                 return CardDefinitionUtilities.Targets_RunnerPicksOneOf(CreateBreachReplacementTrigger().Instruction(), (dtData) => { return dtData.GameState.CurrentServer.GetCardsInRootOrProtecting().Where(ci => ci.AdvancementTokens > 0); })
-                            .Effects((dtData) => new MoveCounterEffect(3, CounterType.Advancement, null, dtData.GetTarget()));
+                            .Effects((dtData) => new MoveCounterEffect(3, CounterType.Advancement, dtData.GetTarget(), null));
             }
         }
     }
