@@ -15,6 +15,9 @@ namespace Netrunner.Cards.Spin
                                 " You may add that card to the bottom of R&D.")
                 .Instruction()
                 .InstructionCondition(data => data.GameState.RnD.Deck.Count > 0)
+                .Effects(data => new LookAtCardEffect(data.GameState.RnDTop(1), PlayerSide.Corporation))
+                .Instruction()
+                .InstructionCondition(data => data.GameState.RnD.Deck.Count > 0)
                 .Choice("YaguraChoice", data => new SelectSimpleOptionRequest
                 {
                     DecidingPlayer = PlayerSide.Corporation,
