@@ -359,10 +359,10 @@ public partial class CardStrategyHints
 	public bool IsActionExcluded(CGameState gameState, List<AvailableActionModel> relevantActions, AvailableActionModel action, HashSet<For> forPurposes) {
 		if (action.Card1Id != -1) { // This action may involve specific cards and may warrant seeking card-specific exclusion hints.
 			AvailableActionsActionSpecificForPurposesHintData ashdActionSpecific = new AvailableActionsActionSpecificForPurposesHintData(gameState, relevantActions, action, forPurposes);
-			return GetHintResults(ashdActionSpecific, For.Exclude).Exists(ehr => ehr.AvailableActionModels.Contains(action));
+			return GetHintResults(ashdActionSpecific, For.Exclude).Exists(ehr => ehr.AvailableActionModels?.Contains(action) == true);
 		}
 		AvailableActionsHintData ashd = new AvailableActionsHintData(gameState, relevantActions);
-		return GetHintResults(ashd, For.Exclude).Exists(ehr => ehr.AvailableActionModels.Contains(action));
+		return GetHintResults(ashd, For.Exclude).Exists(ehr => ehr.AvailableActionModels?.Contains(action) == true);
 	}
 
 	public static bool IsUpcomingUnbrokenSubroutine(CGameState gameState, string keywordPattern) {
