@@ -318,7 +318,7 @@ namespace Netrunner.Ai
                 if (sourceZoneIndex == -1)
                     sourceZoneIndex = GetIndexOfFirstCertain(sourceZone, sourceCard.Info.Title);
                 if (destinationZoneIndex == -1)
-                    destinationZoneIndex = destinationZone.Count;
+                    destinationZoneIndex = sourceZone == destinationZone ? destinationZone.Count - 1 : destinationZone.Count;
 
                 // If the player can see the moved card, make sure its entry is known before moving it
                 if (sourceCard.CanBeSeenByPlayer(mPlayerSide) || destinationCard.CanBeSeenByPlayer(mPlayerSide))
