@@ -36,6 +36,10 @@ public class AsyncAi {
     public void StartThinking(DecisionRequest request) {
         CalculatedResponse = null;
         mIsDone = 0;
+        mIsError = 0;
+        lock (mLock) {
+            Exception = null;
+        }
         mCurrentRequest = request;
         if (RunOnBackgroundThread) {
             new Thread(ThinkThread).Start();
