@@ -297,7 +297,7 @@ namespace Netrunner.Ai
             }
 
             var additionalIce = GetHighestThreatScoreIce(gameState, -1, targetServer.Ice);
-            if (additionalIce != null && GetIceThreatScore(gameState, additionalIce) > targetIceThreat)
+            if (additionalIce != null && cardInstances.Contains(additionalIce) && GetIceThreatScore(gameState, additionalIce) > targetIceThreat)
             {
                 return additionalIce;
             }
