@@ -1548,7 +1548,9 @@ namespace Netrunner.Ai
         
         public CardStrategyHint OnlyPassTriggerIf(Func<CardSpecificAvailableActionsHintData, bool> func)
         {
-            return ExcludesActions(data => !data.AvailableActions.Any(aa => aa.Type == PlayerActionType.SelectTrigger && aa.Card1?.Info.Title == mCardName) ? new List<AvailableActionModel>() : 
+            return ExcludesActions(data => !data.AvailableActions.Any(aa => aa.Type == PlayerActionType.SelectTrigger && aa.Card1?.Info.Title == mCardName)
+                || func(new CardSpecificAvailableActionsHintData(data.GameState, data.AvailableActionModels,
+                    data.AvailableActions.First(aa => aa.Type == PlayerActionType.SelectTrigger && aa.Card1?.Info.Title == mCardName).Card1!)) ? new List<AvailableActionModel>() : 
                 data.AvailableActionModels.Where(aam => aam.Type == PlayerActionType.PassPriority).ToList());
         }
         
