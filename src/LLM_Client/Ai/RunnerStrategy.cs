@@ -320,7 +320,7 @@ namespace Netrunner.Ai
                                 failedToBreakIceReason += $"Can probably break the unknown ice ({requiredBreakCostForAllUnknownIce} cost, {totalBreakIceCostExpenditure} budget). ";
                             }
 
-                            modificationToRunnerSimulationCredits = -requiredBreakCostForAllUnknownIce + allModifications;
+                            modificationToRunnerSimulationCredits += -requiredBreakCostForAllUnknownIce + allModifications;
                             disabledActionCardIDs = allUnknownIce.Select(c => c.InstanceID).ToHashSet();
                         }
                         else
