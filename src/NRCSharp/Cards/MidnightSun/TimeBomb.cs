@@ -11,7 +11,7 @@ namespace Netrunner.Cards.MidnightSun
             CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(EventTrigger.OnInstall), CounterType.Power, 1);
 
             var ability = AddTriggeredAbility(EventTrigger.OnRunnerTurnBegin).Instruction()
-                .Goto((data) => data.SourceCard.PowerCounters >= 3 ? "trash_and_sabotage" : "counter")
+                .Goto((data) => data.SourceCard.PowerCounters + 1 >= 3 ? "trash_and_sabotage" : "counter")
                 .Instruction().Label("trash_and_sabotage");
 
             CardDefinitionUtilities.Instruction_PlaceCountersOnThis(CardDefinitionUtilities.Choice_Sabotage(ability, 3)
