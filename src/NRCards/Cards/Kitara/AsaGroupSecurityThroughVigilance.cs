@@ -12,7 +12,8 @@ namespace Netrunner.Cards.Kitara
             AddTriggeredAbility(EventTrigger.OnOtherCorpCardInstalled)
                 .TriggerCondition(data =>
                 {
-                    return data.GameState.TurnHistory.None<InstallRecord>(ir => ir.InstalledCard.Info.Side == PlayerSide.Corporation);
+                    return data.TriggerParameters.SubjectCard.Info.Type != CardType.Agenda &&
+                        data.GameState.TurnHistory.None<InstallRecord>(ir => ir.InstalledCard.Info.Side == PlayerSide.Corporation);
 
                 })
                 .Instruction()
