@@ -223,7 +223,7 @@ namespace Netrunner.Client {
             var knownAccessedCards = request as ChooseNextAccessRequest;
             if (knownAccessedCards != null) {
                 if (autoReq.LastGameStateReceived.RunServer.ServerType == ServerType.Archives) {
-                    if (!knownAccessedCards.KnownCardIds.Select(id => autoReq.LastGameStateReceived.GetCardInstanceById(id)).Any(cci => cci.Info.Type == CardType.Agenda || cci.HasNonAgendaAccessTriggersActiveInArchives)) {
+                    if (knownAccessedCards.KnownCardIds.Any() && !knownAccessedCards.KnownCardIds.Select(id => autoReq.LastGameStateReceived.GetCardInstanceById(id)).Any(cci => cci.Info.Type == CardType.Agenda || cci.HasNonAgendaAccessTriggersActiveInArchives)) {
                         return new ChooseNextAccessResponse { ChoiceType = NextAccessChoiceType.KnownCard, KnownCardId = knownAccessedCards.KnownCardIds[0] };
                     }
                 }
