@@ -101,7 +101,7 @@ namespace Netrunner.Engine
 
         public virtual int GetInfluenceModifier(CardInstance context)
         {
-            return this.Owner.Info.InfluenceCost;
+            return 0;
         }
 
         public virtual int GetMemoryModifier()
