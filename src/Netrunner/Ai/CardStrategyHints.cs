@@ -412,6 +412,7 @@ namespace Netrunner.Ai
             if (!data.AbilityInvocationData.SourceCard.IsRezzed)
             {
                 if (!IsSufficientEconomy(data.GameState, PlayerSide.Corporation, true)
+                    && data.GameState.CorpScorePile.Count > 0
                     && data.GameState.CorpScorePile.Min(c => (c.GetFinalAgendaPoints())) <= 1
                 )
                 {
