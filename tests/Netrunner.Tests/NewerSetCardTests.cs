@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Netrunner.Engine;
+using Netrunner.Protocol;
 using Xunit;
 
 namespace Netrunner.Tests
@@ -71,6 +72,19 @@ namespace Netrunner.Tests
             Assert.Equal(grip + 3, driver.State.GetGripForRevealOrTrash().Count);
         }
     
+        [Fact]
+        public void EventTrashesTheChosenOneOfTheTopTwoCards()
+        {
+            var driver = Start(null, Deck("Zahya Sadeghi: Versatile Smuggler", "Blueberry!™ Diesel"));
+            Clicks(driver, 3);
+            driver.Preference = a => a.Type == PlayerActionType.PlayEventOrOp && driver.Card(a.Card1Id).Info.Title == "Blueberry!™ Diesel" ? 1 : 0;
+            driver.PlayUntil(() => driver.Session.GetCurrentRequest() is ChooseCardsRequest { DecidingPlayer: PlayerSide.Runner });
+            var top = ((ChooseCardsRequest)driver.Session.GetCurrentRequest()).OptionIds[0];
+            var title = driver.Card(top).Info.Title;
+            driver.Session.SubmitResponse(new ChooseCardsResponse() { ChosenCards = new List<int> { top } });
+            Assert.Equal(title, Assert.Single(driver.State.Heap, c => c.Info.Title != "Blueberry!™ Diesel").Info.Title);
+        }
+
         [Fact]
         public void MaintenanceAccessTurnsAnArchivesRunIntoHQ()
         {

@@ -16,7 +16,7 @@ namespace Netrunner.Cards.Ashes
                         .Instruction(),
                     data => data.GameState.StackTop(2))
                         .Effects(data => { var target = data.GetTargetOrNull();
-                            return target != null ? new MoveCardsEffect(target, CardInstanceZoneType.Stack, false) : null;}), PlayerSide.Runner, 2);
+                            return target != null ? new MoveCardsEffect(target, CardInstanceZoneType.Heap, false) : null;}), PlayerSide.Runner, 2);
         }
     }
 }
