@@ -153,6 +153,20 @@ namespace Netrunner.Tests
         }
 
         [Fact]
+        public void ProgramPreventsTheNetDamageOfAnAccessedAmbush()
+        {
+            var driver = Start(Corp(Enumerable.Repeat("Snare!", 6).ToArray()), Runner("Deus X"));
+            Clicks(driver, 3);
+            driver.Act(PlayerActionType.InstallRunner, "Deus X");
+            var grip = driver.State.GetGripForRevealOrTrash().Count;
+            driver.Act(PlayerActionType.Run, null, a => a.ServerId == driver.State.HQ.InstanceID);
+            driver.Act(PlayerActionType.SelectTrigger, "Snare!");
+            driver.Act(PlayerActionType.Activate, "Deus X");
+            Assert.Equal(grip, driver.State.GetGripForRevealOrTrash().Count);
+            Assert.Equal(1, driver.State.Tags);
+        }
+
+        [Fact]
         public void VirusProgramGainsCountersOnCentralRuns()
         {
             var driver = Start(null, Runner("Datasucker"));

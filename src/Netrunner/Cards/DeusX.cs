@@ -12,10 +12,10 @@ namespace Netrunner.Cards.Genesis
             AddPaidInterruptAbility(Costs.TRASH)
                 .RelevanceCondition(IsRelevant)
                 .Instruction()
-                .Effects(_ => new PreventDamageEffect(new[] { DamageType.Meat }));
+                .Effects(_ => new PreventDamageEffect(new[] { DamageType.Net }));
 
             bool IsRelevant(AbilityInvocationData data, System.Collections.Generic.List<RulesEffect> effects) => 
-                effects.Any(e => e is DamageEffect { mIsPreventable: true, mType: DamageType.Meat, ActualAmount: > 0});
+                effects.Any(e => e is DamageEffect { mIsPreventable: true, mType: DamageType.Net, ActualAmount: > 0});
 	    }
 	}
 }
