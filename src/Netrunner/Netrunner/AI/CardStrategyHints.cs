@@ -18,8 +18,8 @@ namespace Netrunner.Ai
             {
                 throw new Exception("Madani seems to have an ability missing or has its description changed?");
             }
-            return !data.GameState.TurnHistory.Any<AbilityUsedRecord>(aur => aur.AbilityUsed == installFromMadani && 
-                                                           data.IcebreakerCard.HostChildren.Any(hc => IsCompatibleBreakerForIce(data.GameState, hc, data.IceCard, PlayerSide.Runner)));
+            return !data.GameState.TurnHistory.Any<AbilityUsedRecord>(aur => aur.AbilityUsed == installFromMadani) && 
+                                                           data.IcebreakerCard.HostChildren.Any(hc => IsCompatibleBreakerForIce(data.GameState, hc, data.IceCard, PlayerSide.Runner));
         }
 
         int GetAccessValueHint_29006_Starting(CardSpecificServerHintData data)
