@@ -68,7 +68,7 @@ namespace Netrunner.Ai
                                 else
                                 {
                                     cardProtectionScore -= CorpStrategyParameters.IceProtectionLossRunnerHostChild;
-                                    if (card.VirusCounters > CorpStrategyParameters.IceProtectionVirusThreshold)
+                                    if (hostedCard.VirusCounters > CorpStrategyParameters.IceProtectionVirusThreshold)
                                     {
                                         cardProtectionScore -= CorpStrategyParameters.IceProtectionVirusReduction;
                                     }
