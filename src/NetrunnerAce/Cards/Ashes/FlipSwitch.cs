@@ -23,7 +23,7 @@ namespace Netrunner.Cards.Ashes
 
             AddPaidInterruptAbility(Costs.TRASH)
                 .Description("Reduce the base trace strength of a trace to 0.")
-                .AbilityCondition(data => data.GameState.GetActivePlayer() != PlayerSide.Corporation)
+                .AbilityCondition(data => data.GameState.GetActivePlayer() == PlayerSide.Corporation)
                 .RelevanceCondition((data, effects) => effects.Any(e => e is TraceEffect))
                 .Instruction()
                 .Effects(data => new ReduceTraceStrengthTo0Effect());
