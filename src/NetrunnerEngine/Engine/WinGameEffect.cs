@@ -11,7 +11,7 @@ namespace Netrunner.Engine
 
         public override void OnActivate()
         {
-            mGameSession.TimingEngine.EndGame(PlayerSide.Corporation, MatchEndReason.CorpWinViaCardEffect);
+            mGameSession.TimingEngine.EndGame(mPlayer, mPlayer == PlayerSide.Corporation ? MatchEndReason.CorpWinViaCardEffect : MatchEndReason.RunnerWinViaCardEffect);
         }
     }
 }
