@@ -50,6 +50,7 @@ namespace Netrunner.Engine
             p.SubjectCard = context.GetCardInstance(SubjectCard);
             p.SubjectCardList = context.GetCardInstanceList(SubjectCardList);
             p.CreditSourcesSpent = CreditSourcesSpent?.Select(s => s.Convert(context)).ToList();
+            p.ResolutionTimeActionSourceActivation = context.GetAbilityActivation(ResolutionTimeActionSourceActivation);
             return p;
         }
     }
@@ -113,6 +114,8 @@ namespace Netrunner.Engine
             i.TargetGroups = TargetGroups.Select(ti => ti.Select(tl => tl.Select(c => context.GetCardInstance(c)).ToList()).ToList()).ToList();
             i.SearchedCards = context.GetCardInstanceList(SearchedCards);
             i.PrechosenTarget = context.GetCardInstance(PrechosenTarget);
+            i.LoopCard = context.GetCardInstance(LoopCard);
+            i.PlayedFromZone = PlayedFromZone;
             i.X = X;
             i.DecisionResponses = new Dictionary<string, DecisionResponse>(DecisionResponses);
             i.NestedCostPayments = new Dictionary<string, bool>(NestedCostPayments);
@@ -346,6 +349,7 @@ namespace Netrunner.Engine
             c.AbilityActivationSource = context.GetAbilityActivation(AbilityActivationSource);
             c.PendingTrigger = context.GetAbilityActivation(PendingTrigger);
             c.Ability = context.GetAbility(Ability);
+            c.ProhibitedServers = ProhibitedServers?.Select(s => context.GetServer<Server>(s)).ToList();
             return c;
         }
 
