@@ -203,7 +203,7 @@ namespace Netrunner.Ai
                 foreach (var nonWasteful in nonWastefulOptions.Where(nwo => nwo.Type == PlayerActionType.Activate
                     && !mCardStrategyHints.IsCardUsefulFor(mGameState, mGameState.GetInstanceFromId(nwo.Card1Id), For.ActivateToTrashOnAccess)))
                 {
-                    if (mCardStrategyHints.IsActionExcluded(mGameState, nonWastefulOptions, nonWasteful, new HashSet<For>()))
+                    if (!mCardStrategyHints.IsActionExcluded(mGameState, nonWastefulOptions, nonWasteful, new HashSet<For>()))
                     {
                         Log($"Choosing non-trash access ability: {nonWasteful.GetAvailableActionString(mGameState)}");
                         possibleResponses.Add(new AvailableActionsResponse() { ChosenAction = nonWasteful });
