@@ -18,7 +18,7 @@ namespace Netrunner.Cards.Ashes
 
             AddTriggeredAbility(EventTrigger.OnOtherEncountered).TriggerCondition(data => data.TriggerParameters.SubjectCard == data.SourceCard.HostParent)
                 .Instruction().Effects(
-                    data => data.TriggerParameters.SubjectCard.GetFinalStrength() <= 0 ? new RulesEffect[] {new TrashEffect(data.TriggerParameters.SubjectCard)} : new RulesEffect[]{new PlaceVirusCounterEffect(1) }
+                    data => data.TriggerParameters.SubjectCard.GetFinalStrength() <= 1 ? new RulesEffect[] {new PlaceVirusCounterEffect(1), new TrashEffect(data.TriggerParameters.SubjectCard)} : new RulesEffect[]{new PlaceVirusCounterEffect(1) }
                     );
         }
     }
