@@ -1744,6 +1744,11 @@ public class LayoutRoot : MonoBehaviour
 
                     mDraggedCard = null;
                 }
+                else if (fanCardToReturn != null)
+                {
+                    mCardObjectCache.GetCardObjectOrNull(fanCardToReturn.CardInstance.InstanceId).gameObject.SetActive(false);
+                    mLocalCardFan.Return(fanCardToReturn);
+                }
             }
 
             DrawUI();
