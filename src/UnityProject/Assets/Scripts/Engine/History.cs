@@ -880,6 +880,13 @@ namespace Netrunner.Engine
         public CardInstance Ice;
         public bool WasRezzed;
         public Server Server;
+
+        protected override void PostConvert(HistoricalRecord converted, ConversionContext context)
+        {
+            var converted_ = (IcePassedRecord)converted;
+            converted_.Ice = context.GetCardInstance(Ice);
+            converted_.Server = context.GetServer<Server>(Server);
+        }
     }
 
     public class ServerCreatedRecord : HistoricalRecord
