@@ -256,10 +256,13 @@ namespace Selleria.Common
         {
             System.Text.StringBuilder yep = new System.Text.StringBuilder();
 
-            bool idSupported = db.GetSupportedCardTitles().Contains(deck.Identity.Title);
-            string idText = deck.Identity.Title + (idSupported ? "" : " [Unsupported]");
-            string idColoredText = idSupported ? idText : "<color=\"red\">" + idText + "</color>";
-            yep.AppendLine(idColoredText);
+            if (deck.Identity != null)
+            {
+                bool idSupported = db.GetSupportedCardTitles().Contains(deck.Identity.Title);
+                string idText = deck.Identity.Title + (idSupported ? "" : " [Unsupported]");
+                string idColoredText = idSupported ? idText : "<color=\"red\">" + idText + "</color>";
+                yep.AppendLine(idColoredText);
+            }
 
             foreach (var cardStack in deck.NonIdCards
                 .GroupBy(c => c.Title)
