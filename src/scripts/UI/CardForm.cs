@@ -107,6 +107,11 @@ public class CardForm : MonoBehaviour
         mAgendaPoints.gameObject.SetActive(false);
         mAdvancementCost.gameObject.SetActive(false);
         mTrashCost.gameObject.SetActive(false);
+        mStrengthVisible = false;
+        mCreditCostVisible = false;
+        mTrashCostVisible = false;
+        mAgendaPointsVisible = false;
+        mAdvancementCostVisible = false;
 
         mVisibleToOtherPlayerIcon.gameObject.SetActive(false);
 
@@ -114,11 +119,16 @@ public class CardForm : MonoBehaviour
         mRightName.gameObject.SetActive(false);
 
         mCounter.gameObject.SetActive(false);
+        mHasCredits = false;
+        mCounterType = CounterType.None;
+        mCreditOrCounterAmount = 0;
         mEncounterFrame.gameObject.SetActive(false);
 
         mAccessedFolder.gameObject.SetActive(false);
         mAccessFrame.gameObject.SetActive(false);
         mUnaccessedFolder.gameObject.SetActive(false);
+        mAccessIconType = CardObject.AccessIconType.None;
+        mAccessAmount = 0;
 
         mSelectedFrame.gameObject.SetActive(false);
     }
