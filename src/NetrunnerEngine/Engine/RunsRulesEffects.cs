@@ -82,6 +82,12 @@ namespace Netrunner.Engine
             }
         }
 
+        protected override void PostConvert(RulesEffect converted, ConversionContext context)
+        {
+            var convertedBSE = (BreachServerEffect)converted;
+            convertedBSE.mServerToBreach = context.GetServer<Server>(mServerToBreach);
+            convertedBSE.mRun = context.GetRulesStateMachine<Run>(mRun);
+        }
 
         public BreachServerEffect(Server server)
         {

@@ -6,6 +6,11 @@ namespace Netrunner.Engine
         private RulesScope mRulesScope;
         private CardInstance mAttachToCard;
 
+        protected override void PostConvert(RulesEffect converted, ConversionContext context)
+        {
+            (converted as StateCreationEffect).mAttachToCard = context.GetCardInstance(mAttachToCard);
+        }
+
         public static StateCreationEffect CreateStrengthMod(RulesScope scope, int modifier, CardInstance destination)
         {
             return new StateCreationEffect(new StrengthModifierState(modifier), scope, destination);

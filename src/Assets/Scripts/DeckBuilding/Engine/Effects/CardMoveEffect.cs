@@ -116,6 +116,13 @@ namespace Netrunner.Engine
             }
         }
 
+        protected override void PostConvert( RulesEffect converted, ConversionContext context )
+        {
+            var convertedMCE = (MoveCardsEffect)converted;
+            convertedMCE.CardsToMove = context.GetCardInstanceList( CardsToMove );
+            convertedMCE.DestinationServer = context.GetServer<Server>( DestinationServer );
+        }
+
         public List<CardInstance> CardsToMove;
         public CardInstanceZoneType TargetZone;
         public CardMoveType MoveType;

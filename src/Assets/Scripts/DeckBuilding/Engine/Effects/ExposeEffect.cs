@@ -5,6 +5,11 @@ namespace Netrunner.Engine
     // The condition here is "when the runner chooses to expose a card"
     public class ExposeEffect : RulesEffect
     {
+        protected override void PostConvert( RulesEffect converted, ConversionContext context )
+        {
+            ( converted as ExposeEffect ).mTargets = context.GetCardInstanceList( mTargets );
+        }
+
         public ExposeEffect( CardInstance target ) : this( new List<CardInstance> { target } )
         {
         }
