@@ -284,8 +284,8 @@ namespace Netrunner.Engine
                 .Instruction()
                 .Effects(data =>
                 {
-                    int numFlashes = data.TriggerParameters.OriginalCard.AdvancementTokens - data.TriggerParameters.OriginalCard.GetFinalAdvancementCost();
-                    return new PlaceAgendaCounterEffect(amount * Math.Max(0, numFlashes));
+                    int excessAdvancements = data.TriggerParameters.OriginalCard.AdvancementTokens - data.TriggerParameters.OriginalCard.GetFinalAdvancementCost();
+                    return new PlaceAgendaCounterEffect(amount * Math.Max(0, excessAdvancements));
                 });
         }
 

@@ -16,17 +16,17 @@ namespace Netrunner.Cards.Ashes
             AddPlayAbility().Instruction().Targets(
                 data => new TargetDefinition{ChoosingPlayer = PlayerSide.Runner, Min = Math.Min(1,data.GameState.Heap.Count), Max = Math.Min(5, data.GameState.Heap.Count), ValidTargets = data.GameState.Heap}
             ).Targets(
-                (data, previousTargets) => cei(data, previousTargets, 0),
-                (data, previousTargets) => cei(data, previousTargets, 1),
-                (data, previousTargets) => cei(data, previousTargets, 2),
-                (data, previousTargets) => cei(data, previousTargets, 3),
-                (data, previousTargets) => cei(data, previousTargets, 4)
+                (data, previousTargets) => NextDistinctTitleHeapTarget(data, previousTargets, 0),
+                (data, previousTargets) => NextDistinctTitleHeapTarget(data, previousTargets, 1),
+                (data, previousTargets) => NextDistinctTitleHeapTarget(data, previousTargets, 2),
+                (data, previousTargets) => NextDistinctTitleHeapTarget(data, previousTargets, 3),
+                (data, previousTargets) => NextDistinctTitleHeapTarget(data, previousTargets, 4)
             ).Effects(
                 data => new RulesEffect[]{new MoveCardsEffect(data.GetCombinedTargetLists(), CardInstanceZoneType.Stack, false), new ShuffleEffect(CardInstanceZoneType.Stack)}
             ).Instruction().Effects(data => MoveCardsEffect.CreateRemoveFromGame(data.SourceCard));
         }
 
-        internal static TargetDefinition cei(AbilityInvocationData data, List<CardInstance> previousTargets, int pickIndex) {
+        internal static TargetDefinition NextDistinctTitleHeapTarget(AbilityInvocationData data, List<CardInstance> previousTargets, int pickIndex) {
             TargetDefinition target = new TargetDefinition{ChoosingPlayer = PlayerSide.Runner, Min = 0};
             bool isLastTargetList = previousTargets.Count == pickIndex;
             List<CardInstance> validTargetsForThisTargetList = data.GameState.Heap.Where(heapCard => !previousTargets.Any(pt => pt.Info.Title == heapCard.Info.Title)).ToList();

@@ -17,12 +17,12 @@ namespace Netrunner
                     .Optional()
                     .Instruction()
                     .Label("install")
-                    .ResolutionTimeActions(MyPets)
+                    .ResolutionTimeActions(InstallFromArchivesOrHQRTA)
                     .OnRta((data, actionTaken) => data.Store("done", actionTaken.Type == PlayerActionType.PassPriority))
                     .Goto((data) => data.Retrieve<bool>("done") ? "end" : "install");
             }
 
-            private AvailableAction[] MyPets(AbilityInvocationData data)
+            private AvailableAction[] InstallFromArchivesOrHQRTA(AbilityInvocationData data)
             {
                 var cardsToChooseFrom = data.GameState.Archives.Discard.Concat(data.GameState.HQ.Hand)
                     .Where(card => card.CorpInstallable);

@@ -61,9 +61,9 @@ namespace Netrunner.Cards.Flashpoint
         {
             PaidAbility_BioroidBreak(3);
 
-            TakeHalfTheSlain();
+            AddPayOrTrashSubroutine();
 
-            TakeHalfTheSlain();
+            AddPayOrTrashSubroutine();
 
             AddSubroutineAbility("Do 1 core damage or end the run")
                 .Instruction()
@@ -88,7 +88,7 @@ namespace Netrunner.Cards.Flashpoint
                     }
                 });
 
-            void TakeHalfTheSlain()
+            void AddPayOrTrashSubroutine()
             {
                 AddSubroutineAbility("The Runner must pay 3{credit} or trash 1 of their installed cards.")
                     .Instruction()

@@ -6,10 +6,10 @@ namespace Netrunner.Cards.Genesis
     {
         public override void OnInstantiate()
         {
-            AddTriggeredAbility(EventTrigger.OnSuccessfulRun).Instruction().Effects(data => { return new TraceEffect(5, data, GenerationBernieTraceTrigger); });
+            AddTriggeredAbility(EventTrigger.OnSuccessfulRun).Instruction().Effects(data => { return new TraceEffect(5, data, GenerateBerniceMaiTraceTrigger); });
         }
 
-        private Ability GenerationBernieTraceTrigger()
+        private Ability GenerateBerniceMaiTraceTrigger()
         {
             return CreateDelayedTrigger(EventTrigger.OnTraceResult, TriggerPersistence.FireOnce).Instruction().Effects(
                 data => { return data.TriggerParameters.CorpTraceStrength > data.TriggerParameters.RunnerTraceStrength ? new RulesEffect[] {new TagsEffect(1)} : new RulesEffect[] {new TrashEffect(data.SourceCard)}; });

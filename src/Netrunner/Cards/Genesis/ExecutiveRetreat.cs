@@ -10,9 +10,9 @@ namespace Netrunner.Cards.Genesis
 		{
 			const int numAgendaCounters = 1;
 			const int clicks = 1;
-			const int drawCardsOnScore = 5;
+			const int cardsToDraw = 5;
 
-			AddPaidAbility(new Costs() { Clicks = clicks, AgendaCounters = numAgendaCounters }).Description($"Draw {drawCardsOnScore} cards.").Instruction().Effects(data=>new DrawCardsEffect(PlayerSide.Corporation, drawCardsOnScore));
+			AddPaidAbility(new Costs() { Clicks = clicks, AgendaCounters = numAgendaCounters }).Description($"Draw {cardsToDraw} cards.").Instruction().Effects(data=>new DrawCardsEffect(PlayerSide.Corporation, cardsToDraw));
 
 			AddTriggeredAbility(EventTrigger.OnScore).Instruction()
 					     .Effects(data => new RulesEffect[]{new PlaceAgendaCounterEffect(numAgendaCounters), new MoveCardsEffect(data.GameState.HQ.Hand.ToList(), CardInstanceZoneType.RnD, false), new ShuffleEffect(CardInstanceZoneType.RnD)});

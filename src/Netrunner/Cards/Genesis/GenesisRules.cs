@@ -248,10 +248,10 @@ public class DataHound : CardRules
     public override void OnInstantiate()
     {
         AddSubroutineAbility("Trace(2) - If successful, look at a number of cards from the top of the Runner's stack equal to the amount by which your trace strength exceeded his or her link strength. Trash 1 of those cards, and arrange the rest in any order.").Instruction().Effects(
-            data => new TraceEffect(2, data, () => FmlThisIsSoMuchCode()));
+            data => new TraceEffect(2, data, () => GenerateDataHoundTraceTrigger()));
     }
 
-    Ability FmlThisIsSoMuchCode()
+    Ability GenerateDataHoundTraceTrigger()
     {
         return CreateDelayedTrigger(EventTrigger.OnTraceResult, TriggerPersistence.FireOnce).TriggerCondition(data => data.TriggerParameters.CorpTraceStrength > data.TriggerParameters.RunnerTraceStrength).Instruction().OnBegin(data =>
         {
@@ -365,8 +365,8 @@ public class Salvage : CardRules
         //Add any gained traces
         while (card.VariableSubroutines.Count < gainedTraces)
         {
-            var traceSubBreaking = CardDefinitionUtilities.Instruction_Trace(CreateIndependentSubroutineAbility().Description("Trace(2) - If successful, give the Runner 1 tag."), 2, (data) => new TagsEffect(1));
-            card.VariableSubroutines.Add(traceSubBreaking);
+            var traceSubroutine = CardDefinitionUtilities.Instruction_Trace(CreateIndependentSubroutineAbility().Description("Trace(2) - If successful, give the Runner 1 tag."), 2, (data) => new TagsEffect(1));
+            card.VariableSubroutines.Add(traceSubroutine);
         }
         //Just in case remove any missing traces
         while (card.VariableSubroutines.Count > gainedTraces)

@@ -55,8 +55,8 @@ namespace Netrunner.Cards.Kitara
 
         private CardType ExtractCardTypeFromChoice(AbilityInvocationData data)
         {
-            int cardTypeHolder = data.GetSimpleOptionChoice();
-            return _choiceMap.GetValueOrDefault(cardTypeHolder, CardType.None);
+            int chosenIndex = data.GetSimpleOptionChoice();
+            return _choiceMap.GetValueOrDefault(chosenIndex, CardType.None);
         }
 
         private CardType GetChosenTypeByAzmari(AbilityInvocationData data)

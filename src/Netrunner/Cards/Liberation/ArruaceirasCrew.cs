@@ -141,12 +141,12 @@ namespace Netrunner.Cards.Liberation
 	{
 		public override void OnInstantiate()
 		{
-			var gainCreditsGainTagCost = new Costs()
+			var gainCreditsRemoveTagCost = new Costs()
 			{
 				Clicks = 1,
 				TrashThis = true
 			};
-			AddPaidAbility(gainCreditsGainTagCost).Description("Gain 5{credit} and remove 1 tag.").Instruction().Effects(data =>
+			AddPaidAbility(gainCreditsRemoveTagCost).Description("Gain 5{credit} and remove 1 tag.").Instruction().Effects(data =>
 			{
 				return new RulesEffect[] { new GainCreditsEffect(PlayerSide.Runner, 5), new RemoveTagEffect(1) };
 			});

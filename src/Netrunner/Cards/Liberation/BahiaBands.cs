@@ -14,7 +14,7 @@ namespace Netrunner.Cards.Liberation
                     .Mode("Draw 2 cards."), PlayerSide.Runner, 2)
 
                     .Mode("Install a card from your grip, paying 1{credit] less")
-                    .Instruction().ResolutionTimeActions(data => grip(data), null)
+                    .Instruction().ResolutionTimeActions(data => InstallFromGripPayingOneLessRTA(data), null)
 
                     .Mode("Remove 1 tag.").Instruction().Effects(data => new RemoveTagEffect(1))
 
@@ -24,7 +24,7 @@ namespace Netrunner.Cards.Liberation
             AddStaticAbility(card => new HostedCreditsCanPayForExpenditureState_TypeOnly(pData => pData.SpendingType == SpendingType.TrashCorp));
         }
 
-        internal static AvailableAction[] grip(AbilityInvocationData data)
+        internal static AvailableAction[] InstallFromGripPayingOneLessRTA(AbilityInvocationData data)
         {
             return data.GameState.GetGripForPlayOrInstall().Select(ci => new AvailableAction()
             { Type = PlayerActionType.InstallRunner, Card1 = ci, CreditCostModifier = -1 })

@@ -11,9 +11,9 @@ namespace Netrunner.Cards.Liberation
             // ConfirmNoRez not happening before start of turn
             ConfirmNoRezBeforeStartOfTurn = true;
 
-            var mimedCorpCards = AddTriggeredAbility(new EventTrigger[] { EventTrigger.OnCorpTurnBegin })
+            var moveAdvancementInstruction = AddTriggeredAbility(new EventTrigger[] { EventTrigger.OnCorpTurnBegin })
                 .Optional().Instruction();
-            mimedCorpCards.Targets((data, previousTargets) => new TargetDefinition()
+            moveAdvancementInstruction.Targets((data, previousTargets) => new TargetDefinition()
             {
                 ChoosingPlayer = PlayerSide.Corporation,
                 Min = 1,

@@ -14,19 +14,19 @@ namespace Netrunner.Cards.Liberation
             RequiresHost = true;
             AddStaticAbility(card => new ModifyCardStrengthState(pData =>
                                                                      pData.CardSource.HostParent == pData.CardToModify ? -2 : 0));
-            AddStaticAbility(card => new ModifyCardStrengthState(pData => CheckIfCorrectPredicte(pData) ? -1 : 0));
+            AddStaticAbility(card => new ModifyCardStrengthState(pData => IsOtherIceProtectingSameServer(pData) ? -1 : 0));
         }
 
-        internal static bool CheckIfCorrectPredicte(ModifyCardStrengthState.PredicateData pData)
+        internal static bool IsOtherIceProtectingSameServer(ModifyCardStrengthState.PredicateData pData)
         {
-            var cardHere = pData.CardToModify;
-            var cardHosted = pData.CardSource.HostParent;
-            if (cardHere == cardHosted)
+            var iceToModify = pData.CardToModify;
+            var hostIce = pData.CardSource.HostParent;
+            if (iceToModify == hostIce)
                 return false;
-            if (cardHere.Server == null)
+            if (iceToModify.Server == null)
                 return false;
-            Asserts.True(cardHosted.Server != null);
-            if (cardHere.Server == cardHosted.Server)
+            Asserts.True(hostIce.Server != null);
+            if (iceToModify.Server == hostIce.Server)
                 return true;
             return false;
         }

@@ -13,11 +13,11 @@ namespace Netrunner.Cards.Liberation
 
             Ability attemptGain = CardDefinitionUtilities.Instruction_NestedEffectCost(CardDefinitionUtilities.OncePerTurn(AddTriggeredAbility(EventTrigger.OnRunBegin).Optional()).Instruction(),
                 new Costs.EffectCost {
-                    CanBePaidFunc = (effectCostConext) => effectCostConext.GameState.Servers.Any((s) => s != effectCostConext.GameState.CurrentServer && s.Ice.Any( (ice) => ice.IsRezzed)),
-                    SelectionFunc = (effectCostConext) => effectCostConext.GameState.Servers.Where((s) => s != effectCostConext.GameState.CurrentServer).SelectMany( (s) => s.Ice.Where((ice) => ice.IsRezzed)).ToList(),
+                    CanBePaidFunc = (effectCostContext) => effectCostContext.GameState.Servers.Any((s) => s != effectCostContext.GameState.CurrentServer && s.Ice.Any( (ice) => ice.IsRezzed)),
+                    SelectionFunc = (effectCostContext) => effectCostContext.GameState.Servers.Where((s) => s != effectCostContext.GameState.CurrentServer).SelectMany( (s) => s.Ice.Where((ice) => ice.IsRezzed)).ToList(),
                     Min = 1,
                     Max = 1,
-                    EffectsFunc = (effectCostConext, cards) => new List<RulesEffect> { new DerezEffect(cards[0]) }
+                    EffectsFunc = (effectCostContext, cards) => new List<RulesEffect> { new DerezEffect(cards[0]) }
                 })
                 .IfPaid().Instruction();
 

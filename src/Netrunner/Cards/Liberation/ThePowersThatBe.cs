@@ -62,7 +62,7 @@ namespace Netrunner.Cards.Liberation
             // ConfirmNoRez not happening before start of turn
             ConfirmNoRezBeforeStartOfTurn = true;
 
-            Ability rezzer = AddTriggeredAbility(new EventTrigger[] { EventTrigger.OnCorpTurnBegin })
+            Ability derezAbility = AddTriggeredAbility(new EventTrigger[] { EventTrigger.OnCorpTurnBegin })
                 .Instruction().ResolutionTimeActions(data =>
                 {
                     var cards = new List<CardInstance>();
@@ -84,7 +84,7 @@ namespace Netrunner.Cards.Liberation
                 }).IfPaid().Instruction();
 
             CardDefinitionUtilities.Targets_CorpPicksOneOf(
-                rezzer, data => data.GameState.GetInstalledCorpCards().Where(card => card.IsRezzed))
+                derezAbility, data => data.GameState.GetInstalledCorpCards().Where(card => card.IsRezzed))
                     .Effects(data => new DerezEffect(data.GetTarget()));
         }
     }

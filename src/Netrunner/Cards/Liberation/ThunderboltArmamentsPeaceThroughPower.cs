@@ -21,10 +21,10 @@ namespace Netrunner.Cards.Liberation
                         "Trash 1 installed card"
                     );
 
-                    Ability subbunnyAbility = CreateIndependentSubroutineAbility();
-                    subbunnyAbility.GrantedAbilityDuration = RulesScope.Run;
+                    Ability grantedSubroutine = CreateIndependentSubroutineAbility();
+                    grantedSubroutine.GrantedAbilityDuration = RulesScope.Run;
 
-                    subbunnyAbility
+                    grantedSubroutine
                         .Description("End the run unless the Runner trashes 1 of their installed cards. (From Thunderbolt Armaments)")
                             .Instruction_NestedEffectCost(PlayerSide.Runner, trashAddCost)
                                 .IfNotPaid()
@@ -34,7 +34,7 @@ namespace Netrunner.Cards.Liberation
                         StateCreationEffect.CreateStrengthMod(RulesScope.Run, 1, data.TriggerParameters.SubjectCard),
                         new GrantSubroutineEffect(
                             data.TriggerParameters.SubjectCard,
-                            subbunnyAbility,
+                            grantedSubroutine,
                             false
                         )
                     };

@@ -7,7 +7,7 @@ namespace Netrunner.Cards.Liberation
     {
         public override void OnInstantiate()
         {
-            Costs hizaCost;
+            Costs removeTagCost;
 
             Costs firstAdditionalCost = new()
             {
@@ -21,7 +21,7 @@ namespace Netrunner.Cards.Liberation
                 }
             };
 
-            hizaCost = new Costs
+            removeTagCost = new Costs
             {
                 EffectCosts = new List<Costs.EffectCost>
                 {
@@ -34,7 +34,7 @@ namespace Netrunner.Cards.Liberation
                 }
             };
 
-            firstAdditionalCost.Alternatives = new List<Costs> { hizaCost };
+            firstAdditionalCost.Alternatives = new List<Costs> { removeTagCost };
 
             AddAdditionalCost(
                 "As an additional cost to rez Valentão, take 1 bad publicity or remove 1 tag.",

@@ -34,14 +34,14 @@ namespace Netrunner.Cards.Markone
         private AvailableAction[] MirrorMorphFreeActionRTA(AbilityInvocationData data)
         {
             var taken = (data.GameState.TurnHistory.OfType<ActionTakenRecord>().Select(r => r.ActionTaken)).ToList();
-            var gc_taken = taken.Any(t => t.Type == PlayerActionType.Activate && t.Ability == data.GameState.BasicAction_CorpDraw);
-            var pv_taken = taken.Any(t => t.Type == PlayerActionType.Activate && t.Ability == data.GameState.BasicAction_PurgeVirusCounters);
+            var drawTaken = taken.Any(t => t.Type == PlayerActionType.Activate && t.Ability == data.GameState.BasicAction_CorpDraw);
+            var purgeTaken = taken.Any(t => t.Type == PlayerActionType.Activate && t.Ability == data.GameState.BasicAction_PurgeVirusCounters);
 
             List<AvailableAction> candidates = new List<AvailableAction>();
             candidates.Add(new AvailableAction {Type = PlayerActionType.ClickForCredit});
-            if (!gc_taken && data.GameState.RnD.Deck.Count > 0)
+            if (!drawTaken && data.GameState.RnD.Deck.Count > 0)
                 candidates.Add(new AvailableAction { Type = PlayerActionType.ClickToDraw });
-            if (!pv_taken && data.GameState.GetRemainingClicks(PlayerSide.Corporation) >= 2)
+            if (!purgeTaken && data.GameState.GetRemainingClicks(PlayerSide.Corporation) >= 2)
                 candidates.Add(new AvailableAction { Type = PlayerActionType.Purge });
             foreach (var card in data.GameState.HQ.Hand.Where(ci => ci.CorpInstallable))
                 candidates.Add(new AvailableAction {Type = PlayerActionType.InstallCorp, Card1 = card});

@@ -235,9 +235,9 @@ namespace Netrunner.Cards
                 LoadCounters(EventTrigger.OnInstall, 2, CounterType.Power);
                 WhenCountersEmpty_Trash(CounterType.Power);
 
-                var pabComp = AddPaidAbility(new Costs { Clicks = 1, PowerCounters = 1 }).Instruction();
+                var drawInstruction = AddPaidAbility(new Costs { Clicks = 1, PowerCounters = 1 }).Instruction();
 
-                pabComp.Effects(data => new DrawCardsEffect(PlayerSide.Runner, 3));
+                drawInstruction.Effects(data => new DrawCardsEffect(PlayerSide.Runner, 3));
             }
         }
         

@@ -21,10 +21,10 @@ namespace Netrunner.Cards.MidnightSun
             };
             CardDefinitionUtilities.Instruction_NestedEffectCost(AddTriggeredAbility(EventTrigger.OnRez).Optional()
                 .TriggerCondition((data => (data.GameState.CurrentServer == data.SourceCard.Server))), costs).IfPaid().Instruction()
-                .Effects(data => new StateCreationEffect(new CannotUseAbilityState(cdp), RulesScope.Turn));
+                .Effects(data => new StateCreationEffect(new CannotUseAbilityState(IsRunnerPaidAbilityOnBioroid), RulesScope.Turn));
         }
 
-        internal static bool cdp(CannotUseAbilityState.PredicateData pData)
+        internal static bool IsRunnerPaidAbilityOnBioroid(CannotUseAbilityState.PredicateData pData)
         {
                 return pData.PlayerSide == PlayerSide.Runner && pData.DesiredAbility.AbilityType == AbilityType.Paid && pData.DesiredCard.IsBioroid;
         }

@@ -27,7 +27,7 @@ public class ObSuperheavyLogisticsExtractExportExcel : CardRules
             data =>
                 data.SearchedCards.Any() ? new RevealEffect(PlayerSide.Corporation, data.SearchedCards.Single()) : null
         )
-        .Instruction().ResolutionTimeActions(OB)
+        .Instruction().ResolutionTimeActions(InstallSearchedCardRTA)
         .SupressCheckpoint()
         .Instruction().ResolutionTimeActions(
             PlayerSide.Corporation,
@@ -49,7 +49,7 @@ public class ObSuperheavyLogisticsExtractExportExcel : CardRules
             });
     }
 
-    private AvailableAction[] OB(AbilityInvocationData data)
+    private AvailableAction[] InstallSearchedCardRTA(AbilityInvocationData data)
     {
         var card = data.SearchedCards.SingleOrDefault();
         if (card != null)

@@ -20,14 +20,14 @@ namespace Netrunner.Cards.MidnightSun
 		private RulesEffect[] AccessCardWithRestrictions(AbilityInvocationData data)
 		{
 			var access = new BeginAccessEffect(data.GetTarget());
-			var preventSteal = new CannotStealState(pData => cdm(pData.AbilityActivationSource) && pData.CardToSteal.Info.Type == CardType.Agenda);
-			var preventTrash = new CannotTrashState(pData => cdm(pData.AbilityActivationSource) && pData.CardToTrash.Info.Type == CardType.Agenda);
+			var preventSteal = new CannotStealState(pData => IsSourceOfCurrentAccess(pData.AbilityActivationSource) && pData.CardToSteal.Info.Type == CardType.Agenda);
+			var preventTrash = new CannotTrashState(pData => IsSourceOfCurrentAccess(pData.AbilityActivationSource) && pData.CardToTrash.Info.Type == CardType.Agenda);
 			var sce = new StateCreationEffect(preventSteal, RulesScope.Run, null);
 			var sce2 = new StateCreationEffect(preventTrash, RulesScope.Run, null);
 			return new RulesEffect[] { access, sce, sce2 };
 		}
 
-		internal static bool cdm(AbilityActivation aa)
+		internal static bool IsSourceOfCurrentAccess(AbilityActivation aa)
 		{
 			return ReferenceEquals(aa, aa.Data.TimingEngine.GetCurrentAccessStructure()?.SourceEffect?.AbilitySource);
 		}

@@ -12,12 +12,12 @@ namespace Netrunner.Cards.VantagePoint
                 .Instruction()
                 .Effects(data => new BadPublicityEffect(1));
 
-            GimmeGimmeGimme();
-            GimmeGimmeGimme();
+            AddEndTheRunUnlessPays3Subroutine();
+            AddEndTheRunUnlessPays3Subroutine();
 
         }
 
-        void GimmeGimmeGimme()
+        void AddEndTheRunUnlessPays3Subroutine()
         {
             CardDefinitionUtilities.Instruction_EndTheRun(
                     CardDefinitionUtilities.Instruction_NestedCreditCost(

@@ -15,8 +15,8 @@ namespace Netrunner.Cards.VantagePoint
 
 
 
-            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("You may shuffle 1 card from HQ or Archives into R&D.").Instruction().Options().Option("Shuffle 1 card from HQ or Archives into R&D.").Instruction(), gc3 => 
-                gc3.GameState.HQ.Hand.Concat(gc3.GameState.Archives.Discard).ToList()).Effects(data => new ShuffleCardsIntoZoneEffect(data.GetTarget(), CardInstanceZoneType.RnD)).
+            CardDefinitionUtilities.Targets_CorpPicksOneOf(AddSubroutineAbility("You may shuffle 1 card from HQ or Archives into R&D.").Instruction().Options().Option("Shuffle 1 card from HQ or Archives into R&D.").Instruction(), data => 
+                data.GameState.HQ.Hand.Concat(data.GameState.Archives.Discard).ToList()).Effects(data => new ShuffleCardsIntoZoneEffect(data.GetTarget(), CardInstanceZoneType.RnD)).
                 Option("Decline").Instruction();
 
             Subroutine_EndTheRun();

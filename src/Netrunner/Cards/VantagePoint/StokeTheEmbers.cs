@@ -16,10 +16,10 @@ namespace Netrunner.Cards.VantagePoint {
           .TriggerCondition(data => {
                 if (data.TriggerParameters.SubjectCard != data.SourceCard)
                   return false;
-                var installChieContextHistory = data.GameState.TurnHistory
+                var installMoveRecord = data.GameState.TurnHistory
                                                     .Where<CardMovedRecord>(r => r.NewCardInZone == data.SourceCard && r.DestinationZone == CardInstanceZoneType.CorpInstalled)
                                                     .LastOrDefault();
-                return installChieContextHistory != null && installChieContextHistory.SourceZone != CardInstanceZoneType.HQ;
+                return installMoveRecord != null && installMoveRecord.SourceZone != CardInstanceZoneType.HQ;
               })
           .Optional()
           .Instruction()
