@@ -5,7 +5,6 @@ using static Netrunner.Engine.CardDefinitionUtilities;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-16
     public class AUCoTheGoldStandardinClones : CardRules
     {
         public override void OnInstantiate()

@@ -2,7 +2,6 @@ using Netrunner.Engine;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-15:
     public class BANGUNWhenDisasterStrikes : CardRules
     {
         public override void OnInstantiate()

@@ -6,7 +6,6 @@ using static Netrunner.Engine.CardDefinitionUtilities;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-14
     public class BarryBazWongTriMafVeteran : CardRules
     {
         public override void OnInstantiate()

@@ -3,7 +3,6 @@ using Netrunner.Protocol;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-27
     public class Doomscroll : CardRules
     {
         public override void OnInstantiate()

@@ -6,7 +6,6 @@ using static Netrunner.Engine.CardDefinitionUtilities;
 
 namespace Netrunner.Cards.Elevation  
 {
-    //ELEVATION-26
     public class Empiricist : CardRules
     {
         public override void OnInstantiate()

@@ -2,7 +2,6 @@ using Netrunner.Engine;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-25
     public class Flyswatter : CardRules
     {
         public override void OnInstantiate()

@@ -2,7 +2,6 @@ using Netrunner.Engine;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-24
     public class Kessleroid : CardRules
     {
         public override void OnInstantiate()

@@ -2,7 +2,6 @@ using Netrunner.Engine;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-23
     public class Lamplighter : CardRules
     {
         public override void OnInstantiate()

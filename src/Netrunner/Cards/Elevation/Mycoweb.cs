@@ -7,7 +7,6 @@ using static Netrunner.Engine.CardDefinitionUtilities;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-22
     public class Mycoweb : CardRules
     {
         public override void OnInstantiate()

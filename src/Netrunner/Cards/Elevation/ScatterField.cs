@@ -5,7 +5,6 @@ using System.Linq;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-20
     public class ScatterField : CardRules
     {
         public override void OnInstantiate()

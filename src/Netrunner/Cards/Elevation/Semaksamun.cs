@@ -5,7 +5,6 @@ using static Netrunner.Engine.CardDefinitionUtilities;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-18
     public class Semaksamun : CardRules
     {
         public override void OnInstantiate()

@@ -6,7 +6,6 @@ using static Netrunner.Engine.CardDefinitionUtilities;
 
 namespace Netrunner.Cards.Elevation
 {
-    //ELEVATION-17
     public class Syailendra : CardRules
     {
         public override void OnInstantiate()

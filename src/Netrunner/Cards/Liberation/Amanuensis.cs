@@ -25,7 +25,7 @@ namespace Netrunner.Cards.Liberation
                                         PowerCounters = 1
                                     })
                                 .IfPaid()
-                                .Instruction() // %RESULT%
+                                .Instruction()
                                 .Effects(dtData => new DrawCardsEffect(PlayerSide.Runner, 2));
         }
     }

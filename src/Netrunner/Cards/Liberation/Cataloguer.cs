@@ -38,7 +38,7 @@ namespace Netrunner.Cards.Liberation
         
         private Ability BreachReplacementGenerator() =>
             CreateBreachReplacementTrigger()
-                .Instruction() // %RESULT%
+                .Instruction()
                     .Effects(data => new LookAtCardEffect(data.GameState.RnDTop(4), PlayerSide.Runner)) // Look at them
                 .Instruction() // Reorder result
                     .Choice(dtData => new OrderCardsRequest()

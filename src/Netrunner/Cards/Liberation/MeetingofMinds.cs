@@ -40,7 +40,7 @@ namespace Netrunner.Cards.Liberation
                         Goto((data) => data.GetSimpleOptionChoice("search_choice") == 0? "search" : "reveal"), 
                         
                     (data, card) => card.GetFinalSubtypes().Contains(GetChosenSubtype(data)))
-                    .Label("search")) // %RESULT%
+                    .Label("search"))
                 .Instruction()
                 .Label("reveal")
                 .Targets((data) => new TargetDefinition() { 
@@ -50,8 +50,8 @@ namespace Netrunner.Cards.Liberation
                     ValidTargets = data.GameState
                             .GetGripForRevealOrTrash()
                             .Where(card => card.GetFinalSubtypes().Contains(GetChosenSubtype(data)))
-                            .ToList() }) // %SELECTED_CARDS%
-                .Effects((data) => new RevealEffect(PlayerSide.Runner, data.GetTargetList())) // %RESULT%
+                            .ToList() })
+                .Effects((data) => new RevealEffect(PlayerSide.Runner, data.GetTargetList()))
                 .Instruction() // [Then...]
                 .Effects((data) => new GainCreditsEffect(PlayerSide.Runner, data.GetTargetList().Count) ); // Result
         }
