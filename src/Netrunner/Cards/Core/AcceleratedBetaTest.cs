@@ -18,8 +18,7 @@ namespace Netrunner.Cards.Core
                 .Goto(_ => { return "rtas"; }).Instruction().Label("trash_remainder")
                 .Effects(data =>
                 {
-                    var result = data.Retrieve<List<CardInstance>>("revealed_cards").Where(a => a.Zone == CardInstanceZoneType.RnD).Select(a => new TrashEffect(a, false)).ToArray();
-                    return result;
+                    return data.Retrieve<List<CardInstance>>("revealed_cards").Where(a => a.Zone == CardInstanceZoneType.RnD).Select(a => new TrashEffect(a, false)).ToArray();
                 });
 
             AvailableAction[] AcceleratedBetaTestRTA(AbilityInvocationData data)

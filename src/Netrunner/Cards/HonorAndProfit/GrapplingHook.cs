@@ -11,7 +11,7 @@ namespace Netrunner.Cards.HonorAndProfit
         {
             // "[trash], choose one of the encountered ice's subroutines to leave unbroken: Break all other
             // subroutines."
-            AddPaidAbility(new Costs() { TrashThis = true })
+            AddPaidAbility(Costs.TRASH)
                 .Description("Break all but one subroutine.")
                 .Tag(AbilityTag.Icebreaking)
                 .IcebreakingConditions()

@@ -11,7 +11,7 @@ namespace Netrunner.Cards.HonorAndProfit
                 .Instruction()
                 .Effects(data => new PlacePowerCounterEffect(data.GameState.GetTotalFreeMemory()));
 
-            StandardIcebreakingAbility(new Costs() { PowerCounters = 1 }, 1);
+            StandardIcebreakingAbility(Costs.ONE_POWER_COUNTER, 1);
 
             StandardPumpAbility(1, 1);
         }

@@ -22,7 +22,7 @@ namespace Netrunner.Cards.Liberation
                                        .TriggerCondition(data => data.GameState.CurrentServer is CentralServer)
                                        .TriggerCondition(data => 
                                            data.GameState.TurnHistory.Where<IceEncounteredRecord>(ier => ier.Timestamp > data.GameState.TurnHistory.OfType<RunStartRecord>().Last().Timestamp).Count() == 1),
-                costsFunc: data => new Costs() { Clicks = 1 }).IfPaid()
+                costsFunc: data => Costs.ONE_CLICK).IfPaid()
                 .Instruction().Effects(dtData => new BypassEffect());
         }
     }

@@ -13,7 +13,7 @@ namespace Netrunner.Cards.MidnightSun
                 .Instruction().Effects(data => new LoseClicksEffect(PlayerSide.Runner, 1));
             AddSubroutineAbility("Not in NRDB yet").Instruction().Effects(data => new LoseCreditsEffect(PlayerSide.Runner, data.GameState.GetInstalledCorpCards().Where(c => c.GetFinalSubtypes().Contains(Subtype.Harmonic) && c.CardState == CardState.Rezzed).Count()));
             CardDefinitionUtilities.Instructions_NestedNegateCost_Effect(AddSubroutineAbility("Not in NRDB yet").Description("End the run unless the runner spends click."), PlayerSide.Runner,
-                (data) => new Costs() { Clicks = 1 }, (data) => new EndTheRunEffect());
+                (data) => Costs.ONE_CLICK, (data) => new EndTheRunEffect());
         }
     }
 }

@@ -19,11 +19,9 @@ public class ShipmentfromVladisibirsk : CardRules
                 AllowDuplicates = true
             }).Effects(data => 
                 {
-                    var moveCounters = data.GetTargetList()
+                    return data.GetTargetList()
                         .Select(t => new MoveCounterEffect(1, CounterType.Advancement, null, t))
                         .ToArray();
-                        
-                    return moveCounters;
                 });
     }
 }

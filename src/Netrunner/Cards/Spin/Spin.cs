@@ -82,10 +82,9 @@ namespace Netrunner.Cards.Spin
                 Label("trash_remainder").
                 Effects(data =>
                 {
-                    var revealedCards = data.Retrieve<List<CardInstance>>("revealed_cards").
+                    return data.Retrieve<List<CardInstance>>("revealed_cards").
                                         Where(a => a.Zone == CardInstanceZoneType.RnD).
                                         Select(a => new TrashEffect(a)).ToArray();
-                    return revealedCards;
                 });
 
             AvailableAction[] AcceleratedDiagnosticsRTA(AbilityInvocationData data)
@@ -221,10 +220,10 @@ namespace Netrunner.Cards.Spin
 
             AddPlayAbility().
                 Instruction().
-                Effects(data => new TraceEffect(2, data, JesusThatTeddyBearIsTerrifying));
+                Effects(data => new TraceEffect(2, data, GenerateInvasionOfPrivacyTraceTrigger));
         }
 
-        private Ability JesusThatTeddyBearIsTerrifying()
+        private Ability GenerateInvasionOfPrivacyTraceTrigger()
         {
             return CreateDelayedTrigger(EventTrigger.OnTraceResult, TriggerPersistence.FireOnce).
                 Instruction().

@@ -6,11 +6,10 @@ namespace Netrunner.Cards.TerminalDirective
     {
         public override void OnInstantiate()
         {
-            Ability PA2VDraw = AddPlayAbility()
+            AddPlayAbility()
                 .Instruction()
-                .Effects(data => new GainCreditsEffect(PlayerSide.Runner, 2));
-
-            PA2VDraw = PA2VDraw.Instruction()
+                .Effects(data => new GainCreditsEffect(PlayerSide.Runner, 2))
+                .Instruction()
                 .Effects(data => new DrawCardsEffect(PlayerSide.Runner, 1));
         }
     }

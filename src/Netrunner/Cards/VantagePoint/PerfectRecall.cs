@@ -10,7 +10,7 @@ namespace Netrunner.Cards.VantagePoint
             CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(new[] { EventTrigger.OnOtherScored, EventTrigger.OnOtherStolen })
                 .TriggerCondition(data => data.TriggerParameters.OriginalCard.LastServer == data.SourceCard.Server), CounterType.Power, 1);
 
-            Ability activatedAbility = AddPaidAbility(new Costs { PowerCounters = 1 })
+            Ability activatedAbility = AddPaidAbility(Costs.ONE_POWER_COUNTER)
                 .Description("Reveal 1 card in HQ. The Runner cannot steal or trash copies of that card for the remainder of this run. " +
                 "Use this ability only during a run.");
 

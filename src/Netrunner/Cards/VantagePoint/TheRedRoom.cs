@@ -14,7 +14,7 @@ namespace Netrunner.Cards.VantagePoint
             CardDefinitionUtilities.Instruction_PlaceCountersOnThis(AddTriggeredAbility(new[] { EventTrigger.OnOtherScored, EventTrigger.OnOtherStolen })
                 .TriggerCondition(data => data.GameState.TurnHistory.None<AgendaScoredRecord>() && data.GameState.TurnHistory.None<AgendaStolenRecord>()), CounterType.Power, 1);
 
-            Ability activatedAbility = AddPaidAbility(new Costs { PowerCounters = 1}).Description("End the run. Use this ability only during a run against another server.");
+            Ability activatedAbility = AddPaidAbility(Costs.ONE_POWER_COUNTER).Description("End the run. Use this ability only during a run against another server.");
 
             CardDefinitionUtilities.Instruction_EndTheRun(activatedAbility.AbilityCondition(data => data.GameState.RunState != RunState.None && data.GameState.CurrentServer != data.SourceCard.Server));
         }

@@ -35,13 +35,12 @@ namespace Netrunner.Cards.VantagePoint
                     return true;
                 }).Instruction().Effects(data => 
                 {
-                    RulesEffect[] effects = new RulesEffect[]
+                    return new RulesEffect[]
                     {
                         new MoveCardsEffect(data.SourceCard, CardInstanceZoneType.Heap, false),
                         new GainCreditsEffect(PlayerSide.Runner, 4),
                         new DrawCardsEffect(PlayerSide.Runner, 1)
                     };
-                    return effects;
                 });
         }
 
