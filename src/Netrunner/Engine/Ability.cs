@@ -170,10 +170,10 @@ namespace Netrunner.Engine
             }
 
             // check nested cost
-            var nC = Instructions.FirstOrDefault()?.NestedCost;
-            if (nC != null && nC.IfPaidInstructions != null && nC.IfPaidInstructions.Count == 1)
+            var nestedCost = Instructions.FirstOrDefault()?.NestedCost;
+            if (nestedCost != null && nestedCost.IfPaidInstructions != null && nestedCost.IfPaidInstructions.Count == 1)
             {
-                var instruction = nC.IfPaidInstructions.Single();
+                var instruction = nestedCost.IfPaidInstructions.Single();
                 // Prevented cost checks currently aren't compatible with multiple instructions
                 if (instruction.EffectsFunc != null &&
                     instruction.TargetGenerators == null &&
@@ -212,7 +212,7 @@ namespace Netrunner.Engine
                 }
             }
 
-            var hasAnyTargets = false;
+            var lacksValidTargets = false;
             foreach (var instruction in Instructions)
             {
                 if (!instruction.AllowTargetPrediction)
@@ -220,7 +220,7 @@ namespace Netrunner.Engine
 
                 if (!instruction.HasValidTargets(invocationData))
                 {
-                    hasAnyTargets = true;
+                    lacksValidTargets = true;
                     break;
                 }
 
@@ -254,7 +254,7 @@ namespace Netrunner.Engine
 
                         if (!instruction.HasValidTargets(invocationData))
                         {
-                            hasAnyTargets = true;
+                            lacksValidTargets = true;
                             break;
                         }
                         
@@ -279,7 +279,7 @@ namespace Netrunner.Engine
                 }
             }
             
-            return !hasAnyTargets;
+            return !lacksValidTargets;
         }
 
         public bool RequiresChangeInGameState()
@@ -462,7 +462,7 @@ namespace Netrunner.Engine
             Asserts.True(IsLinkedAbility && LinkedAbilityParent != null,
                 "EndLinkedTriggeredAbility called on a non-linked ability");
 
-            return LinkedAbilityParent ?? null;
+            return LinkedAbilityParent;
         }
 
         /// Replacement effects which spawn delayed triggers

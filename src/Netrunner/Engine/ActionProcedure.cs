@@ -23,7 +23,7 @@ namespace Netrunner.Engine
 		protected override void PostConvert(RulesStateMachine converted, ConversionContext context)
 		{
 			ActionProcedure converted_ = converted as ActionProcedure;
-			(converted as ActionProcedure).PendingAction = PendingAction?.Convert(context);
+			converted_.PendingAction = PendingAction?.Convert(context);
 			converted_.PendingInstallTrashes = context.GetCardInstanceList(PendingInstallTrashes);
 			converted_.PendingPrechosenTarget = context.GetCardInstance(PendingPrechosenTarget);
 			converted_.ComputedCost = ComputedCost;

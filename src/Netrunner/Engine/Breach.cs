@@ -53,10 +53,10 @@ namespace Netrunner.Engine
 						ret.AccessTypes.Add(NextAccessChoiceType.NextRnD);
 					}
 				}
-				Archives archivesSever = Server as Archives;
-				if (archivesSever != null)
+				Archives archivesServer = Server as Archives;
+				if (archivesServer != null)
 				{
-					ret.ArchiveCandidates = archivesSever.Discard.Except(AccessedArchivesCards).ToList();
+					ret.ArchiveCandidates = archivesServer.Discard.Except(AccessedArchivesCards).ToList();
 				}
 			}
 			if (ret.RootCandidates.Any() || ret.ArchiveCandidates.Any())

@@ -352,10 +352,10 @@ namespace Netrunner.Engine
 
         public void CreateDecks(List<string> runnerDeck, List<string> corpDeck)
         {
-            foreach (string one in runnerDeck)
+            foreach (string cardName in runnerDeck)
             {
                 var newCard = new CardInstance(
-                    CardDatabase.GetCardInfoFromName(one),
+                    CardDatabase.GetCardInfoFromName(cardName),
                     TimingEngine,
                     this,
                     GetNextId(),
@@ -370,10 +370,10 @@ namespace Netrunner.Engine
                 }
             }
 
-            foreach (string one in corpDeck)
+            foreach (string cardName in corpDeck)
             {
                 CardInstance newCard = new CardInstance(
-                    CardDatabase.GetCardInfoFromName(one),
+                    CardDatabase.GetCardInfoFromName(cardName),
                     TimingEngine,
                     this,
                     GetNextId(),
@@ -522,7 +522,7 @@ namespace Netrunner.Engine
                     return DeckLegalityResult.DeckUnderMinimumSize;
                 }
 
-                var icct = 0;
+                var influenceCount = 0;
                 foreach (CardInstance ci in Stack)
                 {
                     if (ci.Info.Type == CardType.Agenda || ci.Info.Type == CardType.Asset || ci.Info.Type == CardType.ICE || ci.Info.Type == CardType.Operation)
@@ -542,11 +542,11 @@ namespace Netrunner.Engine
 
                     if (ci.Info.Faction != RunnerId.Info.Faction)
                     {
-                        icct += ci.GetFinalInfluenceCost();
+                        influenceCount += ci.GetFinalInfluenceCost();
                     }
                 }
 
-                if (icct > RunnerId.Info.InfluenceLimit)
+                if (influenceCount > RunnerId.Info.InfluenceLimit)
                 {
                     return DeckLegalityResult.OverInfluenceLimit;
                 }
@@ -577,14 +577,14 @@ namespace Netrunner.Engine
 
         public bool AllSubroutinesBroken()
         {
-            var left = TimingEngine.GetBrokenSubroutines();
+            var brokenSubroutines = TimingEngine.GetBrokenSubroutines();
 
-            if (left == null)
+            if (brokenSubroutines == null)
             {
                 return false;
             }
 
-            return left.All(b => b);
+            return brokenSubroutines.All(b => b);
         }
 
         public MatchState MatchState
@@ -790,11 +790,11 @@ namespace Netrunner.Engine
 
         public List<CardInstance> GetInstalledRunnerCards()
         {
-            var card = new List<CardInstance>();
+            var cards = new List<CardInstance>();
 
-            card.AddRange(Rig);
+            cards.AddRange(Rig);
 
-            return card;
+            return cards;
         }
 
         public List<CardInstance> GetRandomCardsFromGripUnmodified(int num)
@@ -817,17 +817,12 @@ namespace Netrunner.Engine
 
         public List<CardInstance> InstalledIcebreakers()
         {
-            var ib = Rig.FindAll(ci => ci.GetFinalSubtypes().Contains(Subtype.Icebreaker));
-            return ib;
+            return Rig.FindAll(ci => ci.GetFinalSubtypes().Contains(Subtype.Icebreaker));
         }
 
         public Costs GetShakeTagCosts()
         {
-            return new Costs()
-            {
-                Credits = 2,
-                Clicks = 1,
-            };
+            return Costs.SHAKE_TAG;
         }
 
         public int GetTotalCreditsForExpenditure(PlayerSide side, SpendingType type, CardInstance target = null, Ability ability = null)
@@ -1072,7 +1067,7 @@ namespace Netrunner.Engine
 
         public void CleanupExpiredExtendedStates()
         {
-            List<StateEffect> preventor = GetStateEffects();
+            List<StateEffect> allStates = GetStateEffects();
             var removed = false;
 
             foreach (var card in AllCardInstances)
@@ -1082,7 +1077,7 @@ namespace Netrunner.Engine
                     StateEffect effect = card.StateEffects[i];
                     if (effect.Scope != RulesScope.None && effect.Scope != RulesScope.Intrinsic && !IsScopeActive(effect.Scope))
                     {
-                        bool scopePrevented = preventor.Any(s => s.PreventsScopeRemoval(effect.Scope, effect));
+                        bool scopePrevented = allStates.Any(s => s.PreventsScopeRemoval(effect.Scope, effect));
                         if (!scopePrevented)
                         {
                             card.StateEffects.RemoveAt(i);
@@ -1305,18 +1300,18 @@ namespace Netrunner.Engine
 
         public int CalculateHQorRnDNonRootAccessLimit(Server breachedServer)
         {
-            int end = 0;
+            int accessModifier = 0;
             foreach (StateEffect effect in GetStateEffects())
             {
-                end += effect.GetAccessModifier(breachedServer);
+                accessModifier += effect.GetAccessModifier(breachedServer);
             }
             if (breachedServer is HQ)
             {
-                return Math.Clamp(end + 1, 0, HQ.Hand.Count);
+                return Math.Clamp(accessModifier + 1, 0, HQ.Hand.Count);
             }
             else if (breachedServer is RnD)
             {
-                return Math.Clamp(end + 1, 0, RnD.Deck.Count);
+                return Math.Clamp(accessModifier + 1, 0, RnD.Deck.Count);
             }
             else
             {
@@ -1818,16 +1813,16 @@ namespace Netrunner.Engine
             if (hosted.CardRules.RequiresHost)
             {
                 bool canBeInstalledToHost = hosted.CardRules.CanBeInstalledToHost(host);
-                bool hostCanHost = host.CardRules.CannotHostCard(hosted);
+                bool hostCannotHost = host.CardRules.CannotHostCard(hosted);
 
-                return canBeInstalledToHost && !hostCanHost;
+                return canBeInstalledToHost && !hostCannotHost;
             }
             else
             {
                 bool canBeInstalledToHost = hosted.CardRules.CanBeInstalledToHost(host) || host.CardRules.CanHostCard(host, hosted);
-                bool hostCanHost = host.CardRules.CannotHostCard(hosted);
+                bool hostCannotHost = host.CardRules.CannotHostCard(hosted);
 
-                return canBeInstalledToHost && !hostCanHost;
+                return canBeInstalledToHost && !hostCannotHost;
             }
         }
 
@@ -1845,8 +1840,7 @@ namespace Netrunner.Engine
 
         public List<CardInstance> InstalledPrograms()
         {
-            var programs = Rig.FindAll(ci => ci.IsProgram);
-            return programs;
+            return Rig.FindAll(ci => ci.IsProgram);
         }
 
         public List<CardInstance> GetAllIce()

@@ -279,7 +279,7 @@ namespace Netrunner.Engine
             // funcs
             if (mGameSession.TimingEngine.GetRunState() != RunState.None)
             {
-                Server server1 = mGameSession.TimingEngine.GetRunServer();
+                Server runServer = mGameSession.TimingEngine.GetRunServer();
 
                 CardInstance approached = mGameSession.TimingEngine.GetApproachedIce();
                 CardInstance encountered = mGameSession.TimingEngine.GetEncounteredIce();
@@ -287,7 +287,7 @@ namespace Netrunner.Engine
                 wasApproachedIce = originalCard == approached;
                 wasEncounteredIce = originalCard == encountered;
 
-                int indexOfIceOnServer = server1.Ice.IndexOf(originalCard);
+                int indexOfIceOnServer = runServer.Ice.IndexOf(originalCard);
                 wasRemainingIceInRun =
                     indexOfIceOnServer != -1 &&
                     indexOfIceOnServer < mGameSession.GameState.IceRemainingInRun - 1;
@@ -674,7 +674,7 @@ namespace Netrunner.Engine
                         Server bServer = mGameSession.GameState.GetServerByCardInstance(b);
                         int bIndex = bServer.Ice.IndexOf(b);
 
-                        CardInstance approachanble = mGameSession.TimingEngine.GetApproachedIce();
+                        CardInstance approached = mGameSession.TimingEngine.GetApproachedIce();
                         CardInstance encountered = mGameSession.TimingEngine.GetEncounteredIce();
 
                         //Swap Ice, two moves to trigger the onInstalled cleanup.  Same as trash + install thats hacky.
@@ -1040,25 +1040,25 @@ namespace Netrunner.Engine
 
         public void Shuffle(CardInstanceZoneType zone)
         {
-            List<CardInstance> sourceMutated =
+            List<CardInstance> deck =
                 zone == CardInstanceZoneType.RnD ? mGameSession.GameState.RnD.Deck : mGameSession.GameState.Stack;
 
             //Durstenfeld. Shuffle the "Deck" in place to the last i
-            int i = sourceMutated.Count;
+            int i = deck.Count;
             while (i > 1)
             {
                 int idx = mGameSession.GameState.RNG.Next(0, i);
                 i -= 1;
 
                 //Swap deck[i] and deck[idx(
-                CardInstance temp = sourceMutated[idx];
-                sourceMutated[idx] = sourceMutated[i];
-                sourceMutated[i] = temp;
+                CardInstance temp = deck[idx];
+                deck[idx] = deck[i];
+                deck[i] = temp;
             }
 
-            mGameSession.AiKnowledgeEventStreams?.DeckShuffled(zone, sourceMutated);
+            mGameSession.AiKnowledgeEventStreams?.DeckShuffled(zone, deck);
 
-            foreach (var c in sourceMutated)
+            foreach (var c in deck)
             {
                 //Forget everything about these cards.
                 c.CorpVisibilityOverride = false;
@@ -1377,9 +1377,9 @@ namespace Netrunner.Engine
             }
         }
 
-        public void DerezCard(CardInstance card, DerezEffect sourceEffece)
+        public void DerezCard(CardInstance card, DerezEffect sourceEffect)
         {
-            mGameSession.PlayerLog.CardDerezzed(card, sourceEffece);
+            mGameSession.PlayerLog.CardDerezzed(card, sourceEffect);
 
             card.SetCardState(CardState.Unrezzed);
             mGameSession.TimingEngine.FireDirectTrigger(card, EventTrigger.OnDerez);
@@ -1445,8 +1445,8 @@ namespace Netrunner.Engine
 
         public Server CreateNewRemoteServer()
         {
-            Server serv = new RemoteServer(mGameSession, mGameSession.GameState.GetNextId());
-            mGameSession.GameState.RemoteServers.Add(serv as RemoteServer);
+            RemoteServer serv = new RemoteServer(mGameSession, mGameSession.GameState.GetNextId());
+            mGameSession.GameState.RemoteServers.Add(serv);
             mGameSession.TimingEngine.FireTrigger(EventTrigger.OnServerCreated);
             mGameSession.GameState.TurnHistory.AddServerCreatedRecord(serv);
             return serv;

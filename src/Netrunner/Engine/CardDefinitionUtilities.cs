@@ -84,7 +84,7 @@ namespace Netrunner.Engine
                 List<CardInstance> cards = cardSelector(data);
                 var chosenCardIds = cards.Select(ice => ice.InstanceID).ToList();
                 var indexChoices = cards.Select(ice => new List<int>(Enumerable.Range(0, ice.GetFinalSubroutines().Count))).ToList();
-                SelectSubroutinesRequest req = new SelectSubroutinesRequest()
+                return new SelectSubroutinesRequest()
                 {
                     DecidingPlayer = PlayerSide.Corporation,
                     Minimum = 1,
@@ -92,8 +92,6 @@ namespace Netrunner.Engine
                     Cards = chosenCardIds,
                     OptionsPerCard = indexChoices
                 };
-
-                return req;
             };
         }
 

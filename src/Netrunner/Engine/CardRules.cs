@@ -395,7 +395,7 @@ namespace Netrunner.Engine
         public void ValidateAbilityLayout()
         {
             var allAbilities = mTriggeredAbilities.Concat(mPaidAbilities)
-                .Concat(mStaticTriggeredAbilties)
+                .Concat(mStaticTriggeredAbilities)
                 .Concat(mPlayAbilities)
                 .Concat(mSubroutines)
                 .Concat(mTriggeredInterruptAbilities)
@@ -424,7 +424,7 @@ namespace Netrunner.Engine
 
         public void SpawnStateBasedTriggers(CardInstance cardInstance)
         {
-            foreach (var ability in mStaticTriggeredAbilties)
+            foreach (var ability in mStaticTriggeredAbilities)
             {
                 var abilityInvocationData = new AbilityInvocationData(cardInstance.GameState, cardInstance.TimingEngine)
                 {
@@ -509,7 +509,7 @@ namespace Netrunner.Engine
                 AbilityId = IdGenerator.GetNextId(),
                 Controller = this.Info.Side
             };
-            mStaticTriggeredAbilties.Add(ability);
+            mStaticTriggeredAbilities.Add(ability);
             return ability;
         }
 
@@ -741,7 +741,7 @@ namespace Netrunner.Engine
 
         private List<Ability> mTriggeredAbilities = new List<Ability>();
         private List<Ability> mPaidAbilities = new List<Ability>();
-        private List<Ability> mStaticTriggeredAbilties = new List<Ability>();
+        private List<Ability> mStaticTriggeredAbilities = new List<Ability>();
         private List<Ability> mPlayAbilities = new List<Ability>();
         private List<Ability> mSubroutines = new List<Ability>();
         private List<Ability> mTriggeredInterruptAbilities = new List<Ability>();

@@ -41,9 +41,8 @@ namespace Netrunner.Engine
 		protected override void PostConvert(AbilityNodeContext converted, ConversionContext context)
 		{
 			InstructionContext castConverted = converted as InstructionContext;
-			InstructionContext uc = castConverted as InstructionContext;
-			uc.RemainingResolutionTimeChoices = RemainingResolutionTimeChoices?.ToList();
-			uc.ResolutionTimeActions = ResolutionTimeActions?.Select(rta => rta.Convert(context)).ToList();
+			castConverted.RemainingResolutionTimeChoices = RemainingResolutionTimeChoices?.ToList();
+			castConverted.ResolutionTimeActions = ResolutionTimeActions?.Select(rta => rta.Convert(context)).ToList();
 			castConverted.ImminentEffects = context.GetRulesEffectList(ImminentEffects);
 		}
 	}
@@ -125,18 +124,18 @@ namespace Netrunner.Engine
 		{
 			InstructionContext topInstruction = GetTopInstructionContext();
 			int currentGroup = topInstruction.TargetGroupIndex;
-			int currentGroupInst = topInstruction.TargetIndex;
-			AbilityInvocationData invokationData = AbilityActivation.Data;
-			while (invokationData.TargetGroups.Count <= currentGroup)
+			int currentTargetIndex = topInstruction.TargetIndex;
+			AbilityInvocationData invocationData = AbilityActivation.Data;
+			while (invocationData.TargetGroups.Count <= currentGroup)
 			{
-				invokationData.TargetGroups.Add(new List<List<CardInstance>>());
+				invocationData.TargetGroups.Add(new List<List<CardInstance>>());
 			}
 			// These should only be out of sync when we shift groups. Regardless, if we
 			//   call this, our instruction targets should match up with our group counts
 			Asserts.True(
-				invokationData.TargetGroups[currentGroup].Count == currentGroupInst,
+				invocationData.TargetGroups[currentGroup].Count == currentTargetIndex,
 				"Something got out of sync with target indices. We should always be adding them incrementally");
-			invokationData.TargetGroups[currentGroup].Add(targets.ToList());
+			invocationData.TargetGroups[currentGroup].Add(targets.ToList());
 			topInstruction.TargetIndex++;
 		}
 

@@ -317,10 +317,10 @@ namespace Netrunner.Engine
                     else
                     {
                         AvailableActionModel pumpAbilityAa = acreq.Actions.FirstOrDefault( aa => aa.AbilityId == pumpAbility.AbilityId );
-                        AvailableActionModel faerieAa = acreq.Actions.FirstOrDefault( aa => 
+                        AvailableActionModel autoPumpAa = acreq.Actions.FirstOrDefault( aa => 
                             aa.Card1Id == AutoPumpCard.InstanceID && aa.Type == PlayerActionType.AutoPump );
 
-                        if ( pumpAbilityAa != null && faerieAa != null )
+                        if ( pumpAbilityAa != null && autoPumpAa != null )
                         {
                             return new AvailableActionsResponse()
                             {

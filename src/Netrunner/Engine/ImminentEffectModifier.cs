@@ -38,8 +38,8 @@ namespace Netrunner.Engine
         public override void OnActivate()
         {
             Asserts.True( mModification > 0, "Negative card draw requires some extra work (min check, removing whole effect, etc...)" );
-            var tagEffect = mGameSession.TimingEngine.FindImminentEffect<DrawCardsEffect>();
-            tagEffect.mDrawAmount += mModification;
+            var drawEffect = mGameSession.TimingEngine.FindImminentEffect<DrawCardsEffect>();
+            drawEffect.mDrawAmount += mModification;
         }
     }
 
@@ -98,9 +98,9 @@ namespace Netrunner.Engine
     {
         private List<CardInstance> mCardsToPreventFromBeingTrashed;
 
-        public PreventTrashEffect(List<CardInstance> idsToPreventFromBeingTrashed)
+        public PreventTrashEffect(List<CardInstance> cardsToPreventFromBeingTrashed)
         {
-            mCardsToPreventFromBeingTrashed = idsToPreventFromBeingTrashed;
+            mCardsToPreventFromBeingTrashed = cardsToPreventFromBeingTrashed;
         }
 
         public override void OnActivate()

@@ -277,7 +277,7 @@ namespace Netrunner.Engine
                 {
                     if (card.Zone == CardInstanceZoneType.CorpInstalled && card.GetFinalCanBeAdvanced() && canAdvance)
                     {
-                        var cost = new Costs { Credits = 1, Clicks = 1 };
+                        var cost = Costs.ADVANCE;
                         if (GameState.CanPayCosts(card, cost, SpendingType.Advance, decidingPlayer))
                         {
                             AddAvailableAction(PlayerActionType.Advance, card);
@@ -418,10 +418,10 @@ namespace Netrunner.Engine
                     var paidAbilities = card.GetFinalPaidAbilities();
                     foreach (Ability ability in paidAbilities)
                     {
-                        var clicksUseless = ability.ActivationCost.Clicks == 0;
+                        var costsNoClicks = ability.ActivationCost.Clicks == 0;
                         var abilityInWindow = mGameSession.TimingEngine.IsAbilityActive(card, ability);
                         var legalTiming = false;
-                        if (clicksUseless & abilityInWindow && !ability.IsAccessAbility)
+                        if (costsNoClicks & abilityInWindow && !ability.IsAccessAbility)
                         {
                             legalTiming = CanActivateAbility(decidingPlayer, card, ability);
                         }
@@ -486,13 +486,13 @@ namespace Netrunner.Engine
                         if (canPayForRez)
                         {
 
-                            var allEffectsAllowRez = activeEffects.Any(e => e.AllowRez(card));
+                            var anyEffectAllowsRez = activeEffects.Any(e => e.AllowRez(card));
                             var isAssetOrUpgrade = card.Info.Type == CardType.Asset
                                                 || card.Info.Type == CardType.Upgrade;
                             var isApproachedIce = card == approachedIce;
                             if ((isAssetOrUpgrade && allowNonIceRezAtThisTime)
                             || isApproachedIce
-                            || (allEffectsAllowRez)
+                            || (anyEffectAllowsRez)
                             )
                             {
                                 var noneProhibit = !activeEffects.Any(e => e.ProhibitRez(card));
@@ -557,9 +557,9 @@ namespace Netrunner.Engine
                             };
                             var relevant = pa.AbilityRelevanceFunc.Invoke(iba, mGameSession.TimingEngine.GetImminentEffects());
                             var fullyMeetsConditions = pa.MeetsAbilityConditions(iba);
-                            var allProhibitingStateEffects = mGameSession.GameState.GetStateEffects().Any(e => e.IsAbilityActivationProhibited(ws.Player, card, pa));
+                            var anyEffectProhibitsActivation = mGameSession.GameState.GetStateEffects().Any(e => e.IsAbilityActivationProhibited(ws.Player, card, pa));
                             var cost = mGameSession.GameState.GetModifiedCostForPaidAbility(pa, card);
-                            if (pa.IsInterrupt && relevant && fullyMeetsConditions && !allProhibitingStateEffects)
+                            if (pa.IsInterrupt && relevant && fullyMeetsConditions && !anyEffectProhibitsActivation)
                             {
                                 if (GameState.CanPayCosts(card, GameState.GetActionCosts(new AvailableAction
                                 {
@@ -654,12 +654,12 @@ namespace Netrunner.Engine
                     .ToList()
                 });
 
-                var pea = "";
+                var accessCountPrompt = "";
                 if (!(container is RnD) && !(container is HQ) && !(container is Archives) && !(container is RemoteServer))
                 {
                     throw new Exception("How?");
                 }
-                mGameSession.GameState.Prompt = $"Choose next cards to access\n({pea})";
+                mGameSession.GameState.Prompt = $"Choose next cards to access\n({accessCountPrompt})";
                 mGameSession.GameState.OpponentPrompt = "Waiting for runner to choose next access...";
             }
 
@@ -689,12 +689,12 @@ namespace Netrunner.Engine
                 var canTrash = CanTrashAccessedCard(accessedCard);
                 var canAffordTrash = GameState.CanPayCosts(accessedCard, trashCost,
                  SpendingType.TrashCorp, decidingPlayer);
-                var showSteaAccessed = canSteal && canAffordSteal;
+                var showStealAccessed = canSteal && canAffordSteal;
                 var showTrashAccessed = canTrash && canAffordTrash;
                 var canOnlyReturn = accessedCard.Info.Type == CardType.Agenda && stealCost.IsNone();
-                var showReturnAccessed = !(showSteaAccessed || showTrashAccessed) || !canOnlyReturn;
+                var showReturnAccessed = !(showStealAccessed || showTrashAccessed) || !canOnlyReturn;
 
-                if (showSteaAccessed)
+                if (showStealAccessed)
                     AddAvailableAction(PlayerActionType.StealAccessedCard);
                 if (showTrashAccessed)
                     AddAvailableAction(PlayerActionType.BasicAccessTrash);
@@ -898,24 +898,24 @@ namespace Netrunner.Engine
                         Asserts.Unreachable();
                 }
                 {
-                    var dditionalText = "";
+                    var additionalText = "";
                     if (max > 0 && min > 0)
                     {
-                        dditionalText = $"{max} mandatory and {min} optional left";
+                        additionalText = $"{max} mandatory and {min} optional left";
                     }
                     else if (max > 0)
                     {
-                        dditionalText = $"{max} mandatory left";
+                        additionalText = $"{max} mandatory left";
                     }
                     else if (min > 0)
                     {
-                        dditionalText = $"{min} optional left";
+                        additionalText = $"{min} optional left";
                     }
                     else
                     {
                         Asserts.Unreachable();
                     }
-                    mGameSession.GameState.Prompt = $"Choose trigger ({dditionalText})";
+                    mGameSession.GameState.Prompt = $"Choose trigger ({additionalText})";
                     mGameSession.GameState.OpponentPrompt = "waiting for opponent to choose triggers";
                 }
             }
@@ -988,7 +988,7 @@ namespace Netrunner.Engine
             // EffectChoice (Options)
             if (ws.Reason == WaitReason.EffectChoice)
             {
-                string nick = mGameSession.TimingEngine.GetExecutingAbilityActivation().Data.SourceCard?.Info?.Title ?? "???";
+                string sourceTitle = mGameSession.TimingEngine.GetExecutingAbilityActivation().Data.SourceCard?.Info?.Title ?? "???";
                 var executionContext = mGameSession.TimingEngine.GetTopExecutionContextOrNull();
 
                 if (executionContext.ContextStack.LastOrDefault() is OptionSelectionContext osc)
@@ -1001,7 +1001,7 @@ namespace Netrunner.Engine
                         Options = osc.Node.Options.Select(o => o.Text).ToList(),
                         EnabledOptions = osc.Node.Options.Select(o => true).ToList(),
                     };
-                    mGameSession.GameState.Prompt = $"Choose option for {nick}";
+                    mGameSession.GameState.Prompt = $"Choose option for {sourceTitle}";
                     mGameSession.GameState.OpponentPrompt = $"Waiting for opponent...\n({mGameSession.GameState.Prompt})";
                     SetDecisionRequest(request);
                 }
@@ -1015,7 +1015,7 @@ namespace Netrunner.Engine
                         Options = msc.Node.Modes.Select(o => o.Text).ToList(),
                         EnabledOptions = Enumerable.Range(0, msc.Node.Modes.Count).Select(i => !msc.UsedChoiceIndexes.Contains(i)).ToList()
                     };
-                    mGameSession.GameState.Prompt = $"Choose mode for {nick}";
+                    mGameSession.GameState.Prompt = $"Choose mode for {sourceTitle}";
                     mGameSession.GameState.OpponentPrompt = $"Waiting for opponent...\n({mGameSession.GameState.Prompt})";
                     SetDecisionRequest(request);
                 }
@@ -1024,7 +1024,7 @@ namespace Netrunner.Engine
                     // Resolution Time Choice (Options)
 
                     var decision = mGameSession.TimingEngine.GetCurrentDecision();
-                    mGameSession.GameState.Prompt = $"Make resolution time choice for {nick}";
+                    mGameSession.GameState.Prompt = $"Make resolution time choice for {sourceTitle}";
                     mGameSession.GameState.OpponentPrompt = $"Waiting for opponent...\n({mGameSession.GameState.Prompt})";
                     SetDecisionRequest(decision);
                 }
@@ -1511,7 +1511,7 @@ namespace Netrunner.Engine
             if (cardToInstall.IsProgram)
             {
                 CardInstance hostcard = pa.Card2;
-                var timesInstalledAlreadyThisTurn = GameState.GetInstallRunnerCardActionCost(pa).Credits;
+                var installCreditCost = GameState.GetInstallRunnerCardActionCost(pa).Credits;
                 var paymentForInstall = mGameSession.GameState
                     .GetTotalCreditsForExpenditure(PlayerSide.Runner, SpendingType.Install, cardToInstall);
 
@@ -1530,7 +1530,7 @@ namespace Netrunner.Engine
                     var paymentForInstallFromPrograms = availablePrograms.Sum(programCreditSource => programCreditSource.Credits);
                     var paymentForInstallFromOtherSources = paymentForInstall - paymentForInstallFromPrograms;
 
-                    var minimumCreditsFromPrograms = System.Math.Max(0, timesInstalledAlreadyThisTurn - paymentForInstallFromOtherSources);
+                    var minimumCreditsFromPrograms = System.Math.Max(0, installCreditCost - paymentForInstallFromOtherSources);
                     var maximumCreditsFromPrograms = paymentForInstallFromPrograms - minimumCreditsFromPrograms;
                     if (minimumCreditsFromPrograms > 0)
                     {
@@ -1647,11 +1647,11 @@ namespace Netrunner.Engine
                     SourceCard = card,
                     SourceAbility = pumpAbility,
                 };
-                var canFireerly = pumpAbility.MeetsAbilityConditions(pumpInvocationData);
+                var pumpMeetsConditions = pumpAbility.MeetsAbilityConditions(pumpInvocationData);
                 var halfAssedPumpConditions = pumpAbility.MeetsHalfAssedNCIGSConditions(pumpInvocationData);
-                autoPumpAvailable = !pumpAbility.IsAccessAbility && canFireerly && halfAssedPumpConditions && pumpAbility.Controller == playerSide;
+                autoPumpAvailable = !pumpAbility.IsAccessAbility && pumpMeetsConditions && halfAssedPumpConditions && pumpAbility.Controller == playerSide;
             }
-            var enoughStrengthToFireerlySolo = card.GetFinalStrength() >= GameState.EncounteredIce.GetFinalStrength();
+            var strongEnoughWithoutPump = card.GetFinalStrength() >= GameState.EncounteredIce.GetFinalStrength();
             var breakingAbility = icebreakingAbilities.First();
             var iba = new AbilityInvocationData(mGameSession.GameState, mGameSession.TimingEngine)
             {
@@ -1676,7 +1676,7 @@ namespace Netrunner.Engine
                     break;
                 }
             }
-            var pumpNeededForBreaking = extraBreakingLimitReachedCheck && autoPumpAvailable && !enoughStrengthToFireerlySolo;
+            var pumpNeededForBreaking = extraBreakingLimitReachedCheck && autoPumpAvailable && !strongEnoughWithoutPump;
             var anyAutoBreakingAvailable = autoBreakLimitReached && !anySubLimitModifierAvailable && (pumpNeededForBreaking || (autoBreakAvailable && fullyMeetsConditions));
             Costs pumpCosts = Costs.NONE;
             Costs breakCosts = Costs.NONE;
@@ -1700,10 +1700,10 @@ namespace Netrunner.Engine
             }
             if (anyAutoBreakingAvailable)
             {
-                var uniqueBrokenSubs = mGameSession.TimingEngine.GetBrokenSubroutines().Where(isBroken => !isBroken).Count();
+                var unbrokenSubCount = mGameSession.TimingEngine.GetBrokenSubroutines().Where(isBroken => !isBroken).Count();
                 var count = 1;
                 if(breakingAbility.AutoBreakAmount != 0)
-                    count = (uniqueBrokenSubs + breakingAbility.AutoBreakAmount - 1) / breakingAbility.AutoBreakAmount;
+                    count = (unbrokenSubCount + breakingAbility.AutoBreakAmount - 1) / breakingAbility.AutoBreakAmount;
                 for (var i = 0; i < count; ++i)
                 {
                     breakCosts = Costs.Combine(breakCosts, breakCost);
@@ -1716,7 +1716,7 @@ namespace Netrunner.Engine
             var canOnlyFireBreaks = !pumpNeededForBreaking && anyAutoBreakingAvailable && GameState.CanPayCosts(card, breakCosts,
                                     SpendingType.Use, playerSide, breakingAbility);
 
-            var canFireBreaksInMultiPumpFireerly = pumpNeededForBreaking && anyAutoBreakingAvailable && GameState.CanPayCosts(card, combinedCosts,
+            var canPumpAndBreak = pumpNeededForBreaking && anyAutoBreakingAvailable && GameState.CanPayCosts(card, combinedCosts,
                                     SpendingType.Use, playerSide, breakingAbility);
 
             if (canFireInSingleMotion)
@@ -1729,7 +1729,7 @@ namespace Netrunner.Engine
                 AddAvailableAction(PlayerActionType.AutoBreak, card);
 
             }
-            if (canFireBreaksInMultiPumpFireerly)
+            if (canPumpAndBreak)
             {
                 AddAvailableAction(PlayerActionType.AutoPumpAndBreak, card);
             }
@@ -1941,9 +1941,9 @@ namespace Netrunner.Engine
                 Ability = ability
             }, SpendingType.Use);
             var canPayForAbility = GameState.CanPayCosts(card, cost, SpendingType.Use, player, ability);
-            var allProhibitingStateEffects = mGameSession.GameState.GetStateEffects()
+            var anyEffectProhibitsActivation = mGameSession.GameState.GetStateEffects()
                 .Any(e => e.IsAbilityActivationProhibited(player, card, ability));
-            if (!(canPayForAbility && !allProhibitingStateEffects && ability.Controller == player))
+            if (!(canPayForAbility && !anyEffectProhibitsActivation && ability.Controller == player))
                 return false;
             var previewInvocationData = new AbilityInvocationData(mGameSession.GameState, mGameSession.TimingEngine)
             {

@@ -47,8 +47,7 @@ namespace Netrunner.Engine
         {
             Source.VirusCounters += mAmount;
             Text = ($"{ mAmount} virus counter" + ((mAmount > 1) ? "s " : " ") + $"placed on {Source.GetAnonymizedName()}");
-            CardInstance removedFrom = Source;
-            mGameSession.GameState.TurnHistory.AddTokenRecord(CounterType.Virus, removedFrom, null, this);
+            mGameSession.GameState.TurnHistory.AddTokenRecord(CounterType.Virus, Source, null, this);
         }
     }
 

@@ -674,24 +674,24 @@ namespace Netrunner.Engine
                 mGameSession.TimingEngine.PendingCosts!.Credits = 0;
 
                 Ability? ability = null;
-                CardInstance? data = null;
+                CardInstance? cardCause = null;
                 var ws = mGameSession.TimingEngine.GetWaitState();
                 if (ws != null && ws.Reason == WaitReason.PayNestedCost)
                 {
                     var paySource = mGameSession.TimingEngine.GetExecutingAbilityActivation();
                     ability = paySource?.Ability;
-                    data = paySource?.Data.SourceCard;                    
+                    cardCause = paySource?.Data.SourceCard;                    
                 }
                 else if(ap.PendingAction?.Type == PlayerActionType.Activate)
                 {
                     ability = ap.PendingAction.Ability;
-                    data = ap.PendingAction!.Card1;
+                    cardCause = ap.PendingAction!.Card1;
                 }
 
                 mGameSession.RulesInterface.PayCreditsFromSources(mGameSession.GetCurrentRequest().DecidingPlayer,
                     selectResponse!.ChosenSources,
                     ability,
-                    data!);
+                    cardCause!);
             }
             else if(response is ChooseCardsResponse)
             {

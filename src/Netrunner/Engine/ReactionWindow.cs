@@ -62,7 +62,7 @@ namespace Netrunner.Engine
 			List<AbilityActivation> ret = new List<AbilityActivation>();
 			foreach (AbilityActivation instance in priorityPlayerInstances)
 			{
-				bool haffAssedCheck = instance.Ability.MeetsHalfAssedNCIGSConditions(instance.Data);
+				bool meetsNcigsConditions = instance.Ability.MeetsHalfAssedNCIGSConditions(instance.Data);
 				bool costPayable = true;
 				InstructionDefinition idef = instance.Ability.Instructions[0];
 				if (idef.NestedCost!=null)
@@ -73,7 +73,7 @@ namespace Netrunner.Engine
 						costPayable = instance.Data.GameState.CanPayCosts(instance.Data.SourceCard, nestedCost.CostOptions, nestedCost.SpendingType, nestedCost.Side, instance.Ability, instance.Data);
 					}
 				}
-				if (instance.Ability.MeetsAbilityConditions(instance.Data) & haffAssedCheck & costPayable)
+				if (instance.Ability.MeetsAbilityConditions(instance.Data) & meetsNcigsConditions & costPayable)
 				{
 					ret.Add(instance);
 				}

@@ -5,15 +5,15 @@ namespace Netrunner.Engine
         public SwapCardLocationsEffect( CardInstance a, CardInstance b )
         {
             mCardA = a;
-            mCardiB = b;
+            mCardB = b;
         }
 
         public override void OnActivate()
         {
-            mGameSession.RulesInterface.SwapCardLocations( mCardA, mCardiB );
+            mGameSession.RulesInterface.SwapCardLocations( mCardA, mCardB );
         }
 
         private CardInstance mCardA;
-        private CardInstance mCardiB;
+        private CardInstance mCardB;
     }
 }

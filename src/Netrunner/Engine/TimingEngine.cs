@@ -3462,13 +3462,13 @@ namespace Netrunner.Engine
             {
                 foreach( CardInstance rootCard in action.Server.Root )
                 {
-                    bool bothAssets = rootCard.Info.Type == CardType.Asset ||
+                    bool rootIsAssetOrAgenda = rootCard.Info.Type == CardType.Asset ||
                                       rootCard.Info.Type == CardType.Agenda;
-                    bool installToTrashAsset = action.Card1.Info.Type == CardType.Asset ||
+                    bool incomingIsAssetOrAgenda = action.Card1.Info.Type == CardType.Asset ||
                                                action.Card1.Info.Type == CardType.Agenda;
-                    bool bothRegions = rootCard.Info.SubTypes.Contains(Subtype.Region);
-                    bool installToTrashRegion = action.Card1.Info.SubTypes.Contains(Subtype.Region);
-                    if( (bothAssets && installToTrashAsset) ||(bothRegions && installToTrashRegion) )
+                    bool rootIsRegion = rootCard.Info.SubTypes.Contains(Subtype.Region);
+                    bool incomingIsRegion = action.Card1.Info.SubTypes.Contains(Subtype.Region);
+                    if( (rootIsAssetOrAgenda && incomingIsAssetOrAgenda) ||(rootIsRegion && incomingIsRegion) )
                     {
                         ap.PendingInstallTrashes.Add( rootCard );
                     }

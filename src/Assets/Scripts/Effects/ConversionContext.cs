@@ -168,11 +168,11 @@ public class ConversionContext
         return converted;
     }
 
-    public List<RulesEffect> GetRulesEffectList(List<RulesEffect> seList)
+    public List<RulesEffect> GetRulesEffectList(List<RulesEffect> effectList)
     {
-        List<RulesEffect> converted = new List<RulesEffect>(seList.Count);
-        foreach (var se in seList)
-            converted.Add(GetRulesEffect(se));
+        List<RulesEffect> converted = new List<RulesEffect>(effectList.Count);
+        foreach (var effect in effectList)
+            converted.Add(GetRulesEffect(effect));
         return converted;
     }
 
