@@ -62,12 +62,12 @@ namespace LayoutNodes
             IceColumn.LocalPosition.x = (allWidth - iceWidth) * 0.5f;
             DiscardPile.LocalPosition.x = (allWidth - discardWidth) * 0.5f;
 
-            float rootY = side == PlayerSide.Corporation ? Root.GetSize().y : IceColumn.GetSize().y;
+            float discardY = side == PlayerSide.Corporation ? Root.GetSize().y : IceColumn.GetSize().y;
             float iceY = side == PlayerSide.Corporation ? Root.GetSize().y + DiscardPile.GetSize().y : 0;
-            float discardY = side == PlayerSide.Corporation ? 0 : IceColumn.GetSize().y + DiscardPile.GetSize().y;
+            float rootY = side == PlayerSide.Corporation ? 0 : IceColumn.GetSize().y + DiscardPile.GetSize().y;
             IceColumn.LocalPosition.y = iceY;
-            Root.LocalPosition.y = discardY;
-            DiscardPile.LocalPosition.y = rootY;
+            Root.LocalPosition.y = rootY;
+            DiscardPile.LocalPosition.y = discardY;
 
             mSize = new Vector2(allWidth, Root.GetSize().y + DiscardPile.GetSize().y + IceColumn.GetSize().y);
 

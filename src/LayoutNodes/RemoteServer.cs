@@ -15,15 +15,15 @@ namespace LayoutNodes
             IceColumn.Layout(side);
             Root.Layout();
 
-            float rootY = side == PlayerSide.Corporation ? Root.GetSize().y : 0;
-            float iceY = side == PlayerSide.Corporation ? 0 : IceColumn.GetSize().y;
+            float iceY = side == PlayerSide.Corporation ? Root.GetSize().y : 0;
+            float rootY = side == PlayerSide.Corporation ? 0 : IceColumn.GetSize().y;
             float iceWidth = IceColumn.GetSize().x;
             float rootWidth = Root.GetSize().x;
             float width = System.Math.Max(iceWidth, rootWidth);
             float iceX = (width - iceWidth) * 0.5f;
             float rootX = (width - rootWidth) * 0.5f;
-            IceColumn.LocalPosition = new Vector3(iceX, rootY, 0);
-            Root.LocalPosition = new Vector3(rootX, iceY, 0);
+            IceColumn.LocalPosition = new Vector3(iceX, iceY, 0);
+            Root.LocalPosition = new Vector3(rootX, rootY, 0);
 
             mSize = new Vector2(width, IceColumn.GetSize().y + Root.GetSize().y);
             Children.Add(IceColumn);

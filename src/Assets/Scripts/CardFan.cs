@@ -261,13 +261,13 @@ public class CardFan : MonoBehaviour
 
             float camFOV = RaycastCamera.fieldOfView;
 
-            float humanAngle = camFOV * 0.5f;
+            float halfFov = camFOV * 0.5f;
 
-            Vector3 centralDirection = Quaternion.AngleAxis(humanAngle, Vector3.right) * RaycastCamera.transform.forward;
-            Vector3 otherDirection = Quaternion.AngleAxis(-humanAngle, Vector3.right) * RaycastCamera.transform.forward;
+            Vector3 centralDirection = Quaternion.AngleAxis(halfFov, Vector3.right) * RaycastCamera.transform.forward;
+            Vector3 otherDirection = Quaternion.AngleAxis(-halfFov, Vector3.right) * RaycastCamera.transform.forward;
             Vector3 up = RaycastCamera.transform.up;
             float centerOffsetFromCam = num * -0.05f;
-            float h = 2 * BaseCameraDistance * Mathf.Sin(humanAngle * Mathf.Deg2Rad);
+            float h = 2 * BaseCameraDistance * Mathf.Sin(halfFov * Mathf.Deg2Rad);
             float yScaleForCards = BaseCardHeightRelativeToScreen * h;
             float normalYLocation = BaseCardPercentage * yScaleForCards;
             float cardYSize = yScaleForCards;
@@ -307,7 +307,7 @@ public class CardFan : MonoBehaviour
             hco.HomeScale = relativeScale;
 
             Vector3 bigCardForwardPosition = RaycastCamera.transform.position + centralDirection * HoverCameraDistance;
-            float zoomedYSize = 2 * HoverCameraDistance * Mathf.Sin(humanAngle * Mathf.Deg2Rad);
+            float zoomedYSize = 2 * HoverCameraDistance * Mathf.Sin(halfFov * Mathf.Deg2Rad);
             float zoomedCardHeight = HoverScreenPercent * zoomedYSize;
             Vector3 zoomedPosition = bigCardForwardPosition + up * (zoomedCardHeight * 0.5f);
             float horizontalFov = Camera.VerticalToHorizontalFieldOfView(camFOV, RaycastCamera.aspect);

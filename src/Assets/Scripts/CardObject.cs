@@ -194,10 +194,10 @@ public class CardObject : MonoBehaviour
 			}
 		}
 
-		bool zoneIsDeck = CardInstance.Zone == CardInstanceZoneType.Heap || CardInstance.Zone == CardInstanceZoneType.Archives;
+		bool isInDiscardPile = CardInstance.Zone == CardInstanceZoneType.Heap || CardInstance.Zone == CardInstanceZoneType.Archives;
 
-		bool showStuffIfSmall = !zoneIsDeck || Browsed;
-		float saturation = !zoneIsDeck || Browsed ? 1 : 0;
+		bool showStuffIfSmall = !isInDiscardPile || Browsed;
+		float saturation = !isInDiscardPile || Browsed ? 1 : 0;
 
 		bool cardIsVisibleToViewer = CardInstance.ShouldShowCardToPlayer(mViewSide);
 		// Unrezzed means that it's face-up, but whatever markers it is using aren't visible.
@@ -268,8 +268,8 @@ public class CardObject : MonoBehaviour
 		foreach (var form in Forms)
 		{
 			var iceForm = CardInfo.Type == CardType.ICE && CardInstance.Zone == CardInstanceZoneType.CorpInstalled;
-			var cardIfRezzed = CardInstance.CardState == CardState.Rezzed;
-			var showingIceForm = iceForm && !cardIfRezzed && !UnityGlobals.UseFullCardsOnBoard;
+			var isRezzed = CardInstance.CardState == CardState.Rezzed;
+			var showingIceForm = iceForm && !isRezzed && !UnityGlobals.UseFullCardsOnBoard;
 			form.SetHighlightEnabled(type, enabled, showingIceForm);
 		}
 	}
@@ -333,15 +333,15 @@ public class CardObject : MonoBehaviour
 		FlipRotation = cardVisible ? 0 : 180;
 	}
 
-	public void AnimateCardStateFlip(CardState mStartState, CardState mEndState, float t)
+	public void AnimateCardStateFlip(CardState startState, CardState endState, float t)
 	{
 		float startRotation = 0;
 		float endRotation = 0;
-		if (mStartState == CardState.Unrezzed || mStartState == CardState.FaceDown)
+		if (startState == CardState.Unrezzed || startState == CardState.FaceDown)
 		{
 			startRotation = 180;
 		}
-		if (mEndState == CardState.Unrezzed || mEndState == CardState.FaceDown)
+		if (endState == CardState.Unrezzed || endState == CardState.FaceDown)
 		{
 			endRotation = 180;
 		}

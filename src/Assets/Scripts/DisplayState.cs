@@ -170,9 +170,9 @@ public class DisplayState
         var remotes = gameState.Servers.Where(s => s.ServerType == ServerType.Remote)
                                        .ToList();
 
-        foreach (ClientCardInstance cardInRigHostedOn in gameState.Rig)
+        foreach (ClientCardInstance rigCard in gameState.Rig)
         {
-            if (cardInRigHostedOn.HostParent != null)
+            if (rigCard.HostParent != null)
             {
                 // Hosted cards will be added when their parent is added.
                 // e.g. The Source hosted on harbinger will be visualized on top of harbinger.
@@ -181,11 +181,11 @@ public class DisplayState
 
             Rig.Cards.Add(new LayoutNodes.CardGroup()
             { // parent card
-                Card = cardInRigHostedOn
+                Card = rigCard
             });
 
             // Add hosted children if we aren't preview.
-            foreach (ClientCardInstance hostedChild in cardInRigHostedOn.HostChildren)
+            foreach (ClientCardInstance hostedChild in rigCard.HostChildren)
             {
                 if (hostedChild.InstanceId != previewInstanceId)
                 {
@@ -263,21 +263,21 @@ public class DisplayState
 
         foreach (ClientCardInstance cci in gameState.AllAccessedCards)
         {
-            bool fromQuickArchives = cci.Zone == CardInstanceZoneType.RnD || cci.Zone == CardInstanceZoneType.HQ;
+            bool fromHqOrRnD = cci.Zone == CardInstanceZoneType.RnD || cci.Zone == CardInstanceZoneType.HQ;
             bool latestInArchives = (cci == gameState.AccessedCard && cci.Zone == CardInstanceZoneType.Archives);
-            if ((fromQuickArchives || latestInArchives) && cci != gameState.EncounteredCard)
+            if ((fromHqOrRnD || latestInArchives) && cci != gameState.EncounteredCard)
             {
                 ExtraAccess.Cards.Add(new LayoutNodes.CardGroup() { Card = cci });
             }
         }
         if (gameState.AccessedCard != null)
         {
-            bool latestInArchives = (gameState.AccessedCard.Zone == CardInstanceZoneType.RnD ||
+            bool inCentralServer = (gameState.AccessedCard.Zone == CardInstanceZoneType.RnD ||
                                      gameState.AccessedCard.Zone == CardInstanceZoneType.HQ ||
                                      gameState.AccessedCard.Zone == CardInstanceZoneType.Archives);
             bool isEncounteredCard = gameState.AccessedCard == gameState.EncounteredCard;
             bool isAccessedAsSingleAccess = gameState.AllAccessedCards?.Contains(gameState.AccessedCard) ?? false;
-            if (latestInArchives && !isEncounteredCard && !isAccessedAsSingleAccess)
+            if (inCentralServer && !isEncounteredCard && !isAccessedAsSingleAccess)
             {
                 ExtraAccess.Cards.Add(new LayoutNodes.CardGroup() { Card = gameState.AccessedCard });
             }

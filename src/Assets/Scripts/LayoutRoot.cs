@@ -243,14 +243,14 @@ public class LayoutRoot : MonoBehaviour
                 if (card.Zone == CardInstanceZoneType.CorpInstalled)
                 {
                     var previousCardState = previousGameState.GetCardInstanceById(card.InstanceId);
-                    var prevIsFaceUp = card.CardState == CardState.Rezzed;
-                    var currIsFaceUp = previousCardState.CardState == CardState.Rezzed;
-                    if (prevIsFaceUp && !currIsFaceUp)
+                    var isRezzed = card.CardState == CardState.Rezzed;
+                    var wasRezzed = previousCardState.CardState == CardState.Rezzed;
+                    if (isRezzed && !wasRezzed)
                     {
                         mAnimationController.PlayCardFlip(cardObject, CardState.Unrezzed, CardState.Rezzed);
                         flipYRotationHandled = false;
                     }
-                    else if (!prevIsFaceUp && currIsFaceUp)
+                    else if (!isRezzed && wasRezzed)
                     {
                         mAnimationController.PlayCardFlip(cardObject, CardState.Rezzed, CardState.Unrezzed);
                         flipYRotationHandled = false;
@@ -259,14 +259,14 @@ public class LayoutRoot : MonoBehaviour
                 else if (card.Info.Type == CardType.Identity)
                 {
                     var previousCardState = previousGameState.GetCardInstanceById(card.InstanceId);
-                    var prevIsFaceUp = card.Flipped;
-                    var currIsFaceUp = previousCardState.Flipped;
-                    if (prevIsFaceUp && !currIsFaceUp)
+                    var isFlipped = card.Flipped;
+                    var wasFlipped = previousCardState.Flipped;
+                    if (isFlipped && !wasFlipped)
                     {
                         mAnimationController.PlayCardFlip(cardObject, CardState.FaceUp, CardState.FaceDown);                     
                         flipYRotationHandled = false;
                     }
-                    else if (!prevIsFaceUp && currIsFaceUp)
+                    else if (!isFlipped && wasFlipped)
                     {
                         mAnimationController.PlayCardFlip(cardObject, CardState.FaceDown, CardState.FaceUp);                     
                         flipYRotationHandled = false;
@@ -355,13 +355,13 @@ public class LayoutRoot : MonoBehaviour
         // See if there are cards that were drawn
         foreach (var card in localCards)
         {
-            var prevZone = (CardInstanceZoneType)(mViewSide == PlayerSide.Runner
+            var drawSourceZone = mViewSide == PlayerSide.Runner
                 ? CardInstanceZoneType.Stack
-                : CardInstanceZoneType.RnD);
+                : CardInstanceZoneType.RnD;
             if (mPreviousZonePerCard.TryGetValue(card.InstanceId, out var previousZone))
             {
                 // It's a newly drawn card...
-                if (previousZone == prevZone)
+                if (previousZone == drawSourceZone)
                 {
                     // Delete the card off and respawn it and animate
                     var newCardObject = mLocalCardFan.SpawnCard(card, mImageCache);
@@ -949,8 +949,7 @@ public class LayoutRoot : MonoBehaviour
 
     public bool IsReady()
     {
-        var result = !mAnimationController.IsPlaying();
-        return result;
+        return !mAnimationController.IsPlaying();
     }
 
     private void SetCardPreview(CardObject card)
@@ -1018,13 +1017,13 @@ public class LayoutRoot : MonoBehaviour
 
         foreach (var cardId in mDisplayState.CardPositions.Keys)
         {
-            var cid = mCardObjectCache.GetCardObjectOrNull(cardId);
-            cid.SetBottomLeftPosition(cid.HomePosition);
+            var cardObject = mCardObjectCache.GetCardObjectOrNull(cardId);
+            cardObject.SetBottomLeftPosition(cardObject.HomePosition);
         }
         
         var isBrowserOpen = mBrowserState != BrowserState.None;
-        var isTracing = AbilityPickerHud.IsOpen();
-        mLocalCardFan.SetInteractable(!isBrowserOpen && !isTracing);
+        var isAbilityPickerOpen = AbilityPickerHud.IsOpen();
+        mLocalCardFan.SetInteractable(!isBrowserOpen && !isAbilityPickerOpen);
         mLocalCardFan.ManualUpdate(Time.deltaTime);
         mOpponentCardFan.ManualUpdate(Time.deltaTime);
 
@@ -1297,13 +1296,13 @@ public class LayoutRoot : MonoBehaviour
 
             if (discernableHold)
             {
-                var plays =
+                var installsCorp =
                     aar != null && aar.Actions.Any(a => a.Type == PlayerActionType.InstallCorp && a.Card1Id == mPressHeldCard.CardInstance.InstanceId);
                 var installsRunner = aar != null && aar.Actions.Any(a =>
                     a.Type == PlayerActionType.InstallRunner && a.Card1Id == mPressHeldCard.CardInstance.InstanceId);
                 var playsOp = aar != null && aar.Actions.Any(a =>
                     a.Type == PlayerActionType.PlayEventOrOp && a.Card1Id == mPressHeldCard.CardInstance.InstanceId);
-                if (plays || installsRunner || playsOp)
+                if (installsCorp || installsRunner || playsOp)
                 {
                     mDraggedCard = mPressHeldCard;
                     if (mBrowserState != BrowserState.None)
@@ -1314,7 +1313,7 @@ public class LayoutRoot : MonoBehaviour
                     
                     // In the process of dragging this card around, we want to create preview
                     // targets for the valid install actions
-                    if (plays)
+                    if (installsCorp)
                     {
                         foreach (var aa in aar.Actions)
                         {
@@ -1504,7 +1503,7 @@ public class LayoutRoot : MonoBehaviour
 
                                 PublishResponse(new ChooseCardsResponse
                                 {
-                                    ChosenCards = new List<int>((new List<int> {clickedId}))
+                                    ChosenCards = new List<int> {clickedId}
                                 });
                             }
                             else if (ccr.MaxToChoose != 0 || ccr.OptionIds.Count != 0)
@@ -1543,7 +1542,7 @@ public class LayoutRoot : MonoBehaviour
 
                                 PublishResponse(new ChooseCardsResponse
                                 {
-                                    ChosenCards = new List<int>((new List<int> {clickedId}))
+                                    ChosenCards = new List<int> {clickedId}
                                 });
                             }
                             else if (ccr.MaxToChoose != 0 || ccr.OptionIds.Count != 0)
@@ -1680,7 +1679,7 @@ public class LayoutRoot : MonoBehaviour
             if (mDraggedCard != null)
             {
                 mDraggedCard.gameObject.SetActive(true);
-                var intersection = cursorPlanePosition - (Vector3) Vector3.forward * 0.3f;
+                var intersection = cursorPlanePosition - Vector3.forward * 0.3f;
                 mDraggedCard.transform.position = intersection;
 
                 var choiceMade = false;
@@ -1837,9 +1836,9 @@ public class LayoutRoot : MonoBehaviour
     {
         foreach (var card in mCardObjectCache.GetAllCards())
         {
-            var hide = card.CardInstance.IsVisibleToPlayer(mViewSide.GetOpponent());
-            var show = card.CardInstance.IsKnownToPlayer(mViewSide.GetOpponent());
-            card.EnableVisibleToOtherPlayerIcon(show && !hide);
+            var isVisibleToOpponent = card.CardInstance.IsVisibleToPlayer(mViewSide.GetOpponent());
+            var isKnownToOpponent = card.CardInstance.IsKnownToPlayer(mViewSide.GetOpponent());
+            card.EnableVisibleToOtherPlayerIcon(isKnownToOpponent && !isVisibleToOpponent);
 
             if (mDisplayedGameState.AllAccessedCards.Contains(card.CardInstance))
             {

@@ -9,10 +9,10 @@ public class NetrunnerCameraController : MonoBehaviour
 
 	public Vector3 GetWorldPosFromMouse()
 	{
-		Vector3 mousePosWorld = Input.mousePosition;
-		Vector3 mousePos = Camera.main.ScreenToWorldPoint(mousePosWorld);
-		mousePos.y = 0.21f;
-		return mousePos;
+		Vector3 mousePosScreen = Input.mousePosition;
+		Vector3 mousePosWorld = Camera.main.ScreenToWorldPoint(mousePosScreen);
+		mousePosWorld.y = 0.21f;
+		return mousePosWorld;
 	}
 
 	private void Update()

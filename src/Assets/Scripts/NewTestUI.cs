@@ -382,7 +382,7 @@ public class NewTestUI : MonoBehaviour
                     cardsToChooseFrom.Clear();
                     foreach (var cid in chooseReq.OptionIds.Select(id => mLastGameState.GetCardInstanceById(id)))
                     {
-                        for (int dupelist = 0; dupelist < chooseReq.MaxToChoose; dupelist++)
+                        for (int copy = 0; copy < chooseReq.MaxToChoose; copy++)
                         {
                             cardsToChooseFrom.Add(cid);
                         }
@@ -703,7 +703,7 @@ public class NewTestUI : MonoBehaviour
                     mGroupedIds.First().AddRange(groupReq.CardIds);
                 }
                 int moveLeftGroup = -1;
-                int moveLeftIndex = -1;
+                int moveIndex = -1;
                 int moveRightGroup = -1;
                 for (int x = 0; x < mGroupedIds.Count; x++)
                 {
@@ -716,7 +716,7 @@ public class NewTestUI : MonoBehaviour
                             if (x > 0)
                             {
                                 moveLeftGroup = x;
-                                moveLeftIndex = y;
+                                moveIndex = y;
                             }
                         }
                         if (GUILayout.Button("+"))
@@ -724,7 +724,7 @@ public class NewTestUI : MonoBehaviour
                             if (x < mGroupedIds.Count - 1)
                             {
                                 moveRightGroup = x;
-                                moveLeftIndex = y;
+                                moveIndex = y;
                             }
                         }
                         if (GUILayout.Button("^"))
@@ -757,14 +757,14 @@ public class NewTestUI : MonoBehaviour
                 }
                 if (moveRightGroup != -1)
                 {
-                    int toMove = mGroupedIds[moveRightGroup][moveLeftIndex];
-                    mGroupedIds[moveRightGroup].RemoveAt(moveLeftIndex);
+                    int toMove = mGroupedIds[moveRightGroup][moveIndex];
+                    mGroupedIds[moveRightGroup].RemoveAt(moveIndex);
                     mGroupedIds[moveRightGroup + 1].Add(toMove);
                 }
                 if (moveLeftGroup != -1)
                 {
-                    int toMove = mGroupedIds[moveLeftGroup][moveLeftIndex];
-                    mGroupedIds[moveLeftGroup].RemoveAt(moveLeftIndex);
+                    int toMove = mGroupedIds[moveLeftGroup][moveIndex];
+                    mGroupedIds[moveLeftGroup].RemoveAt(moveIndex);
                     mGroupedIds[moveLeftGroup - 1].Add(toMove);
                 }
                 if (GUILayout.Button("Submit"))
@@ -783,7 +783,7 @@ public class NewTestUI : MonoBehaviour
     {
         ClientCardInstance card = gameState.GetCardInstanceById(action.Card1Id);
         ClientCardInstance card2 = gameState.GetCardInstanceById(action.Card2Id);
-        ClientCorpServer server1 = gameState.GetServerById(action.ServerId);
+        ClientCorpServer server = gameState.GetServerById(action.ServerId);
         switch (action.Type)
         {
             case PlayerActionType.Activate:
@@ -811,9 +811,9 @@ public class NewTestUI : MonoBehaviour
             case PlayerActionType.InstallRunner:
                 return $"Install {card}{(card2 != null ? $" on {card2}" : "")}";
             case PlayerActionType.InstallCorp:
-                return card2 != null ? $"Host {card} on {card2}" : server1 == null ? $"Install {card} to new remote" : $"Install {card} to {server1}";
+                return card2 != null ? $"Host {card} on {card2}" : server == null ? $"Install {card} to new remote" : $"Install {card} to {server}";
             case PlayerActionType.Run:
-                return $"Run {server1}";
+                return $"Run {server}";
             case PlayerActionType.ShakeTag:
                 return "Shake Tag";
             case PlayerActionType.Score:

@@ -220,11 +220,11 @@ namespace Netrunner.Client {
                 }
             }
 
-            var knownAccessedCards = request as ChooseNextAccessRequest;
-            if (knownAccessedCards != null) {
+            var nextAccessRequest = request as ChooseNextAccessRequest;
+            if (nextAccessRequest != null) {
                 if (autoReq.LastGameStateReceived.RunServer.ServerType == ServerType.Archives) {
-                    if (knownAccessedCards.KnownCardIds.Any() && !knownAccessedCards.KnownCardIds.Select(id => autoReq.LastGameStateReceived.GetCardInstanceById(id)).Any(cci => cci.Info.Type == CardType.Agenda || cci.HasNonAgendaAccessTriggersActiveInArchives)) {
-                        return new ChooseNextAccessResponse { ChoiceType = NextAccessChoiceType.KnownCard, KnownCardId = knownAccessedCards.KnownCardIds[0] };
+                    if (nextAccessRequest.KnownCardIds.Any() && !nextAccessRequest.KnownCardIds.Select(id => autoReq.LastGameStateReceived.GetCardInstanceById(id)).Any(cci => cci.Info.Type == CardType.Agenda || cci.HasNonAgendaAccessTriggersActiveInArchives)) {
+                        return new ChooseNextAccessResponse { ChoiceType = NextAccessChoiceType.KnownCard, KnownCardId = nextAccessRequest.KnownCardIds[0] };
                     }
                 }
             }
@@ -238,10 +238,10 @@ namespace Netrunner.Client {
                 }
             }
 
-            var request2 = request as SelectCreditSourcesRequest;
-            if (request2 != null) {
+            var creditSourcesRequest = request as SelectCreditSourcesRequest;
+            if (creditSourcesRequest != null) {
                 if (autoReq.Settings.AutoselectCreditSpending) {
-                    var sortedLegalSources = request2.LegalSources.ToList();
+                    var sortedLegalSources = creditSourcesRequest.LegalSources.ToList();
                     sortedLegalSources.Sort((a, b) => {
                         var ret = Cost(a.Type).CompareTo(Cost(b.Type));
 
@@ -274,7 +274,7 @@ namespace Netrunner.Client {
                         ChosenSources = new List<CreditSource>()
                     };
 
-                    var runningTotal = request2.AmountToPay;
+                    var runningTotal = creditSourcesRequest.AmountToPay;
                     var iter = 0;
 
                     while (runningTotal > 0) {

@@ -457,8 +457,8 @@ namespace Netrunner.Client
 
         private void UpdateAi()
         {
-            var ourStatPanel = (mViewSide == PlayerSide.Runner ? mLocalStatPanel : mOpponentStatPanel);
-            var theirStatPanel = (mViewSide == PlayerSide.Corporation ? mLocalStatPanel : mOpponentStatPanel);
+            var runnerStatPanel = (mViewSide == PlayerSide.Runner ? mLocalStatPanel : mOpponentStatPanel);
+            var corpStatPanel = (mViewSide == PlayerSide.Corporation ? mLocalStatPanel : mOpponentStatPanel);
 
             if (mWaitingForCorpAi)
             {
@@ -468,8 +468,7 @@ namespace Netrunner.Client
                     if (!mAiErrorHasOcurred)
                     {
                         mAiErrorHasOcurred = true;
-                        var replayToSerialize = ReplayBeingRecorded;
-                        var replayText = JsonConvert.SerializeObject(replayToSerialize, Formatting.Indented);
+                        var replayText = JsonConvert.SerializeObject(ReplayBeingRecorded, Formatting.Indented);
                         var fileName = String.Format("replay_{0}.json", Guid.NewGuid());
                         string filePath = Path.Combine(Application.persistentDataPath, fileName);
                         File.WriteAllText(filePath, replayText);
@@ -499,11 +498,11 @@ namespace Netrunner.Client
                     mCorpAiProgress = new ConcurrentDictionary<int, float>();
                 }
 
-                theirStatPanel.SetAiProgress(mCorpAiProgress);
+                corpStatPanel.SetAiProgress(mCorpAiProgress);
             }
             else
             {
-                theirStatPanel.SetAiProgress(new ConcurrentDictionary<int, float>());
+                corpStatPanel.SetAiProgress(new ConcurrentDictionary<int, float>());
             }
 
             if (mWaitingForRunnerAi)
@@ -514,8 +513,7 @@ namespace Netrunner.Client
                     if (!mAiErrorHasOcurred)
                     {
                         mAiErrorHasOcurred = true;
-                        var replayToSerialize = ReplayBeingRecorded;
-                        var replayText = JsonConvert.SerializeObject(replayToSerialize, Formatting.Indented);
+                        var replayText = JsonConvert.SerializeObject(ReplayBeingRecorded, Formatting.Indented);
                         var fileName = String.Format("replay_{0}.json", Guid.NewGuid());
                         string filePath = Path.Combine(Application.persistentDataPath, fileName);
                         File.WriteAllText(filePath, replayText);
@@ -545,11 +543,11 @@ namespace Netrunner.Client
                     mRunnerAiProgress = new ConcurrentDictionary<int, float>();
                 }
 
-                ourStatPanel.SetAiProgress(mRunnerAiProgress);
+                runnerStatPanel.SetAiProgress(mRunnerAiProgress);
             }
             else
             {
-                ourStatPanel.SetAiProgress(new ConcurrentDictionary<int, float>());
+                runnerStatPanel.SetAiProgress(new ConcurrentDictionary<int, float>());
             }
         }
 
@@ -738,11 +736,11 @@ namespace Netrunner.Client
             var deserializedMessage = JsonConvert.DeserializeObject<ClientToServerMessage>(responseString);
             if (deserializedMessage.Response != null)
             {
-                var requestType = ResolveMessageType(deserializedMessage.Response.Type, typeof(DecisionResponse));
+                var responseType = ResolveMessageType(deserializedMessage.Response.Type, typeof(DecisionResponse));
                 var response = deserializedMessage.Response.Response;
-                var jObjToken = (response as Newtonsoft.Json.Linq.JObject).ToObject(requestType);
+                var decodedResponse = (response as Newtonsoft.Json.Linq.JObject).ToObject(responseType);
 
-                return (DecisionResponse)jObjToken;
+                return (DecisionResponse)decodedResponse;
             }
 
             Asserts.Unreachable();
@@ -797,9 +795,9 @@ namespace Netrunner.Client
 
                 if (ReplayToPlayBack != null && ReplayToPlayBack.ResponseStrings.Any())
                 {
-                    var responseFromRipcord = PopCurrentReplayResponse();
+                    var replayResponse = PopCurrentReplayResponse();
 
-                    SubmitResponse(responseFromRipcord);
+                    SubmitResponse(replayResponse);
                 }
                 else if (mCurrentRequest.DecidingPlayer == PlayerSide.Corporation && mCorpAI != null && !mCorpAI.ObserveOnly)
                 {
@@ -1068,9 +1066,9 @@ namespace Netrunner.Client
             mCorpDeck = mFrontEndUI.CorpDeck;
             mRunnerDeck = mFrontEndUI.RunnerDeck;
 
-            var usingCorpAi = side == PlayerSide.Corporation || side == PlayerSide.Both;
-            var usingRunnerAi = side == PlayerSide.Runner || side == PlayerSide.Both;
-            StartGameWithInProcessEngine(usingCorpAi, usingRunnerAi);
+            var usingRunnerAi = side == PlayerSide.Corporation || side == PlayerSide.Both;
+            var usingCorpAi = side == PlayerSide.Runner || side == PlayerSide.Both;
+            StartGameWithInProcessEngine(usingRunnerAi, usingCorpAi);
         }
 
         private void StartGameWithInProcessEngine(bool usingRunnerAi, bool usingCorpAi, int corpDeckSeed = -1,
@@ -1257,8 +1255,7 @@ namespace Netrunner.Client
 
         private void GeneratePlayerLog()
         {
-            var replayToSerialize = ReplayBeingRecorded;
-            var replayText = JsonConvert.SerializeObject(replayToSerialize, Formatting.Indented);
+            var replayText = JsonConvert.SerializeObject(ReplayBeingRecorded, Formatting.Indented);
             var fileName = String.Format("replay_{0}.json", Guid.NewGuid());
             string filePath = Path.Combine(Application.persistentDataPath, fileName);
             File.WriteAllText(filePath, replayText);
@@ -1319,16 +1316,16 @@ namespace Netrunner.Client
                 Type = response.GetType().ToString()
             };
 
-            var gameStateResponse = new ClientToServerMessage()
+            var responseMessage = new ClientToServerMessage()
             {
                 Response = responseObject
             };
 
-            var gameStateString = JsonConvert.SerializeObject(gameStateResponse, Formatting.Indented, JSON_SETTINGS);
+            var responseMessageString = JsonConvert.SerializeObject(responseMessage, Formatting.Indented, JSON_SETTINGS);
 
-            ReplayBeingRecorded.ResponseStrings.Add(gameStateString);
+            ReplayBeingRecorded.ResponseStrings.Add(responseMessageString);
 
-            mNetworkConnection.Send(gameStateString);
+            mNetworkConnection.Send(responseMessageString);
 
             mPingTimer.Start();
         }

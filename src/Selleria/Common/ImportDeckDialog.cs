@@ -254,14 +254,14 @@ namespace Selleria.Common
 
         public static string GetDeckLines(Deck deck, CardDatabase db)
         {
-            System.Text.StringBuilder yep = new System.Text.StringBuilder();
+            System.Text.StringBuilder deckLines = new System.Text.StringBuilder();
 
             if (deck.Identity != null)
             {
                 bool idSupported = db.GetSupportedCardTitles().Contains(deck.Identity.Title);
                 string idText = deck.Identity.Title + (idSupported ? "" : " [Unsupported]");
                 string idColoredText = idSupported ? idText : "<color=\"red\">" + idText + "</color>";
-                yep.AppendLine(idColoredText);
+                deckLines.AppendLine(idColoredText);
             }
 
             foreach (var cardStack in deck.NonIdCards
@@ -272,10 +272,10 @@ namespace Selleria.Common
                 bool cardSupported = db.GetSupportedCardTitles().Contains(cardStack.Key);
                 string text = string.Format("{0} {1}", cardStack.Count(), cardStack.Key) + (cardSupported ? "" : " [Unsupported]");
                 string coloredText = cardSupported ? text : "<color=\"red\">" + text + "</color>";
-                yep.AppendLine(coloredText);
+                deckLines.AppendLine(coloredText);
             }
 
-            return yep.ToString();
+            return deckLines.ToString();
         }
 
         private void HideDeck()

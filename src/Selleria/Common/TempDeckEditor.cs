@@ -60,7 +60,7 @@ namespace Selleria.Common
             GUI.enabled = true;
 
             bool nameValid = this.mDeckEditorName.All(c => !Path.GetInvalidFileNameChars().Contains(c));
-            bool agendaValid = this.mEditedDeck.Identity != null && this.mEditedDeck.NonIdCards.All(c => c.Side == this.mEditedDeck.Identity.Side);
+            bool sidesMatch = this.mEditedDeck.Identity != null && this.mEditedDeck.NonIdCards.All(c => c.Side == this.mEditedDeck.Identity.Side);
 
             if (!nameValid)
             {
@@ -70,7 +70,7 @@ namespace Selleria.Common
             {
                 GUILayout.Label("Need an Identity");
             }
-            else if (!agendaValid)
+            else if (!sidesMatch)
             {
                 GUILayout.Label("Don't mix corp/runner cards");
             }
@@ -79,7 +79,7 @@ namespace Selleria.Common
                 GUILayout.Label("Add more cards");
             }
 
-            GUI.enabled = this.mEditedDeck.NonIdCards.Count >= 15 && nameValid && this.mEditedDeck.Identity != null && agendaValid && this.mDeckEditorName.Length > 0;
+            GUI.enabled = this.mEditedDeck.NonIdCards.Count >= 15 && nameValid && this.mEditedDeck.Identity != null && sidesMatch && this.mDeckEditorName.Length > 0;
             if (GUILayout.Button("Save"))
             {
                 savedDeck = this.mEditedDeck;

@@ -61,7 +61,6 @@ public class CardBrowser : MonoBehaviour
         var x = (1.0f - mScrollbar.value) * index;
         var baseIndex = (int)(x + 0.01f);
         var fraction = x - baseIndex;
-        var playAreaWidth = mPlayAreaWidth;
         for (int i = 0; i < mCards.Count; i++)
         {
             int cardPosIndex = i - baseIndex + 3;
@@ -85,10 +84,10 @@ public class CardBrowser : MonoBehaviour
                     pos.z = mPositions[cardPosIndex - (fraction > 0.5f ? 1 : 0)].z;
                     rot += (mRotations[cardPosIndex - 1] - rot) * fraction;
                 }
-                card.transform.localPosition = new Vector3(pos.x * playAreaWidth, pos.y * playAreaWidth, pos.z) +
+                card.transform.localPosition = new Vector3(pos.x * mPlayAreaWidth, pos.y * mPlayAreaWidth, pos.z) +
                                                new Vector3(this.transform.position.x, this.transform.position.y, 0);
                 card.transform.localRotation = Quaternion.Euler(Vector3.forward * rot);
-                card.transform.localScale = Vector3.one * playAreaWidth * 0.15f;
+                card.transform.localScale = Vector3.one * mPlayAreaWidth * 0.15f;
                 card.gameObject.SetActive(true);
             }
             else

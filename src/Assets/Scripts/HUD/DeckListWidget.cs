@@ -23,8 +23,8 @@ public class DeckListWidget : MonoBehaviour
 
     void Update()
     {
-        float cameraVerticalHalfAngle = mCamera.fieldOfView * Mathf.Deg2Rad;
-        float cameraVerticalSize = 2.0f * transform.position.z * Mathf.Tan(cameraVerticalHalfAngle * 0.5f);
+        float cameraVerticalAngle = mCamera.fieldOfView * Mathf.Deg2Rad;
+        float cameraVerticalSize = 2.0f * transform.position.z * Mathf.Tan(cameraVerticalAngle * 0.5f);
         float width = cameraVerticalSize * mCamera.aspect;
         float height = cameraVerticalSize * 0.856f;
         float left = -width * 0.5f;

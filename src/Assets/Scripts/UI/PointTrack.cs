@@ -70,9 +70,9 @@ public class PointTrack : MonoBehaviour
         var totalAvailableHeight = rectTransform.rect.height - mGapBetweenSides;
         var totalAvailableHeightPerSide = totalAvailableHeight * 0.5f;
 
-        var totalGapsHeightForCorp = ((float)(corpScoreToWin - 1) * mGapBetweenPips);
+        var totalGapsHeightForCorp = (corpScoreToWin - 1) * mGapBetweenPips;
         var pipHeightForCorp = (totalAvailableHeightPerSide - totalGapsHeightForCorp) / corpScoreToWin;
-        var totalGapsHeightForRunner = (float)(runnerScoreToWin - 1) * mGapBetweenPips;
+        var totalGapsHeightForRunner = (runnerScoreToWin - 1) * mGapBetweenPips;
         var pipHeightForRunner = (totalAvailableHeightPerSide - totalGapsHeightForRunner) / runnerScoreToWin;
 
 

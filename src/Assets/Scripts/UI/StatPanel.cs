@@ -41,7 +41,7 @@ public class StatPanel : MonoBehaviour
         int remainingClicks = corp ? gameState.CorpRemainingClicks : gameState.RunnerRemainingClicks;
         int usedClicks = maxClicks - remainingClicks;
 
-        var server1Number = gameState.RunnerBaseLink;
+        var runnerLink = gameState.RunnerBaseLink;
 
         SetClicks(
             Enumerable.Repeat(ClickVisualState.Used, usedClicks).Concat(
@@ -62,7 +62,7 @@ public class StatPanel : MonoBehaviour
 
         LinkIcon.gameObject.SetActive(!corp);
         LinkText.gameObject.SetActive(!corp);
-        LinkText.text = server1Number.ToString();
+        LinkText.text = runnerLink.ToString();
         TagsIcon.gameObject.SetActive(!corp);
         TagsText.gameObject.SetActive(!corp);
         TagsText.text = gameState.Tags.ToString();
@@ -165,6 +165,6 @@ public class StatPanel : MonoBehaviour
 
     private static float WidthOfHexCount(float hexWidth, int count)
     {
-        return hexWidth * (1.0f + (float)(count - 1) * (3.0f/4.0f));
+        return hexWidth * (1.0f + (count - 1) * (3.0f/4.0f));
     }
 }

@@ -26,16 +26,16 @@ public class CardMovementSequence : AnimationSequence
     {
         for (int i = mMovingCards.Count - 1; i >= 0; i--)
         {
-            var card = mMovingCards[i];
-            card.T += dt / InterpolationTime;
-            if (card.T >= 1 || (card.End - card.Start).magnitude < 0.001f) {
-                card.T = 1;
-                mMovingCards.Remove(card);
+            var entry = mMovingCards[i];
+            entry.T += dt / InterpolationTime;
+            if (entry.T >= 1 || (entry.End - entry.Start).magnitude < 0.001f) {
+                entry.T = 1;
+                mMovingCards.Remove(entry);
             }
 
-            var ease = Interpolation.EaseOutQuintic(card.T);
-            var newPos = card.Start + ease * (card.End - card.Start);
-            card.Card.HomePosition = newPos;
+            var ease = Interpolation.EaseOutQuintic(entry.T);
+            var newPos = entry.Start + ease * (entry.End - entry.Start);
+            entry.Card.HomePosition = newPos;
         }
     }
 
