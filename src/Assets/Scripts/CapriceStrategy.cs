@@ -43,15 +43,15 @@ public class CapriceStrategy : IStrategy
         }
         else if (req is ChooseCardsRequest)
         {
-            ChooseCardsRequest resp = req as ChooseCardsRequest;
-            if (resp.Constraints == null || resp.Constraints.Count == 0)
+            ChooseCardsRequest chooseCardsReq = req as ChooseCardsRequest;
+            if (chooseCardsReq.Constraints == null || chooseCardsReq.Constraints.Count == 0)
             {
-                if (resp.AllowDuplicates)
+                if (chooseCardsReq.AllowDuplicates)
                 {
                     return new ChooseCardsResponse()
                     {
-                        ChosenCards = resp.OptionIds.Count > 0
-                            ? resp.OptionIds.RandomNonUniqueList(resp.MinToChoose, resp.MaxToChoose)
+                        ChosenCards = chooseCardsReq.OptionIds.Count > 0
+                            ? chooseCardsReq.OptionIds.RandomNonUniqueList(chooseCardsReq.MinToChoose, chooseCardsReq.MaxToChoose)
                             : new List<int>()
                     };
                 }
@@ -59,17 +59,17 @@ public class CapriceStrategy : IStrategy
                 {
                     return new ChooseCardsResponse()
                     {
-                        ChosenCards = resp.OptionIds.RandomUniqueList(resp.MinToChoose, resp.MaxToChoose)
+                        ChosenCards = chooseCardsReq.OptionIds.RandomUniqueList(chooseCardsReq.MinToChoose, chooseCardsReq.MaxToChoose)
                     };
                 }
             }
             else
             {
-                int minWeight = resp.Constraints[0].MinimumSum;
-                int maxWeight = resp.Constraints[0].MaximumSum;
+                int minWeight = chooseCardsReq.Constraints[0].MinimumSum;
+                int maxWeight = chooseCardsReq.Constraints[0].MaximumSum;
 
                 int currentWeight = 0;
-                List<int> remainingOptions = Enumerable.Range(0, resp.Constraints[0].Weights.Count).ToList();
+                List<int> remainingOptions = Enumerable.Range(0, chooseCardsReq.Constraints[0].Weights.Count).ToList();
                 ChooseCardsResponse returnVal = new ChooseCardsResponse
                 {
                     ChosenCards = new List<int>()
@@ -79,12 +79,12 @@ public class CapriceStrategy : IStrategy
                 {
                     int optionChoice = remainingOptions.RandomEntry();
                     remainingOptions.Remove(optionChoice);
-                    int weight = resp.Constraints[0].Weights[optionChoice];
+                    int weight = chooseCardsReq.Constraints[0].Weights[optionChoice];
 
                     if (currentWeight + weight <= maxWeight)
                     {
                         currentWeight += weight;
-                        returnVal.ChosenCards.Add(resp.OptionIds[optionChoice]);
+                        returnVal.ChosenCards.Add(chooseCardsReq.OptionIds[optionChoice]);
                     }
                 }
                 return returnVal;

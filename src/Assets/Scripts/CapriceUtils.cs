@@ -65,13 +65,13 @@ public static class CapriceGroupCardsHelper
             OrderedGroups = new List<List<int>>()
         };
 
-        int GroupCount = groupReq.MinCardsPerGroup.Count;
-        Asserts.True(GroupCount == groupReq.MaxCardsPerGroup.Count, "Mismatched group count between min and max");
+        int groupCount = groupReq.MinCardsPerGroup.Count;
+        Asserts.True(groupCount == groupReq.MaxCardsPerGroup.Count, "Mismatched group count between min and max");
 
         List<int> cardIds = groupReq.CardIds.ToList();
         int numCardsInResp = 0;
         int maxTotalCards = groupReq.MaxTotalCards;
-        for (int i = 0; i < GroupCount; i++)
+        for (int i = 0; i < groupCount; i++)
         {
             int maxForThisGroup = maxTotalCards - numCardsInResp;
             if(maxForThisGroup <= 0 || cardIds.Count == 0)
@@ -82,7 +82,7 @@ public static class CapriceGroupCardsHelper
             }
 
 
-            bool lastGroup = i == GroupCount - 1;
+            bool lastGroup = i == groupCount - 1;
             int maxThisGroup = System.Math.Min(cardIds.Count, System.Math.Min(maxForThisGroup, groupReq.MaxCardsPerGroup[i]));
             int minThisGroup = System.Math.Min(groupReq.MinCardsPerGroup[i], maxThisGroup);
             int inThisGroup = lastGroup ? maxThisGroup : CapriceRandomExtensions.RandomInclusive(minThisGroup, maxThisGroup);

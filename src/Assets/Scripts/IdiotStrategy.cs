@@ -46,20 +46,20 @@ public class IdiotStrategy : IStrategy
         }
         else if (req is ChooseCardsRequest)
         {
-            ChooseCardsRequest resp = req as ChooseCardsRequest;
-            if (resp.Constraints == null || resp.Constraints.Count == 0)
+            ChooseCardsRequest chooseCardsReq = req as ChooseCardsRequest;
+            if (chooseCardsReq.Constraints == null || chooseCardsReq.Constraints.Count == 0)
             {
                 return new ChooseCardsResponse()
                 {
-                    ChosenCards = resp.OptionIds.RandomUniqueList(resp.MinToChoose, resp.MaxToChoose)
+                    ChosenCards = chooseCardsReq.OptionIds.RandomUniqueList(chooseCardsReq.MinToChoose, chooseCardsReq.MaxToChoose)
                 };
             }
 
-            int minSum = resp.Constraints[0].MinimumSum;
-            int maxSum = resp.Constraints[0].MaximumSum;
+            int minSum = chooseCardsReq.Constraints[0].MinimumSum;
+            int maxSum = chooseCardsReq.Constraints[0].MaximumSum;
 
             int totalWeight = 0;
-            List<int> candidateIndices = Enumerable.Range(0, resp.Constraints[0].Weights.Count).ToList();
+            List<int> candidateIndices = Enumerable.Range(0, chooseCardsReq.Constraints[0].Weights.Count).ToList();
             ChooseCardsResponse chosen = new ChooseCardsResponse
             {
                 ChosenCards = new List<int>()
@@ -71,16 +71,16 @@ public class IdiotStrategy : IStrategy
                 {
                     totalWeight = 0;
                     chosen.ChosenCards.Clear();
-                    candidateIndices = Enumerable.Range(0, resp.Constraints[0].Weights.Count).ToList();
+                    candidateIndices = Enumerable.Range(0, chooseCardsReq.Constraints[0].Weights.Count).ToList();
                 }
                 int index = candidateIndices.RandomEntry();
                 candidateIndices.Remove(index);
-                int indexWeight = resp.Constraints[0].Weights[index];
+                int indexWeight = chooseCardsReq.Constraints[0].Weights[index];
 
                 if (totalWeight + indexWeight <= maxSum)
                 {
                     totalWeight += indexWeight;
-                    chosen.ChosenCards.Add(resp.OptionIds[index]);
+                    chosen.ChosenCards.Add(chooseCardsReq.OptionIds[index]);
                 }
             }
             return chosen;

@@ -844,13 +844,13 @@ namespace Netrunner.Ai
                 Zone zone = GetZone(unknownCard.Zone, unknownCard.Server, restriction);
                 Entries entry = zone.GetEntries(unknownCard);
 
-                Dictionary<CardInstance, Single> knownCardTitles = new Dictionary<CardInstance, Single>();
+                Dictionary<CardInstance, Single> possibleCards = new Dictionary<CardInstance, Single>();
                 foreach (CardInstance cardInstance in gameState.AllCardInstances)
                 {
                     if (cardInstance.Info.Side == unknownCard.Info.Side && entry.Has(cardInstance.Info.Title))
-                        knownCardTitles[cardInstance] = entry.Probabilities(cardInstance.Info.Title)[0];
+                        possibleCards[cardInstance] = entry.Probabilities(cardInstance.Info.Title)[0];
                 }
-                return knownCardTitles;
+                return possibleCards;
             }
         }
 

@@ -957,7 +957,7 @@ namespace Netrunner.Ai
 
         public CardStrategyHint ProvidesCardEconomy(int amount, Timing timing)
         {
-            return ProvidesCardEconomy((CardSpecificHintData) => amount, timing);
+            return ProvidesCardEconomy(data => amount, timing);
         }
 
         private CardStrategyHint ModifiesInt(Func<CardSpecificHintData, int> valueFunc, For forPurpose)
@@ -1481,14 +1481,14 @@ namespace Netrunner.Ai
                 }
 
                 var totalMemory = data.GameState.GetTotalMemory();
-                var mustCalculateUsed = data.GameState.GetInstalledRunnerCards()
+                var memoryUsedByInstalledCopies = data.GameState.GetInstalledRunnerCards()
                     .Where(c => c.Info.Title == data.ThisCard.Info.Title)
                     .Sum(c => c.GetFinalMemoryCost());
 
-                var calculatedUsed =
+                var memoryCostOfThisCard =
                     data.ThisCard.GetFinalMemoryCost();
 
-                return totalMemory - mustCalculateUsed - calculatedUsed >= muReserved;
+                return totalMemory - memoryUsedByInstalledCopies - memoryCostOfThisCard >= muReserved;
             });
         }
 

@@ -54,9 +54,9 @@ namespace Netrunner.Ai {
 	}
 
 	public class ResolveSubroutinesHintData : AbilityHintData {
-		public List<(CardInstance iceUid, int index)> Subroutines;
+		public List<(CardInstance ice, int index)> Subroutines;
 
-		public ResolveSubroutinesHintData(CGameState gameState, AbilityInvocationData abilityInvocationData, List<(CardInstance iceUid, int index)> subroutines)
+		public ResolveSubroutinesHintData(CGameState gameState, AbilityInvocationData abilityInvocationData, List<(CardInstance ice, int index)> subroutines)
 			: base(gameState, abilityInvocationData)
 		{
 			Subroutines = subroutines;

@@ -195,7 +195,7 @@ namespace Netrunner.Ai
         [CardStrategyHint(CardTitle = "Tao Salonga", PlayerAffected = For.Corporation)]
         private List<CardInstance> GetIceSwapPair(CardStrategyHintData data)
         {
-            const bool mDebug = false;
+            const bool debug = false;
             CardInstance goodIceAsset = null;
             CardInstance poorIceAsset = null;
             List<CardInstance> candidates = new List<CardInstance>();
@@ -219,14 +219,14 @@ namespace Netrunner.Ai
                 if (IsCardKnownToRunner(ice))
                 {
                     score = GetIceComparisonScore(data.GameState, ice);
-                    if (mDebug) Utilities.Log(string.Format("ICS for {0} in {1}: {2}",ice, ice.Server, score));
+                    if (debug) Utilities.Log(string.Format("ICS for {0} in {1}: {2}",ice, ice.Server, score));
                     if (score > maxIceAssetScore)
                     {
                         maxIceAssetScore = score;
                         goodIceAsset = ice;
                     }
                 }
-                else if (mDebug) { Utilities.Log(string.Format("ICS for {0} in {1}: [not known]", ice, ice.Server)); }
+                else if (debug) { Utilities.Log(string.Format("ICS for {0} in {1}: [not known]", ice, ice.Server)); }
 
             }
             if (goodIceAsset != null) //replace with worst
@@ -246,7 +246,7 @@ namespace Netrunner.Ai
                     }
                 }
             }
-            if (mDebug)
+            if (debug)
             {
 
                 Utilities.Log("Tao choosing from " + string.Join(", ", data.GameState.GetInstalledCorpCards().Where(c => c.IsIce).Select(c => c.Info.Title + " (" + c.InstanceID + ") in " + c.Server + ": " + GetIceThreatScore(data.GameState, c, null)).ToList()));

@@ -69,7 +69,7 @@ namespace Netrunner.Ai
             CGameState gameState = data.GameState;
             var mode = data is PredictedActionsHintData ? Null.Exclude : Null.Include;
             var anyFreeRez = false;
-            var parasites = new List<CardInstance>();
+            var rezCandidates = new List<CardInstance>();
             var excludedOptions = new List<CardInstance>();
             foreach ((AvailableActionModel availableActionModel, Engine.AvailableAction availableAction) in data.AvailableActionTuples)
             {
@@ -78,7 +78,7 @@ namespace Netrunner.Ai
                     CardInstance ci = availableAction.Card1;
                     if (ci != null && ci.Info.Type == CardType.ICE)
                     {
-                        var list = IsActionExcluded(gameState, data.AvailableActionModels, availableActionModel, new HashSet<For>()) ? excludedOptions : parasites;
+                        var list = IsActionExcluded(gameState, data.AvailableActionModels, availableActionModel, new HashSet<For>()) ? excludedOptions : rezCandidates;
                         list.Add(ci);
                         if (availableAction.IgnoreAllCosts)
                             anyFreeRez = true;
@@ -86,21 +86,21 @@ namespace Netrunner.Ai
                 }
             }
 
-            if (parasites.Count == 0)
+            if (rezCandidates.Count == 0)
             {
                 if (mode == Null.Exclude)
                     return null;
-                parasites = excludedOptions;
+                rezCandidates = excludedOptions;
             }
 
-            parasites = parasites.Where(ci => ci.HostChildren?.Any(c => c.GetFinalSubtypes().Contains(Subtype.Trojan)) != true || IsKnownDisablerOfHostChildren(ci)).ToList();
+            rezCandidates = rezCandidates.Where(ci => ci.HostChildren?.Any(c => c.GetFinalSubtypes().Contains(Subtype.Trojan)) != true || IsKnownDisablerOfHostChildren(ci)).ToList();
 
             double servProtectMult = 0.1;
             int corpCredits = gameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation);
             var encountered = gameState.GetEncounteredIce();
             var encServer = encountered != null ? gameState.GetServerByCardInstance(encountered) : null;
 
-            var rankables = parasites.Select(ci =>
+            var rankables = rezCandidates.Select(ci =>
             {
                 var printedCost = ci.Info.Cost;
                 int rezCost = gameState.GetRezCost(ci).Credits;
@@ -110,9 +110,9 @@ namespace Netrunner.Ai
                 var totalCost = rezCost + rezCostModifier;
                 var server = gameState.GetServerByCardInstance(ci);
                 var contentsValue = GetServerContentsValue(gameState, server);
-                var ssv = ci.GetFinalSubroutineTextList().Select(s => StrategySubroutineSelector.GetAggregateSubroutineScore(gameState, s, StrategySubroutineSelector.EtrCertainty.Definite)).ToList();
-                var scoreValue = ssv.Sum(s => s.Item1);
-                var matchingEtrs = ssv.Where(s => synergy == null || synergy.AcceptableEtrs.Contains(s.Item2)).OrderByDescending(s => s.Item1).ToList();
+                var subroutineScores = ci.GetFinalSubroutineTextList().Select(s => StrategySubroutineSelector.GetAggregateSubroutineScore(gameState, s, StrategySubroutineSelector.EtrCertainty.Definite)).ToList();
+                var scoreValue = subroutineScores.Sum(s => s.Item1);
+                var matchingEtrs = subroutineScores.Where(s => synergy == null || synergy.AcceptableEtrs.Contains(s.Item2)).OrderByDescending(s => s.Item1).ToList();
 
                 var isInner = false;
                 if (ci.IsInstalled() && encServer?.Ice.Contains(ci) == true && encServer.Ice.Contains(encountered))
@@ -126,12 +126,12 @@ namespace Netrunner.Ai
                 if (synergy != null)
                 {
                     var favouredSubtypeMatch = ci.GetFinalSubtypes().Intersect(synergy.FavouredSubtypes).Any();
-                    var etrMatch = ssv.Any(s => synergy.AcceptableEtrs.Contains(s.Item2));
+                    var etrMatch = subroutineScores.Any(s => synergy.AcceptableEtrs.Contains(s.Item2));
                     synergyMatch = favouredSubtypeMatch && etrMatch;
                 }
 
-                var cv = servProtectMult * contentsValue;
-                var costValue = totalCost - cv;
+                var contentsAdjustment = servProtectMult * contentsValue;
+                var costValue = totalCost - contentsAdjustment;
 
                 return new RankableICEToRez()
                 {
@@ -142,7 +142,7 @@ namespace Netrunner.Ai
                     IsInner = isInner,
                     MatchingEtrs = matchingEtrs.Count,
                     SynergyMatch = synergyMatch,
-                    ScoreValue = scoreValue - cv,
+                    ScoreValue = scoreValue - contentsAdjustment,
                     CostValue = costValue,
                     ContentsValue = contentsValue,
                     Value = costValue,
@@ -156,13 +156,13 @@ namespace Netrunner.Ai
                 chosenRankeds = rankables.Where(x => x.Expensive || x.KnownToRunner).OrderByDescending(x => x.Value);
             } else
             {
-                var removeUnaffordables = rankables.Where(i =>
+                var affordable = rankables.Where(i =>
                 {
                     var costs = gameState.GetRezCost(i.Card);
                     costs.Credits = i.RezCost;
                     return gameState.CanPayCosts(i.Card, costs, SpendingType.Rez, PlayerSide.Corporation, null, null);
                 }).ToList();
-                if (removeUnaffordables.Count == 0)
+                if (affordable.Count == 0)
                 {
                     if (mode == Null.Exclude)
                         return null;
@@ -170,7 +170,7 @@ namespace Netrunner.Ai
                     //Need to return something, since there are availableActions
                     return data.AvailableActionModels.FirstOrDefault();
                 }
-                var rankablesToRez = removeUnaffordables;
+                var rankablesToRez = affordable;
                 if (mode == Null.Exclude)
                 {
                     rankablesToRez = synergy == null
@@ -192,11 +192,11 @@ namespace Netrunner.Ai
                              .ThenByDescending(x => x.PrintedCost);
             }
 
-            var sortedReadables = chosenRankeds.ToList();
+            var sortedRankables = chosenRankeds.ToList();
 
-            if (sortedReadables.Count > 0)
+            if (sortedRankables.Count > 0)
             {
-                var best = sortedReadables.First();
+                var best = sortedRankables.First();
                 CardInstance bestCard = best.Card;
 
                 var chosenAction = data.AvailableActionModels.First(a => a.Card1Id == bestCard.InstanceID);

@@ -35,8 +35,8 @@ namespace Netrunner.Ai
 			var strongestEmptyProtectedServer = emptyProtectedRemotes.FirstOrDefault();
 			var strongestEmptyRemoteId = strongestEmptyProtectedServer?.InstanceID ?? -1;
 
-			bool rich = GetEffectiveRemainingClicks(gameState, PlayerSide.Corporation) > 1;
-			bool runnerCheap = gameState.GetActivePlayer() == PlayerSide.Runner &&
+			bool hasSpareClicks = GetEffectiveRemainingClicks(gameState, PlayerSide.Corporation) > 1;
+			bool runnerOutOfClicks = gameState.GetActivePlayer() == PlayerSide.Runner &&
 			                   gameState.GetRemainingClicks(PlayerSide.Runner) < 1;
 
 			if (installActions.Any(aam => gameState.GetInstanceFromId(aam.Card1Id).Info.Type != CardType.ICE))
@@ -45,20 +45,20 @@ namespace Netrunner.Ai
 					gameState.CurrentServer == null || gameState.CurrentServer != s);
 				var fastAdvanceServer = emptyServer != null ? emptyServer.InstanceID : -1;
 
-				int threat = 0;
-				if (runnerCheap)
+				int turnsToLookAhead = 0;
+				if (runnerOutOfClicks)
 				{
-					threat += 1;
+					turnsToLookAhead += 1;
 				}
 
-				if (GetBestScoreTrashKillResponseOrNull(gameState, threat, null, null) == null && (rich || runnerCheap))
+				if (GetBestScoreTrashKillResponseOrNull(gameState, turnsToLookAhead, null, null) == null && (hasSpareClicks || runnerOutOfClicks))
 				{
-					var distinctCardCodes = installActions
+					var distinctTitles = installActions
 						.Where(aam => aam.ServerId == fastAdvanceServer)
 						.Select(aam => gameState.GetInstanceFromId(aam.Card1Id).Info.Title)
 						.Distinct()
 						.ToList();
-					foreach (var distinctTitle in distinctCardCodes)
+					foreach (var distinctTitle in distinctTitles)
 					{
 						var fastAdvanceAction = installActions
 							.First(aam => aam.ServerId == fastAdvanceServer &&
@@ -73,7 +73,7 @@ namespace Netrunner.Ai
 							CGameState fastAdvanceState = copy.GameState;
 							fastAdvanceState.HACK_GetGameSession().SubmitResponse(response, true);
 
-							if (GetBestScoreTrashKillResponseOrNull(fastAdvanceState, threat, fastAdvanceAction, null) != null)
+							if (GetBestScoreTrashKillResponseOrNull(fastAdvanceState, turnsToLookAhead, fastAdvanceAction, null) != null)
 							{
 								rankedOptions.Add(new LabelledAction(fastAdvanceAction,
 									ActionPriorityLabel.InstallFastAdvance, "Fast advance"));
@@ -209,7 +209,7 @@ namespace Netrunner.Ai
 			foreach (var installAction in installActions)
 			{
 				var card = gameState.GetInstanceFromId(installAction.Card1Id);
-				if (!rich && !runnerCheap)
+				if (!hasSpareClicks && !runnerOutOfClicks)
 				{
 					if (IsCardKnownToRunner(card))
 					{
@@ -423,8 +423,7 @@ namespace Netrunner.Ai
 
 			var availableAction = GetAvailableActionFromModel(gameState, actionModel);
 
-			var spendType = SpendingType.None;
-			spendType = actionModel.Type.ToSpendingType();
+			var spendType = actionModel.Type.ToSpendingType();
 
 			if (spendType == SpendingType.None)
 			{
@@ -444,7 +443,7 @@ namespace Netrunner.Ai
 			var ability = card?.GetFinalPaidAbilities()?.FirstOrDefault(a => a.AbilityId == model.AbilityId) ??
 			              card?.CardRules?.GetPaidInterruptAbilities()?.FirstOrDefault(a =>
 				              a.AbilityId == model.AbilityId);
-			var sourceAAtivationIfApplicableCandidates = model.AbilityActivationSourceId != -1
+			var sourceAbilityActivation = model.AbilityActivationSourceId != -1
 				? gameState.HACK_GetTimingEngine().GetExecutingAbilityActivation()
 				: null;
 
@@ -470,7 +469,7 @@ namespace Netrunner.Ai
 				Card2 = targetCard,
 				Server = targetServer,
 				Ability = ability,
-				AbilityActivationSource = sourceAAtivationIfApplicableCandidates,
+				AbilityActivationSource = sourceAbilityActivation,
 				DestinationIndex = model.DestinationIndex,
 				PendingTrigger = trigger,
 				IgnoreAllCosts = model.IgnoreAllCosts,

@@ -21,23 +21,23 @@ namespace Netrunner.Ai
                 return null;
             }
 
-            List<CardInstance> knownUncached = new List<CardInstance>();
+            List<CardInstance> distinctByTitle = new List<CardInstance>();
 
             foreach (var card in cardsToChooseFrom)
             {
-                if (!knownUncached.Any(c => c.Info.Title == card.Info.Title))
+                if (!distinctByTitle.Any(c => c.Info.Title == card.Info.Title))
                 {
-                    knownUncached.Add(card);
+                    distinctByTitle.Add(card);
                 }
             }
 
-            var fastAdvanceNow = knownUncached.Any(c => IsCardUsefulFor(gameState, c, For.FastAdvanceNow));
+            var fastAdvanceNow = distinctByTitle.Any(c => IsCardUsefulFor(gameState, c, For.FastAdvanceNow));
 
             if (fastAdvanceNow)
             {
-                for (int i = 0; i < knownUncached.Count; ++i)
+                for (int i = 0; i < distinctByTitle.Count; ++i)
                 {
-                    var targetCard = knownUncached[i];
+                    var targetCard = distinctByTitle[i];
 
                     if (IsCardUsefulFor(gameState, targetCard, For.FastAdvanceNow))
                     {
@@ -48,9 +48,9 @@ namespace Netrunner.Ai
 
             if (gameState.Tags > 0)
             {
-                for (int i = 0; i < knownUncached.Count; ++i)
+                for (int i = 0; i < distinctByTitle.Count; ++i)
                 {
-                    var targetCard = knownUncached[i];
+                    var targetCard = distinctByTitle[i];
 
                     if (IsCardUsefulFor(gameState, targetCard, For.TagPunishment))
                     {
@@ -59,13 +59,13 @@ namespace Netrunner.Ai
                 }
             }
 
-            var damageNow = knownUncached.Any(c => IsCardUsefulFor(gameState, c, For.DamageOperation));
+            var damageNow = distinctByTitle.Any(c => IsCardUsefulFor(gameState, c, For.DamageOperation));
 
             if (damageNow)
             {
-                for (int i = 0; i < knownUncached.Count; ++i)
+                for (int i = 0; i < distinctByTitle.Count; ++i)
                 {
-                    var targetCard = knownUncached[i];
+                    var targetCard = distinctByTitle[i];
 
                     if (IsCardUsefulFor(gameState, targetCard, For.DamageOperation))
                     {
@@ -74,13 +74,13 @@ namespace Netrunner.Ai
                 }
             }
 
-            var fastAdvanceCardAvailable = knownUncached.Any(c => IsCardUsefulFor(gameState, c, For.FastAdvanceLater));
+            var fastAdvanceCardAvailable = distinctByTitle.Any(c => IsCardUsefulFor(gameState, c, For.FastAdvanceLater));
 
             if (fastAdvanceCardAvailable)
             {
-                for (int i = 0; i < knownUncached.Count; ++i)
+                for (int i = 0; i < distinctByTitle.Count; ++i)
                 {
-                    var targetCard = knownUncached[i];
+                    var targetCard = distinctByTitle[i];
 
                     if (IsCardUsefulFor(gameState, targetCard, For.FastAdvanceLater))
                     {
@@ -93,9 +93,9 @@ namespace Netrunner.Ai
 
             if (!willBeRevealed && realHQCards.None(c => IsHighValueTarget(gameState, c)))
             {
-                for (int i = 0; i < knownUncached.Count; ++i)
+                for (int i = 0; i < distinctByTitle.Count; ++i)
                 {
-                    var targetCard = knownUncached[i];
+                    var targetCard = distinctByTitle[i];
 
                     if (IsHighValueTarget(gameState, targetCard))
                     {
@@ -109,7 +109,7 @@ namespace Netrunner.Ai
                 return null;
             }
 
-            List<AvailableActionModel> allowedToPlay = knownUncached.Select(c =>
+            List<AvailableActionModel> allowedToPlay = distinctByTitle.Select(c =>
                 new AvailableActionModel()
                 {
                     Type = c.Info.Type == CardType.Event ? PlayerActionType.PlayEventOrOp : PlayerActionType.InstallCorp,
@@ -137,7 +137,7 @@ namespace Netrunner.Ai
 
             var hqCardsAffordableIce = GetAffordableIce(gameState, null, realHQCards);
 
-            var arcAffordableIce = GetAffordableIce(gameState, null, knownUncached);
+            var arcAffordableIce = GetAffordableIce(gameState, null, distinctByTitle);
 
             if (hqCardsAffordableIce.Count < 1 && arcAffordableIce.Count > 0)
             {
@@ -174,13 +174,13 @@ namespace Netrunner.Ai
 
             bool returnFirstIfMainOptionFails = !allowNull;
 
-            List<CardInstance> knownUncached = new List<CardInstance>();
+            List<CardInstance> distinctByTitle = new List<CardInstance>();
 
             foreach (var card in cardsToChooseFrom)
             {
-                if (!knownUncached.Exists(c => c.Info.Title == card.Info.Title))
+                if (!distinctByTitle.Exists(c => c.Info.Title == card.Info.Title))
                 {
-                    knownUncached.Add(card);
+                    distinctByTitle.Add(card);
                 }
             }
 
@@ -194,7 +194,7 @@ namespace Netrunner.Ai
 
                     if (gameState.CorpCredits >= 4)
                     {
-                        foreach (var card in knownUncached)
+                        foreach (var card in distinctByTitle)
                         {
                             if (card.Info.Title == "Snare!")
                             {
@@ -203,15 +203,15 @@ namespace Netrunner.Ai
                         }
                     }
 
-                    return GetBestNonAgendaCardToMoveToHQOrNull(gameState, knownUncached, true);
+                    return GetBestNonAgendaCardToMoveToHQOrNull(gameState, distinctByTitle, true);
                 }
             }
 
-            var agendaAvailable = knownUncached.Any(c => c.Info.Type == CardType.Agenda);
+            var agendaAvailable = distinctByTitle.Any(c => c.Info.Type == CardType.Agenda);
 
             if (agendaAvailable)
             {
-                return knownUncached.Where(c => c.Info.Type == CardType.Agenda).OrderByDescending(c => c.Info.AgendaPoints).First();
+                return distinctByTitle.Where(c => c.Info.Type == CardType.Agenda).OrderByDescending(c => c.Info.AgendaPoints).First();
             }
 
             var fastAdvance = gameState.GetInstalledCorpCards().Any(c => c.Info.Type == CardType.Agenda);
@@ -220,9 +220,9 @@ namespace Netrunner.Ai
 
             if (fastAdvance)
             {
-                for (int i = 0; i < knownUncached.Count; ++i)
+                for (int i = 0; i < distinctByTitle.Count; ++i)
                 {
-                    var targetCard = knownUncached[i];
+                    var targetCard = distinctByTitle[i];
 
                     if (IsCardUsefulFor(gameState, targetCard, For.FastAdvanceNow))
                     {
@@ -231,9 +231,9 @@ namespace Netrunner.Ai
                 }
             }
 
-            for (int i = 0; i < knownUncached.Count; ++i)
+            for (int i = 0; i < distinctByTitle.Count; ++i)
             {
-                var targetCard = knownUncached[i];
+                var targetCard = distinctByTitle[i];
 
                 if (IsCardUsefulFor(gameState, targetCard, For.DamageOperation))
                 {
@@ -286,9 +286,9 @@ namespace Netrunner.Ai
                 return good.First();
             }
 
-            for (int i = 0; i < knownUncached.Count; ++i)
+            for (int i = 0; i < distinctByTitle.Count; ++i)
             {
-                var targetCard = knownUncached[i];
+                var targetCard = distinctByTitle[i];
 
                 if (IsCardUsefulFor(gameState, targetCard, For.FastAdvanceLater))
                 {
@@ -301,7 +301,7 @@ namespace Netrunner.Ai
                 return null;
             }
 
-            return knownUncached[0];
+            return distinctByTitle[0];
         }
 
         public CardInstance GetBestCardToMoveFromArchivesToHQOrNull(CGameState gameState, List<CardInstance> cardsToChooseFrom, Server serverUnderThreat = null)
@@ -392,13 +392,13 @@ namespace Netrunner.Ai
 
         public AvailableActionModel GetBestInstallCorpFromZoneOrNull(CGameState gameState, List<AvailableActionModel> availableActionModels, CardInstanceZoneType cardInstanceZoneType, bool inhibit = false)
         {
-            var price60Ice = availableActionModels.Where(
+            var freeInstallIce = availableActionModels.Where(
                 aam => aam.Type == PlayerActionType.InstallCorp
                 && gameState.GetInstanceFromId(aam.Card1Id)?.Info.Type == CardType.ICE
                 && (aam.IgnoreAllCosts || aam.IgnoreInstallCosts))
                 .Select(aam => gameState.GetInstanceFromId(aam.Card1Id)).ToList();
 
-            var freeInstallCardIds = price60Ice.Where(
+            var freeInstallCardIds = freeInstallIce.Where(
                 c => gameState.CanPayCosts(c, gameState.GetRezCost(c), SpendingType.Rez, PlayerSide.Corporation)
                 && IsIceWorthRezzing(gameState, c, GetRunServer(gameState)))
                 .Select(c => c.InstanceID)
@@ -468,7 +468,7 @@ namespace Netrunner.Ai
         {
             List<LabelledAction> labelledActions = new List<LabelledAction>();
 
-            var price60Ice = new List<CardInstance>();
+            var freeInstallIce = new List<CardInstance>();
             var normalPriceIce = new List<CardInstance>();
 
             foreach (var action in legalOptions)
@@ -477,11 +477,11 @@ namespace Netrunner.Ai
                 {
                     var card = gameState.GetInstanceFromId(action.Card1Id);
 
-                    if (card.IsIce && !normalPriceIce.Contains(card) && !price60Ice.Contains(card))
+                    if (card.IsIce && !normalPriceIce.Contains(card) && !freeInstallIce.Contains(card))
                     {
                         if (!IsActionExcluded(gameState, legalOptions, action, new HashSet<For>()))
                         {
-                            var availableList = action.IgnoreAllCosts || action.IgnoreInstallCosts ? price60Ice : normalPriceIce;
+                            var availableList = action.IgnoreAllCosts || action.IgnoreInstallCosts ? freeInstallIce : normalPriceIce;
 
                             if (action.ServerId == -1 && serverToInstallTo == null) // new server
                             {
@@ -513,7 +513,7 @@ namespace Netrunner.Ai
 
             if (serverToInstallTo != null || prefersNotNewEmpty)
             {
-                var affordablePriceIce = GetAffordableIce(gameState, serverToInstallTo, normalPriceIce, false).Concat(GetAffordableIce(gameState, serverToInstallTo, price60Ice, true)).ToList();
+                var affordablePriceIce = GetAffordableIce(gameState, serverToInstallTo, normalPriceIce, false).Concat(GetAffordableIce(gameState, serverToInstallTo, freeInstallIce, true)).ToList();
 
                 logFunc?.Invoke("Affordable ice: " + string.Join(", ", affordablePriceIce));
 
@@ -527,7 +527,7 @@ namespace Netrunner.Ai
 
             if (!rankedInstallFlags.PriorityOnly)
             {
-                var notAffordablePriceIce = GetNotAffordableIce(gameState, serverToInstallTo, normalPriceIce, false).Concat(GetNotAffordableIce(gameState, serverToInstallTo, price60Ice, true)).ToList();
+                var notAffordablePriceIce = GetNotAffordableIce(gameState, serverToInstallTo, normalPriceIce, false).Concat(GetNotAffordableIce(gameState, serverToInstallTo, freeInstallIce, true)).ToList();
 
                 logFunc?.Invoke("Not affordable ice: " + string.Join(", ", notAffordablePriceIce));
 

@@ -234,13 +234,13 @@ namespace Netrunner.Ai
                     cardsToCheck.AddRange(archives.Discard);
                 else
                 {
-                    var rndtool = server as RnD;
-                    if (rndtool != null)
+                    var rnd = server as RnD;
+                    if (rnd != null)
                     {
                         var checkSize = 1 + GetCachedServerExtraAccessOrFallback(server, 0);
-                        for (int i = 0; i < checkSize && i < rndtool.Deck.Count; i++)
+                        for (int i = 0; i < checkSize && i < rnd.Deck.Count; i++)
                         {
-                            cardsToCheck.Add(rndtool.Deck[i]);
+                            cardsToCheck.Add(rnd.Deck[i]);
                         }
                     }
                 }
@@ -262,7 +262,7 @@ namespace Netrunner.Ai
 
         public Costs? GetCostsToFullyBreakOrNull(CGameState gameState, CardInstance icebreaker, List<CardInstance> iceCards)
         {
-            var runnerTroubleCost = Costs.NONE;
+            var totalBreakCost = Costs.NONE;
             int icebreakerStrength = icebreaker.GetFinalStrength();
 
             var strengthPaidAbility = icebreaker.GetFinalPaidAbilities().FirstOrDefault(a => a.Tags.Contains(AbilityTag.Pump));
@@ -302,7 +302,7 @@ namespace Netrunner.Ai
                     var numStrUps = (strengthDelta + strengthPerStrengthAbility - 1) / strengthPerStrengthAbility;
                     var oneCost = gameState.GetModifiedCostForPaidAbility(strengthPaidAbility, icebreaker);
                     for (int i = 0; i < numStrUps; i++)
-                        runnerTroubleCost = Costs.Combine(runnerTroubleCost, oneCost);
+                        totalBreakCost = Costs.Combine(totalBreakCost, oneCost);
                     icebreakerStrength += strengthDelta;
                 }
 
@@ -315,11 +315,11 @@ namespace Netrunner.Ai
                     var numBreakerUps = subsPerBreakerAbility == int.MaxValue ? 1 : (numSubs + subsPerBreakerAbility - 1) / subsPerBreakerAbility;
                     var oneCost = gameState.GetModifiedCostForPaidAbility(autoBreakPaidAbility, icebreaker);
                     for (int i = 0; i < numBreakerUps; i++)
-                        runnerTroubleCost = Costs.Combine(runnerTroubleCost, oneCost);
+                        totalBreakCost = Costs.Combine(totalBreakCost, oneCost);
                 }
             }
 
-            return runnerTroubleCost;
+            return totalBreakCost;
         }
 
         public static List<Subtype> GetEssentialBreakerSubtypesNotInList(List<CardInstance> listToCheck, List<Subtype> overrideBreakerTypes = null)
@@ -407,9 +407,9 @@ namespace Netrunner.Ai
                 if (server != null)
                 {
                     // Get a list of the ice cards we know about in the server
-                    var serverList = server.Ice.Where(iceCard => IsCardKnownToRunner(iceCard)).ToList();
-                    if (serverList.Count > 0)
-                        return serverList;
+                    var knownIce = server.Ice.Where(iceCard => IsCardKnownToRunner(iceCard)).ToList();
+                    if (knownIce.Count > 0)
+                        return knownIce;
                 }
             }
             return gameState.GetInstalledCorpCards().Where(c => c.Info.Type == CardType.ICE && IsCardKnownToRunner(c)).ToList();
@@ -419,11 +419,11 @@ namespace Netrunner.Ai
         {
             var cardsByPriority = new List<List<CardInstance>>() { new List<CardInstance>(), new List<CardInstance>(), new List<CardInstance>() };
 
-            var serverList = GetRunnerPriorityKnownIceList(gameState);
+            var priorityKnownIce = GetRunnerPriorityKnownIceList(gameState);
 
             foreach (var card in cardsToSort)
             {
-                int priority = GetEstimateOfRunnerCardPriority(gameState, card, serverList);
+                int priority = GetEstimateOfRunnerCardPriority(gameState, card, priorityKnownIce);
 
                 if (priority < 0)
                     cardsByPriority[2].Add(card);
@@ -471,8 +471,8 @@ namespace Netrunner.Ai
             {
                 if (card.IsIce && bonusCost < ourCredits)
                 {
-                    bool betterRezCost = (gameState.GetRezCost(card).Credits + bonusCost) <= ourCredits;
-                    if (affordable == betterRezCost)
+                    bool canAfford = (gameState.GetRezCost(card).Credits + bonusCost) <= ourCredits;
+                    if (affordable == canAfford)
                     {
                         list.Add(card);
                     }

@@ -73,7 +73,7 @@ namespace Netrunner.Ai
 
         public static List<CardInstance> GetUpcomingIceCards(CGameState gameState)
         {
-            int iceHitCards = gameState.IceRemainingInRun;
+            int upcomingIceCount = gameState.IceRemainingInRun;
             RunState runState = gameState.RunState;
             Server runServer = gameState.HACK_GetTimingEngine().GetRunServer();
             if (runServer != null)
@@ -81,18 +81,18 @@ namespace Netrunner.Ai
                 // At the start of a run, you access all cards when hitting an encounter with no premade choices. IceRemainingInRun still gives you 1 less than that, so we need to manually correct the value
                 if (runState == RunState.Initiation_Announce)
                 {
-                    iceHitCards = runServer.Ice.Count;
+                    upcomingIceCount = runServer.Ice.Count;
                 }
                 // Every other time we don't have to do anything, gamestate does every encounter but the first
                 else if (gameState.EncounteredIce != null)
                 {
                     // This may not look right. But think you have 1 ICE left on a server, and are currently encountering it. That means you've encountered 2 ice, and there's 1 remaining. (0ish is handled by if)
-                    iceHitCards--;
+                    upcomingIceCount--;
                 }
 
-                if (iceHitCards > 0)
+                if (upcomingIceCount > 0)
                 {
-                    List<CardInstance> ret = runServer.Ice.GetRange(0, iceHitCards);
+                    List<CardInstance> ret = runServer.Ice.GetRange(0, upcomingIceCount);
                     ret.Reverse();
                     return ret;
                 }
@@ -184,12 +184,12 @@ namespace Netrunner.Ai
 
                     bool isSatisfiedBy = request.IsSatisfiedBy(scriptedNode.Response, simulatedGame);
 
-                    // Change #2: Don't add bothResponses to processedNodes, so we can resume search if we encounter a stupid card strategy. ValidateAndTrimPath is only concerned with scripted paths
+                    // Don't add bothResponses to processedNodes, so we can resume search if we encounter a stupid card strategy. ValidateAndTrimPath is only concerned with scripted paths
                     if (!isSatisfiedBy)
                     {
                         // When scriptedNode.Response has matching instanceIds and both parse as valid, this means we scripted a playCardFromGrip, but layered the playCardFromGrip to a SelectCreditSourcesResponse
                         // This implies that our playCardFromGrip was a BothResponses, and the nextnoderesponse is followLayeringResponse, so just continue running the loop
-                        if ((scriptedNode.Response as SelectCreditSourcesResponse) != null
+                        if (scriptedNode.Response is SelectCreditSourcesResponse
                             && nodes.Count > idx + 1
                             && request.IsSatisfiedBy(nodes[idx + 1].Response, simulatedGame)
                         )
@@ -197,7 +197,7 @@ namespace Netrunner.Ai
                             continue;
                         }
 
-                        // Change #1: When passing, checks in the wrong direction on the first request. Allow that to slide
+                        // When passing, checks in the wrong direction on the first request. Allow that to slide
                         if ((scriptedNode.Response as AvailableActionsResponse)?.ChosenAction.Type == PlayerActionType.PassPriority
                             && processedNodes.Count == 0)
                         {
@@ -210,11 +210,11 @@ namespace Netrunner.Ai
                         break;
                     }
                     
-                    int runnerAbilityCount = simulatedGame.GameState.TurnHistory.Count + simulatedGame.GameState.LastTurnHistory.Count;
+                    int simulatedHistoryCount = simulatedGame.GameState.TurnHistory.Count + simulatedGame.GameState.LastTurnHistory.Count;
                     int cachedAbilityCount = scriptedNode.Parent.Session.GameState.TurnHistory.Count + scriptedNode.Parent.Session.GameState.LastTurnHistory.Count;
-                    if (runnerAbilityCount != cachedAbilityCount)
+                    if (simulatedHistoryCount != cachedAbilityCount)
                     {
-                        bestFailureReason = $"Step {idx}: Run history ability count mismatch (Simulated: {runnerAbilityCount}, Cached: {cachedAbilityCount})";
+                        bestFailureReason = $"Step {idx}: Run history ability count mismatch (Simulated: {simulatedHistoryCount}, Cached: {cachedAbilityCount})";
                         success = false;
                         break;
                     }

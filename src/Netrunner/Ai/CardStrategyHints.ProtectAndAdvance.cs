@@ -183,29 +183,29 @@ namespace Netrunner.Ai
                                 // See if this ICE is advanceable to the limit and vulnerable or something
 
                                 // Try advancing and pass when asked to
-                                GameSession tomock = gameState.HACK_GetGameSession().CreateCopy();
+                                GameSession simulatedSession = gameState.HACK_GetGameSession().CreateCopy();
                                 CardInstance? copiedCard = null;
-                                var choice = tomock.GetCurrentRequest();
+                                var choice = simulatedSession.GetCurrentRequest();
                                 while (choice is AvailableActionsRequest || choice is ChooseCardsRequest)
                                 {
-                                    if (choice is AvailableActionsRequest action)
+                                    if (choice is AvailableActionsRequest actionsRequest)
                                     {
-                                        if (action.Actions.Any(x => x.Type == PlayerActionType.Advance && x.Card1Id == card.InstanceID))
+                                        if (actionsRequest.Actions.Any(x => x.Type == PlayerActionType.Advance && x.Card1Id == card.InstanceID))
                                         {
-                                            tomock.SubmitResponse(new AvailableActionsResponse { ChosenAction = action.Actions.First(x => x.Type == PlayerActionType.Advance && x.Card1Id == card.InstanceID) }, true);
+                                            simulatedSession.SubmitResponse(new AvailableActionsResponse { ChosenAction = actionsRequest.Actions.First(x => x.Type == PlayerActionType.Advance && x.Card1Id == card.InstanceID) }, true);
                                         }
-                                        else if (action.Actions.Any(x => x.Type == PlayerActionType.PassPriority))
+                                        else if (actionsRequest.Actions.Any(x => x.Type == PlayerActionType.PassPriority))
                                         {
-                                            tomock.SubmitResponse(new AvailableActionsResponse { ChosenAction = action.Actions.First(x => x.Type == PlayerActionType.PassPriority) }, true);
+                                            simulatedSession.SubmitResponse(new AvailableActionsResponse { ChosenAction = actionsRequest.Actions.First(x => x.Type == PlayerActionType.PassPriority) }, true);
                                         }
                                         else
                                             break;
                                     }
                                     else if (choice is ChooseCardsRequest cardsChoice)
                                     {
-                                        if (cardsChoice.IsSatisfiedBy(new ChooseCardsResponse { ChosenCards = new List<int> { card.InstanceID } }, tomock))
+                                        if (cardsChoice.IsSatisfiedBy(new ChooseCardsResponse { ChosenCards = new List<int> { card.InstanceID } }, simulatedSession))
                                         {
-                                            tomock.SubmitResponse(new ChooseCardsResponse { ChosenCards = new List<int> { card.InstanceID } }, true);
+                                            simulatedSession.SubmitResponse(new ChooseCardsResponse { ChosenCards = new List<int> { card.InstanceID } }, true);
                                         }
                                         else
                                             break;
@@ -213,18 +213,18 @@ namespace Netrunner.Ai
                                     else
                                         break;
 
-                                    copiedCard = tomock.GameState.GetInstanceFromId(card.InstanceID);
+                                    copiedCard = simulatedSession.GameState.GetInstanceFromId(card.InstanceID);
 
                                     if (copiedCard != null && copiedCard.AdvancementTokens >= advLimit)
                                         break;
 
-                                    choice = tomock.GetCurrentRequest();
+                                    choice = simulatedSession.GetCurrentRequest();
                                 }
 
-                                copiedCard = tomock.GameState.GetInstanceFromId(card.InstanceID);
+                                copiedCard = simulatedSession.GameState.GetInstanceFromId(card.InstanceID);
                                 if (copiedCard != null)
                                 {
-                                    goodPref = tomock.GameState.CanPayCosts(copiedCard, tomock.GameState.GetRezCost(copiedCard), SpendingType.Rez, PlayerSide.Corporation, null);
+                                    goodPref = simulatedSession.GameState.CanPayCosts(copiedCard, simulatedSession.GameState.GetRezCost(copiedCard), SpendingType.Rez, PlayerSide.Corporation, null);
                                 }
                             }
                         }
@@ -238,25 +238,25 @@ namespace Netrunner.Ai
                     // If we've already got tokens on it and it's not ice, just advance it again - we have to,
                     // as it just sits in our score area yielding no points if it doesn't hit the threshold. If the card is being
                     // advanced for free (ala Closed Accounts), things can score beyond their token count; don't over-protect
-                    bool goodFigure = false;
+                    bool shouldAdvance = false;
                     if (curAdv > 0 && card.Info.Type != CardType.ICE)
                     {
-                        goodFigure = true;
+                        shouldAdvance = true;
                     }
                     else if (goodPref)
                     {
                         if (isFree || GetPotentialAdvancement(gameState, card, assumeClicks: -1) >= advLimit)
                         {
-                            goodFigure = true;
+                            shouldAdvance = true;
                         }
                     }
 
                     if (curAdv >= advLimit)
                     {
-                        goodFigure = IsCardUsefulFor(gameState, card, For.OverAdvance);
+                        shouldAdvance = IsCardUsefulFor(gameState, card, For.OverAdvance);
                     }
 
-                    if (goodFigure)
+                    if (shouldAdvance)
                     {
                         return card;
                     }

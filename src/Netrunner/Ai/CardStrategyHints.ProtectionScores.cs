@@ -26,8 +26,8 @@ namespace Netrunner.Ai
             double cardProtectionScore = 0;
             if (card.IsIce)
             {
-                var blame = gameState.GetRezCost(card);
-                bool rezzable = gameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) >= blame.Credits;
+                var rezCost = gameState.GetRezCost(card);
+                bool rezzable = gameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) >= rezCost.Credits;
                 if (card.IsRezzed || rezzable)
                 {
                     cardProtectionScore += CorpStrategyParameters.IceProtectionValueDefault;
@@ -88,8 +88,8 @@ namespace Netrunner.Ai
                 double defensiveScore = GetDefensiveUpgradeValue(gameState, card, server);
                 if (defensiveScore > 0)
                 {
-                    var blame = gameState.GetRezCost(card);
-                    bool rezzable = gameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) >= blame.Credits;
+                    var rezCost = gameState.GetRezCost(card);
+                    bool rezzable = gameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) >= rezCost.Credits;
                     if (card.IsRezzed || rezzable)
                     {
                         if (!IsCardKnownToRunner(card))
@@ -307,9 +307,9 @@ namespace Netrunner.Ai
                     memoryFromObsolete += cardInstance.GetFinalMemoryCost();
                 }
             }
-            int ModificationToEffectiveFreeMemory = GetModificationToEffectiveFreeMemoryForCard(gameState, cardToInstall, cardsToIgnoreModificationFrom);
+            int modificationToEffectiveFreeMemory = GetModificationToEffectiveFreeMemoryForCard(gameState, cardToInstall, cardsToIgnoreModificationFrom);
             
-            return gameState.GetTotalFreeMemory() + memoryFromObsolete + ModificationToEffectiveFreeMemory;
+            return gameState.GetTotalFreeMemory() + memoryFromObsolete + modificationToEffectiveFreeMemory;
         }
 
         public static double GetCostsAsDouble(Costs src)
@@ -495,8 +495,7 @@ namespace Netrunner.Ai
             }
             double cardDrawValue = 0.3 * cardDraw;
             double moneyAdvantage = (gameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) / (gameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner) + 1.0));
-            double possible = serverValue - hqValue + cardDrawValue + moneyAdvantage - 1;
-            return possible;
+            return serverValue - hqValue + cardDrawValue + moneyAdvantage - 1;
         }
 
         public static int GetTrashTargetCount(CGameState gameState, int maxToTrash = 1, List<CardType> cardTypes = null, List<Subtype> subTypes = null)

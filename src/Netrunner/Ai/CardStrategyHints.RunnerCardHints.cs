@@ -102,7 +102,7 @@ namespace Netrunner.Ai
         }
 
         // Friday Night Firefight
-        // 1.1 seriously consider using virus counters before doing something dumb like this
+        // Seriously consider using virus counters before doing something dumb like this
         private bool FridayNightFirefight1Hint(CardSpecificHintData data)
         {
             return !IsRunPotentialHigh() || data.ThisCard.VirusCounters < 1;
@@ -166,14 +166,14 @@ namespace Netrunner.Ai
         }
 
         // Muertos Gang Member:
-        // 1.1 careful and differentiate with real artist
+        // Careful and differentiate with real artist
         private bool MuertosGangMemberHint(CardSpecificHintData data)
         {
             return IsDrawEffectHelpfulRightNow(data.GameState, PlayerSide.Runner, 4, 2);
         }
 
         // Muertos Gang Member:
-        // 1.1 careful and differentiate with real artist (could in theory be earlier)
+        // Careful and differentiate with real artist (could in theory be earlier)
         private bool MuertosGangMemberLateHint(AvailableActionsActionSpecificForPurposesHintData data)
         {
             return data.ForPurposes.Contains(For.CardEconomy) &&
@@ -183,7 +183,7 @@ namespace Netrunner.Ai
         }
 
         // Muertos Gang Member:
-        // 1.1 careful and differentiate with real artist
+        // Careful and differentiate with real artist
         private int MuertosGangMemberChoice(SimpleChoiceForAbilityHintData data)
         {
             if (GetTagsOverMax(data.GameState) > 1)
@@ -223,7 +223,7 @@ namespace Netrunner.Ai
         }
 
         // Dé tente
-        // 1.1 explore whether and when this is worth it
+        // Explore whether and when this is worth it
         private double DetenteRunAssistance(CardSpecificAvailableActionsServerHintData data)
         {
             if (data.Server != data.GameState.HQ || HasServerBeenSuccessfullyRunThisTurn(data.GameState, data.Server))
@@ -239,8 +239,8 @@ namespace Netrunner.Ai
         }
 
         // Patron
-        // 1.1 consider whether agenda is to be placed on concrete servers or in general
-        // 1.2 consider counting rezzed ice protecting HQ
+        // Consider whether agenda is to be placed on concrete servers or in general
+        // Consider counting rezzed ice protecting HQ
         private bool PatronHint(AvailableActionsActionSpecificForPurposesHintData data)
         {
             var numberOfAgendasOnPatron =
@@ -261,8 +261,8 @@ namespace Netrunner.Ai
         }
 
         // Patron
-        // 1.1 consider whether agenda is to be placed on concrete servers or in general
-        // 1.2 consider counting rezzed ice protecting HQ
+        // Consider whether agenda is to be placed on concrete servers or in general
+        // Consider counting rezzed ice protecting HQ
         private List<CardInstance> PatronChoice(CardChoiceForAbilityHintData data)
         {
             if (data.GameState.GetActivePlayer() == PlayerSide.Corporation)
@@ -449,8 +449,8 @@ namespace Netrunner.Ai
                 var bestRunPurposesOrNull = GetCachedServerRunActionPurposesOrNull(RunPlanning.Server);
                 if (bestRunPurposesOrNull == null) return true;
 
-                // 1.1 Limitation: this is to figure out whether the to be discarded cards is irrelevant for the intended actions (irrespective of whether the actual check - potential vs current accesses, fulfills it)
-                // 1.2 Hack: basically assumes that all potential actions are the same.
+                // Limitation: this is to figure out whether the to be discarded cards is irrelevant for the intended actions (irrespective of whether the actual check - potential vs current accesses, fulfills it)
+                // Hack: basically assumes that all potential actions are the same.
                 if (bestRunPurposesOrNull.Action.Type == PlayerActionType.InstallRunner) return false;
                 return GetBestCardsToDiscardWorthKeepingForCosts(data.GameState,
                     data.GameState.GetGripForRevealOrTrash().Where(c => c.Info.Type == CardType.Program).ToList(),

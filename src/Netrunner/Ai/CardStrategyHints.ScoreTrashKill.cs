@@ -27,8 +27,8 @@ namespace Netrunner.Ai
             var initialUnprotectedPrintedAgendaPoints = startingGameState.GetInstalledCorpCards().Sum(card => (card.Info.Type == CardType.Agenda && card.Server?.Ice.Count == 0 ? card.Info.AgendaPoints : 0));
             var initialRemainingClicks = startingGameState.GetRemainingClicks(PlayerSide.Corporation);
             var initialTags = startingGameState.Tags;
-            var initialSqrtCorpCredits = CreditValue(startingGameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation));
-            var initialSqrtRunnerCredits = CreditValue(startingGameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner));
+            var initialCorpCreditValue = CreditValue(startingGameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation));
+            var initialRunnerCreditValue = CreditValue(startingGameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner));
             var initialWinConditions = startingGameState.GetInstalledCorpCards().Count(c => IsCardUsefulFor(startingGameState, c, For.WinCondition));
             var initialAbilityUseValue = startingGameState.TurnHistory.OfType<AbilityUsedRecord>().Where(r => r.Card != null).Sum(r => GetAbilityUseValue(startingGameState, r.Card, r.Card.Server));
             var initialTurnNumber = startingGameState.TurnNumber;
@@ -74,7 +74,7 @@ namespace Netrunner.Ai
                     return true;
                 }
 
-                if ((CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation)) - initialSqrtCorpCredits) - (CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner)) - initialSqrtRunnerCredits) > CreditValue(4))
+                if ((CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation)) - initialCorpCreditValue) - (CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner)) - initialRunnerCreditValue) > CreditValue(4))
                 {
                     return true;
                 }
@@ -169,8 +169,8 @@ namespace Netrunner.Ai
                 score += 0.15 * (historyToUse.OfType<TrashRecord>().Count(t => t.Reason != TrashReason.Damage && t.TrashedCard.Info.Side == PlayerSide.Runner) - initialCountOfTrashedRunnerCards);
                 score += 0.01 * (historyToUse.OfType<TrashRecord>().Sum(t => t.Reason != TrashReason.Damage && t.TrashedCard.Info.Side == PlayerSide.Runner ? t.TrashedCard.Info.Cost : 0) - initialValueOfTrashedRunnerCards);
                 score += (session.GameState.GetRemainingClicks(PlayerSide.Corporation) > 0 ? initialTags == 0 ? 0.08 : 0.06 : 0.04) * (session.GameState.Tags - initialTags);
-                score += 0.05 * (CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation)) - initialSqrtCorpCredits);
-                score -= 0.4 * (CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner)) - initialSqrtRunnerCredits);
+                score += 0.05 * (CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation)) - initialCorpCreditValue);
+                score -= 0.4 * (CreditValue(session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner)) - initialRunnerCreditValue);
                 score += 0.03 * (session.GameState.GetRemainingClicks(PlayerSide.Corporation) - initialRemainingClicks);
                 score += 1.0 * (historyToUse.OfType<AbilityUsedRecord>().Where(r => r.Card != null).Sum(r => GetAbilityUseValue(session.GameState, r.Card, r.Card.Server)) - initialAbilityUseValue);
                 score += 0.01 * (session.GameState.HQ.Hand.Count - initialCorpHandCount);
@@ -379,7 +379,7 @@ namespace Netrunner.Ai
                         }
 
                         bool playIt = false;
-                        var excludeSet = new HashSet<For>
+                        var playPurposes = new HashSet<For>
                         {
                             For.DamageOperation,
                             For.TagOperation,
@@ -388,9 +388,9 @@ namespace Netrunner.Ai
                         };
                         var cardToPlay = gameState.GetInstanceFromId(action.Card1Id);
 
-                        if (!IsActionExcluded(gameState, actions, action, excludeSet))
+                        if (!IsActionExcluded(gameState, actions, action, playPurposes))
                         {
-                            foreach (var reason in excludeSet)
+                            foreach (var reason in playPurposes)
                             {
                                 if (IsCardUsefulFor(gameState, cardToPlay, reason))
                                 {
@@ -433,8 +433,8 @@ namespace Netrunner.Ai
                 if (action.Type == PlayerActionType.SelectTrigger || action.Type == PlayerActionType.PassPriority)
                 {
                     // Respect the strategy hints
-                    var actionModels = new AvailableActionsHintData(gameState, actions.Where(aam => aam.Type == PlayerActionType.SelectTrigger || aam.Type == PlayerActionType.PassPriority).ToList());
-                    var bestActionModel = GetBestAvailableActionModelOrNull(actionModels, For.SelectTrigger);
+                    var hintData = new AvailableActionsHintData(gameState, actions.Where(aam => aam.Type == PlayerActionType.SelectTrigger || aam.Type == PlayerActionType.PassPriority).ToList());
+                    var bestActionModel = GetBestAvailableActionModelOrNull(hintData, For.SelectTrigger);
                     if (bestActionModel != null && action != bestActionModel)
                     {
                         return false;
@@ -501,12 +501,12 @@ namespace Netrunner.Ai
                 {
                     if (pathCorp.BFSNodes[0].Value > CorpStrategyParameters.ScoreTrashKillReponseMinScore)
                     {
-                        var reponse = pathCorp.BFSNodes[0].Response;
+                        var response = pathCorp.BFSNodes[0].Response;
 
                         CorpPathCache = pathCorp;
                         CorpPathCache.BFSNodes.RemoveAt(0);
 
-                        return reponse;
+                        return response;
                     }
                 }
             }

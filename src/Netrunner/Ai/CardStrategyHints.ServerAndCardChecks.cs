@@ -166,21 +166,21 @@ namespace Netrunner.Ai
 				}
 
 				double remoteProtection = GetServerCurrentProtectionValue(gameState, server);
-				double archivesProtection = GetServerCurrentProtectionValue(gameState, gameState.HQ);
+				double hqProtection = GetServerCurrentProtectionValue(gameState, gameState.HQ);
 				if (gameState.HACK_GetTimingEngine().GetRunState() != RunState.None && gameState.CurrentServer == gameState.HQ)
 				{
-					archivesProtection -= GetServerContentsValue(gameState, gameState.HQ);
+					hqProtection -= GetServerContentsValue(gameState, gameState.HQ);
 				}
-				double archivesOnlyProtection = GetServerCurrentProtectionValue(gameState, gameState.Archives);
-				if (archivesOnlyProtection < archivesProtection * GetChanceArchivesIsBackdoorToHQ(gameState))
+				double archivesProtection = GetServerCurrentProtectionValue(gameState, gameState.Archives);
+				if (archivesProtection < hqProtection * GetChanceArchivesIsBackdoorToHQ(gameState))
 				{
-					archivesProtection = archivesOnlyProtection;
+					hqProtection = archivesProtection;
 				}
 				if (GetCountHighValueTargetsInHand(gameState) > gameState.GetMaxHandSize(PlayerSide.Corporation) - 1)
 				{
-					archivesProtection = GetServerCurrentProtectionValue(gameState, gameState.Archives);
+					hqProtection = GetServerCurrentProtectionValue(gameState, gameState.Archives);
 				}
-				if (remoteProtection < archivesProtection)
+				if (remoteProtection < hqProtection)
 				{
 					return false;
 				}
@@ -238,14 +238,14 @@ namespace Netrunner.Ai
 			bool iceWorthRezzing = true;
             Costs iceCost = gameState.GetRezCost(iceCard);
 			int iceCardServerValue = GetServerValue(gameState, iceServer);
-			List<CardComparisonData> iceUnrezzedInServer = new List<CardComparisonData>();
+			List<CardComparisonData> unrezzedIceToCompare = new List<CardComparisonData>();
 			if (iceServer != null)
 			{
 				for (int i = GetIcePositionInServer(iceCard, iceServer) - 1; i > -1; --i)
 				{
 					if (iceServer.Ice[i].IsRezzed == false)
 					{
-						iceUnrezzedInServer.Add(new CardComparisonData(iceServer.Ice[i], iceServer, gameState.GetRezCost(iceServer.Ice[i]), iceCardServerValue));
+						unrezzedIceToCompare.Add(new CardComparisonData(iceServer.Ice[i], iceServer, gameState.GetRezCost(iceServer.Ice[i]), iceCardServerValue));
 					}
 				}
 			}
@@ -279,7 +279,7 @@ namespace Netrunner.Ai
 					{
 						if (serverIce.IsRezzed == false)
 						{
-							iceUnrezzedInServer.Add(new CardComparisonData(serverIce, server, gameState.GetRezCost(serverIce), serverValue));
+							unrezzedIceToCompare.Add(new CardComparisonData(serverIce, server, gameState.GetRezCost(serverIce), serverValue));
 						}
 					}
 				}
@@ -288,7 +288,7 @@ namespace Netrunner.Ai
 			double iceValueInThisServer = GetCardProtectionValue(gameState, iceCard, iceServer);
 			
 			// Figure out if it's worth saving it for something else?
-			foreach (CardComparisonData otherIce in iceUnrezzedInServer)
+			foreach (CardComparisonData otherIce in unrezzedIceToCompare)
 			{
 				CardInstance otherCard = otherIce.Card;
 				Server otherServer = otherIce.Server;

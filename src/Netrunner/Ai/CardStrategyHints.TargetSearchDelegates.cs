@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Netrunner.Ai {
     public partial class CardStrategyHints {
-        public DecisionLogic TerminateWhenPersonalDecisionBreaksReachMaximum(PlayerSide playerSide, int targetCreditsInPool, int targetCardsInHand, int targetClicks) {
+        public DecisionLogic TerminateWhenTargetsReached(PlayerSide playerSide, int targetCreditsInPool, int targetCardsInHand, int targetClicks) {
             return (session, decision) => {
                 if (session.GameState.GetBaseCreditPoolForPlayer(playerSide) >= targetCreditsInPool
                     && (playerSide == PlayerSide.Corporation
@@ -18,7 +18,7 @@ namespace Netrunner.Ai {
             };
         }
 
-        public DecisionLogic TerminateWhenRunResolutionInterruptsPersonal(PlayerSide playerSide) {
+        public DecisionLogic TerminateWhenRunStartsOrTurnPasses(PlayerSide playerSide) {
             return (session, decision) => {
                 if (session.TimingEngine.GetRunState() != RunState.None) {
                     return true;

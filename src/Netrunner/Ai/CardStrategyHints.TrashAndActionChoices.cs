@@ -46,7 +46,7 @@ namespace Netrunner.Ai
                         if (allowNull)
                         {
                             // cardInstancesCopy include faceup and face down
-                            cardInstancesCopy = cardInstancesCopy.Where(hoverCard => (hoverCard.CardState == CardState.FaceUp)).ToList();
+                            cardInstancesCopy = cardInstancesCopy.Where(card => (card.CardState == CardState.FaceUp)).ToList();
                         }
                         bestChoice = cardInstancesCopy.OrderByDescending(x => x.GetFinalMemoryCost()).ThenByDescending(x => x.Info.MemoryCost).ThenByDescending(x => x.Info.Cost).ThenByDescending(x => x.Info.LimitPerDeck).ThenByDescending(x => x.Info.LimitPerDeck).FirstOrDefault();
                     }
@@ -138,7 +138,7 @@ namespace Netrunner.Ai
 
             if (bestChoice == null && !allowNull)
             {
-                return bestChoice = cardInstances[0];
+                return cardInstances[0];
             }
 
             return bestChoice;
@@ -207,17 +207,17 @@ namespace Netrunner.Ai
 
             var constraint = chooseCardsRequest.Constraints[0];
             var muToFree = chooseCardsRequest.Constraints[0].MinimumSum;
-            var costToTrash = Array.Empty<(int cardId, int cardCost, int weight)>();
+            var trashCandidates = Array.Empty<(int cardId, int cardCost, int weight)>();
             var toTrashAnyways = Array.Empty<(int cardId, int cardCost, int weight)>();
             for (int idIndex = 0; idIndex < chooseCardsRequest.OptionIds.Count; idIndex++)
             {
                 var cid = chooseCardsRequest.OptionIds[idIndex];
-                var hoverCard = gameState.GetInstanceFromId(cid);
+                var card = gameState.GetInstanceFromId(cid);
                 var weight = constraint.Weights[idIndex];
-                var currChoice = (hoverCard.InstanceID, hoverCard.Info.Cost, weight);
-                if (muToFree < 1 || !IsInstalledCardObsolete(gameState, hoverCard))
+                var currChoice = (card.InstanceID, card.Info.Cost, weight);
+                if (muToFree < 1 || !IsInstalledCardObsolete(gameState, card))
                 {
-                    costToTrash = costToTrash.Append(currChoice).ToArray();
+                    trashCandidates = trashCandidates.Append(currChoice).ToArray();
                 }
                 else
                 {
@@ -228,7 +228,7 @@ namespace Netrunner.Ai
 
             if (muToFree > 0)
             {
-                var leastCostToTrash = costToTrash.GetPowerSet().Select(combination => combination.ToList()).Where(combination =>
+                var leastCostToTrash = trashCandidates.GetPowerSet().Select(combination => combination.ToList()).Where(combination =>
                     {
                         return combination.Sum(card => card.weight) >= muToFree;
                     })
@@ -250,7 +250,7 @@ namespace Netrunner.Ai
                 sourceCard = abilityInvocationData.SourceCard;
             }
 
-            var hoverData = new CardChoiceForAbilityHintData(gameState, cards, abilityInvocationData, minToChoose, maxToChoose, choosingPlayer);
+            var hintData = new CardChoiceForAbilityHintData(gameState, cards, abilityInvocationData, minToChoose, maxToChoose, choosingPlayer);
 
             if (reason == ChooseCardsRequestReason.EotDiscard || reason == ChooseCardsRequestReason.InstallTrash)
             {
@@ -288,7 +288,7 @@ namespace Netrunner.Ai
                 return null;
             }
 
-            return GetBestCardInstancesOrNull(hoverData);
+            return GetBestCardInstancesOrNull(hintData);
         }
 
         public List<CardInstance> GetCardsThatCouldBeProvidedOnDemand(CGameState gameState)
@@ -305,49 +305,49 @@ namespace Netrunner.Ai
 
         public AvailableActionModel GetBestTriggerAction(CGameState gameState, List<AvailableActionModel> legalOptions)
         {
-            var hoverData = new AvailableActionsHintData(gameState, legalOptions);
-            return GetBestAvailableActionModelOrNull(hoverData, For.SelectTrigger);
+            var hintData = new AvailableActionsHintData(gameState, legalOptions);
+            return GetBestAvailableActionModelOrNull(hintData, For.SelectTrigger);
         }
 
         public AvailableActionModel GetBestUpgradeAction(CGameState gameState, List<AvailableActionModel> legalOptions)
         {
-            var hoverData =
+            var hintData =
                 new AvailableActionsHintData(gameState, legalOptions);
-            return GetBestAvailableActionModelOrNull(hoverData, For.DefensiveAction);
+            return GetBestAvailableActionModelOrNull(hintData, For.DefensiveAction);
         }
 
         public AvailableActionModel GetBestFloodRescueAction(CGameState gameState, List<AvailableActionModel> legalOptions)
         {
-            var hoverData =
+            var hintData =
                 new AvailableActionsHintData(gameState, legalOptions);
-            return GetBestAvailableActionModelOrNull(hoverData, For.FloodRescue);
+            return GetBestAvailableActionModelOrNull(hintData, For.FloodRescue);
         }
 
         public QuantifiedAction GetBestAdditionalRunAccess(CGameState gameState, List<AvailableActionModel> legalOptions, Server server)
         {
-            var hoverData =
+            var hintData =
                 new AvailableActionsServerHintData(gameState, legalOptions, server);
-            return GetBestQuantifiedActionOrNull(hoverData, For.AdditionalRunAccess);
+            return GetBestQuantifiedActionOrNull(hintData, For.AdditionalRunAccess);
         }
 
         public QuantifiedAction GetBestAdditionalRunPotential(CGameState gameState, List<AvailableActionModel> legalOptions, Server serverToRun)
         {
-            var hoverData =
+            var hintData =
                 new AvailableActionsServerHintData(gameState, legalOptions, serverToRun);
-            return GetBestQuantifiedActionOrNull(hoverData, For.AdditionalRunPotential);
+            return GetBestQuantifiedActionOrNull(hintData, For.AdditionalRunPotential);
         }
 
         public QuantifiedAction GetBestRunAssistance(CGameState gameState, List<AvailableActionModel> legalOptions, Server server)
         {
-            var hoverData =
+            var hintData =
                 new AvailableActionsServerHintData(gameState,  legalOptions, server);
-            return GetBestQuantifiedActionOrNull(hoverData, For.RunAssistance);
+            return GetBestQuantifiedActionOrNull(hintData, For.RunAssistance);
         }
 
-        public AvailableActionModel GetBestActionInsteadOf(CGameState gameState, List<AvailableActionModel> possibleNewActions, List<(AvailableActionModel availableAction, ActionPriorityLabel emotionLabel)> oldActions)
+        public AvailableActionModel GetBestActionInsteadOf(CGameState gameState, List<AvailableActionModel> possibleNewActions, List<(AvailableActionModel availableAction, ActionPriorityLabel priorityLabel)> oldActions)
         {
-            var hoverData = new AvailableActionsRankedActionsHintData(gameState, possibleNewActions, oldActions);
-            return GetBestAvailableActionModelOrNull(hoverData, For.ActionReplacement);
+            var hintData = new AvailableActionsRankedActionsHintData(gameState, possibleNewActions, oldActions);
+            return GetBestAvailableActionModelOrNull(hintData, For.ActionReplacement);
         }
 
         public AvailableActionModel GetBestCreditEconomyActionOrNull(CGameState gameState, List<AvailableActionModel> legalOptions)
@@ -378,12 +378,12 @@ namespace Netrunner.Ai
                 logFunc?.Invoke("Maybe could draw an economy card?");
                 if (bestDrawEconomyAction != null)
                 {
-                    var difSideTag = bestDrawEconomyAction.Action.Type == PlayerActionType.InstallCorp ||
+                    var economyActionCardCost = bestDrawEconomyAction.Action.Type == PlayerActionType.InstallCorp ||
                                      bestDrawEconomyAction.Action.Type == PlayerActionType.PlayEventOrOp
                         ? 1
                         : 0;
-                    var difNumberCards = (int)bestDrawEconomyAction.Value;
-                    if (IsDrawEffectHelpfulRightNow(gameState, playerSide, difNumberCards, GetActionCosts(gameState, bestDrawEconomyAction.Action).Clicks, difSideTag))
+                    var economyActionCardsDrawn = (int)bestDrawEconomyAction.Value;
+                    if (IsDrawEffectHelpfulRightNow(gameState, playerSide, economyActionCardsDrawn, GetActionCosts(gameState, bestDrawEconomyAction.Action).Clicks, economyActionCardCost))
                     {
                         logFunc?.Invoke($"Considering {bestDrawEconomyAction.Action.GetAvailableActionString(gameState)} as draw economy ({bestDrawEconomyAction.Value} net) compared to basic draw ({currentScore} net)");
                         if (bestDrawEconomyAction.Value > currentScore || (bestDrawEconomyAction.Action.Type == PlayerActionType.InstallCorp && bestDrawEconomyAction.Value == currentScore))
@@ -421,8 +421,8 @@ namespace Netrunner.Ai
                 return -1;
             }
 
-            var hoverData = new SimpleChoiceForAbilityHintData(gameState, legalOptions, abilityInvocationData);
-            return GetBestSimpleIndex(hoverData);
+            var hintData = new SimpleChoiceForAbilityHintData(gameState, legalOptions, abilityInvocationData);
+            return GetBestSimpleIndex(hintData);
         }
     }
 }

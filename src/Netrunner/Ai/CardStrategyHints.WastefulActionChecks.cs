@@ -73,7 +73,7 @@ namespace Netrunner.Ai
             var bfsPotential = RunnerPathCache.ContainsKey(server.InstanceID) && RunnerPathCache[server.InstanceID].BFSNodes.Count > 0
                 ? RunnerPathCache[server.InstanceID].BFSNodes[^1].Value
                 : 0;
-            if (bfsPotential < 0.1) return false;
+            if (bfsPotential < RunnerStrategy.RUN_PATH_VALUE_THRESHOLD) return false;
             return true;
         }
 
@@ -463,15 +463,15 @@ namespace Netrunner.Ai
                     : gameState.GetGripForPlayOrInstall().Concat(gameState.Heap))
                 .Select(c => c.InstanceID).ToHashSet();
 
-            var IsLimitReachedForTarget = TerminateWhenPersonalDecisionBreaksReachMaximum(playerSide, targetCreditsInPool, targetCardsInHand, targetClicks);
-            var GetCurrentPlayerWefPlayTiming = GetPersonalBoardStateEvalFunction(playerSide);
-            var IsValidNonCheatingNonRunAction = OnlyPermitCardInstances(playerSide, cardInstancesPermittedToPlayOrInstall);
-            var bfs = new BreadthFirstSearch(playerSide, mCardDatabase, this, 100, 50, IsLimitReachedForTarget, IsLimitReachedForTarget,
-                GetCurrentPlayerWefPlayTiming, BreadthFirstSearch.LogMode.Concise)
+            var isTargetReached = TerminateWhenTargetsReached(playerSide, targetCreditsInPool, targetCardsInHand, targetClicks);
+            var evaluateBoardState = GetPersonalBoardStateEvalFunction(playerSide);
+            var isPermittedAction = OnlyPermitCardInstances(playerSide, cardInstancesPermittedToPlayOrInstall);
+            var bfs = new BreadthFirstSearch(playerSide, mCardDatabase, this, 100, 50, isTargetReached, isTargetReached,
+                evaluateBoardState, BreadthFirstSearch.LogMode.Concise)
             {
                 ProgressFunc = progressFunc,
-                ValidRootAction = (state, response, allActions) => IsValidNonCheatingNonRunAction(state, response, allActions),
-                ValidNonRootAction = (state, response, allActions) => IsValidNonCheatingNonRunAction(state, response, allActions),
+                ValidRootAction = (state, response, allActions) => isPermittedAction(state, response, allActions),
+                ValidNonRootAction = (state, response, allActions) => isPermittedAction(state, response, allActions),
             };
             var results = bfs.GetBestActions(gameState.HACK_GetGameSession());
             if (results.BFSNodes.Count == 0 || !results.BFSNodes[0].Succeeded)

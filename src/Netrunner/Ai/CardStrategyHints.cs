@@ -409,8 +409,8 @@ public partial class CardStrategyHints
 		foreach (CardInstance ci in cardsOfInterest)
 		{
 			TargetCardHintData tchd = new TargetCardHintData(gameState, ci, targetCard);
-			bool reasonToTrash = GetSingleBoolValue(tchd, For.ReasonToDiscardEOT, false);
-			if (reasonToTrash) {
+			bool reasonToDiscard = GetSingleBoolValue(tchd, For.ReasonToDiscardEOT, false);
+			if (reasonToDiscard) {
 				return true;
 			}
 		}
@@ -451,15 +451,13 @@ public partial class CardStrategyHints
 	public bool IsCardUsefulFor(CGameState gameState, CardInstance card, For forPurpose)
 	{	
 		CardSpecificHintData csd = new CardSpecificHintData(gameState, card);
-		bool isCardUseful = GetSingleBoolValue(csd, forPurpose, false);
-		return isCardUseful;
+		return GetSingleBoolValue(csd, forPurpose, false);
 	}
 
 	public bool IsScoringUpgrade(CGameState gameState, CardInstance card, Server server)
 	{	
 		CardSpecificServerHintData csd = new CardSpecificServerHintData(gameState, card, server);
-		bool isCardUseful = GetSingleBoolValue(csd, For.ScoringUpgrade, false);
-		return isCardUseful;
+		return GetSingleBoolValue(csd, For.ScoringUpgrade, false);
 	}
 
 	public bool IsDrawEffectHelpfulRightNow(CGameState gameState, PlayerSide playerSide, int amountToDraw=1, int clickCost=0, int cardCost=0)

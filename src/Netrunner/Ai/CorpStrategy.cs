@@ -208,10 +208,9 @@ namespace Netrunner.Ai
                 }
             }
             mLogicContext = "Checking for resolving ability";
-            var abilityData = (rulesStateMachine as ExecutionContext)?.AbilityActivation?.Data;
             if (rulesStateMachine is ExecutionContext rsmec)
             {
-                abilityData = rsmec.AbilityActivation?.Data;
+                var abilityData = rsmec.AbilityActivation?.Data;
                 var maad = new AvailableActionsForAbilityHintData(mGameState, CardStrategyHints.GenerateAvailableActionTuplesForState(mGameState, nonWastefulOptions), abilityData);
                 var bestResolvingAction = mCardStrategyHints.GetBestAvailableActionModelOrNull(maad, For.ResolvingAbilityAction);
                 if (bestResolvingAction != null)
@@ -244,15 +243,15 @@ namespace Netrunner.Ai
             if (mGameState.RunState == RunState.ApproachIce_Window_RezIce) // we are facing ice and haven't yet had chance to rez face to face
             {
                 mLogicContext = "AvailableActionsRequest approaching ICE";
-                var iceInstanceId = mGameState.GetApproachedIce();
-                int approachedIceId = iceInstanceId.InstanceID;
-                var iceServer = mGameState.GetServerByCardInstance(iceInstanceId);
+                var approachedIce = mGameState.GetApproachedIce();
+                int approachedIceId = approachedIce.InstanceID;
+                var iceServer = mGameState.GetServerByCardInstance(approachedIce);
                 var rezAction = nonWastefulOptions.FirstOrDefault((option) => (option.Type == PlayerActionType.Rez && option.Card1Id == approachedIceId));
                 if (rezAction != null)
                 {
                     if (!mCardStrategyHints.IsEmptyServer(mGameState, iceServer))
                     {
-                        if (mCardStrategyHints.IsIceWorthRezzing(mGameState, iceInstanceId, iceServer, Log))
+                        if (mCardStrategyHints.IsIceWorthRezzing(mGameState, approachedIce, iceServer, Log))
                         {
                             Log("Worth rezzing approached ice");
                             responses.Add((new AvailableActionsResponse() { ChosenAction = rezAction }, ActionPriorityLabel.RezApproachedIce));
@@ -617,7 +616,7 @@ namespace Netrunner.Ai
                     }
                     return ccr;
                 case JackOutOrContinueDecisionRequest _:
-                    return new JackOutOrContinueDecisionResponse() { Choice = (JackOutDecision)(CapriceRandomExtensions.mRng.Next(2) == 0 ? JackOutDecision.JackOut : JackOutDecision.Continue) };
+                    return new JackOutOrContinueDecisionResponse() { Choice = CapriceRandomExtensions.mRng.Next(2) == 0 ? JackOutDecision.JackOut : JackOutDecision.Continue };
                 case NumericDecisionRequest numericDecisionRequest:
                     // Try from abilityData
                     if (rulesStateMachine is ExecutionContext rsmec)
@@ -625,11 +624,11 @@ namespace Netrunner.Ai
                         var abilityData = rsmec.AbilityActivation?.Data;
                         if (abilityData != null)
                         {
-                            int chosenSponsoredBy = mCardStrategyHints.GetBestCardAbilityNumericChoice(mGameState, abilityData, numericDecisionRequest.Minimum, numericDecisionRequest.Maximum, numericDecisionRequest.MaxRunnerLinkIfTracing);
-                            if (chosenSponsoredBy > -1)
+                            int chosenValue = mCardStrategyHints.GetBestCardAbilityNumericChoice(mGameState, abilityData, numericDecisionRequest.Minimum, numericDecisionRequest.Maximum, numericDecisionRequest.MaxRunnerLinkIfTracing);
+                            if (chosenValue > -1)
                             {
                                 Log("Choosing based on card hint");
-                                return new NumericDecisionResponse() { Value = chosenSponsoredBy };
+                                return new NumericDecisionResponse() { Value = chosenValue };
                             }
                         }
                     }
@@ -807,13 +806,13 @@ namespace Netrunner.Ai
                 }
                 else
                 {
-                    if (CardStrategyHints.ValidateAndTrimPath(mGameState.HACK_GetGameSession(), mCardStrategyHints.CorpPathCache.BFSNodes, out string outString, 0, 0) && mCardStrategyHints.CorpPathCache.BFSNodes.Count > 0)
+                    if (CardStrategyHints.ValidateAndTrimPath(mGameState.HACK_GetGameSession(), mCardStrategyHints.CorpPathCache.BFSNodes, out string failureReason, 0, 0) && mCardStrategyHints.CorpPathCache.BFSNodes.Count > 0)
                     {
                         LastResponse = mCardStrategyHints.CorpPathCache.BFSNodes[0].Response;
                         Log("Following cached score/trash/kill path: " + BreadthFirstSearch.GetResponseAsString(LastResponse, mGameState.HACK_GetGameSession(), PlayerSide.Corporation));
                         return LastResponse;
                     }
-                    Log("Cached path no longer suitable: " + outString);
+                    Log("Cached path no longer suitable: " + failureReason);
                     mCardStrategyHints.CorpPathCache = null;
                 }
             }

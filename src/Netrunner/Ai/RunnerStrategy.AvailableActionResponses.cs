@@ -86,12 +86,12 @@ namespace Netrunner.Ai
             {
                 mLogicContext = "Checking for server already decided to run";
                 
-                foreach (var passPriorityAction in legalOptions)
+                foreach (var runAction in legalOptions)
                 {
-                    if (passPriorityAction.ServerId == mCardStrategyHints.RunPlanning.Server.InstanceID)
+                    if (runAction.ServerId == mCardStrategyHints.RunPlanning.Server.InstanceID)
                     {
                         return new List<AvailableActionsResponse>
-                            {new AvailableActionsResponse {ChosenAction = passPriorityAction}};
+                            {new AvailableActionsResponse {ChosenAction = runAction}};
                     }
                 }
             }
@@ -368,19 +368,19 @@ namespace Netrunner.Ai
                             
                             foreach (var option in nonWastefulOptions)
                             {
-                                var frb_value = -1;
-                                QuantifiedAction frb_quant = null;
+                                var optionValue = -1;
+                                QuantifiedAction optionAction = null;
                                 var optionCard = mGameState.GetInstanceFromId(option.Card1Id);
                                 if (option.Type == PlayerActionType.InstallRunner && mCardStrategyHints.RunnerCachedCardsInHandWorthKeeping.Any(ciwk => ciwk.InstanceID == option.Card1Id) && optionCard.GetFinalSubtypes().Any(subtype => breakerLikeSubtypes.Contains(subtype)))
                                 {
-                                    frb_quant = new QuantifiedAction(option, 0, new HashSet<For>{ For.CompatibleIcebreaker });
-                                    frb_value = serverCardList.Count(iceCard => mCardStrategyHints.IsCompatibleBreakerForIce(mGameState, optionCard, iceCard, PlayerSide.Runner));
+                                    optionAction = new QuantifiedAction(option, 0, new HashSet<For>{ For.CompatibleIcebreaker });
+                                    optionValue = serverCardList.Count(iceCard => mCardStrategyHints.IsCompatibleBreakerForIce(mGameState, optionCard, iceCard, PlayerSide.Runner));
                                 }
                                 if (option.Type == PlayerActionType.PlayEventOrOp && mCardStrategyHints.RunnerCachedCardsInHandWorthKeeping.Any(ciwk => ciwk.InstanceID == option.Card1Id) &&  mCardStrategyHints.IsCardUsefulFor(mGameState, optionCard, For.IcebreakerTutor))
                                 {
-                                    frb_quant = new QuantifiedAction(option, 0, new HashSet<For>() { For.IcebreakerTutor });
+                                    optionAction = new QuantifiedAction(option, 0, new HashSet<For>() { For.IcebreakerTutor });
 
-                                    frb_value = 0;
+                                    optionValue = 0;
                                     
                                     var iceCardsSubtypeCounts = new Dictionary<Subtype, int>();
                                     foreach (var iceCard in serverCardList)
@@ -400,18 +400,18 @@ namespace Netrunner.Ai
 
                                     foreach (var subtype in iceCardsSubtypeCounts.Keys)
                                     {
-                                        if (iceCardsSubtypeCounts[subtype] > frb_value)
+                                        if (iceCardsSubtypeCounts[subtype] > optionValue)
                                         {
-                                            frb_value = iceCardsSubtypeCounts[subtype];
+                                            optionValue = iceCardsSubtypeCounts[subtype];
                                         }
                                     }
                                 }
 
-                                if (frb_value > bestBreaker_value)
+                                if (optionValue > bestBreaker_value)
                                 {
                                     bestBreaker = option;
-                                    bestBreaker_value = frb_value;
-                                    bestBreaker_quant = frb_quant;
+                                    bestBreaker_value = optionValue;
+                                    bestBreaker_quant = optionAction;
                                 }
                             }
                             
@@ -680,8 +680,7 @@ namespace Netrunner.Ai
                         Log($"Considering {cardEconomy.Action.GetAvailableActionString(mGameState)} as draw economy ({cardEconomy.Value} net) compared to basic draw ({basicDraw_value} net)");
                         if (cardEconomy.Value > basicDraw_value || (cardEconomy.Action.Type == PlayerActionType.InstallRunner && cardEconomy.Value == basicDraw_value))
                         {
-                            var aam = cardEconomy.Action;
-                            possibleResponses.Add(new AvailableActionsResponse() { ChosenAction = aam });
+                            possibleResponses.Add(new AvailableActionsResponse() { ChosenAction = cardEconomy.Action });
                         }
                     }
                     if (distinctPlayerActions.Contains(PlayerActionType.ClickToDraw))
@@ -733,7 +732,7 @@ namespace Netrunner.Ai
                     var doesHaveTime = true;
                     if (possibleResponses.Count > 0)
                     {
-                        var clicksSoFar = mGameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner);
+                        var creditsAvailable = mGameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner);
                         var clicksAvailable = mGameState.GetRemainingClicks(PlayerSide.Runner);
                         var priorityCreditCosts = CardStrategyHints.GetActionCosts(mGameState, priorityCreditEconomy);
                         var potentialAssistedCardAction = possibleResponses[0].ChosenAction;
@@ -743,16 +742,16 @@ namespace Netrunner.Ai
                             var path = mCardStrategyHints.RunnerPathCache[bestServerToRun.InstanceID];
                             var runCreditCosts = -path.RunnerCreditChange;
                             var runClickCosts = -path.RunnerClickChange;
-                            doesHaveTime = clicksSoFar >= runCreditCosts + priorityCreditCosts.Credits
+                            doesHaveTime = creditsAvailable >= runCreditCosts + priorityCreditCosts.Credits
                                            && clicksAvailable >= runClickCosts + priorityCreditCosts.Clicks;
-                            Log($"Credit cost: {runCreditCosts} run + {priorityCreditCosts.Credits} econ ({clicksSoFar} available); Click cost: {runClickCosts} run + {priorityCreditCosts.Clicks} econ ({clicksAvailable} available)");
+                            Log($"Credit cost: {runCreditCosts} run + {priorityCreditCosts.Credits} econ ({creditsAvailable} available); Click cost: {runClickCosts} run + {priorityCreditCosts.Clicks} econ ({clicksAvailable} available)");
 
                         }
                         else
                         {
                             var firstCreditCosts = CardStrategyHints.GetActionCosts(mGameState, potentialAssistedCardAction);
                             doesHaveTime = CardStrategyHints.CanProbablyPayForBoth(mGameState, potentialAssistedCardAction, priorityCreditEconomy, PlayerSide.Runner);
-                            Log($"Credit cost: {firstCreditCosts.Credits} first + {priorityCreditCosts.Credits} econ ({clicksSoFar} available); Click cost: {firstCreditCosts.Clicks} first + {priorityCreditCosts.Clicks} econ ({clicksAvailable} available)");
+                            Log($"Credit cost: {firstCreditCosts.Credits} first + {priorityCreditCosts.Credits} econ ({creditsAvailable} available); Click cost: {firstCreditCosts.Clicks} first + {priorityCreditCosts.Clicks} econ ({clicksAvailable} available)");
                         }
                     }
                     if (doesHaveTime)

@@ -203,7 +203,7 @@ namespace Netrunner.Ai
             internal double initialDerezzed;
 
             // Success: the Runner got the access it ran for
-            internal bool RunnerRunFlow(GameSession session, DecisionResponse decision)
+            internal bool IsRunSuccess(GameSession session, DecisionResponse decision)
             {
                 if (decision is AvailableActionsResponse availableActionsResponse)
                 {
@@ -216,7 +216,7 @@ namespace Netrunner.Ai
             }
 
             // Nothing to search past the end of the run
-            internal bool CorpSimFlow(GameSession session, DecisionResponse decision)
+            internal bool IsRunOver(GameSession session, DecisionResponse decision)
             {
                 return session.TimingEngine.GetRunState() == RunState.None || session.GameState.MatchState == MatchState.Ended;
             }

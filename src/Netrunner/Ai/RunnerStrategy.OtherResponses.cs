@@ -165,11 +165,10 @@ namespace Netrunner.Ai
 					chooseCardsRequest.Constraints[0].Category == "Free up memory")
 				{
 					var trashChoices = mCardStrategyHints.GetBestTrashChoices(mGameState, chooseCardsRequest);
-					var result = new ChooseCardsResponse()
+					return new ChooseCardsResponse()
 					{
 						ChosenCards = trashChoices.Select(choice => choice.InstanceID).ToList()
 					};
-					return result;
 				}
 				// Any other constraint case, choose at random
 				else

@@ -201,10 +201,10 @@ namespace Netrunner.Ai
                     CardInstance currentCodeGate = session.GameState.Rig.FirstOrDefault(c => c.IsIcebreakerFor(Subtype.CodeGate));
                     CardInstance currentSentry = session.GameState.Rig.FirstOrDefault(c => c.IsIcebreakerFor(Subtype.Sentry));
 
-                    int totalCreditsSpentOnFirstUnknownIceInformation = session.GameState.GetTotalCreditsForExpenditure(PlayerSide.Corporation, SpendingType.Rez, allUnknownIce.First());
+                    int corpCreditsForRez = session.GameState.GetTotalCreditsForExpenditure(PlayerSide.Corporation, SpendingType.Rez, allUnknownIce.First());
                     int totalRezCostModification = allUnknownIce.Sum(c => session.GameState.CalculateRezCostModification(c, out var _));
 
-                    failedToBreakIceReason += $"Corp has got {totalCreditsSpentOnFirstUnknownIceInformation} cred{(totalRezCostModification != 0 ? $" and total rez cost is modified by {totalRezCostModification}" : "")}. ";
+                    failedToBreakIceReason += $"Corp has got {corpCreditsForRez} cred{(totalRezCostModification != 0 ? $" and total rez cost is modified by {totalRezCostModification}" : "")}. ";
 
                     // Here, we know the total actual rez cost.
                     // Re-distribute this evenly over the server's unknown units.
@@ -238,7 +238,7 @@ namespace Netrunner.Ai
                         iceAdvancementsGuess += unknownIce.AdvancementTokens;
                     }
 
-                    int bigIceCost = Math.Clamp(totalCreditsSpentOnFirstUnknownIceInformation - totalRezCostModification, 0, iceCostGuess);
+                    int bigIceCost = Math.Clamp(corpCreditsForRez - totalRezCostModification, 0, iceCostGuess);
                     int guessIceCost = bigIceCost / allUnknownIce.Count;
                     int guessIceAdvancements = iceAdvancementsGuess / allUnknownIce.Count;
 
@@ -405,10 +405,10 @@ namespace Netrunner.Ai
                 modificationToRunnerSimulationCredits = 0;
             }
             session.GameState.RunnerCredits += modificationToRunnerSimulationCredits;
-            string converageString = disabledActionCardIDs.Count == 0 ? "" : " and not allowed to rez unknown ice";
+            string unknownIceNote = disabledActionCardIDs.Count == 0 ? "" : " and not allowed to rez unknown ice";
             if (logFunc != null)
             {
-                logFunc($"Modification to simulation: Corp {modificationToCorpSimulationCredits} credits ({previousSession.GameState.CorpCredits} to {session.GameState.CorpCredits}){converageString}, Runner {modificationToRunnerSimulationCredits} credits ({previousSession.GameState.RunnerCredits} to {session.GameState.RunnerCredits})");
+                logFunc($"Modification to simulation: Corp {modificationToCorpSimulationCredits} credits ({previousSession.GameState.CorpCredits} to {session.GameState.CorpCredits}){unknownIceNote}, Runner {modificationToRunnerSimulationCredits} credits ({previousSession.GameState.RunnerCredits} to {session.GameState.RunnerCredits})");
             }
 
             List<int> knownCardIDs = session.GameState.AllCardInstances.Where(c => c.CanBeSeenByPlayer(PlayerSide.Runner)).Select(c => c.InstanceID).ToList();
@@ -492,7 +492,7 @@ namespace Netrunner.Ai
             };
 
             // Restrict to clicks required only to save breach if required
-            RunPath sequenceRunnerTaking = new BreadthFirstSearch(PlayerSide.Runner, cardDatabase, cardStrategyHints, 400, 100, runValueCalculator.RunnerRunFlow, runValueCalculator.CorpSimFlow, runValueCalculator.RunValueFunction, BreadthFirstSearch.LogMode.Concise)
+            RunPath runPath = new BreadthFirstSearch(PlayerSide.Runner, cardDatabase, cardStrategyHints, 400, 100, runValueCalculator.IsRunSuccess, runValueCalculator.IsRunOver, runValueCalculator.RunValueFunction, BreadthFirstSearch.LogMode.Concise)
             {
                 ProgressFunc = progressFunc,
                 AllowJackOut = runCalculatorFlags.AllowJackOut,
@@ -500,12 +500,12 @@ namespace Netrunner.Ai
                 ValidNonRootAction = cardStrategyHints.IsValidActionForRunBFS(disabledActionCardIDs)
             }.GetBestActions(session, modificationToCorpSimulationCredits: modificationToCorpSimulationCredits, modificationToRunnerCredits: modificationToRunnerSimulationCredits);
 
-            sequenceRunnerTaking.RequiredStartingGripCount = requiredStartingGripCount;
-            sequenceRunnerTaking.RequiredStartingTrashBudget = requiredStartingTrashBudget;
+            runPath.RequiredStartingGripCount = requiredStartingGripCount;
+            runPath.RequiredStartingTrashBudget = requiredStartingTrashBudget;
 
-            cardStrategyHints.RunnerPathCache[attackedServer.InstanceID] = sequenceRunnerTaking;
+            cardStrategyHints.RunnerPathCache[attackedServer.InstanceID] = runPath;
 
-            return sequenceRunnerTaking;
+            return runPath;
         }
     }
 }

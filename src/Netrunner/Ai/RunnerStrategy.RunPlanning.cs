@@ -54,17 +54,17 @@ namespace Netrunner.Ai
                         {
                             newaar = gameSessionCopy.GetCurrentRequest() as AvailableActionsRequest;
                             AvailableActionModel bestAam = null;
-                            AbilityInvocationData usedCard = null;
+                            AbilityInvocationData abilityInvocationData = null;
 
                             if (timingTop is ExecutionContext ec)
                             {
-                                usedCard = ec.AbilityActivation?.Data;
+                                abilityInvocationData = ec.AbilityActivation?.Data;
 
                                 var candidateAams = newaar.Actions.Where(aam => aam.Type == PlayerActionType.InstallRunner
                                     && mCardStrategyHints.IsBasicWastefulInstallCheckPassed(gameSessionCopy.GameState, gameSessionCopy.GameState.GetInstanceFromId(aam.Card1Id), newaar.Actions, aam))
                                     .ToList();
                                 var tuples = CardStrategyHints.GenerateAvailableActionTuplesForState(gameSessionCopy.GameState, candidateAams);
-                                var aahd = new AvailableActionsForAbilityHintData(gameSessionCopy.GameState, tuples, usedCard);
+                                var aahd = new AvailableActionsForAbilityHintData(gameSessionCopy.GameState, tuples, abilityInvocationData);
                                 bestAam = mCardStrategyHints.GetBestAvailableActionModelOrNull(aahd, For.ResolvingAbilityAction);
                             }
 
@@ -174,7 +174,7 @@ namespace Netrunner.Ai
                     else if (gameSessionCopy.GetCurrentRequest() is ChooseCardsRequest ccr)
                     {
                         var timingEffects = gameSessionCopy.TimingEngine.DEBUG_GetStateStack();
-                        var response = null as ChooseCardsResponse;
+                        ChooseCardsResponse response = null;
                         if (timingEffects.Count > 0)
                         {
                             var timingTop = timingEffects[timingEffects.Count - 1];
@@ -281,20 +281,20 @@ namespace Netrunner.Ai
 
             if (gameSessionCopy.TimingEngine.GetRunState() == RunState.None && gameSessionCopy.GameState.GetRemainingClicks(PlayerSide.Runner) > 0)
             {
-                var oh = "";
+                var details = "";
                 if (gameSessionCopy.GetCurrentRequest() is AvailableActionsRequest aar4)
                 {
-                    oh += " " + string.Join("; ", aar4.Actions.Select(a => a.GetAvailableActionString(gameSessionCopy.GameState)));
-                    oh += "; Ice: " + string.Join(", ", server.Ice.Select(c => c.Info.Title));
-                    oh += "; Root: " + string.Join(", ", server.Root.Select(c => c.Info.Title));
-                    oh += "; Rig: " + string.Join(", ", gameSessionCopy.GameState.Rig.Select(c => c.Info.Title));
+                    details += " " + string.Join("; ", aar4.Actions.Select(a => a.GetAvailableActionString(gameSessionCopy.GameState)));
+                    details += "; Ice: " + string.Join(", ", server.Ice.Select(c => c.Info.Title));
+                    details += "; Root: " + string.Join(", ", server.Root.Select(c => c.Info.Title));
+                    details += "; Rig: " + string.Join(", ", gameSessionCopy.GameState.Rig.Select(c => c.Info.Title));
                 }
-                if (gameSessionCopy.GetCurrentRequest() is ChooseCardsRequest xyz)
+                if (gameSessionCopy.GetCurrentRequest() is ChooseCardsRequest cardsRequest)
                 {
-                    oh += $" ( for {xyz.Reason.ToString()} ) ";
+                    details += $" ( for {cardsRequest.Reason.ToString()} ) ";
                 }
                 throw new System.NotImplementedException("Unsupported run-predict action: " + initialAction.GetAvailableActionString(gameSessionCopy.GameState) +
-                    "; Request is " + gameSessionCopy.GetCurrentRequest().ToString() + oh +
+                    "; Request is " + gameSessionCopy.GetCurrentRequest().ToString() + details +
                     " | Response log: " + string.Join(", ", responses));
             }
 
@@ -441,13 +441,13 @@ namespace Netrunner.Ai
                     mCardStrategyHints.RunPlanning.Potential = serverPotential;
                     mCardStrategyHints.RunPlanning.Server = serverToCheck;
                     mCardStrategyHints.RunPlanning.IsRunToTax = false;
-                    var (cqa, extraAccesses) = mCardStrategyHints.GetExtraPotentialForRunOnServer(mGameState, legalOptions, serverToCheck, initialAction);
+                    var (extraPotential, extraAccesses) = mCardStrategyHints.GetExtraPotentialForRunOnServer(mGameState, legalOptions, serverToCheck, initialAction);
                     mCardStrategyHints.RunPlanning.Potential = oldPotential;
                     mCardStrategyHints.RunPlanning.Server = oldServer;
                     mCardStrategyHints.RunPlanning.IsRunToTax = oldRunToTax;
 
                     mCardStrategyHints.ServerList[serverToCheck.InstanceID] = new StrategyServerCache();
-                    mCardStrategyHints.ServerList[serverToCheck.InstanceID].Best = cqa + serverPotential;
+                    mCardStrategyHints.ServerList[serverToCheck.InstanceID].Best = extraPotential + serverPotential;
                     mCardStrategyHints.ServerList[serverToCheck.InstanceID].RequiredFinalActionType = requiredFinalActionType;
                     mCardStrategyHints.ServerList[serverToCheck.InstanceID].ExtraAccesses = extraAccesses;
                 }

@@ -33,9 +33,9 @@ namespace Netrunner.Ai
                 double cardsInstalledPenalty = 0.01;
                 double cardsInDeckPenalty = 0.009;
                 double cardsInHandPenalty = 0.009;
-                double cardsHostedPenalty = 0.003;
+                double virusCounterValue = 0.003;
                 double agendaScoredPenalty = 0.003;
-                double linkMultiplier = 0.0065;
+                double runnerCreditMultiplier = 0.0065;
                 double remainingClicksMultiplier = 0.008;
                 double derezValueMultiplier = 0.02;
                 double stealthValueMultiplier = 0.015;
@@ -58,10 +58,10 @@ namespace Netrunner.Ai
                         retv -= cardsInstalledPenalty * session.GameState.GetInstalledCorpCards().Count;
                         retv -= cardsInDeckPenalty * session.GameState.RnD.Deck.Count;
                         retv -= cardsInHandPenalty * session.GameState.HQ.Hand.Count;
-                        retv += cardsHostedPenalty * session.GameState.Rig.Sum(c => c.VirusCounters);
+                        retv += virusCounterValue * session.GameState.Rig.Sum(c => c.VirusCounters);
                         retv -= agendaScoredPenalty * session.GameState.CorpScorePile.Sum(c => c.AgendaCounters);
                         retv += stealthValueMultiplier * session.GameState.Rig.Sum(c => c.GetFinalSubtypes().Contains(Subtype.Stealth) ? c.Credits : 0);
-                        retv += linkMultiplier * session.GameState.RunnerCredits;
+                        retv += runnerCreditMultiplier * session.GameState.RunnerCredits;
                         retv += remainingClicksMultiplier * session.GameState.GetRemainingClicks(PlayerSide.Runner);
                         retv -= damagePenalty * session.GameState.TurnHistory.OfType<DamageRecord>().Sum(dr => dr.AmountSuccessful);
                         retv -= damagePenalty * session.GameState.TurnHistory.OfType<DamageRecord>().Sum(dr => dr.Type == DamageType.Core ? dr.AmountSuccessful : 0);
@@ -83,10 +83,10 @@ namespace Netrunner.Ai
                     retv -= RUN_PATH_VALUE_THRESHOLD * (cardsInAttackedServerOrRoot - initialCardsInAttackedServerOrRoot);
                     retv -= cardsInDeckPenalty * (session.GameState.RnD.Deck.Count - initialRnDCards);
                     retv -= cardsInHandPenalty * (session.GameState.HQ.Hand.Count - initialHQCards);
-                    retv += cardsHostedPenalty * (session.GameState.Rig.Sum(c => c.VirusCounters) - initialVirusCounters);
+                    retv += virusCounterValue * (session.GameState.Rig.Sum(c => c.VirusCounters) - initialVirusCounters);
                     retv -= agendaScoredPenalty * (session.GameState.CorpScorePile.Sum(c => c.AgendaCounters) - initialCorpAgendaCounters);
                     retv += stealthValueMultiplier * (session.GameState.Rig.Sum(c => c.GetFinalSubtypes().Contains(Subtype.Stealth) ? c.Credits : 0) - initialStealthCredits);
-                    retv += linkMultiplier * (session.GameState.RunnerCredits - initialRunnerCredits);
+                    retv += runnerCreditMultiplier * (session.GameState.RunnerCredits - initialRunnerCredits);
                     retv += remainingClicksMultiplier * (session.GameState.GetRemainingClicks(PlayerSide.Runner) - initialRemainingClicks);
                     retv -= damagePenalty * (session.GameState.TurnHistory.OfType<DamageRecord>().Sum(dr => dr.AmountSuccessful) - initialDamage);
                     retv -= damagePenalty * (session.GameState.TurnHistory.OfType<DamageRecord>().Sum(dr => dr.Type == DamageType.Core ? dr.AmountSuccessful : 0) - initialCoreDamage);

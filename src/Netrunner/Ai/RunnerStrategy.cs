@@ -111,10 +111,10 @@ public partial class RunnerStrategy : IStrategy {
         Subtype.Decoder,
         Subtype.Killer
     };
-    List<CardInstance> mCardsOwnedOrCouldBeProvidedOnDemand =
+    List<CardInstance> cardsOwnedOrCouldBeProvidedOnDemand =
         mGameState.GetInstalledRunnerCards().Concat(
             mCardStrategyHints.GetCardsThatCouldBeProvidedOnDemand(mGameState)).ToList();
-    foreach (CardInstance card in mCardsOwnedOrCouldBeProvidedOnDemand) {
+    foreach (CardInstance card in cardsOwnedOrCouldBeProvidedOnDemand) {
       List<Subtype> finalSubtypes = card.GetFinalSubtypes();
       for (int i = criticalSubtypes.Count-1; i > -1; i--) {
         if (finalSubtypes.Contains(criticalSubtypes[i])) {
@@ -125,7 +125,7 @@ public partial class RunnerStrategy : IStrategy {
     
     bool atRiskFromUnbreakableIce = CardStrategyHints
                                     .GetEssentialBreakerSubtypesNotInGripOrExclusions(
-                                        mGameState, mCardsOwnedOrCouldBeProvidedOnDemand,
+                                        mGameState, cardsOwnedOrCouldBeProvidedOnDemand,
                                         null).Count > 0;
 
     List<CardInstance> cardsWorthKeeping = new List<CardInstance>();

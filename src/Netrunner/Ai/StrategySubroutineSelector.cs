@@ -570,7 +570,7 @@ namespace Netrunner.Ai
                     var t = SubroutineTreeMaker.ParseSubroutine(subs[iSub]);
                     var subCtx = candidateCtx.CreateNested($"ice#{c.GetHashCode()}:sub#{iSub}");
                     var r = Evaluate(t, subCtx);
-                    candidateResults.Add((r, (object)c));
+                    candidateResults.Add((r, c));
                 }
             }
 

@@ -494,21 +494,21 @@ private bool FillDeckRecursive(List<CardInfoLimit> pool, int poolIndex, Deck dec
     private void DeckBuildRandomAgendas(List<int> cardIds, Deck destinationDeck, int deckSize)
     {
         int maxIterations = 10000;
-        int remainingAgendaPoints = 2 * (int)Math.Floor(deckSize / 5.0) + 2;
-        int agendaPointSpread = remainingAgendaPoints + 1;
-        Dictionary<string, int> countsInPool = new Dictionary<string, int>();
+        int targetAgendaPoints = 2 * (int)Math.Floor(deckSize / 5.0) + 2;
+        int maxAgendaPoints = targetAgendaPoints + 1;
+        Dictionary<string, int> countsInDeck = new Dictionary<string, int>();
 
         // We will initialize all possible agenda cards to 0 in the selected deck.
         foreach (int cardId in cardIds)
         {
             string cardName = mCardDatabase.GetCardInfoFromId(cardId).Title;
-            countsInPool[cardName] = 0;
+            countsInDeck[cardName] = 0;
             // If the randomly generated deck also contains this agenda, add it to the counter.
             foreach (CardInfo cardInfo in destinationDeck.NonIdCards)
             {
                 if (cardName == cardInfo.Title)
                 {
-                    countsInPool[cardName]++;
+                    countsInDeck[cardName]++;
                 }
             }
         }
@@ -516,7 +516,7 @@ private bool FillDeckRecursive(List<CardInfoLimit> pool, int poolIndex, Deck dec
         bool addedFirst = false;
         int addedAgendaPoints = 0;
         // This loop will add cards until the total number of agenda points is reached or maxIterations is reached (mostly as a safety precaution).
-        while (addedAgendaPoints < remainingAgendaPoints && maxIterations-- > 0)
+        while (addedAgendaPoints < targetAgendaPoints && maxIterations-- > 0)
         {
             int cardId = cardIds[mRnd.Next(0, cardIds.Count)];
             // Always try the same agenda first. This will help smooth out deck building and ensure consistency.
@@ -527,7 +527,7 @@ private bool FillDeckRecursive(List<CardInfoLimit> pool, int poolIndex, Deck dec
             }
             CardInfo cardInfo = mCardDatabase.GetCardInfoFromId(cardId);
             // Continue if the deck already holds the maximum number of copies of this card
-            if (countsInPool[cardInfo.Title] >= cardInfo.LimitPerDeck)
+            if (countsInDeck[cardInfo.Title] >= cardInfo.LimitPerDeck)
             {
                 continue;
             }
@@ -535,10 +535,10 @@ private bool FillDeckRecursive(List<CardInfoLimit> pool, int poolIndex, Deck dec
             // Check if this card matches the given restrictions (faction and agenda points)
             if (cardInfo.Faction == destinationDeck.Identity.Faction || cardInfo.Faction == Faction.NeutralCorp || cardInfo.Faction == Faction.NeutralRunner)
             {
-                if (addedAgendaPoints + cardInfo.AgendaPoints <= agendaPointSpread)
+                if (addedAgendaPoints + cardInfo.AgendaPoints <= maxAgendaPoints)
                 {
                     addedAgendaPoints += cardInfo.AgendaPoints;
-                    countsInPool[cardInfo.Title]++;
+                    countsInDeck[cardInfo.Title]++;
                     destinationDeck.NonIdCards.Add(cardInfo);
                 }
             }
