@@ -30,19 +30,19 @@ namespace Netrunner.Ai
                 }
                 if (action.Type == PlayerActionType.PassPriority && gameState.EncounteredIce != null)
                 {
-                    List<int> list = new List<int>();
-                    List<HistoricalRecord> list2 = gameState.TurnHistory.OfType<HistoricalRecord>();
-                    list2.Reverse();
-                    foreach (HistoricalRecord record in list2)
+                    List<int> checkedCardIds = new List<int>();
+                    List<HistoricalRecord> historyNewestFirst = gameState.TurnHistory.OfType<HistoricalRecord>();
+                    historyNewestFirst.Reverse();
+                    foreach (HistoricalRecord record in historyNewestFirst)
                     {
                         AbilityUsedRecord abilityUsedRecord = record as AbilityUsedRecord;
                         if (abilityUsedRecord != null)
                         {
-                            if (!list.Contains(abilityUsedRecord.Card.InstanceID))
+                            if (!checkedCardIds.Contains(abilityUsedRecord.Card.InstanceID))
                             {
-                                bool num = Regex.IsMatch(abilityUsedRecord.AbilityUsed.DescriptionString, @"\+\d+ strength");
-                                list.Add(abilityUsedRecord.Card.InstanceID);
-                                if (num)
+                                bool raisesStrength = Regex.IsMatch(abilityUsedRecord.AbilityUsed.DescriptionString, @"\+\d+ strength");
+                                checkedCardIds.Add(abilityUsedRecord.Card.InstanceID);
+                                if (raisesStrength)
                                 {
                                     return false;
                                 }
@@ -56,59 +56,58 @@ namespace Netrunner.Ai
                 }
                 if (action.Type == PlayerActionType.Rez)
                 {
-                    CardInstance instanceFromId = gameState.GetInstanceFromId(action.Card1Id);
-                    if ((instanceFromId.Info.Type != CardType.Upgrade && instanceFromId.Info.Type != CardType.ICE) || instanceFromId.Server != gameState.CurrentServer)
+                    CardInstance card = gameState.GetInstanceFromId(action.Card1Id);
+                    if ((card.Info.Type != CardType.Upgrade && card.Info.Type != CardType.ICE) || card.Server != gameState.CurrentServer)
                     {
                         return false;
                     }
-                    if (instanceFromId.Info.Type == CardType.ICE && instanceFromId.Server == gameState.CurrentServer && corpIsNotAllowedToRezTheseIceIds.Contains(instanceFromId.InstanceID))
+                    if (card.Info.Type == CardType.ICE && card.Server == gameState.CurrentServer && corpIsNotAllowedToRezTheseIceIds.Contains(card.InstanceID))
                     {
                         return false;
                     }
                 }
                 if (action.Type == PlayerActionType.Activate)
                 {
-                    CardInstance instanceFromId2 = gameState.GetInstanceFromId(action.Card1Id);
+                    CardInstance card = gameState.GetInstanceFromId(action.Card1Id);
                     if (IsCardUsefulFor(gameState, gameState.GetInstanceFromId(action.Card1Id), For.ActivateToTrashOnAccess))
                     {
                         return false;
                     }
                     CardInstance encounteredIce = gameState.EncounteredIce;
-                    Ability ability = null;
-                    ability = instanceFromId2.GetFinalPaidAbilities().FirstOrDefault((Ability aa) => aa.AbilityId == action.AbilityId);
+                    Ability ability = card.GetFinalPaidAbilities().FirstOrDefault((Ability aa) => aa.AbilityId == action.AbilityId);
                     if (encounteredIce == null)
                     {
-                        if (instanceFromId2.GetFinalSubtypes().Contains(Subtype.Icebreaker))
+                        if (card.GetFinalSubtypes().Contains(Subtype.Icebreaker))
                         {
                             return false;
                         }
                     }
                     else
                     {
-                        if (!IsCompatibleBreakerForIce(gameState, instanceFromId2, encounteredIce, PlayerSide.Runner))
+                        if (!IsCompatibleBreakerForIce(gameState, card, encounteredIce, PlayerSide.Runner))
                         {
                             return false;
                         }
-                        bool flag = false;
-                        bool flag2 = false;
+                        bool raisesStrength = false;
+                        bool lowersStrength = false;
                         if (ability != null)
                         {
-                            flag = Regex.IsMatch(ability.DescriptionString, @"\+\d+ strength");
-                            flag2 = Regex.IsMatch(ability.DescriptionString, @"\-\d+ strength");
+                            raisesStrength = Regex.IsMatch(ability.DescriptionString, @"\+\d+ strength");
+                            lowersStrength = Regex.IsMatch(ability.DescriptionString, @"\-\d+ strength");
                         }
-                        bool flag3 = gameState.HACK_GetTimingEngine().GetBrokenSubroutines().Any((bool isBroken) => isBroken);
-                        if (flag || flag2)
+                        bool anySubroutineBroken = gameState.HACK_GetTimingEngine().GetBrokenSubroutines().Any((bool isBroken) => isBroken);
+                        if (raisesStrength || lowersStrength)
                         {
-                            if (flag3 || instanceFromId2.GetFinalStrength() >= encounteredIce.GetFinalStrength())
+                            if (anySubroutineBroken || card.GetFinalStrength() >= encounteredIce.GetFinalStrength())
                             {
                                 return false;
                             }
                         }
-                        if (!flag3)
+                        if (!anySubroutineBroken)
                         {
-                            List<HistoricalRecord> list3 = gameState.TurnHistory.OfType<HistoricalRecord>();
-                            list3.Reverse();
-                            foreach (HistoricalRecord item in list3)
+                            List<HistoricalRecord> historyNewestFirst = gameState.TurnHistory.OfType<HistoricalRecord>();
+                            historyNewestFirst.Reverse();
+                            foreach (HistoricalRecord item in historyNewestFirst)
                             {
                                 AbilityUsedRecord abilityUsedRecord2 = item as AbilityUsedRecord;
                                 if (abilityUsedRecord2 != null && abilityUsedRecord2.Card.InstanceID != action.Card1Id)
@@ -136,7 +135,6 @@ namespace Netrunner.Ai
                 }
                 if (action.Type == PlayerActionType.InstallRunner)
                 {
-                    CardInstance instanceFromId3 = gameState.GetInstanceFromId(action.Card1Id);
                     if (IsActionExcluded(gameState, actions, action, new HashSet<For>()))
                     {
                         return false;
@@ -160,10 +158,6 @@ namespace Netrunner.Ai
             {
                 return null;
             }
-            _ = startingState.CorpScore;
-            _ = startingState.RunnerScore;
-            _ = startingState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation);
-            _ = startingState.GetBaseCreditPoolForPlayer(PlayerSide.Runner);
             int initialRunnerClicks = startingState.GetRemainingClicks(PlayerSide.Runner);
             int initialTags = startingState.Tags;
             int initialCardsAccessed = startingState.TurnHistory.OfType<CardAccessedRecord>().Count;
@@ -191,39 +185,39 @@ namespace Netrunner.Ai
                                                              select c.InstanceID).ToHashSet();
             BreadthFirstSearch breadthFirstSearch = new BreadthFirstSearch(PlayerSide.Corporation, mCardDatabase, this, 200, 50, checkSuccess, checkTerminal, delegate (GameSession session, DecisionResponse decision, bool succeeded)
             {
-                double num = session.GameState.CorpScore - session.GameState.RunnerScore;
-                double num2 = session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) - session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner);
-                int num3 = session.GameState.GetRemainingClicks(PlayerSide.Runner) - initialRunnerClicks;
-                int num4 = session.GameState.Tags - initialTags;
-                int num5 = session.GameState.TurnHistory.OfType<CardAccessedRecord>().Count - initialCardsAccessed;
-                int num6 = session.GameState.Archives.Discard.Count - initialArchivesCount;
-                int num7 = session.GameState.Heap.Count - initialHeapCount;
-                int num8 = session.GameState.CorpScorePile.Sum((CardInstance c) => c.AgendaCounters) - initialCorpAgendaCounters;
-                double num9 = 0.0;
-                num9 += 0.1 * num;
-                num9 += 0.01 * num2;
-                num9 -= 0.02 * num3;
-                num9 += 0.024 * num4;
-                num9 -= 0.05 * num5;
-                num9 -= 0.04 * num6;
-                num9 += 0.03 * num7;
-                num9 += 0.05 * num8;
+                double scoreDifference = session.GameState.CorpScore - session.GameState.RunnerScore;
+                double creditDifference = session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) - session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner);
+                int runnerClicksChange = session.GameState.GetRemainingClicks(PlayerSide.Runner) - initialRunnerClicks;
+                int tagsChange = session.GameState.Tags - initialTags;
+                int cardsAccessedChange = session.GameState.TurnHistory.OfType<CardAccessedRecord>().Count - initialCardsAccessed;
+                int archivesChange = session.GameState.Archives.Discard.Count - initialArchivesCount;
+                int heapChange = session.GameState.Heap.Count - initialHeapCount;
+                int agendaCountersChange = session.GameState.CorpScorePile.Sum((CardInstance c) => c.AgendaCounters) - initialCorpAgendaCounters;
+                double value = 0.0;
+                value += 0.1 * scoreDifference;
+                value += 0.01 * creditDifference;
+                value -= 0.02 * runnerClicksChange;
+                value += 0.024 * tagsChange;
+                value -= 0.05 * cardsAccessedChange;
+                value -= 0.04 * archivesChange;
+                value += 0.03 * heapChange;
+                value += 0.05 * agendaCountersChange;
                 if (session.GameState.MatchState == MatchState.Ended)
                 {
                     if (session.GameState.MatchEndReason == MatchEndReason.CorpWinViaFlatline || session.GameState.MatchEndReason == MatchEndReason.CorpWinViaAgendaPoints || session.GameState.MatchEndReason == MatchEndReason.CorpWinViaCardEffect)
                     {
-                        num9 += 10.0;
+                        value += 10.0;
                     }
                     else if (session.GameState.MatchEndReason == MatchEndReason.RunnerWinViaAgendaPoints || session.GameState.MatchEndReason == MatchEndReason.RunnerWinViaCardEffect || session.GameState.MatchEndReason == MatchEndReason.RunnerWinViaDeck)
                     {
-                        num9 -= 10.0;
+                        value -= 10.0;
                     }
                 }
-                return num9;
+                return value;
             }, BreadthFirstSearch.LogMode.Concise)
             {
                 ProgressFunc = ProgressFunc,
-                ValidRootAction = (Func<CGameState, AvailableActionModel, List<AvailableActionModel>, bool>)delegate (CGameState gameState, AvailableActionModel action, List<AvailableActionModel> actions)
+                ValidRootAction = delegate (CGameState gameState, AvailableActionModel action, List<AvailableActionModel> actions)
                 {
                     return allowedActionModels == null || allowedActionModels.Contains(action);
                 },
@@ -267,30 +261,30 @@ namespace Netrunner.Ai
             double initialDeckDifference = gameState.RnD.Deck.Count - gameState.Stack.Count;
             BreadthFirstSearch breadthFirstSearch = new BreadthFirstSearch(playerSide, mCardDatabase, this, 100, 10, checkSuccess, checkTerminal, delegate (GameSession session, DecisionResponse decision, bool succeeded)
             {
-                double num = session.GameState.CorpScore - session.GameState.RunnerScore;
-                double num2 = session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) - session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner);
-                double num3 = session.GameState.GetInstalledCorpCards().Count - session.GameState.GetInstalledRunnerCards().Count;
-                double num4 = session.GameState.HQ.Hand.Count - session.GameState.GripCountForRevealOrTrash;
-                double num5 = session.GameState.RnD.Deck.Count - session.GameState.Stack.Count;
-                double num6 = 0.0;
-                num6 += 0.1 * (num - initialScoreDifference);
-                num6 += 0.01 * (num2 - initialCreditDifference);
-                num6 += 0.02 * (num3 - initialInstalledCardsDifference);
-                num6 += 0.03 * (num4 - initialHandDifference);
-                num6 += 0.01 * (num5 - initialDeckDifference);
+                double scoreDifference = session.GameState.CorpScore - session.GameState.RunnerScore;
+                double creditDifference = session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Corporation) - session.GameState.GetBaseCreditPoolForPlayer(PlayerSide.Runner);
+                double installedCardsDifference = session.GameState.GetInstalledCorpCards().Count - session.GameState.GetInstalledRunnerCards().Count;
+                double handDifference = session.GameState.HQ.Hand.Count - session.GameState.GripCountForRevealOrTrash;
+                double deckDifference = session.GameState.RnD.Deck.Count - session.GameState.Stack.Count;
+                double value = 0.0;
+                value += 0.1 * (scoreDifference - initialScoreDifference);
+                value += 0.01 * (creditDifference - initialCreditDifference);
+                value += 0.02 * (installedCardsDifference - initialInstalledCardsDifference);
+                value += 0.03 * (handDifference - initialHandDifference);
+                value += 0.01 * (deckDifference - initialDeckDifference);
                 if (session.GameState.MatchState == MatchState.Ended && (session.GameState.MatchEndReason == MatchEndReason.CorpWinViaFlatline || session.GameState.MatchEndReason == MatchEndReason.CorpWinViaAgendaPoints || session.GameState.MatchEndReason == MatchEndReason.CorpWinViaCardEffect))
                 {
-                    num6 += 10.0;
+                    value += 10.0;
                 }
                 if (playerSide == PlayerSide.Runner)
                 {
-                    num6 *= -1.0;
+                    value *= -1.0;
                 }
-                return num6;
+                return value;
             }, BreadthFirstSearch.LogMode.Concise)
             {
                 ProgressFunc = progressFunc,
-                ValidRootAction = (Func<CGameState, AvailableActionModel, List<AvailableActionModel>, bool>)((CGameState k, AvailableActionModel action, List<AvailableActionModel> actions) => true),
+                ValidRootAction = (gameState, action, actions) => true,
                 ValidNonRootAction = delegate (CGameState actionGameState, AvailableActionModel action, List<AvailableActionModel> actions)
                 {
                     if (action.Type == PlayerActionType.PassPriority)
@@ -314,7 +308,7 @@ namespace Netrunner.Ai
             {
                 ChosenSources = new List<CreditSource>()
             };
-            int num = creds.AmountToPay;
+            int remaining = creds.AmountToPay;
             Dictionary<CreditSourceType, int> creditSourceTypeRank = new Dictionary<CreditSourceType, int>
             {
                 {
@@ -403,30 +397,30 @@ namespace Netrunner.Ai
                                                                 select s.src);
             if (logFunc != null)
             {
-                logFunc($"Spending {num} from sources in this order: " + string.Join(", ", queue.Select(delegate (CreditSource src)
+                logFunc($"Spending {remaining} from sources in this order: " + string.Join(", ", queue.Select(delegate (CreditSource src)
                 {
                     string str = ((src.Type == CreditSourceType.Card) ? gameState.GetInstanceFromId(src.CardId).Info.Title : ((src.Type != CreditSourceType.BadPublicity) ? ((src.Type != CreditSourceType.Temp) ? "Pool" : "Temp") : "BadPublicity"));
                     return str + $" ({src.Amount})";
                 })));
             }
-            while (num > 0 && queue.Count > 0)
+            while (remaining > 0 && queue.Count > 0)
             {
                 CreditSource nextSource = queue.Dequeue();
                 if (nextSource.Type == CreditSourceType.Card && selectCreditSourcesResponse.ChosenSources.Any((CreditSource chosen) => chosen.CardId == nextSource.CardId))
                 {
                     continue;
                 }
-                int num2 = Math.Min(num, nextSource.Amount);
+                int amount = Math.Min(remaining, nextSource.Amount);
                 CreditSource item = new CreditSource
                 {
-                    Amount = num2,
+                    Amount = amount,
                     CardId = nextSource.CardId,
                     Type = nextSource.Type
                 };
                 selectCreditSourcesResponse.ChosenSources.Add(item);
-                num -= num2;
+                remaining -= amount;
             }
-            if (num == 0)
+            if (remaining == 0)
             {
                 return selectCreditSourcesResponse;
             }
@@ -439,14 +433,14 @@ namespace Netrunner.Ai
 
         public ChooseNextAccessResponse GetBestNextAccessResponse(CGameState gameState, ChooseNextAccessRequest nextAcc, bool useHistory = false, Action<string> logFunc = null)
         {
-            List<ChooseNextAccessResponse> list = new List<ChooseNextAccessResponse>();
+            List<ChooseNextAccessResponse> responses = new List<ChooseNextAccessResponse>();
             foreach (NextAccessChoiceType availableType in nextAcc.AvailableTypes)
             {
                 if (availableType == NextAccessChoiceType.KnownCard)
                 {
                     foreach (int knownCardId in nextAcc.KnownCardIds)
                     {
-                        list.Add(new ChooseNextAccessResponse
+                        responses.Add(new ChooseNextAccessResponse
                         {
                             ChoiceType = availableType,
                             KnownCardId = knownCardId
@@ -455,14 +449,14 @@ namespace Netrunner.Ai
                 }
                 else
                 {
-                    list.Add(new ChooseNextAccessResponse
+                    responses.Add(new ChooseNextAccessResponse
                     {
                         ChoiceType = availableType,
                         KnownCardId = -1
                     });
                 }
             }
-            list = list.OrderBy(delegate (ChooseNextAccessResponse r)
+            responses = responses.OrderBy(delegate (ChooseNextAccessResponse r)
             {
                 CardInstance card = gameState.GetInstanceFromId(r.KnownCardId);
                 if (card == null || !IsCardKnownToRunner(card))
@@ -504,7 +498,7 @@ namespace Netrunner.Ai
                 }
                 return GetTurnCorpCardWasInstalled(gameState, card);
             }).ToList();
-            logFunc?.Invoke("Preferred access order: " + string.Join(", ", list.Select(delegate (ChooseNextAccessResponse r)
+            logFunc?.Invoke("Preferred access order: " + string.Join(", ", responses.Select(delegate (ChooseNextAccessResponse r)
             {
                 if (r.ChoiceType != NextAccessChoiceType.KnownCard)
                 {
@@ -512,7 +506,7 @@ namespace Netrunner.Ai
                 }
                 return (!IsCardKnownToRunner(gameState.GetInstanceFromId(r.KnownCardId))) ? "UnknownCard" : gameState.GetInstanceFromId(r.KnownCardId)?.Info.Title;
             })));
-            return list.First();
+            return responses.First();
         }
     }
 }
