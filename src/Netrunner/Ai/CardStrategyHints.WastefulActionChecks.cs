@@ -409,9 +409,9 @@ namespace Netrunner.Ai
             }
             
             var breakOptions = subs.Cards
-                .SelectMany(cardId => gameState.GetInstanceFromId(cardId)?.GetFinalSubroutineTextList()
-                                      ?? new List<string>()).ToList();
-            var bestIdx = StrategySubroutineSelector.ChooseBestSubroutineIndex(gameState, breakOptions);
+                .SelectMany(cardId => (gameState.GetInstanceFromId(cardId)?.GetFinalSubroutineTextList()
+                                      ?? new List<string>()).Select((text, index) => (cardId, index, text))).ToList();
+            var bestIdx = StrategySubroutineSelector.ChooseBestSubroutineIndex(gameState, breakOptions.Select(o => o.text).ToList());
             var chosenCard = subs.Cards[0];
             if (bestIdx < 0)
             {
@@ -422,17 +422,8 @@ namespace Netrunner.Ai
             }
             else
             {
-                foreach (var cardId in subs.Cards)
-                {
-                    var count = gameState.GetInstanceFromId(cardId)?.GetFinalSubroutineTextList()?.Count ?? 0;
-                    if (bestIdx < count)
-                    {
-                        chosenCard = cardId;
-                        break;
-                    }
-
-                    bestIdx -= count;
-                }
+                chosenCard = breakOptions[bestIdx].cardId;
+                bestIdx = breakOptions[bestIdx].index;
             }
             
             return new SelectSubroutinesResponse
