@@ -29,6 +29,11 @@ namespace Netrunner.Tests
             }
         }
 
+        static CardInstance Installed(MatchDriver driver, string title)
+        {
+            return driver.State.AllCardInstances.Last(c => c.Info.Title == title && c.NewVersion == null);
+        }
+
         [Fact]
         public void HoshikoFlipsAfterATurnWithAnAccess()
         {
@@ -94,6 +99,110 @@ namespace Netrunner.Tests
             driver.Act(PlayerActionType.ReturnAccessedCard);
             Assert.Contains(driver.Log, line => line.StartsWith("Runner accesses random card from HQ"));
             Assert.Equal(4 - 2, driver.State.GetRemainingClicks(PlayerSide.Runner));
+        }
+
+        [Fact]
+        public void TheBackCountsOnlyHardwareUsedDuringARun()
+        {
+            var driver = Start(null, Deck("Zahya Sadeghi: Versatile Smuggler", "The Back", "Prognostic Q-Loop"));
+            Clicks(driver, 3);
+            driver.Act(PlayerActionType.InstallRunner, "The Back");
+            driver.Act(PlayerActionType.InstallRunner, "Prognostic Q-Loop");
+            driver.Act(PlayerActionType.Activate, "Prognostic Q-Loop");
+            Assert.Equal(0, Installed(driver, "The Back").PowerCounters);
+            Clicks(driver, 5);
+            driver.Act(PlayerActionType.Run, null, a => a.ServerId == driver.State.HQ.InstanceID);
+            driver.Act(PlayerActionType.Activate, "Prognostic Q-Loop");
+            Assert.Equal(1, Installed(driver, "The Back").PowerCounters);
+        }
+
+        [Fact]
+        public void ArchitectDeploymentTestShufflesRnDAfterTheLook()
+        {
+            var driver = Start(Deck("Weyland Consortium: Built to Last", "Architect Deployment Test"), null);
+            driver.Act(PlayerActionType.InstallCorp, "Architect Deployment Test", a => a.ServerId == -1);
+            driver.Act(PlayerActionType.Advance);
+            driver.Act(PlayerActionType.Advance);
+            Clicks(driver, 4);
+            driver.Act(PlayerActionType.Advance);
+            driver.Act(PlayerActionType.Advance);
+            var order = driver.State.RnD.Deck.Select(c => c.InstanceID).ToList();
+            driver.Act(PlayerActionType.Score);
+            driver.Act(PlayerActionType.PassPriority);
+            Assert.NotEqual(order, driver.State.RnD.Deck.Select(c => c.InstanceID));
+        }
+
+        [Fact]
+        public void PichacaoIgnoresIceItIsNotHostedOn()
+        {
+            var driver = Start(Deck("Weyland Consortium: Built to Last", "Ice Wall", "Ice Wall"), Deck("Zahya Sadeghi: Versatile Smuggler", "Pichação"));
+            driver.Act(PlayerActionType.InstallCorp, "Ice Wall", a => a.ServerId == driver.State.HQ.InstanceID);
+            driver.Act(PlayerActionType.InstallCorp, "Ice Wall", a => a.ServerId == driver.State.Archives.InstanceID);
+            driver.Act(PlayerActionType.ClickForCredit);
+            driver.Act(PlayerActionType.InstallRunner, "Pichação", a => a.Card2Id == driver.State.Archives.Ice.Single().InstanceID);
+            driver.Preference = a => a.Type == PlayerActionType.Rez ? -1 : a.Type == PlayerActionType.SelectTrigger ? 1 : 0;
+            driver.Act(PlayerActionType.Run, null, a => a.ServerId == driver.State.HQ.InstanceID);
+            driver.PlayUntil(() => driver.Offered(PlayerActionType.ReturnAccessedCard) != null);
+            Assert.Equal(CardInstanceZoneType.Rig, Installed(driver, "Pichação").Zone);
+            Assert.Equal(4 - 2, driver.State.GetRemainingClicks(PlayerSide.Runner));
+        }
+
+        [Fact]
+        public void FocusGroupPaysXForCountersOnAnAdvanceableCard()
+        {
+            var driver = Start(Deck("Weyland Consortium: Built to Last", "Focus Group", "Hostile Takeover"), Deck("Zahya Sadeghi: Versatile Smuggler", "Corroder", "Corroder", "Corroder"));
+            driver.Act(PlayerActionType.InstallCorp, "Hostile Takeover", a => a.ServerId == -1);
+            Clicks(driver, 2);
+            driver.Act(PlayerActionType.Run, null, a => a.ServerId == driver.State.HQ.InstanceID);
+            driver.Act(PlayerActionType.ReturnAccessedCard);
+            Clicks(driver, 3);
+            driver.Act(PlayerActionType.PlayEventOrOp, "Focus Group");
+            Assert.Equal(2, Installed(driver, "Hostile Takeover").AdvancementTokens);
+            Assert.Equal(5 + 2 - 3 - 2, driver.State.CorpCredits);
+        }
+
+        [Fact]
+        public void SimulchipAsksForNoProgramOnceOneWasTrashedThisTurn()
+        {
+            var driver = Start(null, Deck("Zahya Sadeghi: Versatile Smuggler", "Simulchip", "Simulchip", "Corroder"));
+            Clicks(driver, 3);
+            driver.Act(PlayerActionType.InstallRunner, "Simulchip");
+            driver.Act(PlayerActionType.InstallRunner, "Simulchip");
+            driver.Act(PlayerActionType.InstallRunner, "Corroder");
+            driver.Act(PlayerActionType.Activate, "Simulchip");
+            driver.Act(PlayerActionType.InstallRunner, "Corroder");
+            driver.Act(PlayerActionType.Activate, "Simulchip");
+            Assert.Single(driver.State.TurnHistory.OfType<TrashRecord>(), t => t.TrashedCard.IsProgram);
+            Assert.Equal(CardInstanceZoneType.Rig, Installed(driver, "Corroder").Zone);
+        }
+
+        [Fact]
+        public void AsaGroupInstallsTheSecondCardInTheSameServer()
+        {
+            var driver = Start(Deck("Asa Group: Security Through Vigilance", "PAD Campaign", "Enigma"), null);
+            driver.Act(PlayerActionType.InstallCorp, "PAD Campaign", a => a.ServerId == -1);
+            driver.Act(PlayerActionType.InstallCorp, "Enigma");
+            Assert.Equal(driver.State.RemoteServers.Single(), Installed(driver, "Enigma").Server);
+        }
+
+        [Fact]
+        public void WageWorkersGainsAClickOnlyForTheSameActionThreeTimes()
+        {
+            var driver = Start(Deck("Weyland Consortium: Built to Last", "Wage Workers", "Private Contracts", "Private Contracts"), null);
+            driver.Act(PlayerActionType.InstallCorp, "Wage Workers", a => a.ServerId == -1);
+            driver.Act(PlayerActionType.InstallCorp, "Private Contracts", a => a.ServerId == -1);
+            driver.Act(PlayerActionType.InstallCorp, "Private Contracts", a => a.ServerId == -1);
+            driver.Act(PlayerActionType.Rez, "Wage Workers");
+            driver.Act(PlayerActionType.Rez, "Private Contracts");
+            var first = driver.State.AllCardInstances.Single(c => c.Info.Title == "Private Contracts" && c.CardState == CardState.Rezzed);
+            Clicks(driver, 4);
+            driver.Act(PlayerActionType.Activate, "Private Contracts");
+            driver.Act(PlayerActionType.Activate, "Private Contracts");
+            driver.Act(PlayerActionType.Rez, "Private Contracts");
+            driver.Act(PlayerActionType.Activate, "Private Contracts", a => a.Card1Id != first.InstanceID);
+            Assert.Equal(0, driver.State.GetRemainingClicks(PlayerSide.Corporation));
+            Clicks(driver, 4 + 3);
+            Assert.Equal(1, driver.State.GetRemainingClicks(PlayerSide.Corporation));
         }
     }
 }

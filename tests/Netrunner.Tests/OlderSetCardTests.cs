@@ -176,5 +176,36 @@ namespace Netrunner.Tests
             driver.Act(PlayerActionType.ReturnAccessedCard);
             Assert.Equal(1, Installed(driver, "Datasucker").VirusCounters);
         }
+
+        [Fact]
+        public void EmptiedPrivateContractsIsTrashed()
+        {
+            var driver = Start(Corp("Private Contracts"), null);
+            driver.Act(PlayerActionType.InstallCorp, "Private Contracts", a => a.ServerId == -1);
+            driver.Act(PlayerActionType.Rez, "Private Contracts");
+            foreach (var takes in new[] { 2, 3, 2 })
+            {
+                for (int i = 0; i < takes; i++)
+                {
+                    driver.Act(PlayerActionType.Activate, "Private Contracts");
+                }
+                Clicks(driver, 4);
+            }
+            Assert.Equal(CardInstanceZoneType.Archives, driver.State.AllCardInstances.Last(c => c.Info.Title == "Private Contracts").Zone);
+        }
+
+        [Fact]
+        public void CyberCypherKeepsBreakingOnItsServerOnLaterTurns()
+        {
+            var driver = Start(Corp("Enigma"), Runner("Cyber-Cypher"));
+            driver.Act(PlayerActionType.InstallCorp, "Enigma", a => a.ServerId == driver.State.Archives.InstanceID);
+            Clicks(driver, 2);
+            driver.Act(PlayerActionType.InstallRunner, "Cyber-Cypher");
+            Clicks(driver, 3 + 3);
+            driver.Act(PlayerActionType.Run, null, a => a.ServerId == driver.State.Archives.InstanceID);
+            driver.Act(PlayerActionType.Rez, "Enigma");
+            driver.Act(PlayerActionType.Activate, null, a => IsAbility(driver, a, "Cyber-Cypher", AbilityTag.Icebreaking));
+            Assert.Equal(5 - 2 + 3 - 1, driver.State.RunnerCredits);
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace Netrunner.Ai
     {
         private DecisionResponse GetBestScoreTrashKillResponseOrNullInternal(CGameState startingGameState, int turnsToLookAhead, Func<GameSession, DecisionResponse, bool> additionalSuccessCondition = null)
         {
-            var cardIdsCorpIsNotAllowedToDrawThenPlayOrInstall = startingGameState.Stack.Where(c => !IsCardKnownToCorp(c)).Select(c => c.InstanceID).ToHashSet();
+            var cardIdsCorpIsNotAllowedToDrawThenPlayOrInstall = startingGameState.RnD.Deck.Where(c => !IsCardKnownToCorp(c)).Select(c => c.InstanceID).ToHashSet();
 
             var cleanupStates = new HashSet<TurnState>
             {

@@ -88,6 +88,11 @@ namespace Netrunner.Engine
 		public List<CardInstance> CardList;
 
 		public int NextIndex;
+
+		protected override void PostConvert(AbilityNodeContext converted, ConversionContext context)
+		{
+			(converted as ForeachLoopContext).CardList = context.GetCardInstanceList(CardList);
+		}
 	}
 
 	public class ForLoopContext : AbilityNodeContext

@@ -331,10 +331,13 @@ namespace Netrunner.Engine
                 case PlayerActionType.Activate:
                     if(a.AbilityActivationSource == null)
                     {
-                        return b.AbilityActivationSource == null;
+                        return b.AbilityActivationSource == null && a.Card1 == b.Card1 && a.Ability == b.Ability;
                     }
 
                     return a.Card1 == b.Card1 && a.Ability == b.Ability;
+                case PlayerActionType.ClickForCredit:
+                case PlayerActionType.ClickToDraw:
+                    return true;
                 default:
                     return false;
             }

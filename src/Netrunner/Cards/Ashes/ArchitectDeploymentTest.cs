@@ -27,7 +27,9 @@ namespace Netrunner.Cards.Ashes
                     })
                 .Goto(data => data.Retrieve<bool>("done") ? "done" : "rez")
                 .Instruction().Label("rez")
-                .Effects(data => new RezEffect(data.Retrieve<CardInstance>("card_to_rez")));
+                .Effects(data => new RezEffect(data.Retrieve<CardInstance>("card_to_rez")))
+                .Instruction().Label("done")
+                .Effects(data => new ShuffleEffect(CardInstanceZoneType.RnD));
 
             AvailableAction[] ArchitectDeploymentTestRTA(AbilityInvocationData data)
             {

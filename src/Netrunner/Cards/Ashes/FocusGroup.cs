@@ -11,13 +11,14 @@ namespace Netrunner.Cards.Ashes
         {
             AddPlayCondition(data => data.GameState.LastTurnHistory.SuccessfulRun());
 
-            CardDefinitionUtilities.Instruction_OptionalEffect(
+            CardDefinitionUtilities.Instruction_OptionalEffects(
                 AddPlayAbility().Instruction()
                 .Choice("FocusGroupChoice", ChooseOption)
                 .Effects(data => new RevealEffect(PlayerSide.Corporation, data.GameState.GetGripForRevealOrTrash())),
                 PlayerSide.Corporation, "place_advancement", "Pay X to place advancement counters",
-                data=>new MoveCounterEffect(CountCardsOfChosenType(data), CounterType.Advancement, null, data.SourceCard)
-            );
+                data=>new RulesEffect[] { new LoseCreditsEffect(PlayerSide.Corporation, CountCardsOfChosenType(data)), new MoveCounterEffect(CountCardsOfChosenType(data), CounterType.Advancement, null, data.GetTarget()) },
+                data => data.GameState.CorpCredits >= CountCardsOfChosenType(data)
+            ).Targets_CorpPicksOneOf(data => data.GameState.GetAdvanceableCards());
         }
 
         SelectSimpleOptionRequest ChooseOption(AbilityInvocationData data)

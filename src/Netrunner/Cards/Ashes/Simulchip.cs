@@ -7,9 +7,12 @@ namespace Netrunner.Cards.Ashes
     {
         public override void OnInstantiate()
         {
-            AddAdditionalCost("If no installed programs have been trashed this turn, you must trash 1 installed program as an additional cost to use this hardware.",
+            AddStaticAbility(card => new AddAdditionalCostState(pData => pData.CardToModify == pData.CardSource &&
+                pData.GameState.TurnHistory.None<TrashRecord>(tr => tr.TrashedCard.IsProgram && tr.TrashedCard.LastZone == CardInstanceZoneType.Rig)
+                ? new AdditionalCost("If no installed programs have been trashed this turn, you must trash 1 installed program as an additional cost to use this hardware.",
                 SpendingType.Use,Costs.EffectCost.Trash(1, gs => gs.Rig.FindAll(c => c.IsProgram),
-                    "Trash 1 installed program").AsCosts());
+                    "Trash 1 installed program").AsCosts())
+                : null));
 
             AvailableAction[] SimulchipRTA(AbilityInvocationData data)
             {

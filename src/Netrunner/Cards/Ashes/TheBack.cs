@@ -10,7 +10,7 @@ namespace Netrunner.Cards.Ashes
 		{
 			AddTriggeredAbility(EventTrigger.OnAbilityUsed)
 				.TriggerCondition(RunnerHasNotUsedHardwareDuringRunThisTurn)
-				.TriggerCondition(data => data.TriggerParameters.SubjectCard?.Info?.Type == CardType.Hardware)
+				.TriggerCondition(data => data.TriggerParameters.SubjectCard?.Info?.Type == CardType.Hardware && data.GameState.RunState != RunState.None)
 				.Instruction_PlaceCountersOnThis(CounterType.Power, 1);
 
 			AddPaidAbility(new Costs()

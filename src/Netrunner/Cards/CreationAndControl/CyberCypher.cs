@@ -22,7 +22,7 @@ namespace Netrunner
                         OptionIds = data.GameState.Servers.Select(s => s.InstanceID).ToList(),
                         EnabledOptions = data.GameState.Servers.Select(s => true).ToList()
                     })
-                    .Effects((data) => new StoreLocalDataEffect(data.SourceCard, "chosen_server_id", data.GetChosenServerId(), RulesScope.Turn));
+                    .Effects((data) => new StoreLocalDataEffect(data.SourceCard, "chosen_server_id", data.GetChosenServerId(), RulesScope.None));
             }
 
             private int GetChosenServer(AbilityInvocationData data)

@@ -8,7 +8,9 @@ namespace Netrunner.Cards.Genesis
         {
             AddTriggeredAbility(EventTrigger.OnRez)
                 .Instruction()
-                .Effects((data => new PlaceCreditsOnCardEffect(14, data.SourceCard)));
+                .Effects((data => new RulesEffect[] { new PlaceCreditsOnCardEffect(14, data.SourceCard), new BecomeLoadedEffect() }));
+
+            WhenCreditsEmpty_Trash();
 
             AddPaidAbility(Costs.ONE_CLICK)
                 .Description("Take 2{credit} from Private Contracts.")

@@ -26,7 +26,7 @@ namespace Netrunner.Cards.Kitara
                 .Select(nonAgenda => new AvailableAction
                 {
                     Type = PlayerActionType.InstallCorp,
-                    Server = data.SourceCard.Server,
+                    Server = data.TriggerParameters.SubjectCard.Server,
                     Card1 = nonAgenda
                 }));
 

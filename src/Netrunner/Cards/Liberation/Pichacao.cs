@@ -12,7 +12,7 @@ namespace Netrunner.Cards.Liberation
         public override void OnInstantiate()
         {
             RequiresHost = true;
-            AddTriggeredAbility(EventTrigger.OnIcePassed).Optional().Instruction().Effects(data => new GainClicksEffect(PlayerSide.Runner, 1))
+            AddTriggeredAbility(EventTrigger.OnIcePassed).TriggerCondition(data => data.TriggerParameters.SubjectCard == data.SourceCard.HostParent).Optional().Instruction().Effects(data => new GainClicksEffect(PlayerSide.Runner, 1))
                             .Instruction().Effects(data => new MoveCardsEffect(data.SourceCard, CardInstanceZoneType.Grip, false));
         }
     }
