@@ -200,6 +200,7 @@ namespace Netrunner.Tests
             var driver = Start(Corp("Enigma"), Runner("Cyber-Cypher"));
             driver.Act(PlayerActionType.InstallCorp, "Enigma", a => a.ServerId == driver.State.Archives.InstanceID);
             Clicks(driver, 2);
+            // The driver answers the server choice with the first server, Archives
             driver.Act(PlayerActionType.InstallRunner, "Cyber-Cypher");
             Clicks(driver, 3 + 3);
             driver.Act(PlayerActionType.Run, null, a => a.ServerId == driver.State.Archives.InstanceID);
