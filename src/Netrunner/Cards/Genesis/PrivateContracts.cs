@@ -6,9 +6,7 @@ namespace Netrunner.Cards.Genesis
     {
         public override void OnInstantiate()
         {
-            AddTriggeredAbility(EventTrigger.OnRez)
-                .Instruction()
-                .Effects((data => new RulesEffect[] { new PlaceCreditsOnCardEffect(14, data.SourceCard), new BecomeLoadedEffect() }));
+            LoadCredits(EventTrigger.OnRez, 14);
 
             WhenCreditsEmpty_Trash();
 
